@@ -1,0 +1,176 @@
+using System;
+using System.Linq;
+
+using Pridavex.AppFoundation.Data;
+using System.Data;
+using Pridavex.AppFoundation.Control;
+using Pridavex.AppFoundation.Common;
+
+using Pridavex.Model.Session;
+using Pridavex.Model.Interaction;
+
+namespace Pridavex.Reporting.ServiceDesk
+{
+    /// <summary>
+    /// Lookup of subcategories through a stored procedure, narrowed by a category filter string.
+    /// Each row shows "Label" and carries "Value".
+    /// </summary>
+    internal class SelectSubCategoryFilters : SelectCommand
+    {
+        protected override void Initialize()
+        {
+            CommandType = CommandType.StoredProcedure;
+            BaseSqlStatement = "kasadmin.sp_Lookup_SDSubCategory";
+            DisplayColumnName = "Label";
+            ValueColumnName = "Value";
+        }
+
+        /// <summary>
+        /// The category filter is passed through as given; this class does not parse or check it.
+        /// </summary>
+        public SelectSubCategoryFilters(decimal partitionId, decimal orgServDeskDefnId, decimal scopeId, int langId, string categoryFilter )
+        {
+            PartitionID = partitionId;
+            OrgServDeskDefnId = orgServDeskDefnId;
+            ScopeId = scopeId;
+            LangId = langId;
+            CategoryFilter = categoryFilter;
+        }
+
+        public decimal PartitionID
+        {
+            get
+            {
+                if (baseCommand.Parameters.Contains("@PartitionID"))
+                {
+                    return Convert.ToDecimal(baseCommand.Parameters["@PartitionID"].Value);
+                }
+                return 0;
+            }
+
+            set
+            {
+                if (baseCommand.Parameters.Contains("@PartitionID"))
+                {
+                    baseCommand.Parameters["@PartitionID"].Value = value;
+                }
+                else
+                {
+                    // PartitionID is sent as a decimal with size 26.
+                    baseCommand.Parameters.Add("@PartitionID", SqlDbType.Decimal, 26).Value = value;
+                }
+            }
+        }
+
+        public decimal OrgServDeskDefnId
+        {
+            get
+            {
+                if (baseCommand.Parameters.Contains("@OrgServDeskDefnId"))
+                {
+                    return Convert.ToDecimal(baseCommand.Parameters["@OrgServDeskDefnId"].Value);
+                }
+                return 0;
+            }
+
+            // A value of 0 is sent as database NULL, so no desk means no desk filter rather than
+            // desk 0.
+            set
+            {
+                object val;
+                if (value == 0)
+                {
+                    val = DBNull.Value;
+                }
+                else
+                {
+                    val = value;
+                }
+                if (baseCommand.Parameters.Contains("@OrgServDeskDefnId"))
+                {
+                    baseCommand.Parameters["@OrgServDeskDefnId"].Value = val;
+                }
+                else
+                {
+                    baseCommand.Parameters.Add("@OrgServDeskDefnId", SqlDbType.Decimal).Value = val;
+                }
+            }
+        }
+
+        public decimal ScopeId
+        {
+            get
+            {
+                if (baseCommand.Parameters.Contains("@ScopeId"))
+                {
+                    return Convert.ToDecimal(baseCommand.Parameters["@ScopeId"].Value);
+                }
+                return 0;
+            }
+
+            set
+            {
+                if (baseCommand.Parameters.Contains("@ScopeId"))
+                {
+                    baseCommand.Parameters["@ScopeId"].Value = value;
+                }
+                else
+                {
+                    baseCommand.Parameters.Add("@ScopeId", SqlDbType.Decimal).Value = value;
+                }
+            }
+        }
+
+        public int LangId
+        {
+            get
+            {
+                if (baseCommand.Parameters.Contains("@LangId"))
+                {
+                    return Convert.ToInt32(baseCommand.Parameters["@LangId"].Value);
+                }
+                return 0;
+            }
+
+            set
+            {
+                if (baseCommand.Parameters.Contains("@LangId"))
+                {
+                    baseCommand.Parameters["@LangId"].Value = value;
+                }
+                else
+                {
+                    baseCommand.Parameters.Add("@LangId", SqlDbType.Int).Value = value;
+                }
+            }
+        }
+
+        public string CategoryFilter
+        {
+            get
+            {
+                if (baseCommand.Parameters.Contains("@CategoryFilter"))
+                {
+                    // This is a direct cast, so it returns whatever object was stored in the
+                    // parameter value.
+                    return (string)baseCommand.Parameters["@CategoryFilter"].Value;
+                }
+                return null;
+            }
+
+            set
+            {
+                if (baseCommand.Parameters.Contains("@CategoryFilter"))
+                {
+                    baseCommand.Parameters["@CategoryFilter"].Value = value;
+                }
+                else
+                {
+                    // The size is left unset, so ADO.NET infers it from the string. A null value
+                    // sends the parameter with no value.
+                    baseCommand.Parameters.Add("@CategoryFilter", SqlDbType.NVarChar).Value = value;
+                }
+            }
+        }
+    };
+}

@@ -1,0 +1,50 @@
+using System;
+using Pridavex.AppFoundation.Presentation;
+using Pridavex.Model.Interaction;
+
+using Pridavex.AppFoundation.Common;
+using Pridavex.AppFoundation.Presentation;
+using Pridavex.Shell.Session;
+using ServiceDesk.Common.DataAccess.Tickets;
+using ServiceDesk.Common.DataAccess.Desks;
+
+namespace ServiceDesk.Operations.Tickets.Dialogs.xml
+{
+    public class UndoDialogScreen : WindowlessControllerDialog
+    {
+        /// <summary>
+        /// Handle the undo action and pass the chosen records on to the chained view
+        /// </summary>
+        [InteractionControllerHandler("undo", KS_REQUEST_ACTION_CMD_TYPES.EXECUTE)]
+        void HandleUndo()
+        {
+            try
+            {
+                getChosenRecords();
+                SetInteractionResponseAsChained("MaintServDesk", "MaintServDesk", "rIncidentUndo");
+            }
+            catch (Exception ex)
+            {
+                AddSystemError(ex);
+            }
+        }
+
+              // get the last menu settings from the db to pass to the controller
+        private void getChosenRecords()
+        {
+            string menuId = "";
+            string deskId = "";
+            string sortField = "";
+            string sortDir = "";
+            DesksDataProvider.GetLastFilterBarValues(this.AdminId, hermes.HermesHeader.agentGuid, this.PartitionId, ServiceDesk.ContextFilters.enums.PageTypes.incidents, out menuId, out deskId, out sortField, out sortDir);
+            DataObject chosenIncidents = TicketsDataProvider.GetTicketGrid(MarkedObjects.Find("sbo_SDIncidents_List"), menuId, this.PartitionId, hermes.HermesHeader.AdminID, hermes.HermesHeader.ScopeID, hermes.HermesHeader.ScopeName, hermes.HermesHeader.RoleID,
+                hermes.HermesHeader.PartnerUserId, 0, deskId.ToDecimal(), sortField, 0, hermes.HermesHeader.RoleName, hermes.HermesHeader.AppSessionId, false, hermes.HermesHeader.RoleName, false);
+            this.InteractiveObjects.Add("chosenFromUndo", chosenIncidents);
+        }
+
+
+
+    }
+
+
+}

@@ -1,0 +1,19 @@
+using System.Data.SqlClient;
+using System.Data.SqlTypes;
+
+
+using Pridavex.CdmGuiApi;
+using Pridavex.Context;
+using Hermes;
+using Pridavex.Model;
+using Pridavex.Model.Interaction;
+
+namespace Pridavex.Context.SDMaintMisc {
+	/// <summary>
+	/// Has no members of its own; all behaviour comes from KContextPluginBase.
+	/// </summary>
+	public class TransactionPlugin : KContextPluginBase {
+
+		public TransactionPlugin(){}
+	}
+}

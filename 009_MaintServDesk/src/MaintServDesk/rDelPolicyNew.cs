@@ -1,0 +1,26 @@
+namespace MaintServDesk
+{
+    using Pridavex;
+    using Pridavex.AppFoundation.DocumentEngine;
+    using Pridavex.Application;
+    using Pridavex.Model.Interaction;
+    using Pridavex.Model.ServiceDesk;
+    using Pridavex.ServiceDesk;
+    using Pridavex.ServiceDesk.entities;
+    using ServiceDesk.Common;
+    using ServiceDesk.Common.entities;
+
+    /// <summary>
+    /// rDelPolicy - delete Policies.
+    /// </summary>
+    public class rDelPolicyNew : WindowlessBase
+    {
+        /// <summary>
+        /// Default constructor
+        /// </summary>
+        public rDelPolicyNew()
+            : base("rDelPolicy.xml")
+        {
+        }       
+    }
+}

@@ -1,0 +1,22 @@
+using System.Linq;
+using Pridavex.AppFoundation.Data;
+
+namespace ServiceDesk.Common.DataAccess.Categories.Commands
+{
+    /// <summary>
+    /// A child of the given parent with an exact codeRef, used for duplicate checks.
+    /// </summary>
+    public class GetSubCategory : SelectCommand
+    {
+        public GetSubCategory(string parentCategoryRef, string codeRef, decimal partitionID)
+        {
+            baseCommand.Parameters.AddWithValue("@parentCategoryRef", parentCategoryRef);
+            baseCommand.Parameters.AddWithValue("@codeRef", codeRef);
+            baseCommand.Parameters.AddWithValue("@partitionID", partitionID);            
+            BaseSqlStatement = @"select * from kasadmin.SDCategory";
+            // The parent lookup is not limited to the partition; if the ref exists in several
+            // partitions the subquery returns several ids and the statement fails.
+            BaseWhereSqlStatement = @"sdCategoryFK = (select id from kasadmin.SDCategory where ref = @parentCategoryRef) and codeRef = @codeRef and partitionid = @partitionID";
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using Pridavex.AppFoundation.Data;
+using Pridavex.AppFoundation.Validation;
+
+namespace ServiceDesk.Common.DataAccess.Procedures.JALDETROProcedures.Commands
+{
+
+    public class DeleteProcedure : NonQueryCommand
+    {
+        public DeleteProcedure(decimal id, decimal partitionID)
+        {
+            baseCommand.Parameters.AddWithValue("@id", id);
+            baseCommand.Parameters.AddWithValue("@partitionID", partitionID);
+            BaseSqlStatement = "Delete from JALDETRO.Procedures";
+            BaseWhereSqlStatement = "id = @id and partitionID = @partitionID";
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using Pridavex.AppFoundation.Data;
+using Pridavex.AppFoundation.Validation;
+using System;
+
+namespace ServiceDesk.Common.DataAccess.Procedures.JALDETROProcedures.Commands
+{
+
+    public class EditProcedure : NonQueryCommand
+    {
+        public EditProcedure(decimal id, string procedureText, DateTime lastUpdatedDateTime)
+        {
+            baseCommand.Parameters.AddWithValue("@id", id);
+            baseCommand.Parameters.AddWithValue("@lastUpdatedDateTime", lastUpdatedDateTime);
+            baseCommand.Parameters.AddWithValue("@procedureText", procedureText);
+            BaseSqlStatement = @"Update JALDETRO.Procedures 
+                                    set procedureText = @procedureText,
+                                        lastUpdatedDateTime = @lastUpdatedDateTime
+                                    where id = @id";
+        }
+    }
+}

@@ -1,0 +1,40 @@
+using System.Data.SqlClient;
+
+using Pridavex.AppFoundation.Data;
+
+using Pridavex.Model.Interaction;
+
+using ServiceDesk.Common;
+
+namespace ServiceDesk.Common.DataAccess.ProcessEmail.Commands
+{
+    /// <summary>
+    /// Reads pending requests together with their ticRequest subject and sender.
+    /// </summary>
+    public class GetTicRequests : SelectCommand
+    {
+        public GetTicRequests(decimal PartitionId, int MaxTicRequests)
+        {
+            baseCommand.Parameters.AddWithValue("@MaxTicRequests", MaxTicRequests);
+            baseCommand.Parameters.AddWithValue("@PartitionId", PartitionId);
+            // The inner TOP 1 restricts the result to one row, whatever MaxTicRequests is.
+            BaseSqlStatement = @"
+                    SELECT TOP(@MaxTicRequests) * 
+                    FROM 
+                        (select top 1 * from SDEmailIncident with (nolock) where status < 2) a
+                    CROSS APPLY                             
+                        (        
+                        SELECT TOP 1                        
+                        subject,                        
+                        fromAddress from ticREquest TRQ                        
+                        where TRQ.partitionId = @PartitionId                         
+                        and a.partitionID = TRQ.partitionId                         
+                        and a.ticRequestTicFK = TRQ.ticId                         
+                        and a.ticRequestFK = TRQ.Id                         
+                        and trq.ticId>0) b                      
+                        WHERE a.sdIncidentFK < 0";
+
+
+        }
+    }
+}
