@@ -1,20 +1,16 @@
 using System;
-using System.Web;
 using System.Xml;
 using System.Xml.Linq;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.IO;
-using System.Data;
 
-using Pridavex.Model.CoreModels;
 using Pridavex.AppFoundation;
 using Pridavex.AppFoundation.Presentation;
 using Pridavex.AppFoundation.Data;
 using ServiceDesk.Common.DataAccess.Defaults;
 using ServiceDesk.Common.DataAccess.Categories;
-using ServiceDesk.ContextFilters.Model;
 using ServiceDesk.Common.DataAccess.Globals;
 using Pridavex.AppFoundation.Common;
 using ServiceDesk.Common.enums;

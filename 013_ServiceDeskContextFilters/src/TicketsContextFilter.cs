@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Linq;
 using System.Text;
 using Pridavex.AppFoundation.Common;
-using Pridavex.AppFoundation.Core;
 using Pridavex.AppFoundation.Data;
 using Pridavex.Model.Interaction;
 using ServiceDesk.ContextFilters.DataAccess.ContextFilters;

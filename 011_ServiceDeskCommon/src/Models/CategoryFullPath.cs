@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using Pridavex.Model.Interaction;
-using Pridavex.AppFoundation.Common;
 
 namespace ServiceDesk.Common.Models
 {

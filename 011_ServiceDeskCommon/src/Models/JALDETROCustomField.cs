@@ -1,8 +1,6 @@
-using System;
 using System.Collections.Generic;
 
 using Pridavex.Model.Interaction;
-using Pridavex.AppFoundation.Common;
 
 using ServiceDesk.Common.enums;
 

@@ -1,6 +1,5 @@
 using System;
 using Pridavex.Model.Interaction;
-using Pridavex.AppFoundation.Common;
 using ServiceDesk.Common.enums;
 
 namespace ServiceDesk.Common.Models

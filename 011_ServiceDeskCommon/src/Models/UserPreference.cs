@@ -1,5 +1,4 @@
 using Pridavex.Model.Interaction;
-using Pridavex.AppFoundation.Common;
 
 
 namespace ServiceDesk.Common.Models

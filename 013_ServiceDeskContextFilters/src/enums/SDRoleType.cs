@@ -7,6 +7,11 @@ namespace ServiceDesk.ContextFilters.enums
         /// unchanged.
         /// </summary>
         None = 0,
+        /// <summary>
+        /// A partner user whose role is neither desk admin nor technician: the role-type lookup
+        /// gives 0 for it, as for None.
+        /// </summary>
+        Partner = 0,
         SDAdmin = 100,
         SDTechnician = 101
     }

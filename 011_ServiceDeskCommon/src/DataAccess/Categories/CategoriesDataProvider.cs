@@ -1,9 +1,3 @@
-using System.Web.Security;
-using ServiceDesk.Common.DataAccess.Common.Commands;
-using ServiceDesk.Common.DataAccess.Location.Commands;
-using Pridavex.AppFoundation.Common;
-using ServiceDesk.Common.Helpers;
-using ServiceDesk.Common.Services;
 using Pridavex.AppFoundation.Data;
 using ServiceDesk.Common.DataAccess.Categories.Commands;
 using Pridavex.Model.Interaction;

@@ -2,17 +2,13 @@ using System;
 using System.Collections.Generic;
 using Pridavex.AppFoundation.Data;
 
-using System.Data.SqlClient;
 using ServiceDesk.Common.DataAccess.Common.Commands;
 using System.Xml;
 using ServiceDesk.ContextFilters.DataAccess.Desks;
-using ServiceDesk.ContextFilters;
 using ServiceDesk.ContextFilters.enums;
 using ServiceDesk.Common.DataAccess.Procedures.SDProcedures;
-using Pridavex.Model.CoreModels;
 using Pridavex.Model.Interaction;
 using ServiceDesk.Common.Models;
-using Pridavex.AppFoundation.Common;
 
 
 namespace ServiceDesk.Common.DataAccess.Common
@@ -224,7 +220,7 @@ namespace ServiceDesk.Common.DataAccess.Common
         /// that part untouched; an empty string still writes an empty element.
         /// </summary>
         public static void SaveAdminFilterInstance(decimal adminID, string agentGuidStr, decimal partitionID, PageTypes pageTypeId,
-                                                   string newDesk, string viewID, string searchText)
+                                                   string newDesk, string viewID, string searchText = null)
         {
             decimal adminAgentGuid = 0;
             // An unparsable or empty agent guid leaves the value at zero rather than failing.

@@ -2,7 +2,6 @@ using System;
 using ServiceDesk.Common.DataAccess.Coverage.Commands;
 using Pridavex.AppFoundation.Data;
 using Pridavex.Model.Interaction;
-using Pridavex.AppFoundation.Common;
 
 namespace ServiceDesk.Common.DataAccess.Coverage 
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Pridavex.Model.Interaction;
 using Pridavex.AppFoundation.Data;
-using Pridavex.AppFoundation.Common;
 using ServiceDesk.Common.enums;
 
 namespace ServiceDesk.Common.DataAccess.CustomFields

@@ -1,17 +1,9 @@
 using System;
-using System.Data.SqlClient;
 
-using Pridavex.Model.Base;
 using Pridavex.Model.Interaction;
-using Pridavex.Model.ServiceDesk.Cms;
-using Pridavex.Model.ServiceDesk;
-using Pridavex.Model.ServiceDesk.CoreViews;
-using Pridavex.Model.ServiceDesk.AV;
 
 using Pridavex.AppFoundation.Common;
-using Pridavex.AppFoundation.Security;
 using Pridavex.AppFoundation.Data;
-using Pridavex.AppFoundation.Localization;
 using ServiceDesk.Common.DataAccess.Defaults.Commands;
 
 

@@ -1,16 +1,8 @@
 using System;
-using System.Data.Sql;
-using System.Data.SqlClient;
-using System.Web;
 
-using Pridavex.AppFoundation.Common;
-using Pridavex.AppFoundation.Security;
 using Pridavex.AppFoundation.Data;
-using Pridavex.AppFoundation.Localization;
-using Pridavex.Model.Base;
 using Pridavex.Model.Interaction;
 using ServiceDesk.Common;
-using ServiceDesk.Common.SdApiService;
 using ServiceDesk.Common.DataAccess.Desks.Commands;
 
 namespace ServiceDesk.Common.DataAccess.Desks

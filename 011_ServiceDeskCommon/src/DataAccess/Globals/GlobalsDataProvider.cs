@@ -1,4 +1,3 @@
-using Pridavex.AppFoundation.Common;
 using Pridavex.AppFoundation.Data;
 using Pridavex.Model.Interaction;
 using ServiceDesk.Common.DataAccess.Globals.Commands;

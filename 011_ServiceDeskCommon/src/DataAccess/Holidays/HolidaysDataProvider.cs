@@ -1,6 +1,5 @@
 using System;
 
-using Pridavex.AppFoundation.Common;
 using Pridavex.AppFoundation.Data;
 using Pridavex.Model.Interaction;
 using ServiceDesk.Common.DataAccess.Holidays.Commands;

@@ -1,13 +1,10 @@
 using System;
 
-using System.Data.SqlClient;
 
-using Pridavex.AppFoundation.Common;
 using Pridavex.AppFoundation.Data;
 
 using Pridavex.Model.Interaction;
 
-using ServiceDesk.Common.Models;
 using ServiceDesk.Common.DataAccess.Incidents.Commands;
 
 namespace ServiceDesk.Common.DataAccess.Incidents

@@ -1,10 +1,6 @@
 using System.Collections.Generic;
-using System.Web;
-using ServiceDesk.Common.DataAccess.Notes.Commands;
 using Pridavex.AppFoundation.Data;
 using Pridavex.Model.Interaction;
-using Pridavex.AppFoundation.Common;
-using HtmlAgilityPack;
 
 namespace ServiceDesk.Common.DataAccess.Notes
 {

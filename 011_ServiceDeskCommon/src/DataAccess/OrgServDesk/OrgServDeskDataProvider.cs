@@ -1,6 +1,5 @@
 using System;
 using Pridavex.AppFoundation.Data;
-using Pridavex.AppFoundation.Common;
 using ServiceDesk.Common.DataAccess.OrgServDesk.Commands;
 using Pridavex.Model.Interaction;
 

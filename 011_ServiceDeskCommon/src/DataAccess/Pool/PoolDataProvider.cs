@@ -1,7 +1,6 @@
 using Pridavex.AppFoundation.Data;
 using ServiceDesk.Common.DataAccess.Pool.Commands;
 using Pridavex.Model.Interaction;
-using Pridavex.Model.ServiceDesk;
 
 namespace ServiceDesk.Common.DataAccess.Pool
 {

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Pridavex.AppFoundation.Data;
 using ServiceDesk.Common.DataAccess.Preferences.Commands;
 using Pridavex.Model.Interaction;

@@ -1,17 +1,10 @@
 using Pridavex.AppFoundation.Common;
 using Pridavex.AppFoundation.Data;
-using Pridavex.AppFoundation.Models;
-using Pridavex.AppFoundation.Service;
-using Pridavex.AppFoundation.Validation;
-using Pridavex.Model.Entity;
 using Pridavex.Model.Interaction;
-using Pridavex.Model.GlobalShared;
-using ServiceDesk.Common.DataAccess.ProcedureSql.Commands;
 using System.IO;
 using System.Xml;
 using System.Collections.Generic;
 using System.Xml.Linq;
-using System.Xml.XPath;
 using System.Linq;
 using System.Web;
 using System;

@@ -1,8 +1,6 @@
 using System;
 
-using System.Data.SqlClient;
 
-using Pridavex.AppFoundation.Common;
 using Pridavex.AppFoundation.Data;
 
 using Pridavex.Model.Interaction;
@@ -244,7 +242,7 @@ namespace ServiceDesk.Common.DataAccess.ProcessEmail
         #region SDEMAILINCIDENT
 
 
-        public static void UpdateEmailReaderStatus(decimal Id, DateTime? dtVal)
+        public static void UpdateEmailReaderStatus(decimal Id, DateTime? dtVal = null)
         {
             DataHelper.ExecuteNonQuery(new UpdateEmailReaderStatus(Id, dtVal), CommonStrings.ApplicationName);
         }

@@ -2,7 +2,6 @@ using Pridavex.Model.Interaction;
 using Pridavex.AppFoundation.Data;
 using ServiceDesk.Common.DataAccess.SDHours.Commands;
 using System;
-using Pridavex.AppFoundation.Common;
 
 namespace ServiceDesk.Common.DataAccess.SDHours
 {

@@ -1,7 +1,5 @@
 using Pridavex.AppFoundation.Data;
 using Pridavex.Model.Interaction;
-using Pridavex.Model.ServiceDesk;
-using Pridavex.AppFoundation.Common;
 
 using ServiceDesk.ContextFilters.DataAccess.ContextFilters;
 using ServiceDesk.Common.DataAccess.SDViews.Commands;

@@ -1,25 +1,15 @@
 using System;
 using System.Collections.Generic;
-using System.Dynamic;
-using System.Linq;
 using System.Text;
-using Pridavex.Model.CoreModels;
 using ServiceDesk.ContextFilters.enums;
 using ServiceDesk.ContextFilters.DataAccess.ContextFilters;
 using Pridavex.Model.Interaction;
-using System.Web.Script.Serialization;
 using Pridavex.AppFoundation.Data;
 using ServiceDesk.Common.DataAccess.Common;
 using ServiceDesk.Common.DataAccess.CustomFields;
 using Pridavex.AppFoundation.Common;
-using ServiceDesk.Common.Database.StoredProcedures;
 using ServiceDesk.ContextFilters;
-using ServiceDesk.Common.DataAccess.Notifications;
 using ServiceDesk.Common.Models;
-using Pridavex.Model.ServiceDesk;
-using System.Xml.Serialization;
-using System.Linq.Expressions;
-using HtmlAgilityPack;
 using ServiceDesk.Common.enums;
 using ServiceDesk.Common.DataAccess.Tickets.Commands;
 

@@ -1,6 +1,5 @@
 using Pridavex.AppFoundation.Data;
 using Pridavex.Model.Interaction;
-using Pridavex.Model.CoreModels;
 using ServiceDesk.Common.DataAccess.UserPreferences.Commands;
 using ServiceDesk.Common.Models;
 

@@ -1,5 +1,4 @@
 using Pridavex.Model.Interaction;
-using Pridavex.AppFoundation.Common;
 using Pridavex.AppFoundation.Data;
 using ServiceDesk.Common.DataAccess.Users.Commands;
 

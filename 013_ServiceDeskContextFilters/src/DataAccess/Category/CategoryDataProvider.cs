@@ -1,6 +1,4 @@
 using Pridavex.AppFoundation.Data;
-using Pridavex.AppFoundation.Common;
-using Pridavex.Model.Data;
 using Pridavex.Model.Interaction;
 using ServiceDesk.ContextFilters.DataAccess.Category.Commands;
 

@@ -1,16 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
 using System.Linq;
-using System.Linq.Expressions;
 using System.Xml.Linq;
 
-using ServiceDesk.ContextFilters.Common;
 using ServiceDesk.ContextFilters.DataAccess.ContextFilters.Commands;
-using ServiceDesk.ContextFilters.DataAccess.Models;
 using ServiceDesk.ContextFilters.Models;
 
-using Pridavex.AppFoundation.Common;
 using Pridavex.AppFoundation.Data;
 using Pridavex.Model.Interaction;
 
@@ -230,7 +225,7 @@ namespace ServiceDesk.ContextFilters.DataAccess.ContextFilters
                     if (!string.IsNullOrEmpty(filters_serialized))
                     {
                         XDocument viewDoc = XDocument.Parse(filters_serialized);
-                        XDocument reqDoc = XDocument.Parse(dataRequest);
+                        XDocument reqDoc = string.IsNullOrEmpty(dataRequest) ? new XDocument() : XDocument.Parse(dataRequest);
 
                         var viewFilters = from ViewFilterInstance in viewDoc.Descendants(ns + "Field")
                                           select new

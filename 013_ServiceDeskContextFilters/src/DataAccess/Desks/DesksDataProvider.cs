@@ -1,5 +1,3 @@
-using System;
-using Pridavex.AppFoundation.Common;
 using Pridavex.AppFoundation.Data;
 using Pridavex.Model.Interaction;
 using ServiceDesk.ContextFilters.DataAccess.Desks.Commands;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Pridavex.AppFoundation.Data;
 
 namespace ServiceDesk.Common.DataAccess.ArchivedTickets.Commands

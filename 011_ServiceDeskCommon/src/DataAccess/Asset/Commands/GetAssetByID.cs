@@ -1,6 +1,4 @@
-using System.Linq;
 using Pridavex.AppFoundation.Data;
-using Pridavex.AppFoundation.Common;
 
 namespace ServiceDesk.Common.DataAccess.Asset.Commands
 {

@@ -1,5 +1,4 @@
 using Pridavex.AppFoundation.Data;
-using Pridavex.Model.Interaction;
 
 namespace ServiceDesk.Common.DataAccess.Categories.Commands
 {

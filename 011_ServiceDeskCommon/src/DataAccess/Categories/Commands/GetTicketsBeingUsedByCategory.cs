@@ -1,6 +1,4 @@
-using System.Linq;
 using Pridavex.AppFoundation.Data;
-using Pridavex.Model.Interaction;
 
 namespace ServiceDesk.Common.DataAccess.Categories.Commands
 {

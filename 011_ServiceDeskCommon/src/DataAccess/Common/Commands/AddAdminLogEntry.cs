@@ -1,5 +1,4 @@
 using Pridavex.AppFoundation.Data;
-using ServiceDesk.Common.Helpers;
 
 namespace ServiceDesk.Common.DataAccess.Common.Commands
 {

@@ -1,7 +1,6 @@
 using System;
 
 using Pridavex.AppFoundation.Common;
-using ServiceDesk.Common;
 
 namespace ServiceDesk.Common.DataAccess.Common.Commands
 {

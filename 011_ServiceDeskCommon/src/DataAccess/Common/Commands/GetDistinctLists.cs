@@ -1,5 +1,3 @@
-using System;
-using System.Linq;
 using Pridavex.AppFoundation.Data;
 
 namespace ServiceDesk.Common.DataAccess.Common.Commands

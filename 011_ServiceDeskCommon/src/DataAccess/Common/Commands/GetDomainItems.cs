@@ -1,5 +1,4 @@
 using Pridavex.AppFoundation.Data;
-using System.Data.SqlClient;
 
 namespace ServiceDesk.Common.DataAccess.Common.Commands
 {

@@ -1,6 +1,5 @@
 using System;
 using Pridavex.AppFoundation.Data;
-using System.Data.SqlClient;
 
 namespace ServiceDesk.Common.DataAccess.Common.Commands
 {

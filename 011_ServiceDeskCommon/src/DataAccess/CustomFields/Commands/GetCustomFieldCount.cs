@@ -1,5 +1,4 @@
 using Pridavex.AppFoundation.Data;
-using Pridavex.AppFoundation.Data.Commands;
 
 namespace ServiceDesk.Common.DataAccess.CustomFields.Commands
 {

@@ -1,5 +1,4 @@
 using Pridavex.AppFoundation.Data;
-using ServiceDesk.Common;
 
 namespace ServiceDesk.Common.DataAccess.CustomFields.Commands
 {

@@ -1,7 +1,4 @@
-using System;
-using System.Collections.Generic;
 using Pridavex.AppFoundation.Data;
-using Pridavex.AppFoundation.Data.Commands;
 namespace ServiceDesk.Common.DataAccess.CustomFields.Commands
 {
     public class GetCustomFieldsByFormat : SelectCommand

@@ -1,4 +1,3 @@
-using System;
 using Pridavex.AppFoundation.Data;
 namespace ServiceDesk.Common.DataAccess.CustomFieldsValues.Commands
 {

@@ -1,4 +1,3 @@
-using System.Linq;
 using Pridavex.AppFoundation.Data;
 
 namespace ServiceDesk.Common.DataAccess.CustomFieldsValues.Commands

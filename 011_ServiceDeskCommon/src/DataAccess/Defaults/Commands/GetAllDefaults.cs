@@ -1,7 +1,4 @@
-using System.Linq;
 using Pridavex.AppFoundation.Data;
-using Pridavex.AppFoundation.Common;
-using ServiceDesk.Common.enums;
 
 namespace ServiceDesk.Common.DataAccess.Defaults.Commands
 {

@@ -1,7 +1,4 @@
-using System.Data.Sql;
-using System.Data.SqlClient;
 using Pridavex.AppFoundation.Data;
-using ServiceDesk.Common;
 using ServiceDesk.ContextFilters.enums;
 
 namespace ServiceDesk.Common.DataAccess.Desks.Commands

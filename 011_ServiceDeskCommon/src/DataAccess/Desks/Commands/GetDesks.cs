@@ -1,6 +1,4 @@
 using System;
-using System.Data.Sql;
-using System.Data.SqlClient;
 using Pridavex.AppFoundation.Data;
 
 namespace ServiceDesk.Common.DataAccess.Desks.Commands

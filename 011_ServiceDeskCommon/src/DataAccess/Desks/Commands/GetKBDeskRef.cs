@@ -1,6 +1,3 @@
-using System.Linq;
-using System.Data.Sql;
-using System.Data.SqlClient;
 using Pridavex.AppFoundation.Data;
 
 namespace ServiceDesk.Common.DataAccess.Desks.Commands

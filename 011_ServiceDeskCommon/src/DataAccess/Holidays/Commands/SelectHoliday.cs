@@ -2,7 +2,6 @@ using System;
 using System.Data;
 
 using Pridavex.AppFoundation.Data;
-using System.Web;
 
 namespace ServiceDesk.Common.DataAccess.Holidays.Commands
 {

@@ -1,5 +1,3 @@
-using Pridavex.AppFoundation.Common;
-using ServiceDesk.Common;
 
 namespace ServiceDesk.Common.DataAccess.Incidents.Commands
 {

@@ -1,7 +1,6 @@
 using System;
 
 using Pridavex.AppFoundation.Data;
-using System.Web;
 
 namespace ServiceDesk.Common.DataAccess.Incidents.Commands
 {

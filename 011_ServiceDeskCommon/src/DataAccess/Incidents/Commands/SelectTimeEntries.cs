@@ -1,7 +1,4 @@
-using System.Linq;
 
-using Pridavex.AppFoundation.Common;
-using ServiceDesk.Common.Models;
 
 namespace ServiceDesk.Common.DataAccess.Incidents.Commands
 {

@@ -1,4 +1,3 @@
-using System.Data.SqlClient;
 using Pridavex.Model.Interaction;
 using Pridavex.AppFoundation.Data;
 

@@ -1,7 +1,5 @@
-using System.Linq;
 
 using Pridavex.AppFoundation.Data;
-using System.Web;
 
 namespace ServiceDesk.Common.DataAccess.Notes.Commands
 {

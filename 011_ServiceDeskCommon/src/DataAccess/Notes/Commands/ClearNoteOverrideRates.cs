@@ -1,6 +1,4 @@
-using System.Linq;
 
-using Pridavex.AppFoundation.Common;
 
 namespace ServiceDesk.Common.DataAccess.Notes.Commands
 {

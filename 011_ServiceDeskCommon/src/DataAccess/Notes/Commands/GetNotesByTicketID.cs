@@ -1,5 +1,4 @@
 using Pridavex.AppFoundation.Data;
-using System.Web;
 
 using Pridavex.Model.Interaction;
 

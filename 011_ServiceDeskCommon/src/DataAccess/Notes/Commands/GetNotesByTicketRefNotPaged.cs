@@ -1,5 +1,4 @@
 using Pridavex.AppFoundation.Data;
-using System.Web;
 
 namespace ServiceDesk.Common.DataAccess.Notes.Commands
 {

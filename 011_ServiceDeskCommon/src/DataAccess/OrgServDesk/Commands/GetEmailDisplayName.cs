@@ -1,5 +1,4 @@
 using System.Data;
-using System.Linq;
 using Pridavex.AppFoundation.Data;
 
 namespace ServiceDesk.Common.DataAccess.OrgServDesk.Commands

@@ -1,7 +1,5 @@
 using System.Data;
-using System.Linq;
 using Pridavex.AppFoundation.Data;
-using Pridavex.AppFoundation.Common;
 
 namespace ServiceDesk.Common.DataAccess.OrgServDesk.Commands
 {

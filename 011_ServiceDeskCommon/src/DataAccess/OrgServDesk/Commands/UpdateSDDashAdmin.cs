@@ -1,5 +1,3 @@
-using Pridavex.AppFoundation.Common;
-using System.Data;
 
 namespace ServiceDesk.Common.DataAccess.OrgServDesk.Commands
 {

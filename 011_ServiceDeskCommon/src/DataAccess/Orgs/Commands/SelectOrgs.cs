@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using Pridavex.AppFoundation.Data;
 using Pridavex.Model.Interaction;
-using Pridavex.AppFoundation.Common;
 
 namespace ServiceDesk.Common.DataAccess.Orgs.Commands
 {

@@ -1,6 +1,3 @@
-using System;
-using System.Linq;
-using Pridavex.AppFoundation.Common;
 
 namespace ServiceDesk.Common.DataAccess.Preferences.Commands
 {

@@ -1,5 +1,4 @@
 using System;
-using Pridavex.AppFoundation.Common;
 
 namespace ServiceDesk.Common.DataAccess.Preferences.Commands
 {

@@ -1,8 +1,4 @@
-using System.Data.SqlClient;
 using Pridavex.AppFoundation.Data;
-using Pridavex.AppFoundation.Service;
-using Pridavex.AppFoundation.Validation;
-using ServiceDesk.Common.DataAccess.Procedures.AgentProcedures.Commands;
 
 namespace ServiceDesk.Common.DataAccess.ProcedureSql.Commands
 {

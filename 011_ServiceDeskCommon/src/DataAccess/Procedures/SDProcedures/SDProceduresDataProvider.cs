@@ -1,6 +1,4 @@
-using System.Data.SqlClient;
 using Pridavex.AppFoundation.Data;
-using Pridavex.Model;
 using Pridavex.Model.Interaction;
 using ServiceDesk.Common.DataAccess.Procedures.SDProcedures.Commands;
 using ServiceDesk.Common.DataAccess.Procedures.SDProcedures;

@@ -1,7 +1,5 @@
-using System.Data.SqlClient;
 using Pridavex.AppFoundation.Data;
 using Pridavex.Model.Interaction;
-using ServiceDesk.Common.Models;
 
 namespace ServiceDesk.Common.DataAccess.Procedures.SubProcedures
 {

@@ -1,10 +1,7 @@
-using System.Data.SqlClient;
 
 using Pridavex.AppFoundation.Data;
 
-using Pridavex.Model.Interaction;
 
-using ServiceDesk.Common;
 
 namespace ServiceDesk.Common.DataAccess.ProcessEmail.Commands
 {
@@ -30,8 +27,7 @@ namespace ServiceDesk.Common.DataAccess.ProcessEmail.Commands
             }
 
             BaseSqlStatement = @"SELECT se.* from kasadmin.SDEMailConfigure se WITH(NOLOCK) 
-                         JOIN  kasadmin.OrgServDeskDefn def WITH(NOLOCK) ON def.defaultServDeskDefnFlag = 'Y' and se.defaultServiceDeskFK=def.ID 
-                         WHERE se.disableReaderFlag = 'Y'";
+                         JOIN  kasadmin.OrgServDeskDefn def WITH(NOLOCK) ON def.defaultServDeskDefnFlag = 'Y' and se.defaultServiceDeskFK=def.ID and se.disableReaderFlag = 'Y'";
 
             DefaultOrderBySqlStatement = @"se.partitionID";
         }

@@ -1,10 +1,7 @@
-using System.Data.SqlClient;
 
 using Pridavex.AppFoundation.Data;
 
-using Pridavex.Model.Interaction;
 
-using ServiceDesk.Common;
 
 namespace ServiceDesk.Common.DataAccess.ProcessEmail.Commands
 {

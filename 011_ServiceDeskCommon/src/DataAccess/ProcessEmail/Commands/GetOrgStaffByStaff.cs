@@ -1,4 +1,3 @@
-using System.Data.SqlClient;
 using Pridavex.AppFoundation.Data;
 
 namespace ServiceDesk.Common.DataAccess.ProcessEmail.Commands

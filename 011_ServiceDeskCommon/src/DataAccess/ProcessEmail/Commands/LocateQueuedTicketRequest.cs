@@ -1,6 +1,5 @@
 using System;
 
-using Pridavex.AppFoundation.Common;
 
 namespace ServiceDesk.Common.DataAccess.ProcessEmail.Commands
 {

@@ -1,11 +1,8 @@
 using System.Data;
-using System.Data.SqlClient;
 
 using Pridavex.AppFoundation.Data;
 
-using Pridavex.Model.Interaction;
 
-using ServiceDesk.Common;
 
 namespace ServiceDesk.Common.DataAccess.ProcessEmail.Commands
 {

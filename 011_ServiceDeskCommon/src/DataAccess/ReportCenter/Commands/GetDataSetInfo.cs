@@ -1,6 +1,3 @@
-using System.Linq;
-using Pridavex.AppFoundation.Common;
-using System.Data;
 
 namespace ServiceDesk.Common.DataAccess.ReportCenter.Commands
 {

@@ -1,7 +1,5 @@
-using Pridavex.AppFoundation.Core;
 using Pridavex.AppFoundation.Data;
 using System.Data;
-using Pridavex.AppFoundation.Context;
 using ServiceDesk.Common.Models;
 
 namespace ServiceDesk.Common.DataAccess.Scheduler.Commands

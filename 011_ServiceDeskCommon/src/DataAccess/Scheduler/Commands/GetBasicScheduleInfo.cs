@@ -1,8 +1,6 @@
 using System;
 using System.Data;
-using System.Linq;
 using Pridavex.AppFoundation.Data;
-using Pridavex.Model.Interaction;
 
 namespace ServiceDesk.Common.DataAccess.Scheduler.Commands
 {

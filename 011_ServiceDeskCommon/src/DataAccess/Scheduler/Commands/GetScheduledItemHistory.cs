@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.Linq;
 using Pridavex.AppFoundation.Data;
 using Pridavex.Model.Interaction;
 

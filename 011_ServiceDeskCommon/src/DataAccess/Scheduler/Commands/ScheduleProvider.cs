@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
 using ServiceDesk.Common.Models;
+using ServiceDesk.Common.enums;
 using Pridavex.Model.Interaction;
 using Hermes;
-using System.Data.SqlClient;
 using Pridavex.AppFoundation.Data;
-using Pridavex.AppFoundation.Common;
 
 namespace ServiceDesk.Common.DataAccess.Scheduler.Commands
 {

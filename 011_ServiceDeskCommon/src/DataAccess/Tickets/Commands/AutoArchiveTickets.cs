@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Pridavex.AppFoundation.Data;
 
 namespace ServiceDesk.Common.DataAccess.Tickets.Commands

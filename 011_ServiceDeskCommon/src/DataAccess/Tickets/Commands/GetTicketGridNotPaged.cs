@@ -3,8 +3,6 @@ using Pridavex.AppFoundation.Data;
 using Pridavex.Model.Interaction;
 using ServiceDesk.ContextFilters;
 using ServiceDesk.ContextFilters.DataAccess.ContextFilters.Commands;
-using System.Linq;
-using Pridavex.AppFoundation.Common;
 
 namespace ServiceDesk.Common.DataAccess.Tickets.Commands
 {

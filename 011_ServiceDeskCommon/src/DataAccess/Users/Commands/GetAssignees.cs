@@ -1,4 +1,3 @@
-using Pridavex.AppFoundation.Common;
 
 namespace ServiceDesk.Common.DataAccess.Users.Commands
 {

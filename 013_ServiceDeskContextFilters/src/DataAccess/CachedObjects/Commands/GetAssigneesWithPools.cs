@@ -17,7 +17,7 @@ namespace ServiceDesk.ContextFilters.DataAccess.CachedObjects.Commands
             {
                 baseCommand.Parameters.AddWithValue("@partitionID", partitionID);
             }
-            if (partitionID == 0)
+            if (scopeID == 0)
             {
                 baseCommand.Parameters.AddWithValue("@scopeID", DBNull.Value);
             }

@@ -1,5 +1,4 @@
 using Pridavex.AppFoundation.Data;
-using System.Data.SqlClient;
 
 namespace ServiceDesk.ContextFilters.DataAccess.ContextFilters.Commands
 {
@@ -12,7 +11,7 @@ namespace ServiceDesk.ContextFilters.DataAccess.ContextFilters.Commands
         public GetAdminIDFromSession(int sessionID)
         {
             baseCommand.Parameters.AddWithValue("@sessionID", sessionID);
-            BaseSqlStatement = @"SELECT a.adminId, a.partitionID, a.adminScopeFK, coalesce(m.agentGuid, 0) 
+            BaseSqlStatement = @"SELECT a.adminId, a.partitionID, a.adminScopeFK, coalesce(m.agentGuid, 0) as agentGuid 
                                     FROM dbo.appSession a left join dbo.machNameTab m on a.machineIdFil = m.displayName and a.partitionid = m.partitionid";
             BaseWhereSqlStatement = "appSessionId = @sessionID";
         }

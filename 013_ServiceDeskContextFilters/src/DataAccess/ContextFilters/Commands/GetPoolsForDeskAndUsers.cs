@@ -1,8 +1,6 @@
-using System;
 using System.Collections.Generic;
 using System.Text;
 using Pridavex.AppFoundation.Data;
-using System.Data.SqlClient;
 
 namespace ServiceDesk.ContextFilters.DataAccess.ContextFilters.Commands
 {

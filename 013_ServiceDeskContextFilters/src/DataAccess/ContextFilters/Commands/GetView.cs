@@ -1,5 +1,4 @@
 using Pridavex.AppFoundation.Data;
-using System.Data.SqlClient;
 
 namespace ServiceDesk.ContextFilters.DataAccess.ContextFilters.Commands
 {

@@ -1,5 +1,4 @@
 using Pridavex.AppFoundation.Data;
-using Pridavex.AppFoundation.Validation;
 
 namespace ServiceDesk.Common.DataAccess.Procedures.JALDETROProcedures.Commands
 {

@@ -1,5 +1,3 @@
-using System.Linq;
-using Pridavex.AppFoundation.Common;
 
 namespace ServiceDesk.Common.DataAccess.Procedures.SDProcedures.Commands
 {

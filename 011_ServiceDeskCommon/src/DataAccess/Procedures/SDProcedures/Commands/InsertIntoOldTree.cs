@@ -1,6 +1,4 @@
-using System;
 using System.Data;
-using System.Data.SqlClient;
 using Pridavex.AppFoundation.Data;
 using ServiceDesk.Common.Models;
 

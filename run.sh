@@ -1,0 +1,62 @@
+#!/usr/bin/env bash
+# ./run.sh test          build everything, start the SQL Server replacement, run every test, stop it
+# ./run.sh host ARGS...  build, start the SQL Server replacement, run the host (stubs/Host) with ARGS, stop it
+set -euo pipefail
+cd "$(dirname "$0")"
+export MONO_IOMAP=all DOTNET_CLI_TELEMETRY_OPTOUT=1 DOTNET_NOLOGO=1
+SQL_PORT="${SQL_PORT:-14330}"
+
+ensure_mono() {
+  if ! command -v mono >/dev/null 2>&1; then
+    apt-get update -qq
+    DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-complete >/dev/null
+  fi
+}
+
+build() {
+  dotnet build ServiceDesk.sln -c Release -nologo -v q -clp:ErrorsOnly
+}
+
+SQL_PID=""
+start_sql() {
+  if [ ! -f stubs/SqlServer/SqlServer.csproj ]; then return; fi
+  dotnet build stubs/SqlServer/SqlServer.csproj -c Release -nologo -v q -clp:ErrorsOnly
+  local log; log=$(mktemp)
+  dotnet stubs/SqlServer/bin/Release/net10.0/SqlServer.dll --port "$SQL_PORT" --database Database >"$log" 2>&1 &
+  SQL_PID=$!
+  trap stop_sql EXIT
+  for _ in $(seq 1 120); do
+    if grep -q "listening on" "$log"; then return; fi
+    if ! kill -0 "$SQL_PID" 2>/dev/null; then cat "$log" >&2; echo "SQL Server replacement did not start" >&2; exit 1; fi
+    sleep 0.5
+  done
+  cat "$log" >&2; echo "SQL Server replacement did not start in time" >&2; exit 1
+}
+stop_sql() { if [ -n "$SQL_PID" ]; then kill "$SQL_PID" 2>/dev/null || true; wait "$SQL_PID" 2>/dev/null || true; SQL_PID=""; fi; }
+
+case "${1:-}" in
+  test)
+    ensure_mono; build; start_sql
+    runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
+    out=$(mktemp)
+    set +e
+    mono "$runner" tests/bin/Release/net48/ServiceDesk.Tests.dll -noshadow -xml "$out" "${@:2}"
+    rc=$?
+    set -e
+    python3 - "$out" <<'PY'
+import sys, xml.etree.ElementTree as ET
+try:
+    root = ET.parse(sys.argv[1]).getroot()
+    a = [x for x in root.iter("assembly")]
+    p = sum(int(x.get("passed", 0)) for x in a); f = sum(int(x.get("failed", 0)) for x in a); s = sum(int(x.get("skipped", 0)) for x in a)
+except Exception:
+    p, f, s = 0, 1, 0
+print(f"{p} passed, {f} failed, {s} skipped")
+PY
+    exit $rc ;;
+  host)
+    ensure_mono; build; start_sql
+    mono stubs/Host/bin/Release/net48/Host.exe "${@:2}" ;;
+  *)
+    sed -n '2,3p' "$0"; exit 2 ;;
+esac

@@ -1,0 +1,84 @@
+// Stand-in for the platform's interaction metadata (Pridavex.Model.Interaction and
+// Pridavex.AppFoundation.Presentation): the meta-objects that describe a screen's fields and controllers,
+// the response a screen returns, and the Endpoint base of presentation-side plug-ins.
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Serialization;
+
+namespace Pridavex.Model.Interaction
+{
+    [XmlType(Namespace = InteractionNamespace.Uri)]
+    public class Controller
+    {
+        [XmlAttribute]
+        public string name { get; set; }
+    }
+
+    [XmlType(Namespace = InteractionNamespace.Uri)]
+    public class InteractionController : Controller { }
+
+    /// <summary>A field of a meta-object; IsValid checks a value against it (a required field needs a non-blank value).</summary>
+    [XmlType(Namespace = InteractionNamespace.Uri)]
+    public class Field
+    {
+        [XmlAttribute]
+        public string name { get; set; }
+
+        [XmlAttribute]
+        public bool required { get; set; }
+
+        [XmlAttribute]
+        public int maxLength { get; set; }
+
+        public virtual bool IsValid(ref DataField dataField)
+        {
+            string value = dataField == null ? null : dataField.Value;
+            if (required && string.IsNullOrWhiteSpace(value))
+                return false;
+            return maxLength <= 0 || value == null || value.Length <= maxLength;
+        }
+    }
+
+    /// <summary>The description of a screen's object: its fields (Items) and its controllers (Items1).</summary>
+    [XmlType(Namespace = InteractionNamespace.Uri)]
+    public class MetaObjectType
+    {
+        public MetaObjectType()
+        {
+            Items = new List<Field>();
+            Items1 = new List<Controller>();
+        }
+
+        [XmlAttribute]
+        public string name { get; set; }
+
+        [XmlElement("Field")]
+        public List<Field> Items { get; set; }
+
+        [XmlElement("Controller")]
+        public List<Controller> Items1 { get; set; }
+
+        /// <summary>The field of that name, else the controller of that name, else null.</summary>
+        public object Find(string itemName)
+        {
+            return (object)Items.FirstOrDefault(f => f.name == itemName) ?? Items1.FirstOrDefault(c => c.name == itemName);
+        }
+    }
+
+    /// <summary>What a screen or dialog returns to the platform.</summary>
+    [XmlType(Namespace = InteractionNamespace.Uri)]
+    public class Response
+    {
+        [XmlAttribute]
+        public bool isDirty { get; set; }
+
+        [XmlIgnore]
+        public bool isDirtySpecified { get; set; }
+    }
+}
+
+namespace Pridavex.AppFoundation.Presentation
+{
+    /// <summary>A presentation-side endpoint: a message target whose errors go back on its response.</summary>
+    public class Endpoint : Hermes.TransactionPluginBase { }
+}
