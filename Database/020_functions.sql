@@ -129,9 +129,9 @@ GO
 -- younger @color3. By due date or promise date: past due gives @color1, due within
 -- @medThresholdDays @color2, later @color3. No date gives ''.
 CREATE FUNCTION kasadmin.fn_GetColor (@now datetime, @calcMethod nvarchar(50),
-                                      @color1 nvarchar(20), @color2 nvarchar(20), @color3 nvarchar(20),
                                       @creationDateTime datetime, @editDateTime datetime,
                                       @dueDate datetime, @promiseDate datetime, @lastPublicUpdate datetime,
+                                      @color1 nvarchar(20), @color2 nvarchar(20), @color3 nvarchar(20),
                                       @highThresholdDays int, @medThresholdDays int)
 RETURNS nvarchar(20)
 AS
