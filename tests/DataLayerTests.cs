@@ -31,12 +31,12 @@ namespace ServiceDesk.Tests
             return id;
         }
 
-        internal static decimal AddTicket(decimal partitionId, decimal deskId, string incidentRef, string summary, string archived = "N")
+        internal static decimal AddTicket(decimal partitionId, decimal deskId, string incidentRef, string summary, string archived = "N", string submitter = "")
         {
             decimal id = Db.NewId();
-            Db.Exec("INSERT INTO kasadmin.SDIncident (id, ref, partitionId, orgServDeskDefnFK, sdSummary, sdArchieveFlag, creationDateTime) " +
-                    "VALUES (@id, @ref, @p, @desk, @summary, @archived, GETDATE())",
-                "@id", id, "@ref", incidentRef, "@p", partitionId, "@desk", deskId, "@summary", summary, "@archived", archived);
+            Db.Exec("INSERT INTO kasadmin.SDIncident (id, ref, partitionId, orgServDeskDefnFK, sdSummary, sdArchieveFlag, submitterName, creationDateTime) " +
+                    "VALUES (@id, @ref, @p, @desk, @summary, @archived, @submitter, GETDATE())",
+                "@id", id, "@ref", incidentRef, "@p", partitionId, "@desk", deskId, "@summary", summary, "@archived", archived, "@submitter", submitter);
             return id;
         }
 
@@ -175,6 +175,23 @@ namespace ServiceDesk.Tests
 
             Assert.Equal("P1-" + pid, sharedGrid.DataRecord.Single().FindValue<string>("IncidentRef"));
             Assert.Empty(privateGrid.DataRecord);
+        }
+
+        [Fact]
+        public void TicketGridOfAViewKeepsTicketsMatchingItsFilters()
+        {
+            decimal pid = NewPartition();
+            decimal desk = AddDesk(pid, "View" + pid);
+            AddTicket(pid, desk, "V1-" + pid, "one", submitter: "Alice");
+            AddTicket(pid, desk, "V2-" + pid, "two", submitter: "Bob");
+            decimal view = Db.NewId();
+            Db.Exec("INSERT INTO dbo.contextFilterInstance (id, ref, partitionId, contextFK, filterValues) VALUES (@id, 'Alice only', @p, 0, @filters)",
+                "@id", view, "@p", pid, "@filters",
+                "<Fields xmlns=\"http://www.pridavex.com/vsa/2008/09/PresentationServices\"><Field name=\"submitterName\" choice=\"EqualTo\" filterable=\"true\"><Value>Alice</Value></Field></Fields>");
+
+            DataObject grid = TicketsDataProvider.GetTicketGrid(FirstPage(10), "View" + pid, pid, 1, 2, "Master", 2, "1", 0, view, "", 0, "Master", "0", false, "Master");
+
+            Assert.Equal("V1-" + pid, grid.DataRecord.Single().FindValue<string>("IncidentRef"));
         }
     }
 }
