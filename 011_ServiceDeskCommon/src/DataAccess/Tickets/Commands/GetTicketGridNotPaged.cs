@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Pridavex.AppFoundation.Data;
 using Pridavex.Model.Interaction;
 using ServiceDesk.ContextFilters;
@@ -23,6 +24,18 @@ namespace ServiceDesk.Common.DataAccess.Tickets.Commands
             BaseSqlStatement = ticketQuery;
             BaseWhereSqlStatement = whereStatement;
 
+            AddGridMaps(FilterParameters, ColumnMap, SortColumnMap, mo.Xml, customFieldMappings, deskId, viewId, searchText, roleId, partitionId, scopeId, scopeName, agentGuid,
+                includeArchivedTickets, adminID, roleName);
+        }
+
+        /// <summary>
+        /// The context filter's parameters and the grid's column and sort maps; the paged grid
+        /// (GetTicketGrid) fills its own the same way.
+        /// </summary>
+        internal static void AddGridMaps(Dictionary<string, string> FilterParameters, Dictionary<string, string> ColumnMap, Dictionary<string, string> SortColumnMap,
+            string dataRequest, DataObject customFieldMappings, decimal deskId, decimal viewId, string searchText, Int32 roleId, decimal partitionId, decimal scopeId,
+            string scopeName, decimal agentGuid, bool includeArchivedTickets, decimal adminID, string roleName)
+        {
             FilterParameters.Add("DeskId", deskId.ToString());
             FilterParameters.Add("ViewId", viewId.ToString());
             FilterParameters.Add("SearchText", searchText);
@@ -32,7 +45,7 @@ namespace ServiceDesk.Common.DataAccess.Tickets.Commands
             FilterParameters.Add("ScopeName", scopeName);
             FilterParameters.Add("AgentGuid", agentGuid.ToString());
             FilterParameters.Add("IncludeClosedTickets", "Y");
-            FilterParameters.Add("DataRequest", mo.Xml);
+            FilterParameters.Add("DataRequest", dataRequest);
             FilterParameters.Add("IncludeArchivedTickets", includeArchivedTickets.ToString());
             FilterParameters.Add("RoleName", roleName);
 
@@ -105,9 +118,19 @@ namespace ServiceDesk.Common.DataAccess.Tickets.Commands
             else
             {
                 //check if the assignee column is being filtered on
-                if (mo.FilterSpecification.Count > 0)
+                MatchAssigneeFilters(mo.FilterSpecification, deskId, partitionId);
+            }
+        }
+
+        /// <summary>
+        /// An assignee shown as "name (Pool)" is the pool, an assignee also stands for the pools of
+        /// the desk the user is in, and "!NULL!" is the empty value.
+        /// </summary>
+        internal static void MatchAssigneeFilters(FilterSpecificationCollection filters, decimal deskId, decimal partitionId)
+        {
+                if (filters.Count > 0)
                 {
-                    foreach (FilterSpecification fs in mo.FilterSpecification)
+                    foreach (FilterSpecification fs in filters)
                     {
                         for (int i = 0; i < fs.Value.Count; i++)
                         {
@@ -148,7 +171,6 @@ namespace ServiceDesk.Common.DataAccess.Tickets.Commands
                         }
                     }
                 }
-            }
         }
     }
 }
