@@ -1,6 +1,8 @@
 #!/usr/bin/env bash
 # ./run.sh test          build everything, start the SQL Server replacement, run every test, stop it
-# ./run.sh host ARGS...  build, start the SQL Server replacement, run the host (stubs/Host) with ARGS, stop it
+# ./run.sh host ARGS...  build, start the SQL Server replacement, run the host (stubs/Host) with ARGS, stop it;
+#                        when a replacement already listens on the port (./run.sh sql), the host uses that one
+# ./run.sh sql           build and run the SQL Server replacement in the foreground, until Ctrl+C
 set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all DOTNET_CLI_TELEMETRY_OPTOUT=1 DOTNET_NOLOGO=1
@@ -18,9 +20,11 @@ build() {
 }
 
 SQL_PID=""
+sql_listening() { (exec 3<>"/dev/tcp/127.0.0.1/$SQL_PORT") 2>/dev/null; }
+build_sql() { dotnet build stubs/SqlServer/SqlServer.csproj -c Release -nologo -v q -clp:ErrorsOnly; }
 start_sql() {
-  if [ ! -f stubs/SqlServer/SqlServer.csproj ]; then return; fi
-  dotnet build stubs/SqlServer/SqlServer.csproj -c Release -nologo -v q -clp:ErrorsOnly
+  if sql_listening; then echo "using the SQL Server replacement already on port $SQL_PORT" >&2; return; fi
+  build_sql
   local log; log=$(mktemp)
   dotnet stubs/SqlServer/bin/Release/net10.0/SqlServer.dll --port "$SQL_PORT" --database Database >"$log" 2>&1 &
   SQL_PID=$!
@@ -57,6 +61,9 @@ PY
   host)
     ensure_mono; build; start_sql
     mono stubs/Host/bin/Release/net48/Host.exe "${@:2}" ;;
+  sql)
+    build_sql
+    exec dotnet stubs/SqlServer/bin/Release/net10.0/SqlServer.dll --port "$SQL_PORT" --database Database ;;
   *)
-    sed -n '2,3p' "$0"; exit 2 ;;
+    sed -n '2,5p' "$0"; exit 2 ;;
 esac

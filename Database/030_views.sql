@@ -13,6 +13,8 @@
 --                                     the list views of the configuration screens
 --   JALDETRO.vAssetsAndMachineGroups  inventory assets and machine groups in one list
 --   JALDETRO.vTicketEmailSending      ticket emails still waiting in the outgoing queue
+--   kasadmin.vbo_Distinct_Status, vbo_Distinct_Stage, vbo_Distinct_Priority, vbo_Distinct_Severity,
+--   vbo_Distinct_SolutionType         each code of a partition's desks once (the lookup's filter lists)
 
 -- Category paths: "Hardware > Printer > Laser"; categoryPathPipes: "Hardware|Printer|Laser".
 -- categoryLevel is 1 for a top-level category.
@@ -300,4 +302,39 @@ AS
 SELECT e.id, e.uniqueTag, e.partitionId, e.created
 FROM dbo.Email e
 WHERE e.sendStatus = 0
+GO
+
+CREATE VIEW kasadmin.vbo_Distinct_Status
+AS
+SELECT DISTINCT partitionId, codeRef
+FROM kasadmin.SDStatus
+WHERE codeRef IS NOT NULL
+GO
+
+CREATE VIEW kasadmin.vbo_Distinct_Stage
+AS
+SELECT DISTINCT partitionId, codeRef
+FROM kasadmin.SDStage
+WHERE codeRef IS NOT NULL
+GO
+
+CREATE VIEW kasadmin.vbo_Distinct_Priority
+AS
+SELECT DISTINCT partitionId, codeRef
+FROM kasadmin.SDPriority
+WHERE codeRef IS NOT NULL
+GO
+
+CREATE VIEW kasadmin.vbo_Distinct_Severity
+AS
+SELECT DISTINCT partitionId, codeRef
+FROM kasadmin.SDSeverity
+WHERE codeRef IS NOT NULL
+GO
+
+CREATE VIEW kasadmin.vbo_Distinct_SolutionType
+AS
+SELECT DISTINCT partitionId, codeRef
+FROM kasadmin.SDSolutionType
+WHERE codeRef IS NOT NULL
 GO

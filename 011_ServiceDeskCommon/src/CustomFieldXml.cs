@@ -5,7 +5,6 @@ using System.Linq;
 using System.Xml.Linq;
 using HtmlAgilityPack;
 using Pridavex.AppFoundation.Common;
-using Pridavex.Model.CoreModels;
 using Pridavex.Model.Interaction;
 using ServiceDesk.Common.DataAccess.Common;
 using ServiceDesk.Common.DataAccess.CustomFields;

@@ -1,9 +1,6 @@
 using System;
 using Hermes;
-using hermes;
-using hermes.messaging;
 using ServiceDesk.Common.DataAccess.Scheduler.Commands;
-using Pridavex.Model.CoreModels;
 using ServiceDesk.Common.DataAccess;
 using ServiceDesk.Common.DataAccess.Scheduler;
 using ServiceDesk.Common.enums;

@@ -1,9 +1,7 @@
 using System;
 using System.Linq;
 using Hermes;
-using ServiceDesk.Common.DataAccess.Tic;
 using ServiceDesk.Common;
-using Pridavex.Model.ServiceDesk.Domain;
 using Pridavex.Model.ServiceDesk;
 using Pridavex.AppFoundation.Common;
 using Pridavex.Model.Interaction;

@@ -48,7 +48,7 @@ namespace ServiceDesk.Common
         {
           // String.Replace swaps every occurrence of the segment in the full path, not just the
           // last one. The output keeps the same subfolder layout under the editing base.
-          string fileDirectory = fi.DirectoryName.Replace(searchDirectoryPath, basepath);
+          string fileDirectory = fi.DirectoryName.Replace(Path.DirectorySeparatorChar, '\\').Replace(searchDirectoryPath, basepath);
           string filename = fileDirectory + "\\" + fi.Name;
           try
           {
@@ -99,9 +99,9 @@ namespace ServiceDesk.Common
           {
             foreach (System.IO.FileInfo fi in fileNames)
             {
-              // Cuts the trailing ".jaldetro" (4 characters), for example "Ticket.xml.jaldetro" becomes
+              // Cuts the trailing ".jaldetro" (9 characters), for example "Ticket.xml.jaldetro" becomes
               // "Ticket.xml".
-              string newFileName = fi.FullName.Remove(fi.FullName.Length - 4);
+              string newFileName = fi.FullName.Remove(fi.FullName.Length - 9);
               try
               {
                 // Errors are swallowed so that one locked file, or one whose .xml name already
@@ -979,7 +979,7 @@ namespace ServiceDesk.Common
         // Save comes before the rename, so a failed save leaves the source as *.xml to be picked
         // up again on the next walk.
         input.Save(fileName);
-        // The ".jaldetro" suffix is exactly what Process strips to restore the file, so the 4-character
+        // The ".jaldetro" suffix is exactly what Process strips to restore the file, so the 9-character
         // cut there depends on this name.
         File.Move(baseFileName, baseFileName + ".jaldetro");
       }

@@ -78,7 +78,7 @@ namespace ServiceDesk.Common
                         {
                             //log the inner exception 
                             string pName = "procId=" + Id.ToString() + ". ";
-                            CommonFunctions.LogException(Partition, fpe, "HandleProcedureConversion: Error processing Procedure: " + pName);
+                            CommonFunctions.LogException(PartitionId, fpe, "HandleProcedureConversion: Error processing Procedure: " + pName);
                         }
 
                     }
@@ -88,12 +88,12 @@ namespace ServiceDesk.Common
         catch (Exception ex)
         {
             //log the inner exception 
-            CommonFunctions.LogException(Partition, ex, "HandleProcedureConversion: Error processing Procedures");
+            CommonFunctions.LogException(PartitionId, ex, "HandleProcedureConversion: Error processing Procedures");
         }
 
         // The default is written even when conversion failed, because it comes after both catch
         // blocks.
-        DefaultsDataProvider.AddEditDefault(Partition, "0", defaults.HandleProcedureUpdates , "Handle Procedure Updates");
+        DefaultsDataProvider.AddEditDefault(PartitionId, "0", defaults.HandleProcedureUpdates , "Handle Procedure Updates");
 
 
         return true;

@@ -4,34 +4,17 @@ using System.Xml.XPath;
 using Hermes;
 using Pridavex.AppFoundation.Common;
 using Pridavex.AppFoundation.Data;
-using Pridavex.AppFoundation.Logging;
 using Pridavex.AppFoundation.Presentation;
-using Pridavex.Model.CoreModels;
 using Pridavex.Model.Interaction;
 using Pridavex.Model.ServiceDesk;
-using ServiceDesk.Common.DataAccess.Browsers;
 using ServiceDesk.Common.DataAccess.Common;
-using ServiceDesk.Common.DataAccess.ContextFilterManager;
-using ServiceDesk.Common.DataAccess.CustomFieldMetaData;
 using ServiceDesk.Common.DataAccess.CustomFields;
 using ServiceDesk.Common.DataAccess.CustomFieldsValues;
 using ServiceDesk.Common.DataAccess.Desks;
-using ServiceDesk.Common.DataAccess.TicketCustomFields;
-using ServiceDesk.Common.DataAccess.TicketRequests;
 using ServiceDesk.Common.DataAccess.Tickets;
 using ServiceDesk.Common.enums;
 using ServiceDesk.Common.Managers;
-using ServiceDesk.Common.Managers.CustomFields;
-using ServiceDesk.Common.Managers.FavoriteTickets;
-using ServiceDesk.Common.Managers.Logging;
 using ServiceDesk.Common.Managers.ProcessEmail;
-using ServiceDesk.Common.Managers.ReportingSettings;
-using ServiceDesk.Common.Managers.Settings;
-using ServiceDesk.Common.Managers.Tags;
-using ServiceDesk.Common.Managers.TicketHistory;
-using ServiceDesk.Common.Managers.Tickets;
-using ServiceDesk.Common.Managers.Views;
-using ServiceDesk.Common.Models.Tree;
 
 namespace ServiceDesk.Common
 {
@@ -123,7 +106,7 @@ namespace ServiceDesk.Common
 					// The target directory is built by replacing the base key text inside the
 					// source path. For example "...\BaseKey\Sub" becomes "...\<desk dir>\Sub". Any
 					// other occurrence of the key text in the path is replaced as well.
-					string dirName = fi.DirectoryName.Replace(baseEditingTemplateKey, etPath);
+					string dirName = fi.DirectoryName.Replace(Path.DirectorySeparatorChar, '\\').Replace(baseEditingTemplateKey, etPath);
 					string path = dirName + "\\" + fi.Name;
 
 					try
@@ -157,7 +140,7 @@ namespace ServiceDesk.Common
 
 					foreach (var fi in editFileFiles)
 					{
-						string dirName = fi.DirectoryName.Replace(baseEditingTemplateKey, etPath);
+						string dirName = fi.DirectoryName.Replace(Path.DirectorySeparatorChar, '\\').Replace(baseEditingTemplateKey, etPath);
 						string path = dirName + "\\" +  fi.Name;
 
 						try

@@ -6,8 +6,6 @@ using System.Xml.Serialization;
 using Hermes;
 using Pridavex.AppFoundation.Common;
 using Pridavex.AppFoundation.Data;
-using Pridavex.AppFoundation.Logging;
-using Pridavex.Model.CoreModels;
 using Pridavex.Model.Interaction;
 using Pridavex.Model.ServiceDesk;
 using ServiceDesk.Common.DataAccess.Common;
@@ -15,8 +13,6 @@ using ServiceDesk.Common.DataAccess.CustomFields;
 using ServiceDesk.Common.DataAccess.CustomFieldsValues;
 using ServiceDesk.Common.DataAccess.Desks;
 using ServiceDesk.Common.Managers;
-using ServiceDesk.Common.Managers.CustomFields;
-using ServiceDesk.Common.Managers.Desks;
 
 namespace ServiceDesk.Common
 {

@@ -4,8 +4,6 @@ using System.IO;
 using Hermes;
 using Pridavex.AppFoundation.Common;
 using Pridavex.AppFoundation.Data;
-using Pridavex.AppFoundation.Logging;
-using Pridavex.Model.CoreModels;
 using Pridavex.Model.Interaction;
 using Pridavex.Model.ServiceDesk;
 using ServiceDesk.Common.DataAccess.Asset;
@@ -17,17 +15,10 @@ using ServiceDesk.Common.DataAccess.Desks;
 using ServiceDesk.Common.DataAccess.IgnoreSubject;
 using ServiceDesk.Common.DataAccess.OrgServDesk;
 using ServiceDesk.Common.DataAccess.Orgs;
-using ServiceDesk.Common.DataAccess.PlaceHolderMaps;
 using ServiceDesk.Common.DataAccess.RolePermissions;
-using ServiceDesk.Common.DataAccess.SysSettings;
 using ServiceDesk.Common.enums;
 using ServiceDesk.Common.Managers;
-using ServiceDesk.Common.Managers.Asset;
-using ServiceDesk.Common.Managers.CustomFields;
-using ServiceDesk.Common.Managers.Desks;
-using ServiceDesk.Common.Managers.Logging;
 using ServiceDesk.Common.Managers.ProcessEmail;
-using ServiceDesk.Common.Managers.SystemSetting;
 
 namespace ServiceDesk.Common
 {

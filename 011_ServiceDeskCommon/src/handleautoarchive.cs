@@ -1,6 +1,5 @@
 using System;
 using Hermes;
-using Hermes.Validators;
 using Pridavex.AppFoundation.Common;
 using ServiceDesk.Common.DataAccess.Tickets;
 

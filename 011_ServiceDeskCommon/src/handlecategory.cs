@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 using System.Xml.Linq;
 using Hermes;
-using Hermes.Validators;
 using Pridavex.AppFoundation.Common;
 using Pridavex.Model.Interaction;
 using ServiceDesk.Common.DataAccess.Categories;
@@ -147,8 +146,8 @@ namespace ServiceDesk.Common
                                         if (doProcCategoryReplacement && procXml.IndexOf(strcategoryString) > -1)
                                         {
                                             bool bCateoryUpdated = false;
-                                            XNamespace ns = "http://www.vendor.example/vsa/2008/12/Scripting";
-                                            XNamespace nsPS = "http://www.vendor.example/vsa/2008/09/PresentationServices";
+                                            XNamespace ns = "http://www.pridavex.com/vsa/2008/12/Scripting";
+                                            XNamespace nsPS = "http://www.pridavex.com/vsa/2008/09/PresentationServices";
                                             XDocument xmlDoc = XDocument.Parse(procXml);
 
                                             // Matches list parameters whose name is PropertyName

@@ -14,11 +14,20 @@ namespace Host
 @"Host VERB ...
   verbs                                  list the verbs and the project's assembly
   send APP NAMESPACE CLASS [DATA-FILE]   a Hermes message to a plug-in, endpoint or background task; prints the response
+  events                                 runs the Hermes events that are due (scheduled tasks); prints each run
+  interact REQUEST-FILE                  an interaction request to a screen, dialog or controller; prints the response
 ";
+
+        private static readonly Assembly project;
+
+        /// <summary>Loads the project's assembly, so that messages and events find its classes from any entry.</summary>
+        static Program()
+        {
+            project = Assembly.Load("ServiceDesk");
+        }
 
         public static int Main(string[] args)
         {
-            Assembly project = Assembly.Load("ServiceDesk");
             string verb = args.Length > 0 ? args[0] : "verbs";
             switch (verb)
             {
@@ -30,6 +39,12 @@ namespace Host
                     if (args.Length < 4)
                         break;
                     return Send(args[1], args[2], args[3], args.Length > 4 ? File.ReadAllText(args[4]) : "");
+                case "events":
+                    return Events();
+                case "interact":
+                    if (args.Length < 2)
+                        break;
+                    return Interact(args[1]);
                 default:
                     break;
             }
@@ -53,6 +68,32 @@ namespace Host
             }
             Console.WriteLine("OK");
             return 0;
+        }
+
+        /// <summary>Runs the interaction request of the file under the signed-in user's header and prints the response XML; exit 1 when it carries a system error.</summary>
+        public static int Interact(string requestFile)
+        {
+            Pridavex.Model.Interaction.InteractionResponse response = Pridavex.AppFoundation.Presentation.InteractionHost.Run(
+                Pridavex.Model.Interaction.InteractionRequest.Read(File.ReadAllText(requestFile)));
+            Console.WriteLine(response.ToXml());
+            return response.SystemErrors.Count > 0 ? 1 : 0;
+        }
+
+        /// <summary>Runs the due Hermes events and prints each run; exit 1 when one of them failed.</summary>
+        public static int Events()
+        {
+            int failed = 0, ran = 0, expired = 0;
+            foreach (EventRunner.EventRun run in EventRunner.RunDueEvents())
+            {
+                if (run.Expired) expired++; else ran++;
+                string outcome = run.Expired ? "expired" : run.Succeeded ? "OK" : "failed";
+                Console.WriteLine("Event {0} run {1} {2}: {3}{4}", run.EventId, run.EventInstanceId, run.Endpoint, outcome,
+                                  string.IsNullOrEmpty(run.Message) ? "" : " (" + run.Message + ")");
+                if (!run.Expired && !run.Succeeded)
+                    failed++;
+            }
+            Console.WriteLine("{0} run, {1} failed, {2} expired", ran, failed, expired);
+            return failed > 0 ? 1 : 0;
         }
     }
 }

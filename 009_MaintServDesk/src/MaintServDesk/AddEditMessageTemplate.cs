@@ -48,7 +48,7 @@ namespace MaintServDesk
                         break;
 
                     case AddEditMessageTemplate.EditControllerName:
-                        Mode = AddEditDialog.AddEditMode.Update;
+                        Mode = AddEditDialog.AddEditMode.Edit;
                         break;
                 }
             }
@@ -61,9 +61,9 @@ namespace MaintServDesk
 
         protected override void Dialog_Start()
         {
-            if (this.Mode == AddEditDialog.AddEditMode.Update)
+            if (this.Mode == AddEditDialog.AddEditMode.Edit)
             {
-                // In Update mode the template id comes from the "MessageTemplates" marked object
+                // In Edit mode the template id comes from the "MessageTemplates" marked object
                 // that the list screen set.
                 MarkedObject ticket = MarkedObjects.Find("MessageTemplates");
                 string id = CommonFunctions.GetIdFromMarkedObjectString(ticket);
@@ -144,7 +144,7 @@ namespace MaintServDesk
 
 
                 DataRecord record = null;
-                // In Add mode any existing template with this ref is a clash; in Update mode only
+                // In Add mode any existing template with this ref is a clash; in Edit mode only
                 // a changed ref is checked, so saving under its own ref is allowed.
                 if (this.Mode == AddEditDialog.AddEditMode.Add)
                 {

@@ -2,18 +2,14 @@ using System;
 using System.Linq;
 using System.Web;
 using Pridavex.AppFoundation.Presentation;
-using Pridavex.AppFoundation.Presentation.Data;
 using Pridavex.AppFoundation.Common;
 using Pridavex.Model.Interaction;
 using ServiceDesk.Common.DataAccess.Orgs;
 using ServiceDesk.Common.DataAccess.Tickets;
 using ServiceDesk.Common.Models;
-using ServiceDesk.Common.DataAccess.Emails;
-using ServiceDesk.Common.DataAccess.Configuration;
 using Pridavex.Model.ServiceDesk;
 using ServiceDesk.Common.DataAccess.Defaults;
 using ServiceDesk.Common.enums;
-using ServiceDesk.Common.DataAccess.Staff;
 
 namespace ServiceDesk.Common.Dialogs
 {

@@ -130,6 +130,9 @@ namespace Hermes
 
         public string Translate(string text) { return text; }
 
+        /// <summary>A new unique numeric id (Util.GetKID).</summary>
+        public decimal GetKID() { return Util.GetKID(); }
+
         /// <summary>Sends data to (app, namespace or assembly, class) under this message's header and waits for its response.</summary>
         public hermes SendMessage(string data, string application, string plugin, string className)
         {
@@ -231,6 +234,7 @@ namespace Hermes
             if (type == null || !typeof(TransactionGenericBase).IsAssignableFrom(type) || type.IsAbstract)
             {
                 message.MTTransaction.Response.errors = new errors { SysError = new SysError { Message = string.Format("No message target {0}/{1}/{2}", message.MTTransaction.Conduit, message.MTTransaction.Plugin, message.MTTransaction.Class), Location = "Hermes" } };
+                Console.Error.WriteLine("Hermes: " + message.MTTransaction.Response.errors.SysError.Message);
                 return message;
             }
             try
@@ -257,7 +261,7 @@ namespace Hermes
         }
     }
 
-    public static class Util
+    public static partial class Util
     {
         private static long lastKid;
 

@@ -50,9 +50,10 @@ namespace Hermes
             string value = Environment.GetEnvironmentVariable(key);
             if (!string.IsNullOrEmpty(value))
                 return value;
-            return Values.TryGetValue(key, out value) ? value : fallback;
+            return Values.TryGetValue(key, out value) && value != null ? value : fallback;
         }
 
+        /// <summary>Sets the setting for this process; null unsets it.</summary>
         public static void Set(string key, string value)
         {
             Values[key] = value;

@@ -56,10 +56,24 @@ namespace Pridavex.Model.Interaction
     [XmlType(Namespace = InteractionNamespace.Uri)]
     public class DataRecord
     {
-        public DataRecord() { Items = new List<DataField>(); }
+        public DataRecord()
+        {
+            Items = new List<DataField>();
+            DataObjects = new List<DataObject>();
+        }
 
         [XmlElement("Field")]
         public List<DataField> Items { get; set; }
+
+        /// <summary>Data objects nested in the row (a screen's record carrying a list of its own).</summary>
+        [XmlElement("DataObject")]
+        public List<DataObject> DataObjects { get; set; }
+
+        /// <summary>Nests a data object in the row.</summary>
+        public void Add(DataObject dataObject)
+        {
+            DataObjects.Add(dataObject);
+        }
 
         public DataField Find(string name)
         {
@@ -174,7 +188,11 @@ namespace Pridavex.Model.Interaction
     [XmlType(Namespace = InteractionNamespace.Uri)]
     public class DataObject
     {
-        public DataObject() { DataRecord = new DataRecordCollection(); }
+        public DataObject()
+        {
+            DataRecord = new DataRecordCollection();
+            DataObjectMessages = new DataObjectMessageCollection();
+        }
 
         public DataObject(string name) : this() { this.name = name; }
 
@@ -186,6 +204,14 @@ namespace Pridavex.Model.Interaction
 
         [XmlElement("DataRecord")]
         public DataRecordCollection DataRecord { get; set; }
+
+        /// <summary>Messages shown on the object.</summary>
+        [XmlElement("DataObjectMessage")]
+        public DataObjectMessageCollection DataObjectMessages { get; set; }
+
+        /// <summary>The rows, under the name of the platform's backing member.</summary>
+        [XmlIgnore]
+        public DataRecordCollection _DataRecord { get { return DataRecord; } }
 
         /// <summary>The first row whose field has the value (optionally ignoring case), or null.</summary>
         public DataRecord FindDataRecord(string fieldName, string value, bool ignoreCase = false)

@@ -1,6 +1,7 @@
 // Stand-in for the platform's interaction metadata (Pridavex.Model.Interaction and
-// Pridavex.AppFoundation.Presentation): the meta-objects that describe a screen's fields and controllers,
-// the response a screen returns, and the Endpoint base of presentation-side plug-ins.
+// Pridavex.AppFoundation.Presentation): the meta-objects that describe a screen's fields (of the field types
+// in InteractionModel.cs) and controllers, the response a screen returns, and the Endpoint base of
+// presentation-side plug-ins.
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
@@ -10,8 +11,13 @@ namespace Pridavex.Model.Interaction
     [XmlType(Namespace = InteractionNamespace.Uri)]
     public class Controller
     {
+        public Controller() { enabled = true; }
+
         [XmlAttribute]
         public string name { get; set; }
+
+        [XmlAttribute]
+        public bool enabled { get; set; }
     }
 
     [XmlType(Namespace = InteractionNamespace.Uri)]
@@ -30,6 +36,21 @@ namespace Pridavex.Model.Interaction
         [XmlAttribute]
         public int maxLength { get; set; }
 
+        [XmlIgnore]
+        public bool maxLengthSpecified { get; set; }
+
+        [XmlAttribute]
+        public string caption { get; set; }
+
+        [XmlAttribute]
+        public string dbColumn { get; set; }
+
+        [XmlAttribute]
+        public bool visible { get; set; }
+
+        [XmlIgnore]
+        public bool visibleSpecified { get; set; }
+
         public virtual bool IsValid(ref DataField dataField)
         {
             string value = dataField == null ? null : dataField.Value;
@@ -47,28 +68,65 @@ namespace Pridavex.Model.Interaction
         {
             Items = new List<Field>();
             Items1 = new List<Controller>();
+            FilterSpecification = new FilterSpecificationCollection();
         }
 
         [XmlAttribute]
         public string name { get; set; }
 
-        [XmlElement("Field")]
+        [XmlElement("Field", typeof(Field))]
+        [XmlElement("StringField", typeof(StringField))]
+        [XmlElement("KeyField", typeof(KeyField))]
+        [XmlElement("NumberField", typeof(NumberField))]
+        [XmlElement("BooleanField", typeof(BooleanField))]
+        [XmlElement("DateTimeField", typeof(DateTimeField))]
+        [XmlElement("ConstrainedStringField", typeof(ConstrainedStringField))]
         public List<Field> Items { get; set; }
 
-        [XmlElement("Controller")]
+        [XmlElement("Controller", typeof(Controller))]
+        [XmlElement("InteractionController", typeof(InteractionController))]
         public List<Controller> Items1 { get; set; }
+
+        /// <summary>The filters the object's list opens with.</summary>
+        [XmlElement("FilterSpecification")]
+        public FilterSpecificationCollection FilterSpecification { get; set; }
 
         /// <summary>The field of that name, else the controller of that name, else null.</summary>
         public object Find(string itemName)
         {
             return (object)Items.FirstOrDefault(f => f.name == itemName) ?? Items1.FirstOrDefault(c => c.name == itemName);
         }
+
+        public T Find<T>(string itemName) where T : class
+        {
+            return Find(itemName) as T;
+        }
     }
 
-    /// <summary>What a screen or dialog returns to the platform.</summary>
+    /// <summary>What a screen or dialog returns to the platform: its response code, whether the dialog ends,
+    /// whether its data goes back (updateData), a message.</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
     public class Response
     {
+        [XmlIgnore]
+        public KS_RESPONSE_CODES code { get; set; }
+
+        [XmlAttribute("responseCode")]
+        public string responseCodeName
+        {
+            get { return EnumNames.Canonical(code); }
+            set { code = (KS_RESPONSE_CODES)System.Enum.Parse(typeof(KS_RESPONSE_CODES), value, true); }
+        }
+
+        [XmlAttribute]
+        public bool endDialog { get; set; }
+
+        [XmlAttribute]
+        public bool updateData { get; set; }
+
+        [XmlAttribute]
+        public string message { get; set; }
+
         [XmlAttribute]
         public bool isDirty { get; set; }
 

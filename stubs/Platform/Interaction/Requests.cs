@@ -141,6 +141,14 @@ namespace Pridavex.Model.Interaction
         {
             return this.FirstOrDefault(m => m.objectName == objectName);
         }
+
+        /// <summary>Marks the IDs in the object of that name.</summary>
+        public void Add(string objectName, StringCollection ids, KS_SELECTION_MODES selectionMode)
+        {
+            var marked = new MarkedObject { objectName = objectName, selectionMode = selectionMode };
+            marked.ID.AddRange(ids);
+            Add(marked);
+        }
     }
 
     /// <summary>A request for a page of a list: its sort, filters, page and columns.</summary>

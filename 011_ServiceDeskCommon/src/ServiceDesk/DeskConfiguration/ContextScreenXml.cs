@@ -7,7 +7,6 @@ using System.Xml.Linq;
 using System.IO;
 using Pridavex.AppFoundation;
 using ServiceDesk.Common;
-using Pridavex.Model.CoreModels.Access;
 
 namespace ServiceDesk.DeskConfiguration
 {

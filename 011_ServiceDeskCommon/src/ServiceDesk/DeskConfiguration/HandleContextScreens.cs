@@ -1,13 +1,12 @@
 using System;
 using System.Linq;
 using Hermes;
-using Hermes.Core;
 using Pridavex.AppFoundation;
 using Pridavex.Model.Interaction;
-using ServiceDesk.Common;
+using ServiceDesk.DeskConfiguration;
 using Pridavex.AppFoundation.Common;
 
-namespace ServiceDesk.DeskConfiguration
+namespace ServiceDesk.Common
 {
     /// <summary>
     /// Task that builds the context screen files

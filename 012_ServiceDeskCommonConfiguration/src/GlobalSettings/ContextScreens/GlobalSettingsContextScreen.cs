@@ -1,7 +1,6 @@
 namespace ServiceDesk.CommonConfiguration.GlobalSettings.ContextScreens {
     using Pridavex.AppFoundation.Common;
     using Pridavex.AppFoundation.Presentation;
-    using Pridavex.Model.CoreModels;
     using Pridavex.Model.Interaction;
     using ServiceDesk.Common.DataAccess.Globals;
     using ServiceDesk.Common.DataAccess.Scheduler.Commands;

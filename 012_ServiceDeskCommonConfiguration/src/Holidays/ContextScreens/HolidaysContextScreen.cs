@@ -1,6 +1,5 @@
 namespace ServiceDesk.CommonConfiguration.Holidays.ContextScreens {
     using Pridavex.AppFoundation.Presentation;
-    using Pridavex.Model.CoreModels;
     using Pridavex.Model.Interaction;
     using ServiceDesk.Common.Models;
 

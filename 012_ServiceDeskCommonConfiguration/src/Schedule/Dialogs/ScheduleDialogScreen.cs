@@ -1,14 +1,11 @@
 using System;
 using Hermes;
-using hermes;
 using Pridavex.AppFoundation.Presentation;
 using Pridavex.Model.Interaction;
 using ServiceDesk.Common.DataAccess.Scheduler.Commands;
 using ServiceDesk.Common.Models;
 using Pridavex.AppFoundation.Common;
 using System.ComponentModel;
-using ServiceDesk.Common.DataAccess.Codes.Queries;
-using ServiceDesk.Common.DataAccess.Configuration.Queries;
 
 namespace ServiceDesk.CommonConfiguration.Schedule.Dialogs
 {

@@ -43,12 +43,12 @@ namespace ServiceDesk.CommonConfiguration.UserPreferences.Dialogs
             if (rec != null)
             {
                 currentPreferences = new UserPreference(rec);
-                this.Mode = AddEditMode.EDIT;
+                this.Mode = AddEditMode.Edit;
             }
             else
             {
                 currentPreferences = new UserPreference();
-                this.Mode = AddEditMode.ADD;
+                this.Mode = AddEditMode.Add;
             }     
 
             // These keys must match the field names that HandleSave reads back; renaming one side
@@ -73,8 +73,9 @@ namespace ServiceDesk.CommonConfiguration.UserPreferences.Dialogs
 
         protected override void Dialog_Return()
         {
-            // The mode is carried forward only on a completed request with a response.
-            if (this.Response != null && this.InteractionRequest.commandType == KS_REQUEST_ACTION_CMD_TYPES.COMPLETED)
+            // The mode Dialog_Start chose is carried forward from the opening request, so Save knows
+            // whether to add or update.
+            if (this.Response != null && this.InteractionRequest.commandType == KS_REQUEST_ACTION_CMD_TYPES.KS_CMD_INIT_SCREEN)
             {
                 this.InteractiveObjects.Add(this.GetType().FullName + "_Mode", this.Mode);
             }
@@ -118,9 +119,9 @@ namespace ServiceDesk.CommonConfiguration.UserPreferences.Dialogs
                     newPreferences.RefreshInterval = this.RootDataRecord.FindValue<int>("refreshInterval", new UserPreference().RefreshInterval);
                 }
 
-                // ADD is set only when no record was found at start; otherwise the existing record
+                // Add is set only when no record was found at start; otherwise the existing record
                 // is updated.
-                if (this.Mode == AddEditMode.ADD)
+                if (this.Mode == AddEditMode.Add)
                 {
                     UserPreferencesDataProvider.AddUserPreference(newPreferences);
                 }

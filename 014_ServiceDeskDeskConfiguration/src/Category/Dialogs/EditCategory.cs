@@ -27,13 +27,13 @@ namespace ServiceDesk.DeskConfiguration.Category.Dialogs
                 switch (InteractionRequest.activeController.ToLower())
                 {
                     case AddControllerName:
-                        Mode = AddEditMode.add;
+                        Mode = AddEditMode.Add;
                         break;
                     case EditControllerName:
-                        Mode = AddEditMode.edit;
+                        Mode = AddEditMode.Edit;
                         break;
                     default:
-                        Mode = AddEditMode.add;
+                        Mode = AddEditMode.Add;
                         break;
                 }
             }
@@ -44,7 +44,7 @@ namespace ServiceDesk.DeskConfiguration.Category.Dialogs
         }
         protected override void Dialog_Start()
         {
-            if (Mode == AddEditMode.edit)
+            if (Mode == AddEditMode.Edit)
             {
                 var objMark = MarkedObjects.Find("vbo_OrgServDeskDefns_StdCategory");
                 var id = CommonFunctions.GetIdFromMarkedObjectString(objMark);
@@ -229,7 +229,7 @@ namespace ServiceDesk.DeskConfiguration.Category.Dialogs
             var addBtn1 = Controls.Find<ViewButtonField>("add_subcat_lvl1");
             addBtn1.disabled = false;
 
-            if (this.Mode == AddEditMode.add)
+            if (this.Mode == AddEditMode.Add)
             {
                 //Enable the edit and delete buttons on the controls list for level 0 (add only)
                 var addSubCatRootbtn = Controls.Find<ViewButtonField>("chg_subcat_lvl0");

@@ -41,14 +41,14 @@ namespace ServiceDesk.DeskConfiguration.CustomField.Dialogs
 				switch (InteractionRequest.activeController.ToLower())
 				{
 					case AddControllerName:
-						Mode = AddEditMode.AddMode;
+						Mode = AddEditMode.Add;
 						break;
 					case EditControllerName:
-						Mode = AddEditMode.EditMode;
+						Mode = AddEditMode.Edit;
 						break;
 					// Any controller name other than the two known ones is treated as an add.
 					default:
-						Mode = AddEditMode.AddMode;
+						Mode = AddEditMode.Add;
 						break;
 				}
 			}
@@ -61,7 +61,7 @@ namespace ServiceDesk.DeskConfiguration.CustomField.Dialogs
 
 		protected override void Dialog_Start()
 		{
-			if (Mode == AddEditMode.EditMode)
+			if (Mode == AddEditMode.Edit)
 			{
 				// The format cannot change in edit mode, because the stored column type follows
 				// the format.
@@ -329,7 +329,7 @@ namespace ServiceDesk.DeskConfiguration.CustomField.Dialogs
 
 				// In edit mode the duplicate lookup runs only when the ID changed. Otherwise the
 				// field would find itself and be rejected.
-				if (Mode == AddEditMode.AddMode)
+				if (Mode == AddEditMode.Add)
 				{
 					cfDataRow = CustomFields.CustomFieldsDataProvider.GetCustomFieldByRef(PartitionId, cfvRef);
 				}
@@ -425,7 +425,7 @@ namespace ServiceDesk.DeskConfiguration.CustomField.Dialogs
 
 				// The non-short-circuit | evaluates both sides. A new slot is assigned when
 				// adding, or when the format differs from the one loaded.
-				if (Mode == AddEditMode.AddMode | origFieldFormat != fieldFormat)
+				if (Mode == AddEditMode.Add | origFieldFormat != fieldFormat)
 				{
 					alterScreens = true;
 
@@ -484,7 +484,7 @@ namespace ServiceDesk.DeskConfiguration.CustomField.Dialogs
 					column = column + lastTableIndex;
 				}
 
-				if (Mode == AddEditMode.AddMode)
+				if (Mode == AddEditMode.Add)
 				{
 					columnID = GetKID();
 

@@ -49,9 +49,9 @@ namespace ServiceDesk.Procedures.ManageProcedures.ProceduresDefinition.Dialogs
             {
                 //Recive controller name from request
                 if (this.InteractionRequest.activeController.ToLower().Contains(EditControllerName))
-                    Mode = AddEditMode.EDIT;
+                    Mode = AddEditMode.Edit;
                 else
-                    Mode = AddEditMode.ADD;
+                    Mode = AddEditMode.Add;
             }
             //on init controller we load mode values from Session State
             else
@@ -126,7 +126,7 @@ namespace ServiceDesk.Procedures.ManageProcedures.ProceduresDefinition.Dialogs
             string parentId = "";//only need in add mode
             // The same marked id serves as the node being edited in edit mode and as the parent
             // folder in add mode; the other id is sent empty.
-            if (Mode == AddEditMode.EDIT)
+            if (Mode == AddEditMode.Edit)
             {
                 // mo must have been found by one of the lookups above, or this dereference throws.
                 folderId = mo.ID[0];

@@ -1,0 +1,24 @@
+// Stand-in for the platform's file roots (Hermes.Util.GetPath*): each comes from a setting of the host
+// (platform.settings, or an environment variable of the same name). A relative path is taken from the
+// working directory (the repo root when started by run.sh).
+using System.IO;
+
+namespace Hermes
+{
+    public static partial class Util
+    {
+        private static string PathSetting(string key, string fallback)
+        {
+            return Path.GetFullPath(PlatformSettings.Get(key, fallback));
+        }
+
+        /// <summary>The platform's XML folder: dialog definitions, forms, templates, context screens (setting PathXML).</summary>
+        public static string GetPathXML() { return PathSetting("PathXML", "Xml"); }
+
+        /// <summary>The platform server's working folder, where drop-in files such as ignoreSubject.txt are read (setting PathKserver).</summary>
+        public static string GetPathKserver() { return PathSetting("PathKserver", Path.Combine("work", "Kserver")); }
+
+        /// <summary>The web site's managed files: uploads, ticket attachments, session folders (setting PathWebManagedFiles).</summary>
+        public static string GetPathWebManagedFiles() { return PathSetting("PathWebManagedFiles", Path.Combine("work", "ManagedFiles")); }
+    }
+}
