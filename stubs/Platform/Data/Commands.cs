@@ -193,7 +193,6 @@ namespace Pridavex.AppFoundation.Data
                 Sort = request.SortSpecification;
                 Filters = request.FilterSpecification;
                 Paging = new PagingCriteria { PageNumber = request.pageNumber, MaxRows = request.maxRowsSpecified || request.maxRows > 0 ? request.maxRows : 0 };
-                MarkedObject = request.MarkedObjects.FirstOrDefault();
             }
         }
 
@@ -270,30 +269,7 @@ namespace Pridavex.AppFoundation.Data
         string GenerateSqlStatement(int sessionId);
     }
 
-    /// <summary>A query limited to the rows its context filter lets through: ContextIdColumnName IN (filter's SQL).</summary>
-    public class ContextSelectCommand<T> : SelectCommand where T : IContextFilter
-    {
-        private Dictionary<string, string> filterParameters, sortColumnMap;
-
-        public ContextSelectCommand(T contextFilter, MarkedObject markedObject) : base(markedObject)
-        {
-            ContextFilter = contextFilter;
-        }
-
-        public T ContextFilter { get; private set; }
-        public string ContextIdColumnName { get; set; }
-        public Dictionary<string, string> FilterParameters { get { return filterParameters ?? (filterParameters = new Dictionary<string, string>()); } }
-        public Dictionary<string, string> SortColumnMap { get { return sortColumnMap ?? (sortColumnMap = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)); } }
-
-        protected override IEnumerable<string> WhereParts()
-        {
-            foreach (string part in base.WhereParts())
-                yield return part;
-            if (ContextFilter != null && !string.IsNullOrEmpty(ContextIdColumnName))
-                yield return ContextIdColumnName + " IN (" + ContextFilter.GenerateSqlStatement(FilterParameters) + ")";
-        }
-    }
-
+    /// <summary>A page of the rows its context filter lets through: ContextIdColumnName IN (filter's SQL).</summary>
     public class ContextPagedSelectCommand<T> : PagedSelectCommand where T : IContextFilter
     {
         private Dictionary<string, string> filterParameters, sortColumnMap;
@@ -320,6 +296,15 @@ namespace Pridavex.AppFoundation.Data
         {
             string expression;
             return SortColumnMap.TryGetValue(sortField, out expression) ? expression : base.SortExpression(sortField);
+        }
+    }
+
+    /// <summary>The context-filtered query without paging; with a MarkedObject, only the marked rows.</summary>
+    public class ContextSelectCommand<T> : ContextPagedSelectCommand<T> where T : IContextFilter
+    {
+        public ContextSelectCommand(T contextFilter, MarkedObject markedObject) : base(contextFilter, null)
+        {
+            MarkedObject = markedObject;
         }
     }
 }
