@@ -3,6 +3,8 @@
 # ./run.sh host ARGS...  build, start the SQL Server replacement, run the host (stubs/Host) with ARGS, stop it;
 #                        when a replacement already listens on the port (./run.sh sql), the host uses that one
 # ./run.sh sql           build and run the SQL Server replacement in the foreground, until Ctrl+C
+# ./run.sh web           build, start the SQL Server replacement and serve web/ at http://127.0.0.1:$WEB_PORT/vsapres
+#                        (Mono's ASP.NET FastCGI server behind nginx) in the foreground, until Ctrl+C
 set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all DOTNET_CLI_TELEMETRY_OPTOUT=1 DOTNET_NOLOGO=1
@@ -36,6 +38,46 @@ start_sql() {
   done
   cat "$log" >&2; echo "SQL Server replacement did not start in time" >&2; exit 1
 }
+WEB_PIDS=""
+ensure_web() {
+  if ! command -v fastcgi-mono-server4 >/dev/null 2>&1 || ! command -v nginx >/dev/null 2>&1; then
+    apt-get update -qq
+    DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-fastcgi-server4 nginx >/dev/null
+  fi
+}
+# xsp4 of Debian's mono-xsp4 4.2 does not start on Mono 6.8 (it needs the TLS classes Mono.Security no longer
+# has); its FastCGI server from the same source does, with nginx in front for HTTP.
+start_web() {
+  local port="${WEB_PORT:-8080}" fcgi=$(( ${WEB_PORT:-8080} + 1 )) conf; conf=$(mktemp -d)
+  cat >"$conf/nginx.conf" <<NGINX
+daemon off;
+master_process off;
+error_log stderr;
+pid $conf/nginx.pid;
+events {}
+http {
+  access_log off;
+  client_body_temp_path $conf/body;
+  fastcgi_temp_path $conf/fastcgi;
+  server {
+    listen 127.0.0.1:$port;
+    location / {
+      include /etc/nginx/fastcgi_params;
+      fastcgi_param PATH_INFO "";
+      fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
+      fastcgi_pass 127.0.0.1:$fcgi;
+    }
+  }
+}
+NGINX
+  PLATFORM_SETTINGS="$PWD/stubs/Host/platform.settings" fastcgi-mono-server4 /applications=/vsapres:"$PWD/web" /socket=tcp:127.0.0.1:$fcgi &
+  WEB_PIDS="$!"
+  nginx -c "$conf/nginx.conf" &
+  WEB_PIDS="$WEB_PIDS $!"
+  trap 'stop_web; stop_sql' EXIT
+  echo "serving web/ at http://127.0.0.1:$port/vsapres (Ctrl+C stops)" >&2
+}
+stop_web() { for p in $WEB_PIDS; do kill "$p" 2>/dev/null || true; wait "$p" 2>/dev/null || true; done; WEB_PIDS=""; }
 stop_sql() { if [ -n "$SQL_PID" ]; then kill "$SQL_PID" 2>/dev/null || true; wait "$SQL_PID" 2>/dev/null || true; SQL_PID=""; fi; }
 
 case "${1:-}" in
@@ -61,6 +103,9 @@ PY
   host)
     ensure_mono; build; start_sql
     mono stubs/Host/bin/Release/net48/Host.exe "${@:2}" ;;
+  web)
+    ensure_mono; ensure_web; build; start_sql; start_web
+    wait ;;
   sql)
     build_sql
     exec dotnet stubs/SqlServer/bin/Release/net10.0/SqlServer.dll --port "$SQL_PORT" --database Database ;;

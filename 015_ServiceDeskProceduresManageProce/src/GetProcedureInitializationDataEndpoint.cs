@@ -1,5 +1,4 @@
 using Hermes;
-using Hermes.Messages;
 using Pridavex.AppFoundation.Common;
 using Pridavex.WebFoundation.Session;
 using ServiceDesk.Procedures.Model;
@@ -9,7 +8,6 @@ using System.Xml.Serialization;
 using System;
 using Newtonsoft.Json;
 using System.IO;
-using Hermes.Error;
 
 namespace ServiceDesk.Procedures.ManageProcedures
 {

@@ -6,12 +6,10 @@ using System.Xml.XPath;
 using Newtonsoft.Json;
 
 using Hermes;
-using Hermes.Messages;
 using Pridavex.AppFoundation.Common;
 using Pridavex.WebFoundation.Session;
 using ServiceDesk.Common.DataAccess.Procedures;
-using ServiceDesk.Common.DataAccess.Trees;
-using ServiceDesk.Common.Extensions;
+using SDProcedures = ServiceDesk.Common.DataAccess.Procedures.SDProcedures;
 using System.Collections.Generic;
 using Pridavex.Model.Interaction;
 using ServiceDesk.Procedures.Model;

@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using ServiceDesk.Procedures.Model;
 using Hermes;
-using ServiceDesk.Common.Core;
 
 namespace ServiceDesk.Procedures.ManageProcedures
 {

@@ -5,12 +5,12 @@ using Hermes;
 using Newtonsoft.Json;
 using Pridavex.WebFoundation.Session;
 using ServiceDesk.Common;
+using enums = ServiceDesk.Common.enums;
 using ServiceDesk.Common.DataAccess.Procedures.SDProcedures;
 using Pridavex.AppFoundation.Common;
 using Pridavex.AppFoundation.Data;
 using Pridavex.Model.Interaction;
 using ServiceDesk.Common.Models;
-using Pridavex.AppFoundation.Exceptions;
 using ServiceDesk.Procedures.Model;
 using ServiceDesk.Common.DataAccess.Procedures.JALDETROProcedures;
 

@@ -7,24 +7,15 @@ using ServiceDesk.Procedures.Model;
 using ServiceDesk.Common;
 using ServiceDesk.Common.DataAccess.Procedures;
 using ServiceDesk.Common.DataAccess.Procedures.SubProcedures;
-using ServiceDesk.Common.DataAccess.Security;
 using Pridavex.Model.Interaction;
 using System.Xml.Serialization;
 using System.IO;
 using Pridavex.Model;
-using Pridavex.Model.Event;
-using Pridavex.Model.CoreModels;
-using Pridavex.AppFoundation.Security;
 using ServiceDesk.Common.DataAccess.ProcedureSql;
 using System.Web;
 using Pridavex.AppFoundation.Presentation;
 using Pridavex.WebFoundation.Session;
-using ServiceDesk.Common.Events;
-using ServiceDesk.Common.DataAccess.EventSql;
-using ServiceDesk.Common.DataAccess.EventSchedule;
 using ServiceDesk.Common.DataAccess;
-using Pridavex.Model.Common;
-using ServiceDesk.Common.DataAccess.Settings;
 using System.Text.RegularExpressions;
 
 namespace ServiceDesk.Procedures.ManageProcedures
@@ -622,7 +613,7 @@ namespace ServiceDesk.Procedures.ManageProcedures
 
                 ps = PresentationSessionManager.Instance.GetPresentationSession(req.WebWindowId);
 
-                decimal pid = ps.HermesHeader.PartitionId;
+                decimal pid = ps.HermesHeader.PartitionId.ToDecimal();
 
                 // default is: labellistbox = no translation of values. text input = translation of values.
                 // label listbox one from flash:  listValue=key + "," + item.label
@@ -991,11 +982,13 @@ namespace ServiceDesk.Procedures.ManageProcedures
                         if (state.Parameter == null)
                             state.Parameter = new List<Parameter>();
 
-                        Parameter parm = new Parameter();
-                        parm.name = strName;
-                        parm.value = strValue;
-                        parm.xsitype = strType;
-                        state.Parameter.Add(parm);
+                        {
+                            Parameter parm = new Parameter();
+                            parm.name = strName;
+                            parm.value = strValue;
+                            parm.xsitype = strType;
+                            state.Parameter.Add(parm);
+                        }
                     }
                     numDone++;
                 }

@@ -52,6 +52,8 @@ namespace Hermes
                 ConnString = PlatformSettings.ConnectionString,
                 AppSessionId = PlatformSettings.Get("AppSessionId", "0"),
                 PartnerUserId = PlatformSettings.Get("PartnerUserId", "0"),
+                IsMasterAdmin = PlatformSettings.Get("IsMasterAdmin", "false").ToLowerInvariant() == "true",
+                IsSaaSAdmin = PlatformSettings.Get("IsSaaSAdmin", "false").ToLowerInvariant() == "true",
             };
         }
     }
@@ -129,6 +131,9 @@ namespace Hermes
         }
 
         public string Translate(string text) { return text; }
+
+        /// <summary>The partition of the message's header.</summary>
+        public decimal Partition { get { return decimal.Parse(HermesHeader.PartitionId, CultureInfo.InvariantCulture); } }
 
         /// <summary>A new unique numeric id (Util.GetKID).</summary>
         public decimal GetKID() { return Util.GetKID(); }

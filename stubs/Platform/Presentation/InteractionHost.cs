@@ -4,8 +4,8 @@
 // gives it the signed-in header, the request, its marked and interactive objects and its root data record,
 // then
 //   XmlFile_Loading, reads the screen definition the page names (else the request's xmlFile) from the XML
-//   folder (Util.GetPathXML) into MetaObjects and Controls, XmlFile_Loaded;
-//   for a dialog: Dialog_Init, and Dialog_Start when the request opens it (KS_CMD_INIT_SCREEN);
+//   folder (Util.GetPathXML) into MetaObjects and Controls, for a dialog Dialog_Init (its mode is known to
+//   XmlFile_Loaded), XmlFile_Loaded, for a dialog Dialog_Start when the request opens it (KS_CMD_INIT_SCREEN);
 //   for a controller event: checks the dialog's record against its root meta-object (required fields,
 //   lengths; a failure is a validation error and the handler does not run), then runs the
 //   [InteractionControllerHandler] of that event name and command type;
@@ -68,13 +68,11 @@ namespace Pridavex.AppFoundation.Presentation
                 page.CallXmlFileLoading();
                 if (!LoadDefinition(page, request, answer))
                     return answer;
-                page.CallXmlFileLoaded();
                 if (dialog != null)
-                {
                     dialog.CallDialogInit();
-                    if (opening)
-                        dialog.CallDialogStart();
-                }
+                page.CallXmlFileLoaded();
+                if (dialog != null && opening)
+                    dialog.CallDialogStart();
                 if (!string.IsNullOrEmpty(request.eventName))
                     RunControllerEvent(page, request, answer);
                 if (request.DataRequest != null)
