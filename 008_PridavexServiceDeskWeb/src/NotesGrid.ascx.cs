@@ -106,6 +106,7 @@ namespace Pridavex.ServiceDesk.Web
                 // Don't display null notes or those marked for deletion but not yet saved
                 if (note == null || (state.NotesToDelete != null && state.NotesToDelete.Contains(note.id)))
                 {
+                    e.Item.Visible = false;
                     return;
                 }
                 

@@ -343,6 +343,8 @@ namespace Pridavex.ServiceDesk.WebService
                 global::ServiceDesk.Common.CommonFunctions.ReplaceString(ref text, "GetIncident", "GetIncidentReq");
             else if (text.Contains("</UpdateIncident>"))
                 global::ServiceDesk.Common.CommonFunctions.ReplaceString(ref text, "UpdateIncident", "UpdateIncidentRequest");
+            else if (text.Contains("</AddServDeskToScope>"))
+                global::ServiceDesk.Common.CommonFunctions.ReplaceString(ref text, "AddServDeskToScope", "AddServDeskToScopeRequest");
 
             return text;
         }

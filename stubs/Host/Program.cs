@@ -8,7 +8,7 @@ using Hermes;
 
 namespace Host
 {
-    public static class Program
+    public static partial class Program
     {
         private const string Usage =
 @"Host VERB ...
@@ -16,6 +16,7 @@ namespace Host
   send APP NAMESPACE CLASS [DATA-FILE]   a Hermes message to a plug-in, endpoint or background task; prints the response
   events                                 runs the Hermes events that are due (scheduled tasks); prints each run
   interact REQUEST-FILE                  an interaction request to a screen, dialog or controller; prints the response
+  sql SQL-FILE                           runs the file's batches (split on GO) on the platform database; prints result rows
 ";
 
         private static readonly Assembly project;
@@ -45,6 +46,10 @@ namespace Host
                     if (args.Length < 2)
                         break;
                     return Interact(args[1]);
+                case "sql":
+                    if (args.Length < 2)
+                        break;
+                    return Sql(args[1]);
                 default:
                     break;
             }
