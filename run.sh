@@ -3,6 +3,7 @@
 # ./run.sh host ARGS...  build, start the SQL Server replacement, run the host (stubs/Host) with ARGS, stop it;
 #                        when a replacement already listens on the port (./run.sh sql), the host uses that one
 # ./run.sh sql           build and run the SQL Server replacement in the foreground, until Ctrl+C
+# ./run.sh web           build, start the SQL Server replacement (unless one listens) and serve web/ on WEB_PORT (8080)
 set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all DOTNET_CLI_TELEMETRY_OPTOUT=1 DOTNET_NOLOGO=1
@@ -61,9 +62,12 @@ PY
   host)
     ensure_mono; build; start_sql
     mono stubs/Host/bin/Release/net48/Host.exe "${@:2}" ;;
+  web)
+    ensure_mono; build; start_sql
+    mono web/bin/WebServer.exe --root web --port "${WEB_PORT:-8080}" ;;
   sql)
     build_sql
     exec dotnet stubs/SqlServer/bin/Release/net10.0/SqlServer.dll --port "$SQL_PORT" --database Database ;;
   *)
-    sed -n '2,5p' "$0"; exit 2 ;;
+    sed -n '2,6p' "$0"; exit 2 ;;
 esac

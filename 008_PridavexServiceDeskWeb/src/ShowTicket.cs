@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Web.UI;
 using Hermes;
 using Pridavex.Model.ServiceDesk;
+using Pridavex.ServiceDesk.Web.Controls;
 
 namespace Pridavex.ServiceDesk.Web
 {
@@ -17,6 +18,7 @@ namespace Pridavex.ServiceDesk.Web
         protected NotesGrid notesGrid;
         protected CustomFields customFields;
         protected DateTimePicker promisedDate;
+        protected Division ticketFields;
 
         private bool commandDone;
 
@@ -38,7 +40,7 @@ namespace Pridavex.ServiceDesk.Web
             {
                 promisedDate.DateTime = Incident.PromisedDate;
             }
-            DataBind();
+            ticketFields.DataBind();
         }
 
         protected void OnApply(object sender, EventArgs e)

@@ -10,7 +10,7 @@
 <body>
     <form id="ticketForm" runat="server">
         <h1><%= HttpUtility.HtmlEncode(Incident.IncidentNumber) %>: <%= HttpUtility.HtmlEncode(Incident.Summary) %></h1>
-        <sd:Division runat="server" LabelClass="FieldLabel">
+        <sd:Division ID="ticketFields" runat="server" LabelClass="FieldLabel">
             <sd:Column runat="server">
                 <sd:Label runat="server" ColumnLabel="Desk" Text="<%# Incident.ServiceDeskName %>" />
                 <sd:Label runat="server" ColumnLabel="Status" Text="<%# Incident.Status %>" />
