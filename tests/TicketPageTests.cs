@@ -28,6 +28,7 @@ namespace ServiceDesk.Tests
 </script>";
 
         private readonly WebServer.Server server;
+        private readonly string root;
         public readonly string Url;
 
         public TicketSite()
@@ -35,7 +36,7 @@ namespace ServiceDesk.Tests
             string web = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(web, "web", "web.config")))
                 web = Path.GetDirectoryName(web.TrimEnd(Path.DirectorySeparatorChar));
-            string root = Path.Combine(Path.GetTempPath(), "sdweb" + Db.NewId());
+            root = Path.Combine(Path.GetTempPath(), "sdweb" + Db.NewId());
             Copy(Path.Combine(web, "web"), root);
             File.WriteAllText(Path.Combine(root, "Seed.aspx"), SeedPage);
             var probe = new TcpListener(IPAddress.Loopback, 0);
@@ -55,7 +56,11 @@ namespace ServiceDesk.Tests
                 Copy(dir, Path.Combine(to, Path.GetFileName(dir)));
         }
 
-        public void Dispose() { server.Dispose(); }
+        public void Dispose()
+        {
+            server.Dispose();
+            Directory.Delete(root, true);
+        }
     }
 
     /// <summary>One browser: its own cookies, so its own ASP.NET session.</summary>
