@@ -3,8 +3,8 @@
 # ./run.sh host ARGS...  build, start the SQL Server replacement, run the host (stubs/Host) with ARGS, stop it;
 #                        when a replacement already listens on the port (./run.sh sql), the host uses that one
 # ./run.sh sql           build and run the SQL Server replacement in the foreground, until Ctrl+C
-# ./run.sh web           build, start the SQL Server replacement and serve web/ at http://127.0.0.1:$WEB_PORT/vsapres
-#                        (Mono's ASP.NET FastCGI server behind nginx) in the foreground, until Ctrl+C
+# ./run.sh web           build, start the SQL Server replacement (unless one listens) and serve web/ at
+#                        http://127.0.0.1:$WEB_PORT/ (8080; Mono's ASP.NET FastCGI server behind nginx) until Ctrl+C
 set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all DOTNET_CLI_TELEMETRY_OPTOUT=1 DOTNET_NOLOGO=1
@@ -70,12 +70,12 @@ http {
   }
 }
 NGINX
-  PLATFORM_SETTINGS="$PWD/stubs/Host/platform.settings" fastcgi-mono-server4 /applications=/vsapres:"$PWD/web" /socket=tcp:127.0.0.1:$fcgi &
+  PLATFORM_SETTINGS="$PWD/stubs/Host/platform.settings" fastcgi-mono-server4 /applications=/:"$PWD/web" /socket=tcp:127.0.0.1:$fcgi &
   WEB_PIDS="$!"
   nginx -c "$conf/nginx.conf" &
   WEB_PIDS="$WEB_PIDS $!"
   trap 'stop_web; stop_sql' EXIT
-  echo "serving web/ at http://127.0.0.1:$port/vsapres (Ctrl+C stops)" >&2
+  echo "serving web/ at http://127.0.0.1:$port/ (Ctrl+C stops)" >&2
 }
 stop_web() { for p in $WEB_PIDS; do kill "$p" 2>/dev/null || true; wait "$p" 2>/dev/null || true; done; WEB_PIDS=""; }
 stop_sql() { if [ -n "$SQL_PID" ]; then kill "$SQL_PID" 2>/dev/null || true; wait "$SQL_PID" 2>/dev/null || true; SQL_PID=""; fi; }
@@ -110,5 +110,5 @@ PY
     build_sql
     exec dotnet stubs/SqlServer/bin/Release/net10.0/SqlServer.dll --port "$SQL_PORT" --database Database ;;
   *)
-    sed -n '2,5p' "$0"; exit 2 ;;
+    sed -n '2,6p' "$0"; exit 2 ;;
 esac
