@@ -3,23 +3,10 @@ using System.Text;
 using System.Xml.Serialization;
 using System.Web;
 using Pridavex.Reporting.Common.StandardReports;
-using Pridavex.AppFoundation.Solution;
 using Pridavex.AppFoundation.Presentation;
-using Pridavex.AppFoundation.Exceptions;
-using Pridavex.AppFoundation.Solution.Collections;
-using Pridavex.AppFoundation.Solution.Data.Entity;
-using Pridavex.AppFoundation.Presentation.Web;
-using Pridavex.AppFoundation.Presentation.Fields;
-using Pridavex.AppFoundation.Presentation.Controls;
 using Pridavex.AppFoundation.Data;
 using Pridavex.AppFoundation.Common;
-using Pridavex.Reporting.Principal;
 using Pridavex.Model.Interaction;
-using Pridavex.Model.CoreModels;
-using Pridavex.Model.Talisma.Collections;
-using Pridavex.Model.InteractionRequest;
-using Pridavex.Reporting.Framework;
-using Pridavex.SoftwareRuleEngine.EventObjects;
 using Pridavex.Reporting.Common;
 using Pridavex.Reporting.Common.Models;
 using System.Data.SqlClient;
@@ -131,9 +118,9 @@ namespace Pridavex.Reporting.ServiceDesk
                     decimal id = reader.GetDecimal(nameIdx);
                     string name = reader.GetString(refIdx);
 
-                    // A null flag counts as not default. If several rows are flagged, the last one
-                    // read becomes the selected desk.
-                    if (!reader.IsDBNull(defaultFlag) && reader.GetString(defaultFlag) == "Y")
+                    // A new report starts on the default desk (a null flag counts as not default; if
+                    // several rows are flagged, the last one read); an edited one keeps its own.
+                    if (Mode == AddEditModeType.Add && !reader.IsDBNull(defaultFlag) && reader.GetString(defaultFlag) == "Y")
                     {
                         serviceDeskID = id;
                     }

@@ -1,22 +1,10 @@
 using System.Xml.Serialization;
 using System.Web;
 using Pridavex.Reporting.Common.StandardReports;
-using Pridavex.AppFoundation.Solution;
 using Pridavex.AppFoundation.Presentation;
-using Pridavex.AppFoundation.Exceptions;
-using Pridavex.AppFoundation.Solution.Collections;
-using Pridavex.AppFoundation.Solution.Data.Entity;
-using Pridavex.AppFoundation.Presentation.Web;
-using Pridavex.AppFoundation.Presentation.Fields;
 using Pridavex.AppFoundation.Data;
 using Pridavex.AppFoundation.Common;
-using Pridavex.Reporting.Principal;
 using Pridavex.Model.Interaction;
-using Pridavex.Model.CoreModels;
-using Pridavex.Model.Talisma.Collections;
-using Pridavex.Model.InteractionRequest;
-using Pridavex.Reporting.Framework;
-using Pridavex.SoftwareRuleEngine.EventObjects;
 using Pridavex.Reporting.Common.Models;
 
 namespace Pridavex.Reporting.ServiceDesk

@@ -1,14 +1,10 @@
 using System;
 using Pridavex.AppFoundation.Presentation;
-using Pridavex.AppFoundation.Logging;
 
 using Pridavex.AppFoundation.Data;
-using Pridavex.AppFoundation.Control;
 using Pridavex.AppFoundation.Common;
 
-using Pridavex.Model.Session;
 using Pridavex.Model.Interaction;
-using Pridavex.Model.AVO;
 
 using Pridavex.Reporting.Common;
 using Pridavex.Reporting.Common.StandardReports;

@@ -3,10 +3,8 @@ using System.Linq;
 
 using Pridavex.AppFoundation.Data;
 using System.Data;
-using Pridavex.AppFoundation.Control;
 using Pridavex.AppFoundation.Common;
 
-using Pridavex.Model.Session;
 using Pridavex.Model.Interaction;
 
 namespace Pridavex.Reporting.ServiceDesk

@@ -1,8 +1,6 @@
 using Pridavex.AppFoundation.Presentation;
 using Pridavex.AppFoundation.Data;
-using Pridavex.Model.CoreModels;
 using Pridavex.AppFoundation.Common;
-using Pridavex.AppFoundation.Solution.Collections;
 using Pridavex.Model.Interaction;
 
 namespace Pridavex.Reporting.ServiceDesk

@@ -77,7 +77,7 @@ namespace Pridavex.AppFoundation.Data
     }
 
     /// <summary>A query; with a MarkedObject it returns only the marked rows (by MarkedObjectColumnName).</summary>
-    public class SelectCommand : DataCommand
+    public partial class SelectCommand : DataCommand
     {
         private Dictionary<string, string> columnMap;
 

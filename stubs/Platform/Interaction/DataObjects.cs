@@ -23,7 +23,7 @@ namespace Pridavex.Model.Interaction
     public class FieldValueCollection : List<FieldValue> { }
 
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class DataField
+    public partial class DataField
     {
         public DataField() { FieldValue = new FieldValueCollection(); }
 
@@ -54,7 +54,7 @@ namespace Pridavex.Model.Interaction
 
     /// <summary>One row: named fields, each with its values as text. Names match without regard to case, as SQL Server's columns do.</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class DataRecord
+    public partial class DataRecord
     {
         public DataRecord()
         {

@@ -397,6 +397,7 @@ namespace Pridavex.Model.Interaction
         [XmlArray("View")]
         [XmlArrayItem("StringField", typeof(ViewStringField))]
         [XmlArrayItem("SectionContainer", typeof(ViewSectionContainer))]
+        [XmlArrayItem("TabstripContainer", typeof(ViewTabstripContainer))]
         public ViewControlCollection Controls { get; set; }
 
         public bool ShouldSerializeControls() { return Controls != null && Controls.Count > 0; }
@@ -485,6 +486,7 @@ namespace Pridavex.Model.Interaction
         [XmlArray("View")]
         [XmlArrayItem("StringField", typeof(ViewStringField))]
         [XmlArrayItem("SectionContainer", typeof(ViewSectionContainer))]
+        [XmlArrayItem("TabstripContainer", typeof(ViewTabstripContainer))]
         public ViewControlCollection View { get; set; }
 
         public static Screen Load(string path)

@@ -81,6 +81,7 @@ namespace Pridavex.Model.Interaction
         [XmlElement("BooleanField", typeof(BooleanField))]
         [XmlElement("DateTimeField", typeof(DateTimeField))]
         [XmlElement("ConstrainedStringField", typeof(ConstrainedStringField))]
+        [XmlElement("MultiValueConstrainedStringField", typeof(MultiValueConstrainedStringField))]
         public List<Field> Items { get; set; }
 
         [XmlElement("Controller", typeof(Controller))]

@@ -6,17 +6,19 @@
 //   XmlFile_Loading, reads the screen definition the page names (else the request's xmlFile) from the XML
 //   folder (Util.GetPathXML) into MetaObjects and Controls, XmlFile_Loaded;
 //   for a dialog: Dialog_Init, and Dialog_Start when the request opens it (KS_CMD_INIT_SCREEN);
-//   for a controller event: checks the dialog's record against its root meta-object (required fields,
-//   lengths; a failure is a validation error and the handler does not run), then runs the
-//   [InteractionControllerHandler] of that event name and command type;
+//   for a controller event: unless it is a value change or the start or completion of a sub-dialog, checks
+//   the dialog's record against its root meta-object (required fields, lengths; a failure is a validation
+//   error and the handler does not run), then runs the [InteractionControllerHandler] of that event name and
+//   command type;
 //   for a data request: the [DataRequestHandler] of that meta-object and request type; for a value-list
 //   request: the [ConstrainedStringDataHandler] of that meta-object and field, else
 //   OnUnhandledConstrainedStringDataRequest; for an export: the [DataExportRequestHandler];
 //   for a dialog: Dialog_Return;
 // and answers with an InteractionResponse: the page's response, its errors, the validation errors, the data
 // objects and values, the dialog's root data object, the interactive and marked objects it carries on, the
-// meta-objects when the page was opened, and, for SetInteractionResponseAsChained, the chained target, which
-// is followed (opened with this page's interactive and marked objects) when it is a page in the build.
+// meta-objects and view controls when the page was opened or changed them, and, for
+// SetInteractionResponseAsChained, the chained target, which is followed (opened with this page's interactive
+// and marked objects) when it is a page in the build.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -30,6 +32,13 @@ namespace Pridavex.AppFoundation.Presentation
     public static class InteractionHost
     {
         private const int MaxChainDepth = 5;
+
+        /// <summary>Commands that leave the dialog's record unchecked: its opening, a value change, a sub-dialog's start and completion.</summary>
+        private static readonly KS_REQUEST_ACTION_CMD_TYPES[] Unchecked =
+        {
+            KS_REQUEST_ACTION_CMD_TYPES.KS_CMD_INIT_SCREEN, KS_REQUEST_ACTION_CMD_TYPES.VALUE_CHANGED,
+            KS_REQUEST_ACTION_CMD_TYPES.REQUEST_START, KS_REQUEST_ACTION_CMD_TYPES.REQUEST_COMPLETED,
+        };
 
         /// <summary>Runs the request under the signed-in user's header of the settings.</summary>
         public static InteractionResponse Run(InteractionRequest request)
@@ -63,12 +72,14 @@ namespace Pridavex.AppFoundation.Presentation
 
             var dialog = page as DialogPage;
             bool opening = request.commandType == KS_REQUEST_ACTION_CMD_TYPES.KS_CMD_INIT_SCREEN;
+            string loaded = null;
             try
             {
                 page.CallXmlFileLoading();
                 if (!LoadDefinition(page, request, answer))
                     return answer;
                 page.CallXmlFileLoaded();
+                loaded = Definition(page);
                 if (dialog != null)
                 {
                     dialog.CallDialogInit();
@@ -102,7 +113,7 @@ namespace Pridavex.AppFoundation.Presentation
                 answer.RootDataObject = page.RootDataObject;
             answer.InteractiveObjects = page.InteractiveObjects;
             answer.MarkedObjects = page.MarkedObjects;
-            if (opening)
+            if (opening || (loaded != null && loaded != Definition(page)))
             {
                 answer.MetaObjects = page.MetaObjects.ToList();
                 answer.Controls = page.Controls;
@@ -110,6 +121,12 @@ namespace Pridavex.AppFoundation.Presentation
             if (page.ChainedTarget != null)
                 answer.Chained = Follow(page, header, depth);
             return answer;
+        }
+
+        /// <summary>The page's meta-objects and view controls as text, to tell whether a handler changed them.</summary>
+        private static string Definition(InteractionPage page)
+        {
+            return new InteractionResponse { MetaObjects = page.MetaObjects.ToList(), Controls = page.Controls }.ToXml();
         }
 
         private static InteractionResponse Failed(InteractionResponse answer, string message, string location)
@@ -197,7 +214,7 @@ namespace Pridavex.AppFoundation.Presentation
                 });
                 return;
             }
-            if (page is DialogPage && !(page is WindowlessControllerDialog) && request.commandType != KS_REQUEST_ACTION_CMD_TYPES.KS_CMD_INIT_SCREEN && !Validate(page, answer))
+            if (page is DialogPage && !(page is WindowlessControllerDialog) && !Array.Exists(Unchecked, c => c == request.commandType) && !Validate(page, answer))
             {
                 page.SetInteractionResponse(KS_RESPONSE_CODES.KS_CODE_DIALOG_VALIDATION_ERROR, false, true);
                 return;
