@@ -398,6 +398,7 @@ namespace Pridavex.Model.Interaction
         [XmlArrayItem("StringField", typeof(ViewStringField))]
         [XmlArrayItem("SectionContainer", typeof(ViewSectionContainer))]
         [XmlArrayItem("FlashContainer", typeof(ViewFlashContainer))]
+        [XmlArrayItem("TabstripContainer", typeof(ViewTabstripContainer))]
         public ViewControlCollection Controls { get; set; }
 
         public bool ShouldSerializeControls() { return Controls != null && Controls.Count > 0; }
@@ -487,6 +488,7 @@ namespace Pridavex.Model.Interaction
         [XmlArrayItem("StringField", typeof(ViewStringField))]
         [XmlArrayItem("SectionContainer", typeof(ViewSectionContainer))]
         [XmlArrayItem("FlashContainer", typeof(ViewFlashContainer))]
+        [XmlArrayItem("TabstripContainer", typeof(ViewTabstripContainer))]
         public ViewControlCollection View { get; set; }
 
         public static Screen Load(string path)
