@@ -6,7 +6,7 @@ using System.Data.SqlClient;
 
 namespace Hermes
 {
-    public class DataManager
+    public partial class DataManager
     {
         private readonly SqlCommand command = new SqlCommand();
         private SqlConnection connection;

@@ -115,6 +115,9 @@ namespace Hermes
         public virtual bool Initialize() { return true; }
         public virtual bool Process() { return true; }
 
+        /// <summary>Called by the bus after Process, for the target to put its answer on the response.</summary>
+        protected internal virtual void OnProcessed() { }
+
         /// <summary>Records an error on the response; the sender of a synchronous message reads it.</summary>
         public void AddSystemError(string message, string location)
         {
@@ -209,14 +212,21 @@ namespace Hermes
             }
         }
 
-        /// <summary>The class a (namespace or assembly, class) address names: Plugin.Class, else the class of that name in that assembly or namespace.</summary>
+        /// <summary>
+        /// The class a (namespace or assembly, class) address names: Plugin.Class, else the class of that name in that
+        /// namespace or assembly (a message target first). The setting PluginAssemblies lists the plug-in assembly names
+        /// the project's one assembly (ServiceDesk) stands for.
+        /// </summary>
         public static Type FindTarget(string plugin, string className)
         {
             IEnumerable<Type> types = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(LoadableTypes);
             Type exact = types.FirstOrDefault(t => t.FullName == plugin + "." + className);
             if (exact != null)
                 return exact;
-            return types.FirstOrDefault(t => t.Name == className && (t.Namespace == plugin || t.Assembly.GetName().Name == plugin));
+            bool project = PlatformSettings.Get("PluginAssemblies", "").Split(',').Any(a => a.Trim() == plugin);
+            return types.Where(t => t.Name == className && (t.Namespace == plugin || t.Assembly.GetName().Name == plugin
+                                                            || (project && t.Assembly.GetName().Name == "ServiceDesk")))
+                        .OrderBy(t => typeof(TransactionGenericBase).IsAssignableFrom(t) ? 0 : 1).FirstOrDefault();
         }
 
         private static IEnumerable<Type> LoadableTypes(Assembly assembly)
@@ -241,8 +251,8 @@ namespace Hermes
             {
                 var target = (TransactionGenericBase)Activator.CreateInstance(type, true);
                 target.hermes = message;
-                if (target.Initialize())
-                    target.Process();
+                if (target.Initialize() && target.Process())
+                    target.OnProcessed();
                 return target.hermes;
             }
             catch (Exception ex)

@@ -20,5 +20,8 @@ namespace Hermes
 
         /// <summary>The web site's managed files: uploads, ticket attachments, session folders (setting PathWebManagedFiles).</summary>
         public static string GetPathWebManagedFiles() { return PathSetting("PathWebManagedFiles", Path.Combine("work", "ManagedFiles")); }
+
+        /// <summary>The web site's root (setting PathVSARoot).</summary>
+        public static string GetPathVSARoot() { return PathSetting("PathVSARoot", Path.Combine("work", "WebPages")); }
     }
 }

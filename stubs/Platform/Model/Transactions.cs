@@ -1,0 +1,131 @@
+// Stand-in for the platform's transaction model (Pridavex.Model.Interaction): a transaction is a list of
+// tables, each an Add, Change or Delete of rows of one table of a context's DataSet, written in XML as
+//   <Add name="SDIncident"><inCol name="sdSummary">text</inCol> ... <Add name="SDIncidentActivity">...</Add></Add>
+// (a nested table's rows belong to the row of the table around it). The engine's response names the
+// rows it wrote: the first (RecordPrimary), the last (RecordCurrent) and all of them (RecordHistory).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml;
+
+namespace Pridavex.Model.Interaction
+{
+    /// <summary>What a transaction does to a row; the spellings that mean the same share a value.</summary>
+    public enum TransactionModel
+    {
+        None = 0,
+        Insert = 1, Add = 1, ActionInsert = 1,
+        Update = 2, Change = 2, ActionUpdate = 2,
+        Remove = 3, Delete = 3, ActionDelete = 3,
+        kMulti = 4,
+    }
+
+    /// <summary>One row a transaction wrote.</summary>
+    public class Record
+    {
+        public string tableName { get; set; }
+        public string uniqueId { get; set; }
+        public TransactionModel action { get; set; }
+    }
+
+    public class TransactionContextResponse
+    {
+        public TransactionContextResponse()
+        {
+            RecordHistory = new List<Record>();
+            Warnings = new string[0];
+        }
+
+        public Record RecordPrimary { get; set; }
+        public Record RecordCurrent { get; set; }
+        public List<Record> RecordHistory { get; set; }
+        public string[] Warnings { get; set; }
+    }
+
+    /// <summary>A column value of a transaction table: text, or an XML element (Any).</summary>
+    public class TransactionColumn
+    {
+        public string name;
+        public string[] Text;
+        public XmlElement Any;
+
+        public TransactionColumn() { }
+
+        public TransactionColumn(string name, string text)
+        {
+            this.name = name;
+            Text = new[] { text };
+        }
+    }
+
+    /// <summary>An Add, Change or Delete of one table; Items holds its columns and nested tables.</summary>
+    public class TransactionTable
+    {
+        public string name;
+        public TransactionModel action;
+        public object[] Items = new object[0];
+
+        public IEnumerable<TransactionColumn> Columns { get { return Items.OfType<TransactionColumn>(); } }
+        public IEnumerable<TransactionTable> Tables { get { return Items.OfType<TransactionTable>(); } }
+
+        /// <summary>The column of that name (any case), or null.</summary>
+        public object FindItem(string columnName)
+        {
+            return Columns.FirstOrDefault(c => string.Equals(c.name, columnName, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public void Add(object item)
+        {
+            Items = Items.Concat(new[] { item }).ToArray();
+        }
+
+        /// <summary>Reads an Add, Change or Delete element with its inCol and nested table elements.</summary>
+        public static TransactionTable Read(XmlElement element)
+        {
+            TransactionModel action;
+            if (!Enum.TryParse(element.LocalName, true, out action) || action == TransactionModel.None)
+                throw new FormatException("Not a transaction table: " + element.LocalName);
+            var table = new TransactionTable { name = element.GetAttribute("name"), action = action };
+            foreach (XmlElement child in element.ChildNodes.OfType<XmlElement>())
+            {
+                if (child.LocalName == "inCol")
+                {
+                    XmlElement xml = child.ChildNodes.OfType<XmlElement>().FirstOrDefault();
+                    table.Add(xml != null ? new TransactionColumn { name = child.GetAttribute("name"), Any = xml }
+                                          : new TransactionColumn(child.GetAttribute("name"), child.HasAttribute("value") ? child.GetAttribute("value") : child.InnerText));
+                }
+                else
+                    table.Add(Read(child));
+            }
+            return table;
+        }
+    }
+
+    /// <summary>The kind of procedure a step is offered for in the procedure editor.</summary>
+    public enum ProcedureType
+    {
+        None = 0,
+        StageEntryExit = 1,
+        Escalation = 2, ESCALATION_PROCEDURE = 2,
+        Goal = 3, GOAL_PROCEDURE = 3,
+        TicketChange = 4,
+        RequestMapping = 5,
+        TRDedup = 6,
+        SubProcedure = 7,
+        SHARED_CS = 8, SHARED_DS = 9, SHARED_SCHEDULED = 10,
+        TicketService = 11, TicketStatus = 12,
+        EmailProcessing = 13, DispatchEvent = 14,
+        AutomaticMaintenance = 15, ManualMaintenance = 16, UnderMaintenance = 17,
+        AUDIT_PROCEDURE = 18, RECONSIDERATION_PROCEDURE = 19,
+    }
+
+    /// <summary>One choice of a procedure step's list parameter.</summary>
+    public class FLOWCHART_PARAMETER_LIST_ITEM
+    {
+        public string name { get; set; }
+        public string value { get; set; }
+        public string Value { get; set; }
+    }
+
+    public class FLOWCHART_PARAMETER_LIST_ITEMCollection : List<FLOWCHART_PARAMETER_LIST_ITEM> { }
+}
