@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 
-using Pridavex.Scripting;
 using Pridavex.Scripting.Actions;
 using Hermes;
 using System.Data.SqlClient;
@@ -9,6 +8,8 @@ using System.Data;
 
 namespace Pridavex.Context.SDIncidents
 {
+    using Pridavex.Scripting;
+
     public class AddNote : Pridavex.Scripting.Actions.Action
     {
         public string NoteTemplate;

@@ -1,12 +1,13 @@
 using System;
 
-using Pridavex.Scripting;
 using Pridavex.Scripting.Actions;
 using Hermes;
 using System.Data.SqlClient;
 
 namespace Pridavex.Context.SDIncidents
 {
+    using Pridavex.Scripting;
+
     /// <summary>
     /// Adds logged minutes, billing and a user to AddNote; the base validation still loads the
     /// template or checks the text.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Pridavex.Scripting;
 using Pridavex.Model;
 using System.Data.SqlTypes;
 using System.Data.SqlClient;
@@ -12,6 +11,8 @@ using Pridavex.Model.Interaction;
 
 namespace Pridavex.Context.SDIncidents
 {
+    using Pridavex.Scripting;
+
     public class AssignIncidentProperty : AssignProperty
     {
         public override FLOWCHART_PARAMETER_LIST_ITEMCollection GetListItems(string propertyName, ProcedureType procType)

@@ -9,17 +9,6 @@ using ServiceDesk.Common;
 namespace Pridavex.Context.SDIncidents
 {
     /// <summary>
-    /// Request payload naming the transaction engine type and the ticket id to run delayed rules
-    /// on.
-    /// </summary>
-    public class DelayedUpdate 
-    {        
-        public string ClassName;
-        public decimal IncidentID;
-    }
-
-
-    /// <summary>
     /// Runs the CompleteExecute step of a transaction engine on one ticket outside the caller's
     /// transaction, then saves the context.
     /// </summary>

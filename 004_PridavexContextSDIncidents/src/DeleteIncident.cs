@@ -1,9 +1,10 @@
 using System;
-using Pridavex.Scripting;
 using Pridavex.Scripting.Actions;
 
 namespace Pridavex.Context.SDIncidents
 {
+    using Pridavex.Scripting;
+
     public class DeleteIncident : Pridavex.Scripting.Actions.Action
     {
         public override void Execute()

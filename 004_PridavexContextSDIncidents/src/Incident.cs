@@ -17,14 +17,12 @@ namespace Pridavex.Context.SDIncidents
     using Pridavex.Model.ServiceDesk;
     using Pridavex.Model.TimeEvent;
     using Pridavex.Scripting;
-    using ServiceDesk.Common;
-    using ServiceDesk.Common.DataAccess.CustomFields;
-    using ServiceDesk.Common.DataAccess.CustomFieldsValues;
-    using ServiceDesk.Common.DataAccess.Globals;
-    using ServiceDesk.Common.DataAccess.OrgServDesk;
-    using ServiceDesk.Common.DataAccess.Users;
-    using ServiceDesk.Common.OutboundMail;
-    using ServiceDesk.Common.TimeEvents;
+    using global::ServiceDesk.Common;
+    using global::ServiceDesk.Common.DataAccess.CustomFields;
+    using global::ServiceDesk.Common.DataAccess.CustomFieldsValues;
+    using global::ServiceDesk.Common.DataAccess.Globals;
+    using global::ServiceDesk.Common.DataAccess.OrgServDesk;
+    using global::ServiceDesk.Common.DataAccess.Users;
     using System.Data.SqlClient;
 
     /// <summary>

@@ -1,4 +1,3 @@
-using Pridavex.Scripting;
 using Pridavex.Model;
 using System.Data.SqlTypes;
 using System.Data.SqlClient;
@@ -8,6 +7,8 @@ using Pridavex.Scripting.Conditions;
 
 namespace Pridavex.Context.SDIncidents
 {
+    using Pridavex.Scripting;
+
     /// <summary>
     /// Condition that is true when the current ticket falls inside its coverage schedule; the check
     /// itself belongs to the incident.

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Net.Mail;
 using Hermes;
-using Pridavex.Scripting;
 using System.Data.SqlClient;
 using System.Data;
 using ServiceDesk.Common;
@@ -11,6 +10,8 @@ using HtmlAgilityPack;
 
 namespace Pridavex.Context.SDIncidents
 {
+    using Pridavex.Scripting;
+
     /// <summary>
     /// Emails every user in a named support pool, scoped to the ticket's service desk when there is
     /// one. An empty pool falls back to the service desk's user.

@@ -1,5 +1,4 @@
 using System;
-using Pridavex.Scripting;
 using Hermes;
 using Pridavex.Model.Interaction;
 using Pridavex.Model;
@@ -10,6 +9,8 @@ using Pridavex.Scripting.Actions;
 
 namespace Pridavex.Context.SDIncidents
 {
+    using Pridavex.Scripting;
+
     public class SetGoalTime : Pridavex.Scripting.Actions.Action
     {
         public Int32 TimeValue;

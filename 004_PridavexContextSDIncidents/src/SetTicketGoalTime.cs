@@ -1,5 +1,4 @@
 using System;
-using Pridavex.Scripting;
 using Hermes;
 using Pridavex.Model.Interaction;
 using Pridavex.Model;
@@ -10,6 +9,8 @@ using Pridavex.Scripting.Actions;
 
 namespace Pridavex.Context.SDIncidents
 {
+    using Pridavex.Scripting;
+
     /// <summary>
     /// Same rules as SetGoalTime but calls SetTicketGoalTime, which is a separate target on the
     /// incident.

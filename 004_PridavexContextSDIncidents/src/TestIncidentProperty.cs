@@ -1,5 +1,4 @@
 using System;
-using Pridavex.Scripting;
 using Pridavex.Model;
 using System.Data.SqlTypes;
 using System.Data.SqlClient;
@@ -12,6 +11,8 @@ using Pridavex.Model.Interaction;
 
 namespace Pridavex.Context.SDIncidents
 {
+    using Pridavex.Scripting;
+
     public class TestIncidentProperty : TestInstanceProperty
     {
         /// <summary>

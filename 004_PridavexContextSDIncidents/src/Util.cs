@@ -1,7 +1,6 @@
 using Pridavex.Application;
 using Pridavex.AppFoundation.Common;
 using Pridavex.Model;
-using Pridavex.Model.Database.ServiceDesk;
 using Pridavex.Model.Interaction;
 using ServiceDesk.Common;
 using System;

@@ -5,7 +5,7 @@ namespace Pridavex.Context.SDIncidents
 
     using System.Collections.Generic;
     using Pridavex.Context;
-    using ServiceDesk.Common;
+    using global::ServiceDesk.Common;
 
     public class cxSDIncidents : KContextDetailSet, IContextDetailSet
     {

@@ -1,22 +1,15 @@
 using System;
+using Hermes;
 using System.Data;
 using Pridavex.Model;
 using Pridavex.Model.Interaction;
 using Pridavex.Core.Email;
 using Pridavex.KID;
-using ServiceDesk.Common.DataAccess.Incident;
-using Pridavex.AppFoundation.DataAccess;
 using ServiceDesk.Common;
-using Pridavex.AppFoundation.Presentation.Service;
-using Pridavex.AppFoundation.ScriptingEngine;
-using ServiceDesk.Common.DataAccess.AdHocQuery;
-using ServiceDesk.Common.DataAccess.PartnerNotif;
-using ServiceDesk.Common.Interfaces;
 using System.Reflection;
 using System.Linq;
 using Pridavex.AppFoundation.Presentation;
 using ServiceDesk.Common.Models;
-using ServiceDesk.Common.Notification;
 using Pridavex.AppFoundation.Common;
 
 

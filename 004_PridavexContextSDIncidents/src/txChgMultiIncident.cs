@@ -3,11 +3,9 @@ using System.Data;
 using Hermes;
 using Pridavex.AppFoundation;
 using Pridavex.AppFoundation.Common;
-using Pridavex.AppFoundation.DataAccess;
 using Pridavex.AppFoundation.Presentation;
 using Pridavex.Model.Interaction;
 using ServiceDesk.Common;
-using ServiceDesk.Common.DataAccess.Incident;
 
 namespace Pridavex.Context.SDIncidents
 {

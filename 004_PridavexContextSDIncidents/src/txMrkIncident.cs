@@ -1,6 +1,6 @@
 using System;
+using Hermes;
 using System.Data;
-using Pridavex.AppFoundation.ScriptingEngine;
 using ServiceDesk.Common;
 
 namespace Pridavex.Context.SDIncidents

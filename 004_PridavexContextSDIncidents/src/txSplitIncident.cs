@@ -2,17 +2,14 @@ using Pridavex.Application;
 using Pridavex.AppFoundation.Common;
 using Pridavex.AppFoundation.Data;
 using Pridavex.Model;
-using Pridavex.Model.Database.Core;
-using Pridavex.Model.Database.ServiceDesk;
 using Pridavex.Model.Interaction;
 using Pridavex.Model.ServiceDesk;
-using Pridavex.Model.ServiceDesk.PopMailInterface;
 using Pridavex.Scripting;
 using ServiceDesk.Common;
 using System;
+using Hermes;
 using System.Data;
 using System.Data.SqlClient;
-using KContext;
 
 namespace Pridavex.Context.SDIncidents
 {

@@ -113,6 +113,31 @@ namespace Pridavex.Model.ServiceDesk {
         DateTime,
         
         List,
+        
+        // The other spellings of custom field formats the ticket code reads.
+        TrueFalseField,
+        
+        FloatingPointField,
+        
+        ShortDateField,
+        
+        DateTimeField,
+        
+        IntegerField,
+        
+        DoubleField,
+        
+        CurrencyField,
+        
+        ListField,
+        
+        Checkbox,
+        
+        Number,
+        
+        Currency,
+        
+        Duration,
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]

@@ -1,16 +1,9 @@
 // Stand-in for the platform's application plug-in base (Pridavex.Application.GenericPluginBase): a Hermes
 // message target whose request is XML (Deserialize<T>, IsRequestType), whose answer is an object
 // serialized as the response (SetResponseData, GetResponse), with the signed-in user's facts, its message
-// map, and CreateTransaction: a transaction template (the XML folder's ServiceDesk\tX.xml) names the
-// context and the engine, and its tables' columns name the fields of the plug-in's data; the plug-in
-// gives each value (GetFieldValue) and each sub-table's rows (FillTemplateDataTable), and the engine runs
-// the filled transaction on the platform connection. A template:
-//   <Transaction context="Ns.cxContext" engine="Ns.txEngine">
-//     <Add name="Table"><inCol name="column" field="DataField"/>            (a field of the data)
-//       <Add name="Child" data="Notes"><inCol name="column" field="Text"/>  (one row per row of the plug-in's "Notes" table)
-//         <Add name="Grandchild"><inCol name="c" field="Hours"/></Add>      (from the same row; left out when it has no value)
-//       </Add></Add></Transaction>
-// A row's TemplateAction (Insert, Update, Delete) overrides the element's Add/Change/Delete; value="..." is a fixed value.
+// map, and CreateTransaction: the plug-in gives the values (GetFieldValue) and sub-table rows
+// (FillTemplateDataTable) a transaction template asks for (KTransactionTemplate), and the engine the
+// template names runs the filled transaction on the platform connection.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -212,107 +205,12 @@ namespace Pridavex.Application
         /// <summary>Fills the template with the data and runs it on the platform connection; returns the engine's response.</summary>
         public TransactionContextResponse CreateTransaction(string templateName, object data, string application)
         {
-            string path = Path.Combine(Util.GetPathXML(), templateName.Replace('\\', Path.DirectorySeparatorChar));
-            var template = new XmlDocument { XmlResolver = null };
-            template.Load(path);
-            var transaction = new KTransaction
-            {
-                ContextClass = template.DocumentElement.GetAttribute("context"),
-                EngineClass = template.DocumentElement.GetAttribute("engine"),
-            };
-            foreach (XmlElement element in template.DocumentElement.ChildNodes.OfType<XmlElement>())
-                transaction.Tables.AddRange(Fill(element, data, null, true));
+            KTransaction transaction = KTransactionTemplate.Load(templateName)
+                .Fill(data, GetFieldValue, (instance, name, action) => FillTemplateDataTable(instance, name, action));
             KContextUtility.HermesHeader = hermes.HermesHeader;
             KContextUtility.DataManager = ADODataManager;
             Pridavex.Scripting.Context.HermesHeader = hermes.HermesHeader;
             return transaction.Run(hermes.HermesHeader, ADODataManager);
-        }
-
-        /// <summary>The transaction tables of a template element: one from the data's fields, or one per row of its sub-table.</summary>
-        private IEnumerable<TransactionTable> Fill(XmlElement element, object data, DataRow row, bool top)
-        {
-            TransactionModel action;
-            if (!Enum.TryParse(element.LocalName, true, out action) || action == TransactionModel.None)
-                throw new FormatException("Not a template table: " + element.LocalName);
-            var tables = new List<TransactionTable>();
-            if (element.HasAttribute("data"))
-            {
-                DataTable rows = FillTemplateDataTable(data, element.GetAttribute("data"), ToTemplateAction(action));
-                if (rows != null)
-                {
-                    foreach (DataRow each in rows.Rows)
-                    {
-                        var templateRow = each as TemplateDataRow;
-                        TransactionModel rowAction = templateRow == null || templateRow.Action == TemplateAction.None ? action : ToModel(templateRow.Action);
-                        tables.Add(FillTable(element, rowAction, data, each));
-                    }
-                    return tables;
-                }
-                if (!top)
-                    return tables;
-            }
-            TransactionTable table = FillTable(element, action, data, row);
-            if (top || table.Columns.Any())
-                tables.Add(table);
-            return tables;
-        }
-
-        private TransactionTable FillTable(XmlElement element, TransactionModel action, object data, DataRow row)
-        {
-            var table = new TransactionTable { name = element.GetAttribute("name"), action = action };
-            foreach (XmlElement child in element.ChildNodes.OfType<XmlElement>())
-            {
-                if (child.LocalName != "inCol")
-                {
-                    foreach (TransactionTable nested in Fill(child, data, row, false))
-                        table.Add(nested);
-                    continue;
-                }
-                object value;
-                string field = child.GetAttribute("field");
-                if (child.HasAttribute("value"))
-                    value = child.GetAttribute("value");
-                else if (row != null)
-                    value = row.Table.Columns.Contains(field) ? row[field] : null;
-                else
-                    value = data == null ? null : GetFieldValue(data, field);
-                TransactionColumn column = ToColumn(child.GetAttribute("name"), value);
-                if (column != null)
-                    table.Add(column);
-            }
-            return table;
-        }
-
-        private static TransactionColumn ToColumn(string name, object value)
-        {
-            if (value == null || value is DBNull)
-                return null;
-            var node = value as XmlNode;
-            if (node != null)
-            {
-                XmlElement element = node as XmlElement ?? (node is XmlDocument ? ((XmlDocument)node).DocumentElement : null);
-                return new TransactionColumn { name = name, Any = element };
-            }
-            string text;
-            if (value is DateTime)
-                text = ((DateTime)value).ToString("yyyy-MM-ddTHH:mm:ss.fff", CultureInfo.InvariantCulture);
-            else if (value is bool)
-                text = (bool)value ? "true" : "false";
-            else if (value is IFormattable && !(value is Enum))
-                text = ((IFormattable)value).ToString(null, CultureInfo.InvariantCulture);
-            else
-                text = value.ToString();
-            return new TransactionColumn(name, text);
-        }
-
-        private static TemplateAction ToTemplateAction(TransactionModel action)
-        {
-            return action == TransactionModel.Insert ? TemplateAction.Insert : action == TransactionModel.Delete ? TemplateAction.Delete : TemplateAction.Update;
-        }
-
-        private static TransactionModel ToModel(TemplateAction action)
-        {
-            return action == TemplateAction.Insert ? TransactionModel.Insert : action == TemplateAction.Delete ? TransactionModel.Delete : TransactionModel.Update;
         }
     }
 

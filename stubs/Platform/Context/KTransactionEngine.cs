@@ -2,7 +2,7 @@
 // context class, the engine class and the tables of Add/Change/Delete rows, as XML
 //   <Transaction context="Namespace.cxX" engine="Namespace.txY"><Add name="T">...</Add></Transaction>)
 // runs on a new context through its engine: Execute parses each input table into the context's DataSet
-// (ParseInput) and saves the context. A new row gets its id, partition and transaction ids; a changed or
+// (ParseInput); the runner then saves the context. A new row gets its id, partition and transaction ids; a changed or
 // deleted row is found by its REF (else its ID), in the DataSet or else in the database (LocateFirst); a
 // text value of a numeric column that a relation of the DataSet ties to a lookup table is the REF of a row
 // of that table (Dereference); a nested table's rows get the id of the row around them. Each row written
@@ -91,7 +91,7 @@ namespace Pridavex.Context
             }
         }
 
-        /// <summary>Parses every input table into the context, then saves it; returns the rows parsed.</summary>
+        /// <summary>Parses every input table into the context (the one who runs the engine saves it); returns the rows parsed.</summary>
         public virtual int Execute(KTransactionBase txCustom, KContextDetailSet cxTarget)
         {
             if (Context == null)
@@ -99,7 +99,6 @@ namespace Pridavex.Context
             int rows = 0;
             foreach (TransactionTable table in txCustom.InputElementNodes.OfType<TransactionTable>())
                 rows += ParseInput(table, cxTarget.ContextContents);
-            cxTarget.ContextSave();
             return rows;
         }
 
@@ -337,7 +336,7 @@ namespace Pridavex.Context
             return new KTableAdapter(table.TableName) { Connection = ConnAsHdm }.Fill(table, column, ToColumnValue(table, column, value), partitionId);
         }
 
-        /// <summary>A new row of the table with that id (a new one when empty) and REF, added to it.</summary>
+        /// <summary>A new row of the table (not yet added to it) with that id (a new one when empty) and REF.</summary>
         public DataRow CreateDataRow(DataTable table, string id, string @ref)
         {
             DataRow row = table.NewRow();
@@ -346,7 +345,6 @@ namespace Pridavex.Context
             DefaultDataRowFields(row);
             if (@ref != null && table.Columns["REF"] != null)
                 row["REF"] = @ref;
-            table.Rows.Add(row);
             return row;
         }
 
@@ -414,6 +412,19 @@ namespace Pridavex.Context
             return transaction;
         }
 
+        /// <summary>The transaction as XML (what Read reads).</summary>
+        public XmlElement ToXml()
+        {
+            var document = new XmlDocument();
+            XmlElement root = document.CreateElement("Transaction");
+            root.SetAttribute("context", ContextClass ?? "");
+            root.SetAttribute("engine", EngineClass ?? "");
+            document.AppendChild(root);
+            foreach (TransactionTable table in Tables)
+                root.AppendChild(table.ToXml(document));
+            return root;
+        }
+
         /// <summary>A class of the loaded assemblies by its full name.</summary>
         public static Type FindType(string fullName)
         {
@@ -450,6 +461,7 @@ namespace Pridavex.Context
             var input = new KTransactionBase { IsTxCustom = !string.IsNullOrEmpty(EngineClass) };
             input.InputElementNodes.AddRange(Tables);
             engine.Execute(input, context);
+            context.ContextSave();
             return engine.Response;
         }
     }

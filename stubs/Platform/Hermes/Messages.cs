@@ -186,7 +186,18 @@ namespace Hermes
     /// <summary>The platform's site facts a plug-in reads.</summary>
     public class PluginUtilData
     {
-        public string GetVsaUrl() { return PlatformSettings.Get("VsaUrl", "http://127.0.0.1/"); }
+        public string GetVsaUrl() { return UtilData.GetVsaUrl(); }
+    }
+
+    /// <summary>The site's URL (setting VsaUrl).</summary>
+    public static class UtilData
+    {
+        public static string GetVsaUrl() { return PlatformSettings.Get("VsaUrl", "http://127.0.0.1/"); }
+    }
+
+    public class UtilDataAware
+    {
+        public string GetVsaUrl() { return UtilData.GetVsaUrl(); }
     }
 
     /// <summary>The in-process bus: finds the addressed class among the loaded assemblies and runs it.</summary>

@@ -79,6 +79,30 @@ namespace Pridavex.Model.Interaction
             Items = Items.Concat(new[] { item }).ToArray();
         }
 
+        /// <summary>The table as an Add, Change or Delete element (what Read reads).</summary>
+        public XmlElement ToXml(XmlDocument document)
+        {
+            XmlElement element = document.CreateElement(action == TransactionModel.Insert ? "Add" : action == TransactionModel.Delete ? "Delete" : "Change");
+            element.SetAttribute("name", name);
+            foreach (object item in Items)
+            {
+                var column = item as TransactionColumn;
+                if (column == null)
+                {
+                    element.AppendChild(((TransactionTable)item).ToXml(document));
+                    continue;
+                }
+                XmlElement inCol = document.CreateElement("inCol");
+                inCol.SetAttribute("name", column.name);
+                if (column.Any != null)
+                    inCol.AppendChild(document.ImportNode(column.Any, true));
+                else
+                    inCol.InnerText = string.Concat(column.Text ?? new string[0]);
+                element.AppendChild(inCol);
+            }
+            return element;
+        }
+
         /// <summary>Reads an Add, Change or Delete element with its inCol and nested table elements.</summary>
         public static TransactionTable Read(XmlElement element)
         {

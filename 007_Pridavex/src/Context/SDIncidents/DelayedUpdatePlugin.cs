@@ -2,7 +2,6 @@ using System;
 using Pridavex.Application;
 using Pridavex.Context.SDIncidents;
 using ServiceDesk.Common;
-using DataObjects;
 
 namespace Pridavex.Context.SDIncidents
 {
