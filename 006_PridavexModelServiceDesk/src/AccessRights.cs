@@ -136,6 +136,13 @@ namespace Pridavex.Model.ServiceDesk {
         OptionalSkill,
         
         Sanitized,
+        
+        // The other spellings of these rights that the service code reads.
+        Allow = Edit, ReadWrite = Edit,
+        
+        Mandatory = Required, MandatoryWrite = Required,
+        
+        Disabled = NoAccess, None = NoAccess,
     }
     
     /// <summary>

@@ -114,30 +114,28 @@ namespace Pridavex.Model.ServiceDesk {
         
         List,
         
-        // The other spellings of custom field formats the ticket code reads.
-        TrueFalseField,
-        
-        FloatingPointField,
-        
-        ShortDateField,
-        
-        DateTimeField,
-        
-        IntegerField,
-        
-        DoubleField,
-        
-        CurrencyField,
-        
-        ListField,
-        
-        Checkbox,
-        
         Number,
         
         Currency,
         
         Duration,
+        
+        DoubleField,
+        
+        // The other spellings of these formats that the ticket code reads.
+        TrueFalseField = Boolean, Checkbox = Boolean,
+        
+        FloatingPointField = Decimal,
+        
+        ShortDateField = Date,
+        
+        DateTimeField = DateTime, DateAndTime = DateTime,
+        
+        ListField = List,
+        
+        IntegerField = Number,
+        
+        CurrencyField = Currency,
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]

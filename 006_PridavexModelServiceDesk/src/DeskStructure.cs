@@ -265,5 +265,12 @@ namespace Pridavex.Model.ServiceDesk {
         Problem,
         
         Request,
+        
+        // The other spellings a desk list request uses.
+        helpDesk = Incident,
+        
+        changeManagement = Change,
+        
+        problemManagement = Problem,
     }
 }

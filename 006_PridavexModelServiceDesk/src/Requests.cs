@@ -404,6 +404,11 @@ namespace Pridavex.Model.ServiceDesk {
         User,
         
         Pool,
+        
+        // The other spellings the service code reads.
+        Individual = User,
+        
+        Group = Pool,
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]

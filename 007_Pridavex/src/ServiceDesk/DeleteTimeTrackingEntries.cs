@@ -11,8 +11,6 @@ using ServiceDesk.Common.DataAccess.Incidents;
 using Pridavex.Model.Interaction;
 using Pridavex.Model.ServiceDesk;
 using Pridavex.Model.TimeEvent;
-using ServiceDesk.Common.TransactionEntities;
-using ServiceDesk.Common.DataAccess.Organizations;
 using ServiceDesk.Common.DataAccess;
 
 

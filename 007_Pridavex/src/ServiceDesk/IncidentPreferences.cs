@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using Hermes;
-using Hermes.DataManagerX;
 using Pridavex.Model.Interaction;
 using Pridavex.Application;
 

@@ -12,6 +12,7 @@ using System.Data.SqlClient;
 using FieldTypes = Pridavex.Model.ServiceDesk.CustomFieldFieldKeys.FieldTypes;
 using Pridavex.Application;
 using Pridavex.AppFoundation.Common;
+using Pridavex.Model;
 using Pridavex.Model.ServiceDesk;
 
 namespace Pridavex.ServiceDesk

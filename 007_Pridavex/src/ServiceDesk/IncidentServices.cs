@@ -10,16 +10,12 @@ namespace Pridavex.ServiceDesk
 	using System.Web.UI.WebControls;
 	using System.Xml.Serialization;
 	using Pridavex.AppFoundation.Common;
-	using Pridavex.Model.CoreModels;
 	using Pridavex.Model.Interaction;
 	using Pridavex.Model.ServiceDesk;
 	using global::ServiceDesk.Common;
 	using global::ServiceDesk.Common.DataAccess;
 	using global::ServiceDesk.Common.DataAccess.Globals;
 	using global::ServiceDesk.Common.DataAccess.Incidents;
-	using global::ServiceDesk.Common.DataAccess.WorkOrders;
-	using global::ServiceDesk.Common.Library;
-	using global::ServiceDesk.Common.Processing.Incidents;
 
 	public class rUpdateIncident : rCreateIncident
 	{

@@ -1,6 +1,6 @@
 namespace Pridavex.ServiceDesk
 {
-    using ServiceDesk.Common;
+    using global::ServiceDesk.Common;
     /// <Class>
     /// <ClassName>Pridavex.ServiceDesk.NoteColorType</ClassName>
     /// <Since>6.4.4000.0</Since>

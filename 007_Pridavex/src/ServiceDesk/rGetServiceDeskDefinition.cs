@@ -1,21 +1,16 @@
 using System;
+using Hermes;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
 using Pridavex.Application;
 using Pridavex.Model.ServiceDesk;
 using ServiceDesk.Common.DataAccess.Categories;
-using ServiceDesk.Common.DataAccess.Staffs;
 using ServiceDesk.Common.Models;
 using System.Xml;
-using AdoHelper = Hermes.DB.Adohelper;
 using DataManager = Hermes.DataManager;
-using Action = Pridavex.Model.ServiceDesk.Action;
 using Pridavex.AppFoundation.Common;
 using ServiceDesk.Common;
-using Pridavex.Model.ViewDefinition;
-using ServiceDesk.Common.DataAccess.Forms;
-using ServiceDesk.Common.Data;
 using System.Xml.Serialization;
 
 namespace Pridavex.ServiceDesk

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
 
-using Pridavex.Security;
 using Pridavex.Model.ServiceDesk;
 using Pridavex.Model.Interaction;
 

@@ -53,7 +53,6 @@ namespace Pridavex.Application
     {
         private readonly string messageFile;
         private MessageMap messages;
-        private DataManager dataManager;
 
         public GenericPluginBase() { }
 
@@ -72,25 +71,16 @@ namespace Pridavex.Application
             {
                 hermes = caller.hermes;
                 RoutingTable = caller.RoutingTable;
-                var plugin = caller as GenericPluginBase;
-                if (plugin != null)
-                    dataManager = plugin.ADODataManager;
+                ADODataManager = caller.ADODataManager;
             }
-        }
-
-        /// <summary>The data manager on the platform database (the header's connection).</summary>
-        public DataManager ADODataManager
-        {
-            get { return dataManager ?? (dataManager = new DataManager(hermes.HermesHeader.ConnString)); }
-            set { dataManager = value; }
         }
 
         /// <summary>The request, as DeserializeRequest read it.</summary>
         public object Request { get; protected set; }
 
         public decimal PartitionID { get { return decimal.Parse(hermes.HermesHeader.PartitionId, CultureInfo.InvariantCulture); } }
-        public decimal Partition { get { return PartitionID; } }
-        public decimal SessionID { get { decimal id; return decimal.TryParse(hermes.HermesHeader.AppSessionId, NumberStyles.Number, CultureInfo.InvariantCulture, out id) ? id : 0; } }
+        /// <summary>The session ("0" when there is none).</summary>
+        public string SessionID { get { return string.IsNullOrEmpty(hermes.HermesHeader.AppSessionId) ? "0" : hermes.HermesHeader.AppSessionId; } }
         public int UserID { get { return hermes.HermesHeader.AdminID; } }
         public string UserName { get { return hermes.HermesHeader.UserName; } }
         public int CurrentRoleID { get { return hermes.HermesHeader.RoleID; } }

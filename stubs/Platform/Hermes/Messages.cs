@@ -152,23 +152,44 @@ namespace Hermes
         {
             MessageBus.SendOneWay(MessageBus.Create(hermes.HermesHeader, data, application, plugin, className));
         }
-    }
 
-    /// <summary>A plug-in: a message target that can also route events to the endpoints of the platform's routing table.</summary>
-    public abstract class TransactionPluginBase : TransactionGenericBase
-    {
-        private PluginUtilData utilData;
+        private DataManager dataManager;
+        private System.Data.DataView routingTable;
 
-        /// <summary>Rows of hermes.routing: TargetEndpoint ("app.namespace-or-assembly.class"), eventCategory, eventType.</summary>
-        public System.Data.DataView RoutingTable { get; set; }
+        /// <summary>The data manager on the platform database (the header's connection).</summary>
+        public DataManager ADODataManager
+        {
+            get { return dataManager ?? (dataManager = new DataManager(hermes.HermesHeader.ConnString)); }
+            set { dataManager = value; }
+        }
 
-        public PluginUtilData UtilData { get { return utilData ?? (utilData = new PluginUtilData()); } }
+        /// <summary>The message's partition.</summary>
+        public decimal Partition { get { return decimal.Parse(hermes.HermesHeader.PartitionId, CultureInfo.InvariantCulture); } }
+
+        /// <summary>
+        /// Rows of hermes.routing for this endpoint (sourceEndpoint "App.Namespace-or-assembly.Class" of the message):
+        /// TargetEndpoint, eventCategory, eventType. Read when first needed unless set.
+        /// </summary>
+        public System.Data.DataView RoutingTable
+        {
+            get
+            {
+                if (routingTable == null)
+                {
+                    var manager = new DataManager(hermes.HermesHeader.ConnString);
+                    manager.AddParameter("@source", System.Data.SqlDbType.NVarChar, System.Data.ParameterDirection.Input, 256,
+                        MTTransaction.Conduit + "." + MTTransaction.Plugin + "." + MTTransaction.Class);
+                    routingTable = manager.ExecuteDataView("SELECT TargetEndpoint, eventCategory, eventType FROM hermes.routing WHERE sourceEndpoint = @source", System.Data.CommandType.Text);
+                    manager.CloseConnection();
+                }
+                return routingTable;
+            }
+            set { routingTable = value; }
+        }
 
         /// <summary>Sends the payload one way to every routed endpoint of that event category and type.</summary>
         public void RouteMessage(string payload, string category, string type)
         {
-            if (RoutingTable == null)
-                return;
             foreach (System.Data.DataRowView row in RoutingTable)
             {
                 if (!string.Equals(Convert.ToString(row["eventCategory"]), category, StringComparison.OrdinalIgnoreCase)
@@ -181,6 +202,14 @@ namespace Hermes
                 SendMessageOneWay(payload, target.Substring(0, first), target.Substring(first + 1, last - first - 1), target.Substring(last + 1));
             }
         }
+    }
+
+    /// <summary>A plug-in: a message target with the platform's site facts.</summary>
+    public abstract class TransactionPluginBase : TransactionGenericBase
+    {
+        private PluginUtilData utilData;
+
+        public PluginUtilData UtilData { get { return utilData ?? (utilData = new PluginUtilData()); } }
     }
 
     /// <summary>The platform's site facts a plug-in reads.</summary>

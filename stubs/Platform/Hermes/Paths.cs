@@ -21,6 +21,26 @@ namespace Hermes
         /// <summary>The web site's managed files: uploads, ticket attachments, session folders (setting PathWebManagedFiles).</summary>
         public static string GetPathWebManagedFiles() { return PathSetting("PathWebManagedFiles", Path.Combine("work", "ManagedFiles")); }
 
+        /// <summary>The web site's root folder, where its pages and managed files lie (setting PathWebRoot).</summary>
+        public static string GetPathWebRoot() { return PathSetting("PathWebRoot", Path.Combine("work", "WebPages")); }
+
+        /// <summary>The bytes of a file from that offset.</summary>
+        public static byte[] ReadFile(string path, int offset)
+        {
+            byte[] bytes = File.ReadAllBytes(path);
+            if (offset <= 0)
+                return bytes;
+            byte[] rest = new byte[System.Math.Max(0, bytes.Length - offset)];
+            System.Array.Copy(bytes, offset, rest, 0, rest.Length);
+            return rest;
+        }
+
+        /// <summary>The message's request data deserialized as the type.</summary>
+        public static object GetRequestData(hermes message, System.Type type)
+        {
+            return DeSerializeObject(message.MTTransaction.Request.Data, type);
+        }
+
         /// <summary>The web site's root (setting PathVSARoot).</summary>
         public static string GetPathVSARoot() { return PathSetting("PathVSARoot", Path.Combine("work", "WebPages")); }
     }

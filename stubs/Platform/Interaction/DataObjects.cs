@@ -23,7 +23,7 @@ namespace Pridavex.Model.Interaction
     public class FieldValueCollection : List<FieldValue> { }
 
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class DataField
+    public class DataField : DataComponent
     {
         public DataField() { FieldValue = new FieldValueCollection(); }
 
@@ -132,6 +132,8 @@ namespace Pridavex.Model.Interaction
         public decimal GetDecimalField(string name) { return FindValue<decimal>(name, 0); }
         public bool GetBoolField(string name) { return FindValue<bool>(name, false); }
         public DateTime GetDateTimeField(string name) { return FindValue<DateTime>(name, DateTime.MinValue); }
+        public bool GetBooleanField(string name) { return GetBoolField(name); }
+        public decimal GetNumberField(string name) { return GetDecimalField(name); }
 
         internal static string ToText(object value)
         {
@@ -183,6 +185,9 @@ namespace Pridavex.Model.Interaction
     }
 
     public class DataRecordCollection : List<DataRecord> { }
+
+    /// <summary>What a record's items are (its fields).</summary>
+    public abstract class DataComponent { }
 
     /// <summary>A named set of rows, as a data command or a screen returns it.</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
