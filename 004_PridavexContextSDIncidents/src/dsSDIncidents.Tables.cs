@@ -260,9 +260,9 @@ namespace Pridavex.Context.SDIncidents {
 
             internal SDIncidentRow(DataRowBuilder rb) : base(rb) { this.tableSDIncident = ((SDIncidentDataTable)(this.Table)); }
             public decimal id { get { return Typed<decimal>(this, this.tableSDIncident.idColumn); } set { this[this.tableSDIncident.idColumn] = value; } }
-            public string _ref { get { return Typed<string>(this, this.tableSDIncident.refColumn); } set { this[this.tableSDIncident.refColumn] = value; } }
+            public string _ref { get { return Text(this, this.tableSDIncident.refColumn); } set { this[this.tableSDIncident.refColumn] = value; } }
             public int status { get { return Typed<int>(this, this.tableSDIncident.statusColumn); } set { this[this.tableSDIncident.statusColumn] = value; } }
-            public string hasUserData { get { return Typed<string>(this, this.tableSDIncident.hasUserDataColumn); } set { this[this.tableSDIncident.hasUserDataColumn] = value; } }
+            public string hasUserData { get { return Text(this, this.tableSDIncident.hasUserDataColumn); } set { this[this.tableSDIncident.hasUserDataColumn] = value; } }
             public decimal orgServDeskDefnFK { get { return Typed<decimal>(this, this.tableSDIncident.orgServDeskDefnFKColumn); } set { this[this.tableSDIncident.orgServDeskDefnFKColumn] = value; } }
             public bool IsorgServDeskDefnFKNull() { return this.IsNull(this.tableSDIncident.orgServDeskDefnFKColumn); }
             public decimal sdStageFK { get { return Typed<decimal>(this, this.tableSDIncident.sdStageFKColumn); } set { this[this.tableSDIncident.sdStageFKColumn] = value; } }
@@ -281,25 +281,25 @@ namespace Pridavex.Context.SDIncidents {
             public bool IssdCategoryFKNull() { return this.IsNull(this.tableSDIncident.sdCategoryFKColumn); }
             public DateTime creationDateTime { get { return Typed<DateTime>(this, this.tableSDIncident.creationDateTimeColumn); } set { this[this.tableSDIncident.creationDateTimeColumn] = value; } }
             public bool IscreationDateTimeNull() { return this.IsNull(this.tableSDIncident.creationDateTimeColumn); }
-            public string participantFlag { get { return Typed<string>(this, this.tableSDIncident.participantFlagColumn); } set { this[this.tableSDIncident.participantFlagColumn] = value; } }
-            public string incidentClosedFlag { get { return Typed<string>(this, this.tableSDIncident.incidentClosedFlagColumn); } set { this[this.tableSDIncident.incidentClosedFlagColumn] = value; } }
+            public string participantFlag { get { return Text(this, this.tableSDIncident.participantFlagColumn); } set { this[this.tableSDIncident.participantFlagColumn] = value; } }
+            public string incidentClosedFlag { get { return Text(this, this.tableSDIncident.incidentClosedFlagColumn); } set { this[this.tableSDIncident.incidentClosedFlagColumn] = value; } }
             public bool IsincidentClosedFlagNull() { return this.IsNull(this.tableSDIncident.incidentClosedFlagColumn); }
             public DateTime closedDateTime { get { return Typed<DateTime>(this, this.tableSDIncident.closedDateTimeColumn); } set { this[this.tableSDIncident.closedDateTimeColumn] = value; } }
             public bool IsclosedDateTimeNull() { return this.IsNull(this.tableSDIncident.closedDateTimeColumn); }
             public void SetclosedDateTimeNull() { this[this.tableSDIncident.closedDateTimeColumn] = Convert.DBNull; }
-            public string sdSummary { get { return Typed<string>(this, this.tableSDIncident.sdSummaryColumn); } set { this[this.tableSDIncident.sdSummaryColumn] = value; } }
-            public string sdDesc { get { return Typed<string>(this, this.tableSDIncident.sdDescColumn); } set { this[this.tableSDIncident.sdDescColumn] = value; } }
+            public string sdSummary { get { return Text(this, this.tableSDIncident.sdSummaryColumn); } set { this[this.tableSDIncident.sdSummaryColumn] = value; } }
+            public string sdDesc { get { return Text(this, this.tableSDIncident.sdDescColumn); } set { this[this.tableSDIncident.sdDescColumn] = value; } }
             public bool IssdDescNull() { return this.IsNull(this.tableSDIncident.sdDescColumn); }
-            public string submitterType { get { return Typed<string>(this, this.tableSDIncident.submitterTypeColumn); } set { this[this.tableSDIncident.submitterTypeColumn] = value; } }
+            public string submitterType { get { return Text(this, this.tableSDIncident.submitterTypeColumn); } set { this[this.tableSDIncident.submitterTypeColumn] = value; } }
             public decimal partnerUserFK { get { return Typed<decimal>(this, this.tableSDIncident.partnerUserFKColumn); } set { this[this.tableSDIncident.partnerUserFKColumn] = value; } }
             public bool IspartnerUserFKNull() { return this.IsNull(this.tableSDIncident.partnerUserFKColumn); }
-            public string submitterName { get { return Typed<string>(this, this.tableSDIncident.submitterNameColumn); } set { this[this.tableSDIncident.submitterNameColumn] = value; } }
+            public string submitterName { get { return Text(this, this.tableSDIncident.submitterNameColumn); } set { this[this.tableSDIncident.submitterNameColumn] = value; } }
             public bool IssubmitterNameNull() { return this.IsNull(this.tableSDIncident.submitterNameColumn); }
-            public string submitterEmailAddr { get { return Typed<string>(this, this.tableSDIncident.submitterEmailAddrColumn); } set { this[this.tableSDIncident.submitterEmailAddrColumn] = value; } }
+            public string submitterEmailAddr { get { return Text(this, this.tableSDIncident.submitterEmailAddrColumn); } set { this[this.tableSDIncident.submitterEmailAddrColumn] = value; } }
             public bool IssubmitterEmailAddrNull() { return this.IsNull(this.tableSDIncident.submitterEmailAddrColumn); }
-            public string submitterPhone { get { return Typed<string>(this, this.tableSDIncident.submitterPhoneColumn); } set { this[this.tableSDIncident.submitterPhoneColumn] = value; } }
+            public string submitterPhone { get { return Text(this, this.tableSDIncident.submitterPhoneColumn); } set { this[this.tableSDIncident.submitterPhoneColumn] = value; } }
             public bool IssubmitterPhoneNull() { return this.IsNull(this.tableSDIncident.submitterPhoneColumn); }
-            public string assigneeType { get { return Typed<string>(this, this.tableSDIncident.assigneeTypeColumn); } set { this[this.tableSDIncident.assigneeTypeColumn] = value; } }
+            public string assigneeType { get { return Text(this, this.tableSDIncident.assigneeTypeColumn); } set { this[this.tableSDIncident.assigneeTypeColumn] = value; } }
             public decimal assigneePoolFK { get { return Typed<decimal>(this, this.tableSDIncident.assigneePoolFKColumn); } set { this[this.tableSDIncident.assigneePoolFKColumn] = value; } }
             public bool IsassigneePoolFKNull() { return this.IsNull(this.tableSDIncident.assigneePoolFKColumn); }
             public DateTime expectedDueDate { get { return Typed<DateTime>(this, this.tableSDIncident.expectedDueDateColumn); } set { this[this.tableSDIncident.expectedDueDateColumn] = value; } }
@@ -316,9 +316,9 @@ namespace Pridavex.Context.SDIncidents {
             public decimal machineFK { get { return Typed<decimal>(this, this.tableSDIncident.machineFKColumn); } set { this[this.tableSDIncident.machineFKColumn] = value; } }
             public bool IsmachineFKNull() { return this.IsNull(this.tableSDIncident.machineFKColumn); }
             public void SetmachineFKNull() { this[this.tableSDIncident.machineFKColumn] = Convert.DBNull; }
-            public string markUnreadFLAG { get { return Typed<string>(this, this.tableSDIncident.markUnreadFLAGColumn); } set { this[this.tableSDIncident.markUnreadFLAGColumn] = value; } }
+            public string markUnreadFLAG { get { return Text(this, this.tableSDIncident.markUnreadFLAGColumn); } set { this[this.tableSDIncident.markUnreadFLAGColumn] = value; } }
             public bool IsmarkUnreadFLAGNull() { return this.IsNull(this.tableSDIncident.markUnreadFLAGColumn); }
-            public string sdArchieveFlag { get { return Typed<string>(this, this.tableSDIncident.sdArchieveFlagColumn); } set { this[this.tableSDIncident.sdArchieveFlagColumn] = value; } }
+            public string sdArchieveFlag { get { return Text(this, this.tableSDIncident.sdArchieveFlagColumn); } set { this[this.tableSDIncident.sdArchieveFlagColumn] = value; } }
             public bool IssdArchieveFlagNull() { return this.IsNull(this.tableSDIncident.sdArchieveFlagColumn); }
             public decimal currentStageFK { get { return Typed<decimal>(this, this.tableSDIncident.currentStageFKColumn); } set { this[this.tableSDIncident.currentStageFKColumn] = value; } }
             public bool IscurrentStageFKNull() { return this.IsNull(this.tableSDIncident.currentStageFKColumn); }
@@ -330,17 +330,17 @@ namespace Pridavex.Context.SDIncidents {
             public DateTime currentStageGoalDateTime { get { return Typed<DateTime>(this, this.tableSDIncident.currentStageGoalDateTimeColumn); } set { this[this.tableSDIncident.currentStageGoalDateTimeColumn] = value; } }
             public bool IscurrentStageGoalDateTimeNull() { return this.IsNull(this.tableSDIncident.currentStageGoalDateTimeColumn); }
             public void SetcurrentStageGoalDateTimeNull() { this[this.tableSDIncident.currentStageGoalDateTimeColumn] = Convert.DBNull; }
-            public string escProcAssignedFlag { get { return Typed<string>(this, this.tableSDIncident.escProcAssignedFlagColumn); } set { this[this.tableSDIncident.escProcAssignedFlagColumn] = value; } }
-            public string goalProcAssignedFlag { get { return Typed<string>(this, this.tableSDIncident.goalProcAssignedFlagColumn); } set { this[this.tableSDIncident.goalProcAssignedFlagColumn] = value; } }
-            public string goalExceedFlag { get { return Typed<string>(this, this.tableSDIncident.goalExceedFlagColumn); } set { this[this.tableSDIncident.goalExceedFlagColumn] = value; } }
+            public string escProcAssignedFlag { get { return Text(this, this.tableSDIncident.escProcAssignedFlagColumn); } set { this[this.tableSDIncident.escProcAssignedFlagColumn] = value; } }
+            public string goalProcAssignedFlag { get { return Text(this, this.tableSDIncident.goalProcAssignedFlagColumn); } set { this[this.tableSDIncident.goalProcAssignedFlagColumn] = value; } }
+            public string goalExceedFlag { get { return Text(this, this.tableSDIncident.goalExceedFlagColumn); } set { this[this.tableSDIncident.goalExceedFlagColumn] = value; } }
             public decimal policyRuleFK { get { return Typed<decimal>(this, this.tableSDIncident.policyRuleFKColumn); } set { this[this.tableSDIncident.policyRuleFKColumn] = value; } }
             public bool IspolicyRuleFKNull() { return this.IsNull(this.tableSDIncident.policyRuleFKColumn); }
             public decimal kprocEscFK { get { return Typed<decimal>(this, this.tableSDIncident.kprocEscFKColumn); } set { this[this.tableSDIncident.kprocEscFKColumn] = value; } }
             public bool IskprocEscFKNull() { return this.IsNull(this.tableSDIncident.kprocEscFKColumn); }
             public decimal kprocGoalFK { get { return Typed<decimal>(this, this.tableSDIncident.kprocGoalFKColumn); } set { this[this.tableSDIncident.kprocGoalFKColumn] = value; } }
             public bool IskprocGoalFKNull() { return this.IsNull(this.tableSDIncident.kprocGoalFKColumn); }
-            public string notificationFlag { get { return Typed<string>(this, this.tableSDIncident.notificationFlagColumn); } set { this[this.tableSDIncident.notificationFlagColumn] = value; } }
-            public string changeMask { get { return Typed<string>(this, this.tableSDIncident.changeMaskColumn); } set { this[this.tableSDIncident.changeMaskColumn] = value; } }
+            public string notificationFlag { get { return Text(this, this.tableSDIncident.notificationFlagColumn); } set { this[this.tableSDIncident.notificationFlagColumn] = value; } }
+            public string changeMask { get { return Text(this, this.tableSDIncident.changeMaskColumn); } set { this[this.tableSDIncident.changeMaskColumn] = value; } }
             public bool IschangeMaskNull() { return this.IsNull(this.tableSDIncident.changeMaskColumn); }
             public decimal incidentEditorFK { get { return Typed<decimal>(this, this.tableSDIncident.incidentEditorFKColumn); } set { this[this.tableSDIncident.incidentEditorFKColumn] = value; } }
             public bool IsincidentEditorFKNull() { return this.IsNull(this.tableSDIncident.incidentEditorFKColumn); }
@@ -348,11 +348,11 @@ namespace Pridavex.Context.SDIncidents {
             public bool IsincidentEditDateTimeNull() { return this.IsNull(this.tableSDIncident.incidentEditDateTimeColumn); }
             public decimal sdIncidentActivityFK { get { return Typed<decimal>(this, this.tableSDIncident.sdIncidentActivityFKColumn); } set { this[this.tableSDIncident.sdIncidentActivityFKColumn] = value; } }
             public bool IssdIncidentActivityFKNull() { return this.IsNull(this.tableSDIncident.sdIncidentActivityFKColumn); }
-            public string systemGenFlag { get { return Typed<string>(this, this.tableSDIncident.systemGenFlagColumn); } set { this[this.tableSDIncident.systemGenFlagColumn] = value; } }
-            public string solutionNote { get { return Typed<string>(this, this.tableSDIncident.solutionNoteColumn); } set { this[this.tableSDIncident.solutionNoteColumn] = value; } }
+            public string systemGenFlag { get { return Text(this, this.tableSDIncident.systemGenFlagColumn); } set { this[this.tableSDIncident.systemGenFlagColumn] = value; } }
+            public string solutionNote { get { return Text(this, this.tableSDIncident.solutionNoteColumn); } set { this[this.tableSDIncident.solutionNoteColumn] = value; } }
             public bool IssolutionNoteNull() { return this.IsNull(this.tableSDIncident.solutionNoteColumn); }
             public void SetsolutionNoteNull() { this[this.tableSDIncident.solutionNoteColumn] = Convert.DBNull; }
-            public string customFields { get { return Typed<string>(this, this.tableSDIncident.customFieldsColumn); } set { this[this.tableSDIncident.customFieldsColumn] = value; } }
+            public string customFields { get { return Text(this, this.tableSDIncident.customFieldsColumn); } set { this[this.tableSDIncident.customFieldsColumn] = value; } }
             public bool IscustomFieldsNull() { return this.IsNull(this.tableSDIncident.customFieldsColumn); }
             public decimal assigneePartnerUserFK { get { return Typed<decimal>(this, this.tableSDIncident.assigneePartnerUserFKColumn); } set { this[this.tableSDIncident.assigneePartnerUserFKColumn] = value; } }
             public bool IsassigneePartnerUserFKNull() { return this.IsNull(this.tableSDIncident.assigneePartnerUserFKColumn); }
@@ -376,7 +376,7 @@ namespace Pridavex.Context.SDIncidents {
             public int ticketGoalTimeRemaining { get { return Typed<int>(this, this.tableSDIncident.ticketGoalTimeRemainingColumn); } set { this[this.tableSDIncident.ticketGoalTimeRemainingColumn] = value; } }
             public bool IsticketGoalTimeRemainingNull() { return this.IsNull(this.tableSDIncident.ticketGoalTimeRemainingColumn); }
             public void SetticketGoalTimeRemainingNull() { this[this.tableSDIncident.ticketGoalTimeRemainingColumn] = Convert.DBNull; }
-            public string sourceType { get { return Typed<string>(this, this.tableSDIncident.sourceTypeColumn); } set { this[this.tableSDIncident.sourceTypeColumn] = value; } }
+            public string sourceType { get { return Text(this, this.tableSDIncident.sourceTypeColumn); } set { this[this.tableSDIncident.sourceTypeColumn] = value; } }
             public bool IssourceTypeNull() { return this.IsNull(this.tableSDIncident.sourceTypeColumn); }
             public DateTime lastPublicUpdate { get { return Typed<DateTime>(this, this.tableSDIncident.lastPublicUpdateColumn); } set { this[this.tableSDIncident.lastPublicUpdateColumn] = value; } }
             public bool IslastPublicUpdateNull() { return this.IsNull(this.tableSDIncident.lastPublicUpdateColumn); }
@@ -503,6 +503,11 @@ namespace Pridavex.Context.SDIncidents {
                 base.Columns.Add(this.columnsdStageTranFK = new DataColumn("sdStageTranFK", typeof(decimal)));
                 base.Columns.Add(this.columnsdStatusFK = new DataColumn("sdStatusFK", typeof(decimal)));
                 base.Columns.Add(this.columnsuppressNotifyFlag = new DataColumn("suppressNotifyFlag", typeof(string)));
+                this.columnhasUserData.MaxLength = 1;
+                this.columnhiddenFlag.MaxLength = 1;
+                this.columnbillable.MaxLength = 1;
+                this.columnparticipantFlag.MaxLength = 1;
+                this.columnsuppressNotifyFlag.MaxLength = 1;
                 this.Constraints.Add(new UniqueConstraint("Constraint1", new DataColumn[] { this.columnid }, true));
             }
         }
@@ -512,13 +517,13 @@ namespace Pridavex.Context.SDIncidents {
 
             internal SDIncidentActivityRow(DataRowBuilder rb) : base(rb) { this.tableSDIncidentActivity = ((SDIncidentActivityDataTable)(this.Table)); }
             public decimal id { get { return Typed<decimal>(this, this.tableSDIncidentActivity.idColumn); } set { this[this.tableSDIncidentActivity.idColumn] = value; } }
-            public string _ref { get { return Typed<string>(this, this.tableSDIncidentActivity.refColumn); } set { this[this.tableSDIncidentActivity.refColumn] = value; } }
+            public string _ref { get { return Text(this, this.tableSDIncidentActivity.refColumn); } set { this[this.tableSDIncidentActivity.refColumn] = value; } }
             public decimal partitionId { get { return Typed<decimal>(this, this.tableSDIncidentActivity.partitionIdColumn); } set { this[this.tableSDIncidentActivity.partitionIdColumn] = value; } }
             public int status { get { return Typed<int>(this, this.tableSDIncidentActivity.statusColumn); } set { this[this.tableSDIncidentActivity.statusColumn] = value; } }
-            public string hasUserData { get { return Typed<string>(this, this.tableSDIncidentActivity.hasUserDataColumn); } set { this[this.tableSDIncidentActivity.hasUserDataColumn] = value; } }
+            public string hasUserData { get { return Text(this, this.tableSDIncidentActivity.hasUserDataColumn); } set { this[this.tableSDIncidentActivity.hasUserDataColumn] = value; } }
             public decimal sdIncidentFK { get { return Typed<decimal>(this, this.tableSDIncidentActivity.sdIncidentFKColumn); } set { this[this.tableSDIncidentActivity.sdIncidentFKColumn] = value; } }
             public bool IssdIncidentFKNull() { return this.IsNull(this.tableSDIncidentActivity.sdIncidentFKColumn); }
-            public string sdNote { get { return Typed<string>(this, this.tableSDIncidentActivity.sdNoteColumn); } set { this[this.tableSDIncidentActivity.sdNoteColumn] = value; } }
+            public string sdNote { get { return Text(this, this.tableSDIncidentActivity.sdNoteColumn); } set { this[this.tableSDIncidentActivity.sdNoteColumn] = value; } }
             public bool IssdNoteNull() { return this.IsNull(this.tableSDIncidentActivity.sdNoteColumn); }
             public DateTime incidentEditDateTime { get { return Typed<DateTime>(this, this.tableSDIncidentActivity.incidentEditDateTimeColumn); } set { this[this.tableSDIncidentActivity.incidentEditDateTimeColumn] = value; } }
             public bool IsincidentEditDateTimeNull() { return this.IsNull(this.tableSDIncidentActivity.incidentEditDateTimeColumn); }
@@ -526,10 +531,10 @@ namespace Pridavex.Context.SDIncidents {
             public bool IscreationDateTIMENull() { return this.IsNull(this.tableSDIncidentActivity.creationDateTIMEColumn); }
             public decimal editingPartnerUserFK { get { return Typed<decimal>(this, this.tableSDIncidentActivity.editingPartnerUserFKColumn); } set { this[this.tableSDIncidentActivity.editingPartnerUserFKColumn] = value; } }
             public bool IseditingPartnerUserFKNull() { return this.IsNull(this.tableSDIncidentActivity.editingPartnerUserFKColumn); }
-            public string hiddenFlag { get { return Typed<string>(this, this.tableSDIncidentActivity.hiddenFlagColumn); } set { this[this.tableSDIncidentActivity.hiddenFlagColumn] = value; } }
+            public string hiddenFlag { get { return Text(this, this.tableSDIncidentActivity.hiddenFlagColumn); } set { this[this.tableSDIncidentActivity.hiddenFlagColumn] = value; } }
             public bool IshiddenFlagNull() { return this.IsNull(this.tableSDIncidentActivity.hiddenFlagColumn); }
             public bool systemFlag { get { return Typed<bool>(this, this.tableSDIncidentActivity.systemFlagColumn); } set { this[this.tableSDIncidentActivity.systemFlagColumn] = value; } }
-            public string billable { get { return Typed<string>(this, this.tableSDIncidentActivity.billableColumn); } set { this[this.tableSDIncidentActivity.billableColumn] = value; } }
+            public string billable { get { return Text(this, this.tableSDIncidentActivity.billableColumn); } set { this[this.tableSDIncidentActivity.billableColumn] = value; } }
             public bool IsbillableNull() { return this.IsNull(this.tableSDIncidentActivity.billableColumn); }
             public decimal overrideRate { get { return Typed<decimal>(this, this.tableSDIncidentActivity.overrideRateColumn); } set { this[this.tableSDIncidentActivity.overrideRateColumn] = value; } }
             public decimal sdTaskDetailFK { get { return Typed<decimal>(this, this.tableSDIncidentActivity.sdTaskDetailFKColumn); } set { this[this.tableSDIncidentActivity.sdTaskDetailFKColumn] = value; } }
@@ -537,7 +542,7 @@ namespace Pridavex.Context.SDIncidents {
             public decimal activityTypeId { get { return Typed<decimal>(this, this.tableSDIncidentActivity.activityTypeIdColumn); } set { this[this.tableSDIncidentActivity.activityTypeIdColumn] = value; } }
             public decimal incidentEditorFK { get { return Typed<decimal>(this, this.tableSDIncidentActivity.incidentEditorFKColumn); } set { this[this.tableSDIncidentActivity.incidentEditorFKColumn] = value; } }
             public bool IsincidentEditorFKNull() { return this.IsNull(this.tableSDIncidentActivity.incidentEditorFKColumn); }
-            public string participantFlag { get { return Typed<string>(this, this.tableSDIncidentActivity.participantFlagColumn); } set { this[this.tableSDIncidentActivity.participantFlagColumn] = value; } }
+            public string participantFlag { get { return Text(this, this.tableSDIncidentActivity.participantFlagColumn); } set { this[this.tableSDIncidentActivity.participantFlagColumn] = value; } }
             public decimal sdCategoryFK { get { return Typed<decimal>(this, this.tableSDIncidentActivity.sdCategoryFKColumn); } set { this[this.tableSDIncidentActivity.sdCategoryFKColumn] = value; } }
             public bool IssdCategoryFKNull() { return this.IsNull(this.tableSDIncidentActivity.sdCategoryFKColumn); }
             public decimal sdPriorityFK { get { return Typed<decimal>(this, this.tableSDIncidentActivity.sdPriorityFKColumn); } set { this[this.tableSDIncidentActivity.sdPriorityFKColumn] = value; } }
@@ -552,7 +557,7 @@ namespace Pridavex.Context.SDIncidents {
             public bool IssdStageTranFKNull() { return this.IsNull(this.tableSDIncidentActivity.sdStageTranFKColumn); }
             public decimal sdStatusFK { get { return Typed<decimal>(this, this.tableSDIncidentActivity.sdStatusFKColumn); } set { this[this.tableSDIncidentActivity.sdStatusFKColumn] = value; } }
             public bool IssdStatusFKNull() { return this.IsNull(this.tableSDIncidentActivity.sdStatusFKColumn); }
-            public string suppressNotifyFlag { get { return Typed<string>(this, this.tableSDIncidentActivity.suppressNotifyFlagColumn); } set { this[this.tableSDIncidentActivity.suppressNotifyFlagColumn] = value; } }
+            public string suppressNotifyFlag { get { return Text(this, this.tableSDIncidentActivity.suppressNotifyFlagColumn); } set { this[this.tableSDIncidentActivity.suppressNotifyFlagColumn] = value; } }
             public bool IssuppressNotifyFlagNull() { return this.IsNull(this.tableSDIncidentActivity.suppressNotifyFlagColumn); }
         }
 
@@ -599,6 +604,7 @@ namespace Pridavex.Context.SDIncidents {
                 base.Columns.Add(this.columnsdIncidentRef = new DataColumn("sdIncidentRef", typeof(string)));
                 base.Columns.Add(this.columnsdIncidentFK = new DataColumn("sdIncidentFK", typeof(decimal)));
                 base.Columns.Add(this.columnsdTimeStamp = new DataColumn("sdTimeStamp", typeof(DateTime)));
+                this.columnhasUserData.MaxLength = 1;
                 this.Constraints.Add(new UniqueConstraint("Constraint1", new DataColumn[] { this.columnid }, true));
             }
         }
@@ -608,10 +614,10 @@ namespace Pridavex.Context.SDIncidents {
 
             internal SDReceiptRow(DataRowBuilder rb) : base(rb) { this.tableSDReceipt = ((SDReceiptDataTable)(this.Table)); }
             public decimal id { get { return Typed<decimal>(this, this.tableSDReceipt.idColumn); } set { this[this.tableSDReceipt.idColumn] = value; } }
-            public string _ref { get { return Typed<string>(this, this.tableSDReceipt.refColumn); } set { this[this.tableSDReceipt.refColumn] = value; } }
+            public string _ref { get { return Text(this, this.tableSDReceipt.refColumn); } set { this[this.tableSDReceipt.refColumn] = value; } }
             public decimal partitionId { get { return Typed<decimal>(this, this.tableSDReceipt.partitionIdColumn); } set { this[this.tableSDReceipt.partitionIdColumn] = value; } }
             public int status { get { return Typed<int>(this, this.tableSDReceipt.statusColumn); } set { this[this.tableSDReceipt.statusColumn] = value; } }
-            public string hasUserData { get { return Typed<string>(this, this.tableSDReceipt.hasUserDataColumn); } set { this[this.tableSDReceipt.hasUserDataColumn] = value; } }
+            public string hasUserData { get { return Text(this, this.tableSDReceipt.hasUserDataColumn); } set { this[this.tableSDReceipt.hasUserDataColumn] = value; } }
             public decimal sdIncidentFK { get { return Typed<decimal>(this, this.tableSDReceipt.sdIncidentFKColumn); } set { this[this.tableSDReceipt.sdIncidentFKColumn] = value; } }
             public bool IssdIncidentFKNull() { return this.IsNull(this.tableSDReceipt.sdIncidentFKColumn); }
         }
@@ -702,6 +708,8 @@ namespace Pridavex.Context.SDIncidents {
                 base.Columns.Add(this.columnsdProcedureAutoDST = new DataColumn("sdProcedureAutoDST", typeof(string)));
                 base.Columns.Add(this.columneditingTemplate = new DataColumn("editingTemplate", typeof(string)));
                 base.Columns.Add(this.columnpartnerUserFK = new DataColumn("partnerUserFK", typeof(decimal)));
+                this.columnautoInsertNoteFlag.MaxLength = 1;
+                this.columnautoHiddenNoteFlag.MaxLength = 1;
                 this.Constraints.Add(new UniqueConstraint("Constraint1", new DataColumn[] { this.columnid }, true));
             }
         }
@@ -711,11 +719,11 @@ namespace Pridavex.Context.SDIncidents {
 
             internal OrgServDeskDefnRow(DataRowBuilder rb) : base(rb) { this.tableOrgServDeskDefn = ((OrgServDeskDefnDataTable)(this.Table)); }
             public decimal id { get { return Typed<decimal>(this, this.tableOrgServDeskDefn.idColumn); } set { this[this.tableOrgServDeskDefn.idColumn] = value; } }
-            public string _ref { get { return Typed<string>(this, this.tableOrgServDeskDefn.refColumn); } set { this[this.tableOrgServDeskDefn.refColumn] = value; } }
+            public string _ref { get { return Text(this, this.tableOrgServDeskDefn.refColumn); } set { this[this.tableOrgServDeskDefn.refColumn] = value; } }
             public decimal partitionId { get { return Typed<decimal>(this, this.tableOrgServDeskDefn.partitionIdColumn); } set { this[this.tableOrgServDeskDefn.partitionIdColumn] = value; } }
-            public string sequenceName { get { return Typed<string>(this, this.tableOrgServDeskDefn.sequenceNameColumn); } set { this[this.tableOrgServDeskDefn.sequenceNameColumn] = value; } }
+            public string sequenceName { get { return Text(this, this.tableOrgServDeskDefn.sequenceNameColumn); } set { this[this.tableOrgServDeskDefn.sequenceNameColumn] = value; } }
             public bool IssequenceNameNull() { return this.IsNull(this.tableOrgServDeskDefn.sequenceNameColumn); }
-            public string sdPrefix { get { return Typed<string>(this, this.tableOrgServDeskDefn.sdPrefixColumn); } set { this[this.tableOrgServDeskDefn.sdPrefixColumn] = value; } }
+            public string sdPrefix { get { return Text(this, this.tableOrgServDeskDefn.sdPrefixColumn); } set { this[this.tableOrgServDeskDefn.sdPrefixColumn] = value; } }
             public bool IssdPrefixNull() { return this.IsNull(this.tableOrgServDeskDefn.sdPrefixColumn); }
             public decimal sdStageFK { get { return Typed<decimal>(this, this.tableOrgServDeskDefn.sdStageFKColumn); } set { this[this.tableOrgServDeskDefn.sdStageFKColumn] = value; } }
             public bool IssdStageFKNull() { return this.IsNull(this.tableOrgServDeskDefn.sdStageFKColumn); }
@@ -731,17 +739,17 @@ namespace Pridavex.Context.SDIncidents {
             public bool IssdCategoryFKNull() { return this.IsNull(this.tableOrgServDeskDefn.sdCategoryFKColumn); }
             public decimal defaultPolicyRuleFK { get { return Typed<decimal>(this, this.tableOrgServDeskDefn.defaultPolicyRuleFKColumn); } set { this[this.tableOrgServDeskDefn.defaultPolicyRuleFKColumn] = value; } }
             public bool IsdefaultPolicyRuleFKNull() { return this.IsNull(this.tableOrgServDeskDefn.defaultPolicyRuleFKColumn); }
-            public string autoInsertNoteFlag { get { return Typed<string>(this, this.tableOrgServDeskDefn.autoInsertNoteFlagColumn); } set { this[this.tableOrgServDeskDefn.autoInsertNoteFlagColumn] = value; } }
-            public string autoHiddenNoteFlag { get { return Typed<string>(this, this.tableOrgServDeskDefn.autoHiddenNoteFlagColumn); } set { this[this.tableOrgServDeskDefn.autoHiddenNoteFlagColumn] = value; } }
+            public string autoInsertNoteFlag { get { return Text(this, this.tableOrgServDeskDefn.autoInsertNoteFlagColumn); } set { this[this.tableOrgServDeskDefn.autoInsertNoteFlagColumn] = value; } }
+            public string autoHiddenNoteFlag { get { return Text(this, this.tableOrgServDeskDefn.autoHiddenNoteFlagColumn); } set { this[this.tableOrgServDeskDefn.autoHiddenNoteFlagColumn] = value; } }
             public decimal defaultGoalKprocFK { get { return Typed<decimal>(this, this.tableOrgServDeskDefn.defaultGoalKprocFKColumn); } set { this[this.tableOrgServDeskDefn.defaultGoalKprocFKColumn] = value; } }
             public bool IsdefaultGoalKprocFKNull() { return this.IsNull(this.tableOrgServDeskDefn.defaultGoalKprocFKColumn); }
             public int goalTime { get { return Typed<int>(this, this.tableOrgServDeskDefn.goalTimeColumn); } set { this[this.tableOrgServDeskDefn.goalTimeColumn] = value; } }
             public bool IsgoalTimeNull() { return this.IsNull(this.tableOrgServDeskDefn.goalTimeColumn); }
             public int goalTimeUnit { get { return Typed<int>(this, this.tableOrgServDeskDefn.goalTimeUnitColumn); } set { this[this.tableOrgServDeskDefn.goalTimeUnitColumn] = value; } }
             public bool IsgoalTimeUnitNull() { return this.IsNull(this.tableOrgServDeskDefn.goalTimeUnitColumn); }
-            public string emailDisplayName { get { return Typed<string>(this, this.tableOrgServDeskDefn.emailDisplayNameColumn); } set { this[this.tableOrgServDeskDefn.emailDisplayNameColumn] = value; } }
-            public string sdProcedureTZName { get { return Typed<string>(this, this.tableOrgServDeskDefn.sdProcedureTZNameColumn); } set { this[this.tableOrgServDeskDefn.sdProcedureTZNameColumn] = value; } }
-            public string sdProcedureAutoDST { get { return Typed<string>(this, this.tableOrgServDeskDefn.sdProcedureAutoDSTColumn); } set { this[this.tableOrgServDeskDefn.sdProcedureAutoDSTColumn] = value; } }
+            public string emailDisplayName { get { return Text(this, this.tableOrgServDeskDefn.emailDisplayNameColumn); } set { this[this.tableOrgServDeskDefn.emailDisplayNameColumn] = value; } }
+            public string sdProcedureTZName { get { return Text(this, this.tableOrgServDeskDefn.sdProcedureTZNameColumn); } set { this[this.tableOrgServDeskDefn.sdProcedureTZNameColumn] = value; } }
+            public string sdProcedureAutoDST { get { return Text(this, this.tableOrgServDeskDefn.sdProcedureAutoDSTColumn); } set { this[this.tableOrgServDeskDefn.sdProcedureAutoDSTColumn] = value; } }
             public decimal partnerUserFK { get { return Typed<decimal>(this, this.tableOrgServDeskDefn.partnerUserFKColumn); } set { this[this.tableOrgServDeskDefn.partnerUserFKColumn] = value; } }
             public bool IspartnerUserFKNull() { return this.IsNull(this.tableOrgServDeskDefn.partnerUserFKColumn); }
         }
@@ -784,7 +792,7 @@ namespace Pridavex.Context.SDIncidents {
 
             internal OrganizationRow(DataRowBuilder rb) : base(rb) { this.tableOrganization = ((OrganizationDataTable)(this.Table)); }
             public decimal id { get { return Typed<decimal>(this, this.tableOrganization.idColumn); } set { this[this.tableOrganization.idColumn] = value; } }
-            public string _ref { get { return Typed<string>(this, this.tableOrganization.refColumn); } set { this[this.tableOrganization.refColumn] = value; } }
+            public string _ref { get { return Text(this, this.tableOrganization.refColumn); } set { this[this.tableOrganization.refColumn] = value; } }
             public decimal partitionId { get { return Typed<decimal>(this, this.tableOrganization.partitionIdColumn); } set { this[this.tableOrganization.partitionIdColumn] = value; } }
             public decimal orgFK { get { return Typed<decimal>(this, this.tableOrganization.orgFKColumn); } set { this[this.tableOrganization.orgFKColumn] = value; } }
         }
@@ -830,7 +838,7 @@ namespace Pridavex.Context.SDIncidents {
 
             internal SDPolicyRow(DataRowBuilder rb) : base(rb) { this.tableSDPolicy = ((SDPolicyDataTable)(this.Table)); }
             public decimal id { get { return Typed<decimal>(this, this.tableSDPolicy.idColumn); } set { this[this.tableSDPolicy.idColumn] = value; } }
-            public string _ref { get { return Typed<string>(this, this.tableSDPolicy.refColumn); } set { this[this.tableSDPolicy.refColumn] = value; } }
+            public string _ref { get { return Text(this, this.tableSDPolicy.refColumn); } set { this[this.tableSDPolicy.refColumn] = value; } }
             public decimal partitionId { get { return Typed<decimal>(this, this.tableSDPolicy.partitionIdColumn); } set { this[this.tableSDPolicy.partitionIdColumn] = value; } }
             public decimal SDHoursFK { get { return Typed<decimal>(this, this.tableSDPolicy.SDHoursFKColumn); } set { this[this.tableSDPolicy.SDHoursFKColumn] = value; } }
             public decimal orgServDeskDefnFK { get { return Typed<decimal>(this, this.tableSDPolicy.orgServDeskDefnFKColumn); } set { this[this.tableSDPolicy.orgServDeskDefnFKColumn] = value; } }
@@ -906,11 +914,11 @@ namespace Pridavex.Context.SDIncidents {
 
             internal SDStageRow(DataRowBuilder rb) : base(rb) { this.tableSDStage = ((SDStageDataTable)(this.Table)); }
             public decimal id { get { return Typed<decimal>(this, this.tableSDStage.idColumn); } set { this[this.tableSDStage.idColumn] = value; } }
-            public string _ref { get { return Typed<string>(this, this.tableSDStage.refColumn); } set { this[this.tableSDStage.refColumn] = value; } }
+            public string _ref { get { return Text(this, this.tableSDStage.refColumn); } set { this[this.tableSDStage.refColumn] = value; } }
             public decimal partitionId { get { return Typed<decimal>(this, this.tableSDStage.partitionIdColumn); } set { this[this.tableSDStage.partitionIdColumn] = value; } }
             public decimal orgServDeskDefnFK { get { return Typed<decimal>(this, this.tableSDStage.orgServDeskDefnFKColumn); } set { this[this.tableSDStage.orgServDeskDefnFKColumn] = value; } }
             public bool IsorgServDeskDefnFKNull() { return this.IsNull(this.tableSDStage.orgServDeskDefnFKColumn); }
-            public string stageTranType { get { return Typed<string>(this, this.tableSDStage.stageTranTypeColumn); } set { this[this.tableSDStage.stageTranTypeColumn] = value; } }
+            public string stageTranType { get { return Text(this, this.tableSDStage.stageTranTypeColumn); } set { this[this.tableSDStage.stageTranTypeColumn] = value; } }
             public bool IsstageTranTypeNull() { return this.IsNull(this.tableSDStage.stageTranTypeColumn); }
             public decimal stageKProcFK { get { return Typed<decimal>(this, this.tableSDStage.stageKProcFKColumn); } set { this[this.tableSDStage.stageKProcFKColumn] = value; } }
             public bool IsstageKProcFKNull() { return this.IsNull(this.tableSDStage.stageKProcFKColumn); }
@@ -968,7 +976,7 @@ namespace Pridavex.Context.SDIncidents {
 
             internal SDStageTranRow(DataRowBuilder rb) : base(rb) { this.tableSDStageTran = ((SDStageTranDataTable)(this.Table)); }
             public decimal id { get { return Typed<decimal>(this, this.tableSDStageTran.idColumn); } set { this[this.tableSDStageTran.idColumn] = value; } }
-            public string _ref { get { return Typed<string>(this, this.tableSDStageTran.refColumn); } set { this[this.tableSDStageTran.refColumn] = value; } }
+            public string _ref { get { return Text(this, this.tableSDStageTran.refColumn); } set { this[this.tableSDStageTran.refColumn] = value; } }
             public decimal partitionId { get { return Typed<decimal>(this, this.tableSDStageTran.partitionIdColumn); } set { this[this.tableSDStageTran.partitionIdColumn] = value; } }
             public decimal orgServDeskDefnFK { get { return Typed<decimal>(this, this.tableSDStageTran.orgServDeskDefnFKColumn); } set { this[this.tableSDStageTran.orgServDeskDefnFKColumn] = value; } }
             public bool IsorgServDeskDefnFKNull() { return this.IsNull(this.tableSDStageTran.orgServDeskDefnFKColumn); }
@@ -1016,7 +1024,7 @@ namespace Pridavex.Context.SDIncidents {
 
             internal SDStatusRow(DataRowBuilder rb) : base(rb) { this.tableSDStatus = ((SDStatusDataTable)(this.Table)); }
             public decimal id { get { return Typed<decimal>(this, this.tableSDStatus.idColumn); } set { this[this.tableSDStatus.idColumn] = value; } }
-            public string _ref { get { return Typed<string>(this, this.tableSDStatus.refColumn); } set { this[this.tableSDStatus.refColumn] = value; } }
+            public string _ref { get { return Text(this, this.tableSDStatus.refColumn); } set { this[this.tableSDStatus.refColumn] = value; } }
             public decimal partitionId { get { return Typed<decimal>(this, this.tableSDStatus.partitionIdColumn); } set { this[this.tableSDStatus.partitionIdColumn] = value; } }
             public decimal orgServDeskDefnFK { get { return Typed<decimal>(this, this.tableSDStatus.orgServDeskDefnFKColumn); } set { this[this.tableSDStatus.orgServDeskDefnFKColumn] = value; } }
             public bool IsorgServDeskDefnFKNull() { return this.IsNull(this.tableSDStatus.orgServDeskDefnFKColumn); }
@@ -1064,7 +1072,7 @@ namespace Pridavex.Context.SDIncidents {
 
             internal SDPriorityRow(DataRowBuilder rb) : base(rb) { this.tableSDPriority = ((SDPriorityDataTable)(this.Table)); }
             public decimal id { get { return Typed<decimal>(this, this.tableSDPriority.idColumn); } set { this[this.tableSDPriority.idColumn] = value; } }
-            public string _ref { get { return Typed<string>(this, this.tableSDPriority.refColumn); } set { this[this.tableSDPriority.refColumn] = value; } }
+            public string _ref { get { return Text(this, this.tableSDPriority.refColumn); } set { this[this.tableSDPriority.refColumn] = value; } }
             public decimal partitionId { get { return Typed<decimal>(this, this.tableSDPriority.partitionIdColumn); } set { this[this.tableSDPriority.partitionIdColumn] = value; } }
             public decimal orgServDeskDefnFK { get { return Typed<decimal>(this, this.tableSDPriority.orgServDeskDefnFKColumn); } set { this[this.tableSDPriority.orgServDeskDefnFKColumn] = value; } }
             public bool IsorgServDeskDefnFKNull() { return this.IsNull(this.tableSDPriority.orgServDeskDefnFKColumn); }
@@ -1112,7 +1120,7 @@ namespace Pridavex.Context.SDIncidents {
 
             internal SDSeverityRow(DataRowBuilder rb) : base(rb) { this.tableSDSeverity = ((SDSeverityDataTable)(this.Table)); }
             public decimal id { get { return Typed<decimal>(this, this.tableSDSeverity.idColumn); } set { this[this.tableSDSeverity.idColumn] = value; } }
-            public string _ref { get { return Typed<string>(this, this.tableSDSeverity.refColumn); } set { this[this.tableSDSeverity.refColumn] = value; } }
+            public string _ref { get { return Text(this, this.tableSDSeverity.refColumn); } set { this[this.tableSDSeverity.refColumn] = value; } }
             public decimal partitionId { get { return Typed<decimal>(this, this.tableSDSeverity.partitionIdColumn); } set { this[this.tableSDSeverity.partitionIdColumn] = value; } }
             public decimal orgServDeskDefnFK { get { return Typed<decimal>(this, this.tableSDSeverity.orgServDeskDefnFKColumn); } set { this[this.tableSDSeverity.orgServDeskDefnFKColumn] = value; } }
             public bool IsorgServDeskDefnFKNull() { return this.IsNull(this.tableSDSeverity.orgServDeskDefnFKColumn); }
@@ -1160,7 +1168,7 @@ namespace Pridavex.Context.SDIncidents {
 
             internal SDSolutionTypeRow(DataRowBuilder rb) : base(rb) { this.tableSDSolutionType = ((SDSolutionTypeDataTable)(this.Table)); }
             public decimal id { get { return Typed<decimal>(this, this.tableSDSolutionType.idColumn); } set { this[this.tableSDSolutionType.idColumn] = value; } }
-            public string _ref { get { return Typed<string>(this, this.tableSDSolutionType.refColumn); } set { this[this.tableSDSolutionType.refColumn] = value; } }
+            public string _ref { get { return Text(this, this.tableSDSolutionType.refColumn); } set { this[this.tableSDSolutionType.refColumn] = value; } }
             public decimal partitionId { get { return Typed<decimal>(this, this.tableSDSolutionType.partitionIdColumn); } set { this[this.tableSDSolutionType.partitionIdColumn] = value; } }
             public decimal orgServDeskDefnFK { get { return Typed<decimal>(this, this.tableSDSolutionType.orgServDeskDefnFKColumn); } set { this[this.tableSDSolutionType.orgServDeskDefnFKColumn] = value; } }
             public bool IsorgServDeskDefnFKNull() { return this.IsNull(this.tableSDSolutionType.orgServDeskDefnFKColumn); }
@@ -1208,7 +1216,7 @@ namespace Pridavex.Context.SDIncidents {
 
             internal SDCategoryRow(DataRowBuilder rb) : base(rb) { this.tableSDCategory = ((SDCategoryDataTable)(this.Table)); }
             public decimal id { get { return Typed<decimal>(this, this.tableSDCategory.idColumn); } set { this[this.tableSDCategory.idColumn] = value; } }
-            public string _ref { get { return Typed<string>(this, this.tableSDCategory.refColumn); } set { this[this.tableSDCategory.refColumn] = value; } }
+            public string _ref { get { return Text(this, this.tableSDCategory.refColumn); } set { this[this.tableSDCategory.refColumn] = value; } }
             public decimal partitionId { get { return Typed<decimal>(this, this.tableSDCategory.partitionIdColumn); } set { this[this.tableSDCategory.partitionIdColumn] = value; } }
             public decimal orgServDeskDefnFK { get { return Typed<decimal>(this, this.tableSDCategory.orgServDeskDefnFKColumn); } set { this[this.tableSDCategory.orgServDeskDefnFKColumn] = value; } }
             public bool IsorgServDeskDefnFKNull() { return this.IsNull(this.tableSDCategory.orgServDeskDefnFKColumn); }
@@ -1259,6 +1267,7 @@ namespace Pridavex.Context.SDIncidents {
                 base.Columns.Add(this.columnsdIncidentActivityFK = new DataColumn("sdIncidentActivityFK", typeof(decimal)));
                 base.Columns.Add(this.columnsdIncidentFK = new DataColumn("sdIncidentFK", typeof(decimal)));
                 base.Columns.Add(this.columnsdHoursWorked = new DataColumn("sdHoursWorked", typeof(decimal)));
+                this.columnhasUserData.MaxLength = 1;
                 this.Constraints.Add(new UniqueConstraint("Constraint1", new DataColumn[] { this.columnid }, true));
             }
         }
@@ -1268,10 +1277,10 @@ namespace Pridavex.Context.SDIncidents {
 
             internal SDIncidentActivityHoursRow(DataRowBuilder rb) : base(rb) { this.tableSDIncidentActivityHours = ((SDIncidentActivityHoursDataTable)(this.Table)); }
             public decimal id { get { return Typed<decimal>(this, this.tableSDIncidentActivityHours.idColumn); } set { this[this.tableSDIncidentActivityHours.idColumn] = value; } }
-            public string _ref { get { return Typed<string>(this, this.tableSDIncidentActivityHours.refColumn); } set { this[this.tableSDIncidentActivityHours.refColumn] = value; } }
+            public string _ref { get { return Text(this, this.tableSDIncidentActivityHours.refColumn); } set { this[this.tableSDIncidentActivityHours.refColumn] = value; } }
             public decimal partitionId { get { return Typed<decimal>(this, this.tableSDIncidentActivityHours.partitionIdColumn); } set { this[this.tableSDIncidentActivityHours.partitionIdColumn] = value; } }
             public int status { get { return Typed<int>(this, this.tableSDIncidentActivityHours.statusColumn); } set { this[this.tableSDIncidentActivityHours.statusColumn] = value; } }
-            public string hasUserData { get { return Typed<string>(this, this.tableSDIncidentActivityHours.hasUserDataColumn); } set { this[this.tableSDIncidentActivityHours.hasUserDataColumn] = value; } }
+            public string hasUserData { get { return Text(this, this.tableSDIncidentActivityHours.hasUserDataColumn); } set { this[this.tableSDIncidentActivityHours.hasUserDataColumn] = value; } }
             public decimal sdIncidentActivityFK { get { return Typed<decimal>(this, this.tableSDIncidentActivityHours.sdIncidentActivityFKColumn); } set { this[this.tableSDIncidentActivityHours.sdIncidentActivityFKColumn] = value; } }
             public bool IssdIncidentActivityFKNull() { return this.IsNull(this.tableSDIncidentActivityHours.sdIncidentActivityFKColumn); }
             public decimal sdIncidentFK { get { return Typed<decimal>(this, this.tableSDIncidentActivityHours.sdIncidentFKColumn); } set { this[this.tableSDIncidentActivityHours.sdIncidentFKColumn] = value; } }
@@ -1331,6 +1340,7 @@ namespace Pridavex.Context.SDIncidents {
                 base.Columns.Add(this.columnsdIncidentFK = new DataColumn("sdIncidentFK", typeof(decimal)));
                 base.Columns.Add(this.columnfileName = new DataColumn("fileName", typeof(string)));
                 base.Columns.Add(this.columnfileLocation = new DataColumn("fileLocation", typeof(string)));
+                this.columnhasUserData.MaxLength = 1;
                 this.Constraints.Add(new UniqueConstraint("Constraint1", new DataColumn[] { this.columnid }, true));
             }
         }
@@ -1340,10 +1350,10 @@ namespace Pridavex.Context.SDIncidents {
 
             internal SDIncidentActivityAttachRow(DataRowBuilder rb) : base(rb) { this.tableSDIncidentActivityAttach = ((SDIncidentActivityAttachDataTable)(this.Table)); }
             public decimal id { get { return Typed<decimal>(this, this.tableSDIncidentActivityAttach.idColumn); } set { this[this.tableSDIncidentActivityAttach.idColumn] = value; } }
-            public string _ref { get { return Typed<string>(this, this.tableSDIncidentActivityAttach.refColumn); } set { this[this.tableSDIncidentActivityAttach.refColumn] = value; } }
+            public string _ref { get { return Text(this, this.tableSDIncidentActivityAttach.refColumn); } set { this[this.tableSDIncidentActivityAttach.refColumn] = value; } }
             public decimal partitionId { get { return Typed<decimal>(this, this.tableSDIncidentActivityAttach.partitionIdColumn); } set { this[this.tableSDIncidentActivityAttach.partitionIdColumn] = value; } }
             public int status { get { return Typed<int>(this, this.tableSDIncidentActivityAttach.statusColumn); } set { this[this.tableSDIncidentActivityAttach.statusColumn] = value; } }
-            public string hasUserData { get { return Typed<string>(this, this.tableSDIncidentActivityAttach.hasUserDataColumn); } set { this[this.tableSDIncidentActivityAttach.hasUserDataColumn] = value; } }
+            public string hasUserData { get { return Text(this, this.tableSDIncidentActivityAttach.hasUserDataColumn); } set { this[this.tableSDIncidentActivityAttach.hasUserDataColumn] = value; } }
             public decimal sdIncidentActivityFK { get { return Typed<decimal>(this, this.tableSDIncidentActivityAttach.sdIncidentActivityFKColumn); } set { this[this.tableSDIncidentActivityAttach.sdIncidentActivityFKColumn] = value; } }
             public bool IssdIncidentActivityFKNull() { return this.IsNull(this.tableSDIncidentActivityAttach.sdIncidentActivityFKColumn); }
             public decimal sdIncidentFK { get { return Typed<decimal>(this, this.tableSDIncidentActivityAttach.sdIncidentFKColumn); } set { this[this.tableSDIncidentActivityAttach.sdIncidentFKColumn] = value; } }
@@ -1395,6 +1405,8 @@ namespace Pridavex.Context.SDIncidents {
                 base.Columns.Add(this.columnsdIncidentFK = new DataColumn("sdIncidentFK", typeof(decimal)));
                 base.Columns.Add(this.columnpartnerUserFK = new DataColumn("partnerUserFK", typeof(decimal)));
                 base.Columns.Add(this.columnreadFlag = new DataColumn("readFlag", typeof(string)));
+                this.columnhasUserData.MaxLength = 1;
+                this.columnreadFlag.MaxLength = 1;
                 this.Constraints.Add(new UniqueConstraint("Constraint1", new DataColumn[] { this.columnid }, true));
             }
         }
@@ -1404,15 +1416,15 @@ namespace Pridavex.Context.SDIncidents {
 
             internal SDIncidentReadRow(DataRowBuilder rb) : base(rb) { this.tableSDIncidentRead = ((SDIncidentReadDataTable)(this.Table)); }
             public decimal id { get { return Typed<decimal>(this, this.tableSDIncidentRead.idColumn); } set { this[this.tableSDIncidentRead.idColumn] = value; } }
-            public string _ref { get { return Typed<string>(this, this.tableSDIncidentRead.refColumn); } set { this[this.tableSDIncidentRead.refColumn] = value; } }
+            public string _ref { get { return Text(this, this.tableSDIncidentRead.refColumn); } set { this[this.tableSDIncidentRead.refColumn] = value; } }
             public decimal partitionId { get { return Typed<decimal>(this, this.tableSDIncidentRead.partitionIdColumn); } set { this[this.tableSDIncidentRead.partitionIdColumn] = value; } }
             public int status { get { return Typed<int>(this, this.tableSDIncidentRead.statusColumn); } set { this[this.tableSDIncidentRead.statusColumn] = value; } }
-            public string hasUserData { get { return Typed<string>(this, this.tableSDIncidentRead.hasUserDataColumn); } set { this[this.tableSDIncidentRead.hasUserDataColumn] = value; } }
+            public string hasUserData { get { return Text(this, this.tableSDIncidentRead.hasUserDataColumn); } set { this[this.tableSDIncidentRead.hasUserDataColumn] = value; } }
             public decimal sdIncidentFK { get { return Typed<decimal>(this, this.tableSDIncidentRead.sdIncidentFKColumn); } set { this[this.tableSDIncidentRead.sdIncidentFKColumn] = value; } }
             public bool IssdIncidentFKNull() { return this.IsNull(this.tableSDIncidentRead.sdIncidentFKColumn); }
             public decimal partnerUserFK { get { return Typed<decimal>(this, this.tableSDIncidentRead.partnerUserFKColumn); } set { this[this.tableSDIncidentRead.partnerUserFKColumn] = value; } }
             public bool IspartnerUserFKNull() { return this.IsNull(this.tableSDIncidentRead.partnerUserFKColumn); }
-            public string readFlag { get { return Typed<string>(this, this.tableSDIncidentRead.readFlagColumn); } set { this[this.tableSDIncidentRead.readFlagColumn] = value; } }
+            public string readFlag { get { return Text(this, this.tableSDIncidentRead.readFlagColumn); } set { this[this.tableSDIncidentRead.readFlagColumn] = value; } }
         }
 
         [Serializable()]
@@ -1454,7 +1466,7 @@ namespace Pridavex.Context.SDIncidents {
 
             internal machNameTabRow(DataRowBuilder rb) : base(rb) { this.tablemachNameTab = ((machNameTabDataTable)(this.Table)); }
             public decimal agentGuid { get { return Typed<decimal>(this, this.tablemachNameTab.agentGuidColumn); } set { this[this.tablemachNameTab.agentGuidColumn] = value; } }
-            public string displayName { get { return Typed<string>(this, this.tablemachNameTab.displayNameColumn); } set { this[this.tablemachNameTab.displayNameColumn] = value; } }
+            public string displayName { get { return Text(this, this.tablemachNameTab.displayNameColumn); } set { this[this.tablemachNameTab.displayNameColumn] = value; } }
             public decimal machGroupGuid { get { return Typed<decimal>(this, this.tablemachNameTab.machGroupGuidColumn); } set { this[this.tablemachNameTab.machGroupGuidColumn] = value; } }
             public decimal partitionId { get { return Typed<decimal>(this, this.tablemachNameTab.partitionIdColumn); } set { this[this.tablemachNameTab.partitionIdColumn] = value; } }
         }
@@ -1509,10 +1521,10 @@ namespace Pridavex.Context.SDIncidents {
 
             internal OrgStaffRow(DataRowBuilder rb) : base(rb) { this.tableOrgStaff = ((OrgStaffDataTable)(this.Table)); }
             public decimal id { get { return Typed<decimal>(this, this.tableOrgStaff.idColumn); } set { this[this.tableOrgStaff.idColumn] = value; } }
-            public string _ref { get { return Typed<string>(this, this.tableOrgStaff.refColumn); } set { this[this.tableOrgStaff.refColumn] = value; } }
+            public string _ref { get { return Text(this, this.tableOrgStaff.refColumn); } set { this[this.tableOrgStaff.refColumn] = value; } }
             public decimal partitionId { get { return Typed<decimal>(this, this.tableOrgStaff.partitionIdColumn); } set { this[this.tableOrgStaff.partitionIdColumn] = value; } }
             public decimal orgFK { get { return Typed<decimal>(this, this.tableOrgStaff.orgFKColumn); } set { this[this.tableOrgStaff.orgFKColumn] = value; } }
-            public string staffFullName { get { return Typed<string>(this, this.tableOrgStaff.staffFullNameColumn); } set { this[this.tableOrgStaff.staffFullNameColumn] = value; } }
+            public string staffFullName { get { return Text(this, this.tableOrgStaff.staffFullNameColumn); } set { this[this.tableOrgStaff.staffFullNameColumn] = value; } }
             public decimal primaryEmailFK { get { return Typed<decimal>(this, this.tableOrgStaff.primaryEmailFKColumn); } set { this[this.tableOrgStaff.primaryEmailFKColumn] = value; } }
             public bool IsprimaryEmailFKNull() { return this.IsNull(this.tableOrgStaff.primaryEmailFKColumn); }
             public decimal primaryPhoneFK { get { return Typed<decimal>(this, this.tableOrgStaff.primaryPhoneFKColumn); } set { this[this.tableOrgStaff.primaryPhoneFKColumn] = value; } }
@@ -1567,7 +1579,7 @@ namespace Pridavex.Context.SDIncidents {
 
             internal SDPolicyAssocRow(DataRowBuilder rb) : base(rb) { this.tableSDPolicyAssoc = ((SDPolicyAssocDataTable)(this.Table)); }
             public decimal id { get { return Typed<decimal>(this, this.tableSDPolicyAssoc.idColumn); } set { this[this.tableSDPolicyAssoc.idColumn] = value; } }
-            public string _ref { get { return Typed<string>(this, this.tableSDPolicyAssoc.refColumn); } set { this[this.tableSDPolicyAssoc.refColumn] = value; } }
+            public string _ref { get { return Text(this, this.tableSDPolicyAssoc.refColumn); } set { this[this.tableSDPolicyAssoc.refColumn] = value; } }
             public decimal partitionId { get { return Typed<decimal>(this, this.tableSDPolicyAssoc.partitionIdColumn); } set { this[this.tableSDPolicyAssoc.partitionIdColumn] = value; } }
             public decimal orgServDeskDefnFK { get { return Typed<decimal>(this, this.tableSDPolicyAssoc.orgServDeskDefnFKColumn); } set { this[this.tableSDPolicyAssoc.orgServDeskDefnFKColumn] = value; } }
             public bool IsorgServDeskDefnFKNull() { return this.IsNull(this.tableSDPolicyAssoc.orgServDeskDefnFKColumn); }
@@ -1617,7 +1629,7 @@ namespace Pridavex.Context.SDIncidents {
 
             internal OrgRow(DataRowBuilder rb) : base(rb) { this.tableOrg = ((OrgDataTable)(this.Table)); }
             public decimal id { get { return Typed<decimal>(this, this.tableOrg.idColumn); } set { this[this.tableOrg.idColumn] = value; } }
-            public string _ref { get { return Typed<string>(this, this.tableOrg.refColumn); } set { this[this.tableOrg.refColumn] = value; } }
+            public string _ref { get { return Text(this, this.tableOrg.refColumn); } set { this[this.tableOrg.refColumn] = value; } }
             public decimal partitionId { get { return Typed<decimal>(this, this.tableOrg.partitionIdColumn); } set { this[this.tableOrg.partitionIdColumn] = value; } }
             public decimal parentOrgFK { get { return Typed<decimal>(this, this.tableOrg.parentOrgFKColumn); } set { this[this.tableOrg.parentOrgFKColumn] = value; } }
         }
@@ -1664,6 +1676,7 @@ namespace Pridavex.Context.SDIncidents {
                 base.Columns.Add(this.columnhasUserData = new DataColumn("hasUserData", typeof(string)));
                 base.Columns.Add(this.columnsdIncident1FK = new DataColumn("sdIncident1FK", typeof(decimal)));
                 base.Columns.Add(this.columnsdIncident2FK = new DataColumn("sdIncident2FK", typeof(decimal)));
+                this.columnhasUserData.MaxLength = 1;
                 this.Constraints.Add(new UniqueConstraint("Constraint1", new DataColumn[] { this.columnid }, true));
             }
         }
@@ -1673,10 +1686,10 @@ namespace Pridavex.Context.SDIncidents {
 
             internal SDIncidentAssocRow(DataRowBuilder rb) : base(rb) { this.tableSDIncidentAssoc = ((SDIncidentAssocDataTable)(this.Table)); }
             public decimal id { get { return Typed<decimal>(this, this.tableSDIncidentAssoc.idColumn); } set { this[this.tableSDIncidentAssoc.idColumn] = value; } }
-            public string _ref { get { return Typed<string>(this, this.tableSDIncidentAssoc.refColumn); } set { this[this.tableSDIncidentAssoc.refColumn] = value; } }
+            public string _ref { get { return Text(this, this.tableSDIncidentAssoc.refColumn); } set { this[this.tableSDIncidentAssoc.refColumn] = value; } }
             public decimal partitionId { get { return Typed<decimal>(this, this.tableSDIncidentAssoc.partitionIdColumn); } set { this[this.tableSDIncidentAssoc.partitionIdColumn] = value; } }
             public int status { get { return Typed<int>(this, this.tableSDIncidentAssoc.statusColumn); } set { this[this.tableSDIncidentAssoc.statusColumn] = value; } }
-            public string hasUserData { get { return Typed<string>(this, this.tableSDIncidentAssoc.hasUserDataColumn); } set { this[this.tableSDIncidentAssoc.hasUserDataColumn] = value; } }
+            public string hasUserData { get { return Text(this, this.tableSDIncidentAssoc.hasUserDataColumn); } set { this[this.tableSDIncidentAssoc.hasUserDataColumn] = value; } }
             public decimal sdIncident1FK { get { return Typed<decimal>(this, this.tableSDIncidentAssoc.sdIncident1FKColumn); } set { this[this.tableSDIncidentAssoc.sdIncident1FKColumn] = value; } }
             public decimal sdIncident2FK { get { return Typed<decimal>(this, this.tableSDIncidentAssoc.sdIncident2FKColumn); } set { this[this.tableSDIncidentAssoc.sdIncident2FKColumn] = value; } }
         }
@@ -1715,7 +1728,7 @@ namespace Pridavex.Context.SDIncidents {
 
             internal adminGroupRow(DataRowBuilder rb) : base(rb) { this.tableadminGroup = ((adminGroupDataTable)(this.Table)); }
             public int adminGroupId { get { return Typed<int>(this, this.tableadminGroup.adminGroupIdColumn); } set { this[this.tableadminGroup.adminGroupIdColumn] = value; } }
-            public string adminGroupName { get { return Typed<string>(this, this.tableadminGroup.adminGroupNameColumn); } set { this[this.tableadminGroup.adminGroupNameColumn] = value; } }
+            public string adminGroupName { get { return Text(this, this.tableadminGroup.adminGroupNameColumn); } set { this[this.tableadminGroup.adminGroupNameColumn] = value; } }
             public decimal partitionId { get { return Typed<decimal>(this, this.tableadminGroup.partitionIdColumn); } set { this[this.tableadminGroup.partitionIdColumn] = value; } }
         }
 
@@ -1762,7 +1775,7 @@ namespace Pridavex.Context.SDIncidents {
 
             internal SDIncidentAdminRow(DataRowBuilder rb) : base(rb) { this.tableSDIncidentAdmin = ((SDIncidentAdminDataTable)(this.Table)); }
             public decimal id { get { return Typed<decimal>(this, this.tableSDIncidentAdmin.idColumn); } set { this[this.tableSDIncidentAdmin.idColumn] = value; } }
-            public string _ref { get { return Typed<string>(this, this.tableSDIncidentAdmin.refColumn); } set { this[this.tableSDIncidentAdmin.refColumn] = value; } }
+            public string _ref { get { return Text(this, this.tableSDIncidentAdmin.refColumn); } set { this[this.tableSDIncidentAdmin.refColumn] = value; } }
             public decimal partitionId { get { return Typed<decimal>(this, this.tableSDIncidentAdmin.partitionIdColumn); } set { this[this.tableSDIncidentAdmin.partitionIdColumn] = value; } }
             public int adminGroupId { get { return Typed<int>(this, this.tableSDIncidentAdmin.adminGroupIdColumn); } set { this[this.tableSDIncidentAdmin.adminGroupIdColumn] = value; } }
             public decimal partnerUserFK { get { return Typed<decimal>(this, this.tableSDIncidentAdmin.partnerUserFKColumn); } set { this[this.tableSDIncidentAdmin.partnerUserFKColumn] = value; } }
@@ -1810,7 +1823,7 @@ namespace Pridavex.Context.SDIncidents {
 
             internal CustomFieldsRow(DataRowBuilder rb) : base(rb) { this.tableCustomFields = ((CustomFieldsDataTable)(this.Table)); }
             public decimal id { get { return Typed<decimal>(this, this.tableCustomFields.idColumn); } set { this[this.tableCustomFields.idColumn] = value; } }
-            public string _ref { get { return Typed<string>(this, this.tableCustomFields.refColumn); } set { this[this.tableCustomFields.refColumn] = value; } }
+            public string _ref { get { return Text(this, this.tableCustomFields.refColumn); } set { this[this.tableCustomFields.refColumn] = value; } }
             public decimal partitionId { get { return Typed<decimal>(this, this.tableCustomFields.partitionIdColumn); } set { this[this.tableCustomFields.partitionIdColumn] = value; } }
         }
 
@@ -1854,9 +1867,9 @@ namespace Pridavex.Context.SDIncidents {
 
             internal CustomFieldListValuesRow(DataRowBuilder rb) : base(rb) { this.tableCustomFieldListValues = ((CustomFieldListValuesDataTable)(this.Table)); }
             public decimal id { get { return Typed<decimal>(this, this.tableCustomFieldListValues.idColumn); } set { this[this.tableCustomFieldListValues.idColumn] = value; } }
-            public string _ref { get { return Typed<string>(this, this.tableCustomFieldListValues.refColumn); } set { this[this.tableCustomFieldListValues.refColumn] = value; } }
+            public string _ref { get { return Text(this, this.tableCustomFieldListValues.refColumn); } set { this[this.tableCustomFieldListValues.refColumn] = value; } }
             public decimal partitionId { get { return Typed<decimal>(this, this.tableCustomFieldListValues.partitionIdColumn); } set { this[this.tableCustomFieldListValues.partitionIdColumn] = value; } }
-            public string listValue { get { return Typed<string>(this, this.tableCustomFieldListValues.listValueColumn); } set { this[this.tableCustomFieldListValues.listValueColumn] = value; } }
+            public string listValue { get { return Text(this, this.tableCustomFieldListValues.listValueColumn); } set { this[this.tableCustomFieldListValues.listValueColumn] = value; } }
             public bool IslistValueNull() { return this.IsNull(this.tableCustomFieldListValues.listValueColumn); }
         }
 
@@ -1900,7 +1913,7 @@ namespace Pridavex.Context.SDIncidents {
 
             internal SDPoolRow(DataRowBuilder rb) : base(rb) { this.tableSDPool = ((SDPoolDataTable)(this.Table)); }
             public decimal id { get { return Typed<decimal>(this, this.tableSDPool.idColumn); } set { this[this.tableSDPool.idColumn] = value; } }
-            public string _ref { get { return Typed<string>(this, this.tableSDPool.refColumn); } set { this[this.tableSDPool.refColumn] = value; } }
+            public string _ref { get { return Text(this, this.tableSDPool.refColumn); } set { this[this.tableSDPool.refColumn] = value; } }
             public decimal partitionId { get { return Typed<decimal>(this, this.tableSDPool.partitionIdColumn); } set { this[this.tableSDPool.partitionIdColumn] = value; } }
             public decimal orgServDeskDefnFK { get { return Typed<decimal>(this, this.tableSDPool.orgServDeskDefnFKColumn); } set { this[this.tableSDPool.orgServDeskDefnFKColumn] = value; } }
             public bool IsorgServDeskDefnFKNull() { return this.IsNull(this.tableSDPool.orgServDeskDefnFKColumn); }
@@ -1943,7 +1956,7 @@ namespace Pridavex.Context.SDIncidents {
 
             internal partnerUserRow(DataRowBuilder rb) : base(rb) { this.tablepartnerUser = ((partnerUserDataTable)(this.Table)); }
             public decimal id { get { return Typed<decimal>(this, this.tablepartnerUser.idColumn); } set { this[this.tablepartnerUser.idColumn] = value; } }
-            public string _ref { get { return Typed<string>(this, this.tablepartnerUser.refColumn); } set { this[this.tablepartnerUser.refColumn] = value; } }
+            public string _ref { get { return Text(this, this.tablepartnerUser.refColumn); } set { this[this.tablepartnerUser.refColumn] = value; } }
             public decimal partitionId { get { return Typed<decimal>(this, this.tablepartnerUser.partitionIdColumn); } set { this[this.tablepartnerUser.partitionIdColumn] = value; } }
         }
 
@@ -2018,7 +2031,7 @@ namespace Pridavex.Context.SDIncidents {
 
             internal machGroupRow(DataRowBuilder rb) : base(rb) { this.tablemachGroup = ((machGroupDataTable)(this.Table)); }
             public decimal machGroupGuid { get { return Typed<decimal>(this, this.tablemachGroup.machGroupGuidColumn); } set { this[this.tablemachGroup.machGroupGuidColumn] = value; } }
-            public string groupName { get { return Typed<string>(this, this.tablemachGroup.groupNameColumn); } set { this[this.tablemachGroup.groupNameColumn] = value; } }
+            public string groupName { get { return Text(this, this.tablemachGroup.groupNameColumn); } set { this[this.tablemachGroup.groupNameColumn] = value; } }
             public decimal orgFK { get { return Typed<decimal>(this, this.tablemachGroup.orgFKColumn); } set { this[this.tablemachGroup.orgFKColumn] = value; } }
             public decimal partitionId { get { return Typed<decimal>(this, this.tablemachGroup.partitionIdColumn); } set { this[this.tablemachGroup.partitionIdColumn] = value; } }
         }
@@ -2061,7 +2074,7 @@ namespace Pridavex.Context.SDIncidents {
 
             internal sdTaskStatusRow(DataRowBuilder rb) : base(rb) { this.tablesdTaskStatus = ((sdTaskStatusDataTable)(this.Table)); }
             public decimal id { get { return Typed<decimal>(this, this.tablesdTaskStatus.idColumn); } set { this[this.tablesdTaskStatus.idColumn] = value; } }
-            public string _ref { get { return Typed<string>(this, this.tablesdTaskStatus.refColumn); } set { this[this.tablesdTaskStatus.refColumn] = value; } }
+            public string _ref { get { return Text(this, this.tablesdTaskStatus.refColumn); } set { this[this.tablesdTaskStatus.refColumn] = value; } }
             public decimal partitionId { get { return Typed<decimal>(this, this.tablesdTaskStatus.partitionIdColumn); } set { this[this.tablesdTaskStatus.partitionIdColumn] = value; } }
             public decimal orgServDeskDefnFK { get { return Typed<decimal>(this, this.tablesdTaskStatus.orgServDeskDefnFKColumn); } set { this[this.tablesdTaskStatus.orgServDeskDefnFKColumn] = value; } }
             public bool IsorgServDeskDefnFKNull() { return this.IsNull(this.tablesdTaskStatus.orgServDeskDefnFKColumn); }
@@ -2123,6 +2136,7 @@ namespace Pridavex.Context.SDIncidents {
                 base.Columns.Add(this.columnorgServDeskDefnFK = new DataColumn("orgServDeskDefnFK", typeof(decimal)));
                 base.Columns.Add(this.columnresourceTypeFK = new DataColumn("resourceTypeFK", typeof(decimal)));
                 base.Columns.Add(this.columnestHours = new DataColumn("estHours", typeof(decimal)));
+                this.columnhasUserData.MaxLength = 1;
                 this.Constraints.Add(new UniqueConstraint("Constraint1", new DataColumn[] { this.columnid }, true));
             }
         }
@@ -2132,10 +2146,10 @@ namespace Pridavex.Context.SDIncidents {
 
             internal sdTaskDetailRow(DataRowBuilder rb) : base(rb) { this.tablesdTaskDetail = ((sdTaskDetailDataTable)(this.Table)); }
             public decimal id { get { return Typed<decimal>(this, this.tablesdTaskDetail.idColumn); } set { this[this.tablesdTaskDetail.idColumn] = value; } }
-            public string _ref { get { return Typed<string>(this, this.tablesdTaskDetail.refColumn); } set { this[this.tablesdTaskDetail.refColumn] = value; } }
+            public string _ref { get { return Text(this, this.tablesdTaskDetail.refColumn); } set { this[this.tablesdTaskDetail.refColumn] = value; } }
             public decimal partitionId { get { return Typed<decimal>(this, this.tablesdTaskDetail.partitionIdColumn); } set { this[this.tablesdTaskDetail.partitionIdColumn] = value; } }
             public int status { get { return Typed<int>(this, this.tablesdTaskDetail.statusColumn); } set { this[this.tablesdTaskDetail.statusColumn] = value; } }
-            public string hasUserData { get { return Typed<string>(this, this.tablesdTaskDetail.hasUserDataColumn); } set { this[this.tablesdTaskDetail.hasUserDataColumn] = value; } }
+            public string hasUserData { get { return Text(this, this.tablesdTaskDetail.hasUserDataColumn); } set { this[this.tablesdTaskDetail.hasUserDataColumn] = value; } }
             public decimal sdIncidentFK { get { return Typed<decimal>(this, this.tablesdTaskDetail.sdIncidentFKColumn); } set { this[this.tablesdTaskDetail.sdIncidentFKColumn] = value; } }
             public bool IssdIncidentFKNull() { return this.IsNull(this.tablesdTaskDetail.sdIncidentFKColumn); }
             public decimal orgServDeskDefnFK { get { return Typed<decimal>(this, this.tablesdTaskDetail.orgServDeskDefnFKColumn); } set { this[this.tablesdTaskDetail.orgServDeskDefnFKColumn] = value; } }
@@ -2185,7 +2199,7 @@ namespace Pridavex.Context.SDIncidents {
 
             internal sdTaskAssigneeRow(DataRowBuilder rb) : base(rb) { this.tablesdTaskAssignee = ((sdTaskAssigneeDataTable)(this.Table)); }
             public decimal id { get { return Typed<decimal>(this, this.tablesdTaskAssignee.idColumn); } set { this[this.tablesdTaskAssignee.idColumn] = value; } }
-            public string _ref { get { return Typed<string>(this, this.tablesdTaskAssignee.refColumn); } set { this[this.tablesdTaskAssignee.refColumn] = value; } }
+            public string _ref { get { return Text(this, this.tablesdTaskAssignee.refColumn); } set { this[this.tablesdTaskAssignee.refColumn] = value; } }
             public decimal partitionId { get { return Typed<decimal>(this, this.tablesdTaskAssignee.partitionIdColumn); } set { this[this.tablesdTaskAssignee.partitionIdColumn] = value; } }
             public decimal sdTaskDetailFK { get { return Typed<decimal>(this, this.tablesdTaskAssignee.sdTaskDetailFKColumn); } set { this[this.tablesdTaskAssignee.sdTaskDetailFKColumn] = value; } }
             public bool IssdTaskDetailFKNull() { return this.IsNull(this.tablesdTaskAssignee.sdTaskDetailFKColumn); }
@@ -2228,7 +2242,7 @@ namespace Pridavex.Context.SDIncidents {
 
             internal ResourceTypeRow(DataRowBuilder rb) : base(rb) { this.tableResourceType = ((ResourceTypeDataTable)(this.Table)); }
             public decimal id { get { return Typed<decimal>(this, this.tableResourceType.idColumn); } set { this[this.tableResourceType.idColumn] = value; } }
-            public string _ref { get { return Typed<string>(this, this.tableResourceType.refColumn); } set { this[this.tableResourceType.refColumn] = value; } }
+            public string _ref { get { return Text(this, this.tableResourceType.refColumn); } set { this[this.tableResourceType.refColumn] = value; } }
             public decimal partitionId { get { return Typed<decimal>(this, this.tableResourceType.partitionIdColumn); } set { this[this.tableResourceType.partitionIdColumn] = value; } }
         }
 
@@ -2311,9 +2325,15 @@ namespace Pridavex.Context.SDIncidents {
             internal SDEmailIncidentRow(DataRowBuilder rb) : base(rb) { this.tableSDEmailIncident = ((SDEmailIncidentDataTable)(this.Table)); }
             public decimal id { get { return Typed<decimal>(this, this.tableSDEmailIncident.idColumn); } set { this[this.tableSDEmailIncident.idColumn] = value; } }
             public decimal partitionid { get { return Typed<decimal>(this, this.tableSDEmailIncident.partitionidColumn); } set { this[this.tableSDEmailIncident.partitionidColumn] = value; } }
-            public string IncidentIdFK { get { return Typed<string>(this, this.tableSDEmailIncident.IncidentIdFKColumn); } set { this[this.tableSDEmailIncident.IncidentIdFKColumn] = value; } }
-            public string MessageId { get { return Typed<string>(this, this.tableSDEmailIncident.MessageIdColumn); } set { this[this.tableSDEmailIncident.MessageIdColumn] = value; } }
+            public string IncidentIdFK { get { return Text(this, this.tableSDEmailIncident.IncidentIdFKColumn); } set { this[this.tableSDEmailIncident.IncidentIdFKColumn] = value; } }
+            public string MessageId { get { return Text(this, this.tableSDEmailIncident.MessageIdColumn); } set { this[this.tableSDEmailIncident.MessageIdColumn] = value; } }
             public DateTime DTStamp { get { return Typed<DateTime>(this, this.tableSDEmailIncident.DTStampColumn); } set { this[this.tableSDEmailIncident.DTStampColumn] = value; } }
+        }
+
+        /// <summary>A text column's value; empty for null (the typed columns' null value).</summary>
+        private static string Text(DataRow row, DataColumn column) {
+            object value = row[column];
+            return value is DBNull ? string.Empty : (string)value;
         }
 
         /// <summary>A column value as its type; a null value is a StrongTypingException, as typed rows have it.</summary>

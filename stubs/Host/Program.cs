@@ -16,6 +16,7 @@ namespace Host
   send APP NAMESPACE CLASS [DATA-FILE]   a Hermes message to a plug-in, endpoint or background task; prints the response
   events                                 runs the Hermes events that are due (scheduled tasks); prints each run
   interact REQUEST-FILE                  an interaction request to a screen, dialog or controller; prints the response
+  sql SQL-FILE                           runs a T-SQL file (batches split on GO) on the platform database (its console)
 ";
 
         private static readonly Assembly project;
@@ -45,6 +46,10 @@ namespace Host
                     if (args.Length < 2)
                         break;
                     return Interact(args[1]);
+                case "sql":
+                    if (args.Length < 2)
+                        break;
+                    return Sql(File.ReadAllText(args[1]));
                 default:
                     break;
             }
@@ -77,6 +82,23 @@ namespace Host
                 Pridavex.Model.Interaction.InteractionRequest.Read(File.ReadAllText(requestFile)));
             Console.WriteLine(response.ToXml());
             return response.SystemErrors.Count > 0 ? 1 : 0;
+        }
+
+        /// <summary>Runs the batches of a T-SQL text on the platform database and prints the rows each affected.</summary>
+        public static int Sql(string text)
+        {
+            using (var connection = new System.Data.SqlClient.SqlConnection(PlatformSettings.ConnectionString))
+            {
+                connection.Open();
+                foreach (string batch in System.Text.RegularExpressions.Regex.Split(text, @"^\s*GO\s*$", System.Text.RegularExpressions.RegexOptions.Multiline | System.Text.RegularExpressions.RegexOptions.IgnoreCase))
+                {
+                    if (batch.Trim().Length == 0)
+                        continue;
+                    using (var command = new System.Data.SqlClient.SqlCommand(batch, connection))
+                        Console.WriteLine("{0} rows", command.ExecuteNonQuery());
+                }
+            }
+            return 0;
         }
 
         /// <summary>Runs the due Hermes events and prints each run; exit 1 when one of them failed.</summary>

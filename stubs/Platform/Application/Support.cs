@@ -163,12 +163,16 @@ namespace Pridavex.Application
         /// <summary>A bit column as a boolean; null when null.</summary>
         public bool? GetRealBooleanOrNull(string name) { return GetBooleanOrNull(name); }
 
-        public T GetEnumType<T>(string name)
+        /// <summary>An enum column (its name, any case, or its number); null when null or not one of the enum's names.</summary>
+        public T? GetEnumType<T>(string name) where T : struct
         {
             object value = Value(name);
             if (value == null)
-                return default(T);
-            return value is string ? (T)Enum.Parse(typeof(T), (string)value, true) : (T)Enum.ToObject(typeof(T), Convert.ToInt32(value, CultureInfo.InvariantCulture));
+                return null;
+            T parsed;
+            if (!(value is string))
+                return (T)Enum.ToObject(typeof(T), Convert.ToInt32(value, CultureInfo.InvariantCulture));
+            return Enum.TryParse((string)value, true, out parsed) && Enum.IsDefined(typeof(T), parsed) ? parsed : (T?)null;
         }
 
         public SqlXml GetSqlXml(string name)

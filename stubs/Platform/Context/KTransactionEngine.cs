@@ -30,7 +30,7 @@ namespace Pridavex.Context
 
         public List<object> InputElementNodes { get; private set; }
 
-        /// <summary>Run by an engine of its own rather than by the context's plain one.</summary>
+        /// <summary>A replayed (undo or redo) transaction rather than one the platform's caller made; none here.</summary>
         public bool IsTxCustom { get; set; }
 
         private TransactionModel FirstAction
@@ -458,7 +458,7 @@ namespace Pridavex.Context
                 part.DataManager = dataManager;
                 part.ConnAsHdm = dataManager.ADOConnection;
             }
-            var input = new KTransactionBase { IsTxCustom = !string.IsNullOrEmpty(EngineClass) };
+            var input = new KTransactionBase();
             input.InputElementNodes.AddRange(Tables);
             engine.Execute(input, context);
             context.ContextSave();

@@ -229,6 +229,9 @@ namespace Hermes
         public string GetVsaUrl() { return UtilData.GetVsaUrl(); }
     }
 
+    [Pridavex.AppFoundation.Common.Logger]
+    public enum BusLog { Hermes }
+
     /// <summary>The in-process bus: finds the addressed class among the loaded assemblies and runs it.</summary>
     public static class MessageBus
     {
@@ -298,6 +301,7 @@ namespace Hermes
             catch (Exception ex)
             {
                 Exception inner = ex is TargetInvocationException && ex.InnerException != null ? ex.InnerException : ex;
+                Pridavex.AppFoundation.Common.SysLog.IfDebugThenLog(BusLog.Hermes, 0, type.FullName + " failed: " + inner);
                 message.MTTransaction.Response.errors = new errors { SysError = new SysError { Message = inner.Message, Location = type.FullName } };
                 return message;
             }
