@@ -1684,7 +1684,7 @@ namespace Pridavex.Context.SDIncidents
                     }
 
                     currentIncident.machineGroupFK = id.Value;
-                    currentIncident.inventoryAssetID = id.Value;
+                    currentIncident.SetinventoryAssetIDNull();
                     // A machine belongs to one group, so any machine previously set is cleared
                     // when the group changes.
                     currentIncident.SetmachineFKNull();

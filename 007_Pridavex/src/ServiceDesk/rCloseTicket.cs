@@ -110,14 +110,15 @@ namespace Pridavex.ServiceDesk
                 {
 
 
-                    Note[] Notes = new Note[ticket.Notes.Length + 1];
+                    Note[] Notes = new Note[(ticket.Notes == null ? 0 : ticket.Notes.Length) + 1];
                     Note newNote = new Note();
 
                     newNote.Text = request.CloseNote;
 
                     // Existing notes are shifted up by one so the closing note sits at index 0,
                     // making it the newest note on the ticket.
-                    ticket.Notes.CopyTo(Notes, 1);
+                    if (ticket.Notes != null)
+                        ticket.Notes.CopyTo(Notes, 1);
                     Notes[0] = newNote;
                     ticket.Notes = Notes;
                     ticket.Status = statusRef;

@@ -222,10 +222,10 @@ namespace Pridavex.ServiceDesk
                     sequenceParm.Value = 0m;
                     SqlDataReader dr = this.ADODataManager.ExecuteDataReader("dbo.sp_GetNextSequence",
                         assigneeFKParm, sequenceParm);
-                    // The output parameter is read before the reader is closed; it is the next
+                    // The output parameter is set once the reader is closed; it is the next
                     // sequence value for this desk's sequence name.
-                    decimal nextSequence = (Decimal) sequenceParm.Value;
                     dr.Close();
+                    decimal nextSequence = (Decimal) sequenceParm.Value;
                     StringBuilder refBuilder = new StringBuilder();
                     int startIndex = 0;
                     // With no "{" in the prefix, the number is the prefix followed by a six-digit

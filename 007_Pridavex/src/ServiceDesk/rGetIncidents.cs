@@ -189,9 +189,9 @@ namespace Pridavex.ServiceDesk
       {
         sort = new SortSpecification ();
         sort.sortField = request.Value;
-        // An ascending flag that is absent or true gives DESC, and only an explicit false gives
-        // ASC.
-        sort.sortOrder = !request.ascendingSpecified || request.ascending ? KS_GLOBAL_SORT_ORDER.DESC : KS_GLOBAL_SORT_ORDER.ASC;
+        // An ascending flag that is absent or true gives ASC, and only an explicit false gives
+        // DESC.
+        sort.sortOrder = !request.ascendingSpecified || request.ascending ? KS_GLOBAL_SORT_ORDER.ASC : KS_GLOBAL_SORT_ORDER.DESC;
       }
       else if (startingIncident == null)
       {

@@ -291,7 +291,7 @@ namespace Pridavex.ServiceDesk
                         {
                             ADODataManager.AddParameter("@orgID", SqlDbType.Decimal, ParameterDirection.Input, 26, xmlIncident.OrgID);
                             obj = ADODataManager.ExecuteScalar("SELECT ID FROM kasadmin.org WHERE ref=@orgID", CommandType.Text);
-                            if (obj == null || obj != DBNull.Value) 
+                            if (obj == null || obj == DBNull.Value) 
                                 xmlIncident.OrgIDSpecified = false;
                         }
 
@@ -300,7 +300,7 @@ namespace Pridavex.ServiceDesk
                         {
                             ADODataManager.AddParameter("@staffID", SqlDbType.NVarChar, ParameterDirection.Input, 26, xmlIncident.OrganizationStaff);
                             obj = ADODataManager.ExecuteScalar("SELECT ID FROM kasadmin.orgStaff WHERE ref=@staffID", CommandType.Text);
-                            if (obj == null || obj != DBNull.Value)
+                            if (obj == null || obj == DBNull.Value)
                             {
                                 if (! (String.IsNullOrEmpty(xmlIncident.OrganizationStaffName) && String.IsNullOrEmpty(xmlIncident.OrganizationStaffEmail)))
                                 {
