@@ -214,14 +214,18 @@ namespace Pridavex.Context
                 decimal number;
                 if (decimal.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
                     return number;
-                DataRelation relation = table.ParentRelations.Cast<DataRelation>()
-                    .FirstOrDefault(r => r.ChildColumns.Length == 1 && r.ChildColumns[0] == column && r.ParentTable.Columns["REF"] != null);
-                if (relation == null)
+                // The lookup table a relation ties the column to (either way round), and its key column.
+                DataColumn key = table.ParentRelations.Cast<DataRelation>()
+                    .Where(r => r.ChildColumns.Length == 1 && r.ChildColumns[0] == column).Select(r => r.ParentColumns[0])
+                    .Concat(table.ChildRelations.Cast<DataRelation>()
+                        .Where(r => r.ParentColumns.Length == 1 && r.ParentColumns[0] == column).Select(r => r.ChildColumns[0]))
+                    .FirstOrDefault(k => k.Table.Columns["REF"] != null);
+                if (key == null)
                     throw new FormatException(string.Format("{0} is not a value of {1}.{2}", text, table.TableName, column.ColumnName));
-                decimal id = Dereference(relation.ParentTable, text, PartitionId);
-                if (id == Pridavex.KID.PridavexID.NILL_FKEY)
-                    throw new ArgumentException(string.Format("There is no {0} {1}", relation.ParentTable.TableName, text));
-                return id;
+                DataRow found = LocateFirst(key.Table, "REF", text, PartitionId);
+                if (found == null || found.IsNull(key))
+                    throw new ArgumentException(string.Format("There is no {0} {1}", key.Table.TableName, text));
+                return Convert.ToDecimal(found[key], CultureInfo.InvariantCulture);
             }
             if (type == typeof(bool))
                 return text == "Y" || text == "1" || text.Equals("true", StringComparison.OrdinalIgnoreCase);
