@@ -113,6 +113,29 @@ namespace Pridavex.Model.ServiceDesk {
         DateTime,
         
         List,
+        
+        Number,
+        
+        Currency,
+        
+        Duration,
+        
+        DoubleField,
+        
+        // The other spellings of these formats that the ticket code reads.
+        TrueFalseField = Boolean, Checkbox = Boolean,
+        
+        FloatingPointField = Decimal,
+        
+        ShortDateField = Date,
+        
+        DateTimeField = DateTime, DateAndTime = DateTime,
+        
+        ListField = List,
+        
+        IntegerField = Number,
+        
+        CurrencyField = Currency,
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
 
-using Pridavex.Security;
 using Pridavex.Model.ServiceDesk;
 using Pridavex.Model.Interaction;
 
@@ -292,7 +291,7 @@ namespace Pridavex.ServiceDesk
                         {
                             ADODataManager.AddParameter("@orgID", SqlDbType.Decimal, ParameterDirection.Input, 26, xmlIncident.OrgID);
                             obj = ADODataManager.ExecuteScalar("SELECT ID FROM kasadmin.org WHERE ref=@orgID", CommandType.Text);
-                            if (obj == null || obj != DBNull.Value) 
+                            if (obj == null || obj == DBNull.Value) 
                                 xmlIncident.OrgIDSpecified = false;
                         }
 
@@ -301,7 +300,7 @@ namespace Pridavex.ServiceDesk
                         {
                             ADODataManager.AddParameter("@staffID", SqlDbType.NVarChar, ParameterDirection.Input, 26, xmlIncident.OrganizationStaff);
                             obj = ADODataManager.ExecuteScalar("SELECT ID FROM kasadmin.orgStaff WHERE ref=@staffID", CommandType.Text);
-                            if (obj == null || obj != DBNull.Value)
+                            if (obj == null || obj == DBNull.Value)
                             {
                                 if (! (String.IsNullOrEmpty(xmlIncident.OrganizationStaffName) && String.IsNullOrEmpty(xmlIncident.OrganizationStaffEmail)))
                                 {

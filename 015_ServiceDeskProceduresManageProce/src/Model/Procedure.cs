@@ -1,23 +1,8 @@
 using Newtonsoft.Json;
+using Pridavex.Model.Interaction;
 
 namespace ServiceDesk.Procedures.Model
 {
-    /// <summary>
-    /// The procedure types, kept by tree presentation id (treePresFK 10-16). The callers name them three
-    /// ways: the tree (GetProcedureListEndpoint), the save and the dialog (SaveProcedureEndpoint,
-    /// AddEditSDProcedure) and the transform (Transform.getProcType). The names of one id share its value.
-    /// </summary>
-    public enum ProcedureType
-    {
-        TRDedup = 10, AUDIT_PROCEDURE = 10, DispatchEvent = 10,
-        RequestMapping = 11, RECONSIDERATION_PROCEDURE = 11, TicketStatus = 11,
-        Escalation = 12, ESCALATION_PROCEDURE = 12, UnderMaintenance = 12,
-        Goal = 13, GOAL_PROCEDURE = 13, TicketService = 13,
-        StageEntryExit = 14, SHARED_CS = 14, AutomaticMaintenance = 14,
-        TicketChange = 15, SHARED_DS = 15, ManualMaintenance = 15,
-        SubProcedure = 16, SHARED_SCHEDULED = 16, EmailProcessing = 16,
-    }
-
     /// <summary>What a procedure line is in the editor.</summary>
     public enum ProcedureLineType
     {

@@ -117,6 +117,9 @@ namespace Hermes
         public virtual bool Initialize() { return true; }
         public virtual bool Process() { return true; }
 
+        /// <summary>Called by the bus after Process, for the target to put its answer on the response.</summary>
+        protected internal virtual void OnProcessed() { }
+
         /// <summary>Records an error on the response; the sender of a synchronous message reads it.</summary>
         public void AddSystemError(string message, string location)
         {
@@ -154,23 +157,41 @@ namespace Hermes
         {
             MessageBus.SendOneWay(MessageBus.Create(hermes.HermesHeader, data, application, plugin, className));
         }
-    }
 
-    /// <summary>A plug-in: a message target that can also route events to the endpoints of the platform's routing table.</summary>
-    public abstract class TransactionPluginBase : TransactionGenericBase
-    {
-        private PluginUtilData utilData;
+        private DataManager dataManager;
+        private System.Data.DataView routingTable;
 
-        /// <summary>Rows of hermes.routing: TargetEndpoint ("app.namespace-or-assembly.class"), eventCategory, eventType.</summary>
-        public System.Data.DataView RoutingTable { get; set; }
+        /// <summary>The data manager on the platform database (the header's connection).</summary>
+        public DataManager ADODataManager
+        {
+            get { return dataManager ?? (dataManager = new DataManager(hermes.HermesHeader.ConnString)); }
+            set { dataManager = value; }
+        }
 
-        public PluginUtilData UtilData { get { return utilData ?? (utilData = new PluginUtilData()); } }
+        /// <summary>
+        /// Rows of hermes.routing for this endpoint (sourceEndpoint "App.Namespace-or-assembly.Class" of the message):
+        /// TargetEndpoint, eventCategory, eventType. Read when first needed unless set.
+        /// </summary>
+        public System.Data.DataView RoutingTable
+        {
+            get
+            {
+                if (routingTable == null)
+                {
+                    var manager = new DataManager(hermes.HermesHeader.ConnString);
+                    manager.AddParameter("@source", System.Data.SqlDbType.NVarChar, System.Data.ParameterDirection.Input, 256,
+                        MTTransaction.Conduit + "." + MTTransaction.Plugin + "." + MTTransaction.Class);
+                    routingTable = manager.ExecuteDataView("SELECT TargetEndpoint, eventCategory, eventType FROM hermes.routing WHERE sourceEndpoint = @source", System.Data.CommandType.Text);
+                    manager.CloseConnection();
+                }
+                return routingTable;
+            }
+            set { routingTable = value; }
+        }
 
         /// <summary>Sends the payload one way to every routed endpoint of that event category and type.</summary>
         public void RouteMessage(string payload, string category, string type)
         {
-            if (RoutingTable == null)
-                return;
             foreach (System.Data.DataRowView row in RoutingTable)
             {
                 if (!string.Equals(Convert.ToString(row["eventCategory"]), category, StringComparison.OrdinalIgnoreCase)
@@ -185,11 +206,33 @@ namespace Hermes
         }
     }
 
+    /// <summary>A plug-in: a message target with the platform's site facts.</summary>
+    public abstract class TransactionPluginBase : TransactionGenericBase
+    {
+        private PluginUtilData utilData;
+
+        public PluginUtilData UtilData { get { return utilData ?? (utilData = new PluginUtilData()); } }
+    }
+
     /// <summary>The platform's site facts a plug-in reads.</summary>
     public class PluginUtilData
     {
-        public string GetVsaUrl() { return PlatformSettings.Get("VsaUrl", "http://127.0.0.1/"); }
+        public string GetVsaUrl() { return UtilData.GetVsaUrl(); }
     }
+
+    /// <summary>The site's URL (setting VsaUrl).</summary>
+    public static class UtilData
+    {
+        public static string GetVsaUrl() { return PlatformSettings.Get("VsaUrl", "http://127.0.0.1/"); }
+    }
+
+    public partial class UtilDataAware
+    {
+        public string GetVsaUrl() { return UtilData.GetVsaUrl(); }
+    }
+
+    [Pridavex.AppFoundation.Common.Logger]
+    public enum BusLog { Hermes }
 
     /// <summary>The in-process bus: finds the addressed class among the loaded assemblies and runs it.</summary>
     public static class MessageBus
@@ -214,14 +257,21 @@ namespace Hermes
             }
         }
 
-        /// <summary>The class a (namespace or assembly, class) address names: Plugin.Class, else the class of that name in that assembly or namespace.</summary>
+        /// <summary>
+        /// The class a (namespace or assembly, class) address names: Plugin.Class, else the class of that name in that
+        /// namespace or assembly (a message target first). The setting PluginAssemblies lists the plug-in assembly names
+        /// the project's one assembly (ServiceDesk) stands for.
+        /// </summary>
         public static Type FindTarget(string plugin, string className)
         {
             IEnumerable<Type> types = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(LoadableTypes);
             Type exact = types.FirstOrDefault(t => t.FullName == plugin + "." + className);
             if (exact != null)
                 return exact;
-            return types.FirstOrDefault(t => t.Name == className && (t.Namespace == plugin || t.Assembly.GetName().Name == plugin));
+            bool project = PlatformSettings.Get("PluginAssemblies", "").Split(',').Any(a => a.Trim() == plugin);
+            return types.Where(t => t.Name == className && (t.Namespace == plugin || t.Assembly.GetName().Name == plugin
+                                                            || (project && t.Assembly.GetName().Name == "ServiceDesk")))
+                        .OrderBy(t => typeof(TransactionGenericBase).IsAssignableFrom(t) ? 0 : 1).FirstOrDefault();
         }
 
         private static IEnumerable<Type> LoadableTypes(Assembly assembly)
@@ -246,13 +296,14 @@ namespace Hermes
             {
                 var target = (TransactionGenericBase)Activator.CreateInstance(type, true);
                 target.hermes = message;
-                if (target.Initialize())
-                    target.Process();
+                if (target.Initialize() && target.Process())
+                    target.OnProcessed();
                 return target.hermes;
             }
             catch (Exception ex)
             {
                 Exception inner = ex is TargetInvocationException && ex.InnerException != null ? ex.InnerException : ex;
+                Pridavex.AppFoundation.Common.SysLog.IfDebugThenLog(BusLog.Hermes, 0, type.FullName + " failed: " + inner);
                 message.MTTransaction.Response.errors = new errors { SysError = new SysError { Message = inner.Message, Location = type.FullName } };
                 return message;
             }

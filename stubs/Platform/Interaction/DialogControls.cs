@@ -48,9 +48,4 @@ namespace Pridavex.Model.Interaction
         [XmlAttribute]
         public string validationMessage { get; set; }
     }
-
-    public partial class DataRecord
-    {
-        public decimal GetNumberField(string name) { return FindValue<decimal>(name, 0); }
-    }
 }
