@@ -143,6 +143,8 @@ namespace Pridavex.Model.ServiceDesk {
         Mandatory = Required, MandatoryWrite = Required,
         
         Disabled = NoAccess, None = NoAccess,
+        
+        Write = Edit, Read = ReadOnly,
     }
     
     /// <summary>

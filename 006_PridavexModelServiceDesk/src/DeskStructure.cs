@@ -272,5 +272,10 @@ namespace Pridavex.Model.ServiceDesk {
         changeManagement = Change,
         
         problemManagement = Problem,
+        
+        // The desk types of desk creation: a change request desk and a work order desk.
+        ChangeRequest = Change,
+        
+        WorkOrder = Request,
     }
 }

@@ -409,6 +409,8 @@ namespace Pridavex.Model.ServiceDesk {
         Individual = User,
         
         Group = Pool,
+        
+        USER = User, NONE = None,
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]

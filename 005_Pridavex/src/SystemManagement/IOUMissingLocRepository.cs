@@ -2,7 +2,6 @@ using System.Linq;
 
 using Pridavex.Context;
 using Pridavex.Model.ksubscribers;
-using Pridavex.Model.CoreModels;
 
 namespace SystemManagement
 {

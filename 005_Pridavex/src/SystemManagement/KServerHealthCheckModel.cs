@@ -3,7 +3,6 @@ using System.Linq;
 
 using Pridavex.Context;
 using Pridavex.Model.ksubscribers;
-using Pridavex.Model.CoreModels;
 
 namespace SystemManagement
 {

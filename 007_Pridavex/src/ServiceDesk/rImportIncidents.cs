@@ -63,7 +63,7 @@ namespace Pridavex.ServiceDesk
             settings.Indent = true;
 
             XmlWriter writer = XmlWriter.Create(fileName);
-            ExportTickets(exportDetail.Url, writer, tickets);
+            ExportTickets(fileName, writer, tickets);
             writer.Close();
         }
 

@@ -49,7 +49,7 @@ namespace Pridavex.Application
         protected override Type GetRowType() { return typeof(TemplateDataRow); }
     }
 
-    public class GenericPluginBase : TransactionPluginBase
+    public partial class GenericPluginBase : TransactionPluginBase
     {
         private readonly string messageFile;
         private MessageMap messages;
@@ -78,7 +78,14 @@ namespace Pridavex.Application
         /// <summary>The request, as DeserializeRequest read it.</summary>
         public object Request { get; protected set; }
 
-        public decimal PartitionID { get { return decimal.Parse(hermes.HermesHeader.PartitionId, CultureInfo.InvariantCulture); } }
+        private decimal? partitionId;
+
+        /// <summary>The partition of the message, unless the plug-in was given another one.</summary>
+        public decimal PartitionID
+        {
+            get { return partitionId ?? decimal.Parse(hermes.HermesHeader.PartitionId, CultureInfo.InvariantCulture); }
+            set { partitionId = value; }
+        }
         /// <summary>The session ("0" when there is none).</summary>
         public string SessionID { get { return string.IsNullOrEmpty(hermes.HermesHeader.AppSessionId) ? "0" : hermes.HermesHeader.AppSessionId; } }
         public int UserID { get { return hermes.HermesHeader.AdminID; } }

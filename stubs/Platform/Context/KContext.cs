@@ -104,7 +104,7 @@ namespace Pridavex.Context
     }
 
     /// <summary>A context: a DataSet whose save unit (GetDataTables) is loaded and saved through table adapters.</summary>
-    public class KContextDetailSet : KContext, IContextDetailSet
+    public partial class KContextDetailSet : KContext, IContextDetailSet
     {
         private readonly DataSet contents;
         protected int _iRowsEffected;

@@ -506,7 +506,7 @@ LEFT OUTER JOIN dbo.TreePresNode AS tpnx ON org_serv_desk_exit_stage=tpnx.id
 WHERE base_ref=@ServiceDesk AND osdd.partitionID=@PartitionID", CommandType.Text)) {
 				while (reader.Read()) {
 					Stage stage = new Stage(reader);
-					if (stage.StageType == StageType.Start) startStages.Add(stage);
+					if (stage.StageType == StageType.Begin) startStages.Add(stage);
 					// Stage names must be unique within the desk, because Add throws on a
 					// duplicate key.
 					stages.Add(stage.Name, stage);

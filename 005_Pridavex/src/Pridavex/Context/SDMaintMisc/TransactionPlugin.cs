@@ -2,7 +2,6 @@ using System.Data.SqlClient;
 using System.Data.SqlTypes;
 
 
-using Pridavex.CdmGuiApi;
 using Pridavex.Context;
 using Hermes;
 using Pridavex.Model;

@@ -1,6 +1,4 @@
 using System.Data;
-using Pridavex.Search;
-using Pridavex.Sql;
 using Pridavex.Context;
 
 namespace Pridavex.Context.SDMaintMisc

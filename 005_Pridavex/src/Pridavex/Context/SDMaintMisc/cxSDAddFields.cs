@@ -5,7 +5,6 @@ using System.Diagnostics;
 using Pridavex.AppFoundation;
 using Pridavex.Context.SDMaintMisc;
 using Pridavex.Context.SDMaintMisc.dsSDAddFieldsTableAdapters;
-using Pridavex.Model.CoreModel;
 
 /*
     ===============================================

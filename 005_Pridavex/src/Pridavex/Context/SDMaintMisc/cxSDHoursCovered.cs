@@ -3,7 +3,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Data.Common;
 using System.Diagnostics;
-using Pridavex.Support;
 using Pridavex.Context.SDMaintMisc.dsSDHoursCoveredTableAdapters;
 namespace Pridavex.Context.SDMaintMisc
 {

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Linq;
 
 using Pridavex.AppFoundation;
-using Pridavex.Model.CoreModels;
 
 namespace Pridavex.Context.SDMaintMisc
 {

@@ -4,12 +4,10 @@ using System.Data.SqlClient;
 using System.Data.SqlTypes;
 
 
-using Pridavex.CdmGuiApi;
 using Pridavex.Context;
 using Hermes;
 using Pridavex.Model;
 using Pridavex.Model.Interaction;
-using Pridavex.Model.Interaction.ScriptParameters;
 
 using ServiceDesk.Common;
 

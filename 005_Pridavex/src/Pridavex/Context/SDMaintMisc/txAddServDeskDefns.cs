@@ -3,8 +3,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using Hermes;
-using Pridavex.Base.DataContext;
-using Pridavex.Base.Transactions.Interfaces;
 
 namespace Pridavex.Context.SDMaintMisc
 {

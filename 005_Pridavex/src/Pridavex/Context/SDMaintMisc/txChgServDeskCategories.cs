@@ -1,5 +1,4 @@
 using Hermes;
-using Pridavex.Base.DataContext;
 
 namespace Pridavex.Context.SDMaintMisc
 

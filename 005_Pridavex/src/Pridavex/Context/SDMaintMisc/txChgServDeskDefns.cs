@@ -2,9 +2,6 @@ using System;
 using System.Data;
 using System.IO;
 using Hermes;
-using Hermes.Plugin.ServiceDesk;
-using Pridavex.Base.DataContext;
-using Pridavex.Base.Transactions.Interfaces;
 using ServiceDesk.Common;
 
 namespace Pridavex.Context.SDMaintMisc

@@ -5,7 +5,7 @@ using System.Diagnostics;
 namespace Pridavex.Context.SDMaintMisc.Properties
 {
     [GeneratedCode("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "10.0.0.0")]
-    internal sealed class Settings : ApplicationSettingsBase
+    internal sealed partial class Settings : ApplicationSettingsBase
     {
         private static Settings defaultInstance = (Settings)SettingsBase.Synchronized(new Settings());
 
