@@ -6,7 +6,7 @@
 --                                  (also read by ref by the ticket detail report's settings dialog)
 CREATE VIEW kasadmin.vbo_SDPolicies_Vars
 AS
-SELECT p.partitionId AS PartitionId, p.id AS pol_id, p.ref AS pol_ref, v.ref AS pVariable, ISNULL(a.varValue, v.defaultValue) AS pValue
+SELECT p.partitionId AS PartitionId, p.id AS pol_id, p.ref AS pol_ref, a.ref AS REF, v.ref AS pVariable, ISNULL(a.varValue, v.defaultValue) AS pValue
 FROM kasadmin.SDPolicy p
 JOIN kasadmin.SDPolicyKVarAssoc a ON a.sdPolicyFK = p.id
 JOIN kasadmin.KProcVar v ON v.id = a.kProcVarFK

@@ -164,7 +164,8 @@ BEGIN
         SELECT @deskId = id, @deskRef = ref FROM kasadmin.orgServDeskDefn WHERE id = @ServDeskDefnID
     ELSE
         SELECT @deskId = id, @deskRef = ref FROM kasadmin.orgServDeskDefn WHERE ref = @ServDeskDefnRef AND partitionId = @PartitionId
-    IF @deskId IS NULL
+    -- No desk named (an empty name): the standard fields alone, as a new desk has them.
+    IF @deskId IS NULL AND ISNULL(@ServDeskDefnRef, '') <> ''
         RETURN
     SELECT @deskRef AS ServDeskDefnRef, f.ref AS REF, f.caption AS Value, CONVERT(nvarchar(10), f.fieldCode) AS FieldCode,
            f.fieldType AS FieldType, CAST(NULL AS numeric(26,0)) AS id, f.fieldOrder AS FieldOrder

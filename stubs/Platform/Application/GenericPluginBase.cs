@@ -205,9 +205,20 @@ namespace Pridavex.Application
             KTransaction transaction = KTransactionTemplate.Load(templateName)
                 .Fill(data, GetFieldValue, (instance, name, action) => FillTemplateDataTable(instance, name, action));
             KContextUtility.HermesHeader = hermes.HermesHeader;
-            KContextUtility.DataManager = ADODataManager;
             Pridavex.Scripting.Context.HermesHeader = hermes.HermesHeader;
-            return transaction.Run(hermes.HermesHeader, ADODataManager);
+            // The platform runs a transaction as a message of its own: on a data manager of its own, which starts
+            // without the plug-in's parameters.
+            var dataManager = new DataManager(hermes.HermesHeader.ConnString ?? PlatformSettings.ConnectionString);
+            try
+            {
+                KContextUtility.DataManager = dataManager;
+                return transaction.Run(hermes.HermesHeader, dataManager);
+            }
+            finally
+            {
+                dataManager.CloseConnection();
+                KContextUtility.DataManager = ADODataManager;
+            }
         }
     }
 

@@ -18,8 +18,8 @@ namespace Hermes
         /// <summary>The platform server's working folder, where drop-in files such as ignoreSubject.txt are read (setting PathKserver).</summary>
         public static string GetPathKserver() { return PathSetting("PathKserver", Path.Combine("work", "Kserver")); }
 
-        /// <summary>The web site's managed files: uploads, ticket attachments, session folders (setting PathWebManagedFiles).</summary>
-        public static string GetPathWebManagedFiles() { return PathSetting("PathWebManagedFiles", Path.Combine("work", "ManagedFiles")); }
+        /// <summary>The web site's managed files: uploads, ticket attachments, session folders (setting PathWebManagedFiles); there on an installed platform.</summary>
+        public static string GetPathWebManagedFiles() { return Directory.CreateDirectory(PathSetting("PathWebManagedFiles", Path.Combine("work", "ManagedFiles"))).FullName; }
 
         /// <summary>The web site's root folder, where its pages and managed files lie (setting PathWebRoot).</summary>
         public static string GetPathWebRoot() { return PathSetting("PathWebRoot", Path.Combine("work", "WebPages")); }

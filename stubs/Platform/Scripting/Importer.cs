@@ -6,6 +6,7 @@
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using System.Xml;
 using System.Xml.Serialization;
 using Hermes;
 using Pridavex.Model.Interaction;
@@ -46,7 +47,8 @@ namespace Pridavex.Scripting
             dm.AddParameter("@parent", SqlDbType.Decimal, ParameterDirection.Input, 26, parentNode);
             dm.AddParameter("@ref", SqlDbType.NVarChar, ParameterDirection.Input, 256, item.name);
             dm.AddParameter("@folder", SqlDbType.NVarChar, ParameterDirection.Input, 50, folder != null ? "FOLDER" : "PROCEDURE");
-            object found = dm.ExecuteScalar("SELECT id FROM dbo.treePresNode WHERE partitionId = @partitionId AND parentNodeFK = @parent AND ref = @ref AND treeNodeIcon = @folder", CommandType.Text);
+            object found = dm.ExecuteScalar("SELECT id FROM dbo.treePresNode WHERE partitionId = @partitionId AND ref = @ref AND treeNodeIcon = @folder AND " +
+                "(parentNodeFK = @parent OR (parentNodeFK IS NULL AND NOT EXISTS (SELECT 1 FROM dbo.treePresNode p WHERE p.id = @parent)))", CommandType.Text);
             if (found != null && !(found is System.DBNull) && folder == null)
             {
                 warnings.Add(string.Format("The procedure {0} exists and was not imported.", item.name));
@@ -63,7 +65,8 @@ namespace Pridavex.Scripting
             var body = new StringWriter();
             var namespaces = new XmlSerializerNamespaces();
             namespaces.Add("", ScriptExport.Namespace);
-            new XmlSerializer(typeof(ExportBlock)).Serialize(body, ((ExportProcedure)item).Body ?? new ExportBlock(), namespaces);
+            using (XmlWriter writer = XmlWriter.Create(body, new XmlWriterSettings { OmitXmlDeclaration = true, Indent = true }))
+                new XmlSerializer(typeof(ExportBlock)).Serialize(writer, ((ExportProcedure)item).Body ?? new ExportBlock(), namespaces);
             dm.ClearParameterCache();
             dm.AddParameter("@id", SqlDbType.Decimal, ParameterDirection.Input, 26, node);
             dm.AddParameter("@ref", SqlDbType.NVarChar, ParameterDirection.Input, 256, item.name);
