@@ -166,7 +166,7 @@ GO
 
 CREATE VIEW kasadmin.vbo_OrgServDeskDefns_List
 AS
-SELECT d.*, d.defaultServDeskDefnFlag AS org_serv_desk_default
+SELECT d.*, d.defaultServDeskDefnFlag AS org_serv_desk_default, d.rowDesc AS org_serv_desk_desc
 FROM kasadmin.orgServDeskDefn d
 GO
 

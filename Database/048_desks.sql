@@ -11,6 +11,7 @@
 --   dbo.sp_AddAdminScopeAddonToScope         a scope gets a desk (by prefix or name) as an add-on
 --   dbo.sp_addKRole, dbo.sp_AssignRoleType   a new role, and a role type of a role
 --   kasadmin.sp_PolicyDelete                 a policy with its variable values
+--   kasadmin.sp_FixTicketSequence            a desk's ticket sequence after imported ticket numbers
 
 CREATE TABLE kasadmin.SDHours (
     id           numeric(26,0)  NOT NULL,
@@ -322,5 +323,29 @@ AS
 BEGIN
     DELETE FROM kasadmin.SDPolicyKVarAssoc WHERE sdPolicyFK = @ID
     DELETE FROM kasadmin.SDPolicy WHERE id = @ID
+END
+GO
+
+-- After tickets were imported with their own numbers: the desk's sequence goes on after the highest number
+-- (prefix and digits) among the desk's tickets.
+CREATE PROCEDURE kasadmin.sp_FixTicketSequence
+    @PartitionId        numeric(26,0),
+    @OrgServDeskDefnFK  numeric(26,0)
+AS
+BEGIN
+    SET NOCOUNT ON
+    DECLARE @seq nvarchar(30), @prefix nvarchar(100), @max int
+    SELECT @seq = sequenceName, @prefix = sdPrefix FROM kasadmin.orgServDeskDefn WHERE id = @OrgServDeskDefnFK AND partitionId = @PartitionId
+    IF @seq IS NULL
+        RETURN
+    SELECT @max = MAX(CAST(SUBSTRING(ref, LEN(@prefix) + 1, 30) AS int))
+    FROM kasadmin.SDIncident
+    WHERE orgServDeskDefnFK = @OrgServDeskDefnFK AND partitionId = @PartitionId AND ref LIKE @prefix + '%'
+    IF @max IS NULL
+        RETURN
+    IF NOT EXISTS (SELECT 1 FROM dbo.sequenceDetail WHERE sequenceStr = @seq)
+        INSERT INTO dbo.sequenceDetail (sequenceStr, lastValue) VALUES (@seq, @max)
+    ELSE
+        UPDATE dbo.sequenceDetail SET lastValue = @max WHERE sequenceStr = @seq AND lastValue < @max
 END
 GO
