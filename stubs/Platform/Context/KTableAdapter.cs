@@ -1,7 +1,7 @@
 // Stand-in for the platform's table adapters (Pridavex.Context): a DataTable of a context is loaded from
 // and saved to the database table of the same name, whatever its schema (kasadmin first, then dbo, then
 // the others), as the catalog (INFORMATION_SCHEMA) lists it. Only the columns both sides have are read
-// and written; every value travels as a parameter. Rows are keyed by the table's primary key, else by id.
+// and written (a column may name its database column, as a table mapping does); every value travels as a parameter. Rows are keyed by the table's primary key, else by id.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -86,13 +86,17 @@ namespace Pridavex.Context
             finally { if (wasClosed) Connection.Close(); }
         }
 
+        /// <summary>The extended property of a DataTable column that names its database column when the names differ (a table mapping).</summary>
+        public const string DbColumnProperty = "DbColumn";
+
         /// <summary>The DataTable's columns that the database table also has, with the database's spelling.</summary>
         private List<KeyValuePair<DataColumn, string>> Shared(DataTable table)
         {
             var shared = new List<KeyValuePair<DataColumn, string>>();
             foreach (DataColumn column in table.Columns)
             {
-                string db = DbColumns.FirstOrDefault(c => c.Equals(column.ColumnName, StringComparison.OrdinalIgnoreCase));
+                string name = column.ExtendedProperties[DbColumnProperty] as string ?? column.ColumnName;
+                string db = DbColumns.FirstOrDefault(c => c.Equals(name, StringComparison.OrdinalIgnoreCase));
                 if (db != null && column.Expression.Length == 0)
                     shared.Add(new KeyValuePair<DataColumn, string>(column, db));
             }

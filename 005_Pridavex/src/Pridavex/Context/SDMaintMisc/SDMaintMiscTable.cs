@@ -1,6 +1,7 @@
 // The base of the tables of 005's typed DataSets (the generated part of the DataSets is not in the repo):
 // a table's columns are given as a list ("id:d ref partitionId:d ..."; d decimal, i int, t date and time,
-// f a one-letter Y/N flag, none text), and "id" is its key when it has one.
+// f a one-letter Y/N flag, none text; "name=dbName" when the database column is named otherwise), and "id" is
+// its key when it has one.
 namespace Pridavex.Context.SDMaintMisc {
     using System;
     using System.Data;
@@ -13,7 +14,10 @@ namespace Pridavex.Context.SDMaintMisc {
             foreach (string spec in columns.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)) {
                 string[] parts = spec.Split(':');
                 string kind = parts.Length > 1 ? parts[1] : "";
-                DataColumn column = Columns.Add(parts[0], kind == "d" ? typeof(decimal) : kind == "i" ? typeof(int) : kind == "t" ? typeof(DateTime) : typeof(string));
+                string[] names = parts[0].Split('=');
+                DataColumn column = Columns.Add(names[0], kind == "d" ? typeof(decimal) : kind == "i" ? typeof(int) : kind == "t" ? typeof(DateTime) : typeof(string));
+                if (names.Length > 1)
+                    column.ExtendedProperties[KTableAdapter.DbColumnProperty] = names[1];
                 if (kind == "f")
                     column.MaxLength = 1;
             }

@@ -42,7 +42,7 @@ namespace Pridavex.Context.SDMaintMisc {
 
         public OrgServDeskDefnDataTable OrgServDeskDefn { get; private set; }
 
-        public class CustomFieldsDataTable : SDMaintMiscTable { public CustomFieldsDataTable() : base("CustomFields", "id:d ref partitionId:d caption title fieldNameRef fieldFormat defaultValue fieldOrder:i deskID:d") { } }
+        public class CustomFieldsDataTable : SDMaintMiscTable { public CustomFieldsDataTable() : base("CustomFields", "id:d ref partitionId:d caption title fieldNameRef SDFieldFormat=fieldFormat defaultValue fieldOrder:i deskID:d") { } }
 
         public class CustomFieldListValuesDataTable : SDMaintMiscTable { public CustomFieldListValuesDataTable() : base("CustomFieldListValues", "id:d ref partitionId:d listValue fieldOrder:i customFieldID:d") { } }
 
