@@ -179,7 +179,9 @@ GO
 CREATE VIEW kasadmin.vbo_SDTemplates_General
 AS
 SELECT t.id, t.ref, t.partitionId, t.tranId, t.effId, t.status, t.hasUserData, t.rowDesc,
-       t.sdTo, t.sdFrom, t.sdSubj, t.sdBody
+       t.sdTo, t.sdFrom, t.sdSubj, t.sdBody,
+       t.rowDesc AS org_serv_desk_desc, t.sdFrom AS org_serv_desk_from, t.sdTo AS org_serv_desk_to,
+       t.sdSubj AS org_serv_desk_subj, t.sdBody AS org_serv_desk_body
 FROM kasadmin.SDTemplate t
 GO
 

@@ -4,6 +4,7 @@
 --   desk (kasadmin.sdTaskDefinition: the tasks without a ticket); the platform's user inbox (dbo.inboxMessage)
 --   the columns policies, procedure variables and field rights keep (SDPolicy, KProcVar, SDFieldPermission)
 --   kasadmin.vbo_SDPolicies_General          a policy with its covered hours, as policy export reads it
+--   kasadmin.vbo_OrgServDeskDefns_Permissions the field rights of each role of a desk, as a desk export reads them
 --   kasadmin.vbo_OrgServDeskDefns_StdStage,  a desk's stages and stage moves, as the stage graph draws them
 --     vbo_OrgServDeskDefns_StdStageTran
 --   dbo.sp_CheckTreeName                     the folder of that name under a tree folder (0 when none; a folder
@@ -206,6 +207,17 @@ SELECT p.id AS ID, p.ref AS REF, p.partitionId AS PartitionID, p.rowDesc AS org_
        p.timeMeasuredFlag AS org_serv_desk_time_measured
 FROM kasadmin.SDPolicy p
 LEFT JOIN kasadmin.SDHours h ON h.id = p.SDHoursFK
+GO
+
+CREATE VIEW kasadmin.vbo_OrgServDeskDefns_Permissions
+AS
+SELECT d.id AS ServDeskDefnID, d.ref AS ServDeskDefnRef, d.partitionId AS PartitionID, rp.adminGroupId AS adminGroupID,
+       ag.adminGroupName, rp.editingTemplate AS roleEditingTemplate, fp.codeRef AS Field, fp.fieldType AS FieldType,
+       fp.accessType AS AccessCode, fp.fieldOrder
+FROM kasadmin.SDRolePermission rp
+JOIN kasadmin.orgServDeskDefn d ON d.id = rp.orgServDeskDefnFK
+JOIN dbo.adminGroup ag ON ag.adminGroupId = rp.adminGroupId
+JOIN kasadmin.SDFieldPermission fp ON fp.sdRolePermissionFK = rp.id
 GO
 
 CREATE VIEW kasadmin.vbo_OrgServDeskDefns_StdStage
