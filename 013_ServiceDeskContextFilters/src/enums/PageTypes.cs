@@ -9,6 +9,15 @@ namespace ServiceDesk.ContextFilters.enums
         Tickets = 1,
         SearchAll = 2,
         KnowledgaBase = 3,
-        OrganizationTickets = 4
+        OrganizationTickets = 4,
+
+        // The names the screens and dialogs use for the same pages: the value is what the saved
+        // filter bar is stored under. The archived tickets screen reads the tickets screen's desk.
+        TicketsContextScreen = Tickets,
+        incidents = Tickets,
+        RecentConsole = Tickets,
+        AllIncidents = SearchAll,
+        search = SearchAll,
+        KB = KnowledgaBase
     }
 }

@@ -11,7 +11,7 @@ namespace Pridavex.AppFoundation.Common
         private static readonly ConcurrentDictionary<Type, XmlSerializer> serializers = new ConcurrentDictionary<Type, XmlSerializer>();
 
         /// <summary>The serializer of the type, made once and kept.</summary>
-        public static XmlSerializer GetXmlSerializer(Type type)
+        public static XmlSerializer GetXmlSerializer(this Type type)
         {
             return serializers.GetOrAdd(type, t => new XmlSerializer(t));
         }

@@ -25,7 +25,7 @@ namespace Hermes
         public string RoleName { get; set; }
         public int langId { get; set; }
         public string ConnString { get; set; }
-        public decimal agentGuid { get; set; }
+        public string agentGuid { get; set; }
         public string AppSessionId { get; set; }
         public string PartnerUserId { get; set; }
         public decimal TranID { get; set; }

@@ -54,7 +54,7 @@ namespace Pridavex.Model.Interaction
 
     /// <summary>One row: named fields, each with its values as text. Names match without regard to case, as SQL Server's columns do.</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class DataRecord
+    public partial class DataRecord
     {
         public DataRecord()
         {
@@ -182,11 +182,11 @@ namespace Pridavex.Model.Interaction
         }
     }
 
-    public class DataRecordCollection : List<DataRecord> { }
+    public partial class DataRecordCollection : List<DataRecord> { }
 
     /// <summary>A named set of rows, as a data command or a screen returns it.</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class DataObject
+    public partial class DataObject
     {
         public DataObject()
         {

@@ -251,7 +251,7 @@ namespace Pridavex.Model.Interaction
     /// </summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
     [XmlRoot("InteractionRequest", Namespace = InteractionNamespace.Uri)]
-    public class InteractionRequest
+    public partial class InteractionRequest
     {
         public InteractionRequest()
         {
@@ -397,6 +397,12 @@ namespace Pridavex.Model.Interaction
         [XmlArray("View")]
         [XmlArrayItem("StringField", typeof(ViewStringField))]
         [XmlArrayItem("SectionContainer", typeof(ViewSectionContainer))]
+        [XmlArrayItem("GridContainer", typeof(ViewGridContainer))]
+        [XmlArrayItem("Selection", typeof(ViewSelection))]
+        [XmlArrayItem("ButtonField", typeof(ViewButtonField))]
+        [XmlArrayItem("ComboboxField", typeof(ViewComboboxField))]
+        [XmlArrayItem("CheckboxField", typeof(ViewCheckboxField))]
+        [XmlArrayItem("ControllerReference", typeof(ViewControllerReference))]
         public ViewControlCollection Controls { get; set; }
 
         public bool ShouldSerializeControls() { return Controls != null && Controls.Count > 0; }
@@ -432,7 +438,7 @@ namespace Pridavex.Model.Interaction
     }
 
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class ViewStringField : ViewControl
+    public partial class ViewStringField : ViewControl
     {
         public ViewStringField() { editable = true; }
 
@@ -485,6 +491,12 @@ namespace Pridavex.Model.Interaction
         [XmlArray("View")]
         [XmlArrayItem("StringField", typeof(ViewStringField))]
         [XmlArrayItem("SectionContainer", typeof(ViewSectionContainer))]
+        [XmlArrayItem("GridContainer", typeof(ViewGridContainer))]
+        [XmlArrayItem("Selection", typeof(ViewSelection))]
+        [XmlArrayItem("ButtonField", typeof(ViewButtonField))]
+        [XmlArrayItem("ComboboxField", typeof(ViewComboboxField))]
+        [XmlArrayItem("CheckboxField", typeof(ViewCheckboxField))]
+        [XmlArrayItem("ControllerReference", typeof(ViewControllerReference))]
         public ViewControlCollection View { get; set; }
 
         public static Screen Load(string path)

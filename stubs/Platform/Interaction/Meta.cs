@@ -25,7 +25,7 @@ namespace Pridavex.Model.Interaction
 
     /// <summary>A field of a meta-object; IsValid checks a value against it (a required field needs a non-blank value).</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class Field
+    public partial class Field
     {
         [XmlAttribute]
         public string name { get; set; }
@@ -62,7 +62,7 @@ namespace Pridavex.Model.Interaction
 
     /// <summary>The description of a screen's object: its fields (Items) and its controllers (Items1).</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class MetaObjectType
+    public partial class MetaObjectType
     {
         public MetaObjectType()
         {
@@ -91,8 +91,8 @@ namespace Pridavex.Model.Interaction
         [XmlElement("FilterSpecification")]
         public FilterSpecificationCollection FilterSpecification { get; set; }
 
-        /// <summary>The field of that name, else the controller of that name, else null.</summary>
-        public object Find(string itemName)
+        /// <summary>The field of that name, else the controller of that name, else null (its members are reached by name).</summary>
+        public dynamic Find(string itemName)
         {
             return (object)Items.FirstOrDefault(f => f.name == itemName) ?? Items1.FirstOrDefault(c => c.name == itemName);
         }

@@ -153,7 +153,7 @@ namespace Pridavex.Model.Interaction
 
     /// <summary>A request for a page of a list: its sort, filters, page and columns.</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class DataRequest
+    public partial class DataRequest
     {
         public DataRequest()
         {
@@ -205,5 +205,5 @@ namespace Pridavex.Model.Interaction
     }
 
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class DataExportRequest : DataRequest { }
+    public partial class DataExportRequest : DataRequest { }
 }

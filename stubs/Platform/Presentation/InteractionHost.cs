@@ -5,7 +5,8 @@
 // then
 //   XmlFile_Loading, reads the screen definition the page names (else the request's xmlFile) from the XML
 //   folder (Util.GetPathXML) into MetaObjects and Controls, XmlFile_Loaded;
-//   for a dialog: Dialog_Init, and Dialog_Start when the request opens it (KS_CMD_INIT_SCREEN);
+//   for a dialog: Dialog_Init, and Dialog_Start when the request opens it (KS_CMD_INIT_SCREEN), Dialog_Canceled
+//   when it cancels it (CANCEL);
 //   for a controller event: checks the dialog's record against its root meta-object (required fields,
 //   lengths; a failure is a validation error and the handler does not run), then runs the
 //   [InteractionControllerHandler] of that event name and command type;
@@ -74,6 +75,8 @@ namespace Pridavex.AppFoundation.Presentation
                     dialog.CallDialogInit();
                     if (opening)
                         dialog.CallDialogStart();
+                    if (request.commandType == KS_REQUEST_ACTION_CMD_TYPES.CANCEL)
+                        dialog.CallDialogCanceled();
                 }
                 if (!string.IsNullOrEmpty(request.eventName))
                     RunControllerEvent(page, request, answer);

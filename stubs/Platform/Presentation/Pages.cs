@@ -151,7 +151,7 @@ namespace Pridavex.AppFoundation.Presentation
             MarkedObjects = new MarkedObjectCollection();
             InteractiveObjects = new InteractiveObjects();
             MetaObjects = new MetaObjectCollection();
-            Controls = new ViewControlCollection();
+            Controls = this is ContextPage ? new ViewContextScreen() : this is DialogPage ? new ViewFormContainer() : new ViewControlCollection();
             RootDataObject = new DataObject();
             RootDataObject.DataRecord.Add(new DataRecord());
             Response = new Response { code = KS_RESPONSE_CODES.OK };
@@ -249,7 +249,7 @@ namespace Pridavex.AppFoundation.Presentation
     }
 
     /// <summary>A dialog, its definition in DialogFileName: Dialog_Init on every request, Dialog_Start when it opens, Dialog_Return before it answers.</summary>
-    public abstract class DialogPage : InteractionPage
+    public abstract partial class DialogPage : InteractionPage
     {
         public string DialogFileName { get; set; }
 

@@ -3,12 +3,10 @@ using System;
 using Pridavex.AppFoundation.Common;
 using Pridavex.AppFoundation.Presentation;
 using Pridavex.Model.Interaction;
-using Pridavex.Model.CoreModels;
 
 using ServiceDesk.Common;
 using ServiceDesk.Common.DataAccess.ArchivedTickets;
 
-using hermes = ServiceDesk.Common.DataAccess.hermes;
 
 namespace ServiceDesk.Operations.ArchivedTickets.Dialogs
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using Pridavex.AppFoundation.Common; 
 using Pridavex.AppFoundation.Data;
 using Pridavex.AppFoundation.Presentation;
-using Pridavex.Model.CoreModels.Framework;
 using Pridavex.Model.Interaction;
 using ServiceDesk.Common;
 using ServiceDesk.Common.DataAccess.Common;
@@ -14,17 +13,11 @@ using ServiceDesk.Common.DataAccess.Notes;
 using ServiceDesk.Common.DataAccess.Preferences;
 using ServiceDesk.Common.DataAccess.Tickets;
 using ServiceDesk.ContextFilters;
-using ServiceDesk.ContextFilters.BusinessLogic;
 using ServiceDesk.ContextFilters.DataAccess.ContextFilters;
 using ServiceDesk.ContextFilters.enums;
 using ServiceDesk.Common.DataAccess.Categories;
 using ServiceDesk.Common.DataAccess.SDViews;
-using Pridavex.AppFoundation.SystemLogging;
-using ServiceDesk.Operations.RenderingSupport;
 
-using TranslationHelpers = Pridavex.Model.Interaction.TranslationHelpers;
-using TranslationHelperContainer = Pridavex.Model.Interaction.TranslationHelperContainer;
-using TranslationHelper = Pridavex.Model.Interaction.TranslationHelper;
 
 namespace ServiceDesk.Operations.KnowledgeBase.ContextScreens
 {
@@ -150,7 +143,7 @@ namespace ServiceDesk.Operations.KnowledgeBase.ContextScreens
                     decimal viewID;
                     decimal.TryParse(vchosen, out viewID);
                     var curFilterSpecField= new Dictionary<string, string>();
-                    filterSpec = ContextFiltersDataProvider.GetViewFilter(viewID, ref curFilterSpecField);
+                    filterSpec = ContextFiltersDataProvider.GetViewFilter(viewID, out curFilterSpecField);
                     foreach (var fff in curFilterSpecField)
                     {                        
                         if (fff.Value.ToLower() == "disabled")

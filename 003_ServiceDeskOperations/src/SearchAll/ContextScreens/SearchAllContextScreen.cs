@@ -12,7 +12,6 @@ using ServiceDesk.Common;
 using ServiceDesk.Common.DataAccess.Tickets;
 using ServiceDesk.Common.DataAccess.Common;
 using ServiceDesk.Common.DataAccess.Preferences;
-using ServiceDesk.Common.DataAccess.Search;
 using ServiceDesk.Common.DataAccess.SDViews;
 using ServiceDesk.Common.DataAccess.Categories;
 using ServiceDesk.ContextFilters.DataAccess.ContextFilters;
@@ -119,7 +118,7 @@ namespace ServiceDesk.Operations.SearchAll.ContextScreens
 
                     // Get a dictionary of filter information containing masks and values.
                     var dictContextFilter = new Dictionary<string, string>();
-                    ContextFiltersDataProvider.GetViewFilter(viewId, ref dictContextFilter);
+                    ContextFiltersDataProvider.GetViewFilter(viewId, out dictContextFilter);
 
                     //update context filter fields 
 

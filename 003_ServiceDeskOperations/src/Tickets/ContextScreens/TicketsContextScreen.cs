@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Hermes;
-using hermes;
 using Pridavex.AppFoundation.Common;
 using Pridavex.AppFoundation.Data;
 using Pridavex.AppFoundation.Presentation;
-using Pridavex.Model.CoreModels;
 using Pridavex.Model.Interaction;
 using ServiceDesk.Common;
 using ServiceDesk.Common.DataAccess.Categories;
@@ -242,7 +240,7 @@ namespace ServiceDesk.Operations.Tickets.ContextScreens
 
                     Dictionary<string, string> viewDisabledFields = new Dictionary<string, string>();
 
-                    filterSpecification = ContextFiltersDataProvider.GetViewFilter(viewNameAsDecimal, ref viewDisabledFields);
+                    filterSpecification = ContextFiltersDataProvider.GetViewFilter(viewNameAsDecimal, out viewDisabledFields);
 
                     foreach (KeyValuePair<string, string> row in viewDisabledFields)
                     {

@@ -2,7 +2,6 @@ using System;
 using Pridavex.Model.Interaction;
 using Pridavex.AppFoundation.Presentation;
 using Pridavex.AppFoundation.Common;
-using Pridavex.Shell.Session;
 using ServiceDesk.Common.DataAccess.Tickets;
 using ServiceDesk.Common.DataAccess.Desks;
 

@@ -3,7 +3,6 @@ using Pridavex.Model.Interaction;
 
 using Pridavex.AppFoundation.Common;
 using Pridavex.AppFoundation.Presentation;
-using Pridavex.Shell.Session;
 
 using System.Web;
 using System.Web.Security;

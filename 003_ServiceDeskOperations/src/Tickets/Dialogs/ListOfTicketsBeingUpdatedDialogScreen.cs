@@ -3,7 +3,6 @@ using Pridavex.AppFoundation.Presentation;
 
 using Pridavex.AppFoundation.Common;
 using Pridavex.AppFoundation.Presentation;
-using Pridavex.Shell.Session;
 
 namespace ServiceDesk.Operations.Tickets.Dialogs
 {

@@ -6,9 +6,7 @@ using Pridavex.AppFoundation.Presentation;
 using Pridavex.Model.Interaction;
 
 using ServiceDesk.Common;
-using ServiceDesk.Common.Common;
 using ServiceDesk.Common.DataAccess.Categories;
-using ServiceDesk.Common.DataAccess.ConfigProperties;
 using ServiceDesk.Common.Dialogs;
 
 namespace ServiceDesk.DeskConfiguration.Category.Dialogs

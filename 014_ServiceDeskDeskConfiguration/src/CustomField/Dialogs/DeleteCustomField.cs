@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using hermes;
 
 using Pridavex.AppFoundation.Common;
 using Pridavex.AppFoundation.Presentation;

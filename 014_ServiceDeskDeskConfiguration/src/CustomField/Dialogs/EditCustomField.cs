@@ -1,7 +1,6 @@
 using Pridavex.AppFoundation.Common;
 using Pridavex.AppFoundation.Data;
 using Pridavex.AppFoundation.Presentation;
-using Pridavex.Model.CoreModels;
 using Pridavex.Model.Interaction;
 using ServiceDesk.Common;
 using ServiceDesk.Common.DataAccess;
@@ -13,6 +12,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using enums = ServiceDesk.Common.enums;
+using CustomFields = ServiceDesk.Common.DataAccess.CustomFields;
+using CustomFieldsValues = ServiceDesk.Common.DataAccess.CustomFieldsValues;
 
 namespace ServiceDesk.DeskConfiguration.CustomField.Dialogs
 {

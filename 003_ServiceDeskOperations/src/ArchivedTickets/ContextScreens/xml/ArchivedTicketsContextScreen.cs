@@ -12,7 +12,6 @@ using ServiceDesk.Common.DataAccess.Categories;
 using ServiceDesk.Common;
 using ServiceDesk.Common.DataAccess.CustomFields;
 
-using hermes = ServiceDesk.Common.DataAccess.hermes;
 
 namespace ServiceDesk.Operations.ArchivedTickets.ContextScreens.xml
 {

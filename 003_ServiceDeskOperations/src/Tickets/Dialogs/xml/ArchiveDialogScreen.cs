@@ -1,5 +1,4 @@
 using System;
-using hermes;
 using Pridavex.AppFoundation.Common;
 using Pridavex.AppFoundation.Presentation;
 using Pridavex.Model.Interaction;

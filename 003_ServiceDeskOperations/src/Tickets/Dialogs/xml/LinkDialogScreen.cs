@@ -5,8 +5,6 @@ using Pridavex.Model.Interaction;
 using Pridavex.AppFoundation.Presentation;
 using System.Xml.Serialization;
 using Pridavex.AppFoundation.Common;
-using Pridavex.Shell.Session;
-using ServiceDesk.Common.DataAccess.Stages;
 using ServiceDesk.Common.DataAccess.Tickets;
 using ServiceDesk.Common.DataAccess.Desks;
 

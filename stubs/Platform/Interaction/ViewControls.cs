@@ -1,0 +1,93 @@
+// Stand-in for the platform's view controls (Pridavex.Model.Interaction), the ones the ticket screens (003) and
+// the desk configuration dialogs (014) reach: a context screen's controls (ViewContextScreen, with the
+// selection pane that shows the marked row's detail and notes), a dialog's (ViewFormContainer, with its
+// controller references such as "save"), a grid and its reload interval, buttons, combo boxes, check boxes.
+// A page's Controls is the screen's or the dialog's container; the host fills it from the definition's View.
+using System.Linq;
+using System.Xml.Serialization;
+
+namespace Pridavex.Model.Interaction
+{
+    public partial class ViewStringField
+    {
+        [XmlAttribute]
+        public bool disabled { get; set; }
+    }
+
+    /// <summary>A control that can be disabled.</summary>
+    [XmlType(Namespace = InteractionNamespace.Uri)]
+    public class ViewInputField : ViewControl
+    {
+        [XmlAttribute]
+        public bool disabled { get; set; }
+    }
+
+    [XmlType(Namespace = InteractionNamespace.Uri)]
+    public class ViewComboboxField : ViewInputField { }
+
+    [XmlType(Namespace = InteractionNamespace.Uri)]
+    public class ViewCheckboxField : ViewInputField { }
+
+    /// <summary>A dialog's reference to one of its controllers (its save button, ...).</summary>
+    [XmlType(Namespace = InteractionNamespace.Uri)]
+    public class ViewControllerReference : ViewControl
+    {
+        [XmlAttribute]
+        public bool hidden { get; set; }
+    }
+
+    /// <summary>A button: the controller it runs.</summary>
+    [XmlType(Namespace = InteractionNamespace.Uri)]
+    public class ViewButtonField : ViewInputField
+    {
+        public ViewButtonField() { ControllerReference = new ViewControllerReference(); }
+
+        public ViewControllerReference ControllerReference { get; set; }
+    }
+
+    /// <summary>A grid: reloadInterval is in seconds.</summary>
+    [XmlType(Namespace = InteractionNamespace.Uri)]
+    public class ViewGridContainer : ViewControl
+    {
+        [XmlAttribute]
+        public int reloadInterval { get; set; }
+    }
+
+    /// <summary>The pane of a context screen that shows the marked row (its detail and notes).</summary>
+    [XmlType(Namespace = InteractionNamespace.Uri)]
+    public class ViewSelection : ViewControl { }
+
+    /// <summary>A context screen's controls; Selection is its selection pane (null: the screen has none).</summary>
+    public class ViewContextScreen : ViewControlCollection
+    {
+        public ViewSelection Selection
+        {
+            get { return this.OfType<ViewSelection>().FirstOrDefault(); }
+            set
+            {
+                RemoveAll(c => c is ViewSelection);
+                if (value != null)
+                    Add(value);
+            }
+        }
+    }
+
+    /// <summary>A dialog's controls; ControllerReference its controller references, by name.</summary>
+    public class ViewFormContainer : ViewControlCollection
+    {
+        public ControllerReferences ControllerReference { get { return new ControllerReferences(this); } }
+
+        public class ControllerReferences
+        {
+            private readonly ViewFormContainer owner;
+
+            internal ControllerReferences(ViewFormContainer owner) { this.owner = owner; }
+
+            /// <summary>Takes the controller of that name off the dialog.</summary>
+            public void Remove(string name)
+            {
+                owner.RemoveAll(c => c is ViewControllerReference && string.Equals(c.name, name, System.StringComparison.OrdinalIgnoreCase));
+            }
+        }
+    }
+}
