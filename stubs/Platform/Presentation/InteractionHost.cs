@@ -4,7 +4,9 @@
 // gives it the signed-in header, the request, its marked and interactive objects and its root data record,
 // then
 //   XmlFile_Loading, reads the screen definition the page names (else the request's xmlFile) from the XML
-//   folder (Util.GetPathXML) into MetaObjects and Controls, XmlFile_Loaded;
+//   folder (Util.GetPathXML) into MetaObjects and Controls (meta-objects the request carries back replace
+//   those of the same name), XmlFile_Loaded; on opening (KS_CMD_INIT_SCREEN, or a request that asks for
+//   nothing else), fills the constrained fields that a [ConstrainedStringDataHandler] of event FIND answers;
 //   for a dialog: Dialog_Init, and Dialog_Start when the request opens it (KS_CMD_INIT_SCREEN), Dialog_Canceled
 //   when it cancels it (CANCEL);
 //   for a controller event: checks the dialog's record against its root meta-object (required fields,
@@ -16,7 +18,7 @@
 //   for a dialog: Dialog_Return;
 // and answers with an InteractionResponse: the page's response, its errors, the validation errors, the data
 // objects and values, the dialog's root data object, the interactive and marked objects it carries on, the
-// meta-objects when the page was opened, and, for SetInteractionResponseAsChained, the chained target, which
+// meta-objects when the page was opened or the request carried them, and, for SetInteractionResponseAsChained, the chained target, which
 // is followed (opened with this page's interactive and marked objects) when it is a page in the build.
 using System;
 using System.Collections.Generic;
@@ -56,6 +58,9 @@ namespace Pridavex.AppFoundation.Presentation
                 return Failed(answer, ex.InnerException.Message, type.FullName);
             }
             page.hermes.HermesHeader = header;
+            // A context screen is always shown through a view; a request that brings none has none chosen.
+            if (page is ContextPage && request.ViewRequest == null)
+                request.ViewRequest = new ViewRequest();
             page.InteractionRequest = request;
             page.MarkedObjects = request.MarkedObjects ?? new MarkedObjectCollection();
             page.InteractiveObjects = request.InteractiveObjects ?? new InteractiveObjects();
@@ -63,13 +68,18 @@ namespace Pridavex.AppFoundation.Presentation
                 page.RootDataObject.DataRecord[0] = request.RootDataRecord;
 
             var dialog = page as DialogPage;
-            bool opening = request.commandType == KS_REQUEST_ACTION_CMD_TYPES.KS_CMD_INIT_SCREEN;
+            // A request opens the page when it says so, or when it asks for nothing else (how a dialog opened from a
+            // controller arrives, whatever its command type).
+            bool opening = request.commandType == KS_REQUEST_ACTION_CMD_TYPES.KS_CMD_INIT_SCREEN
+                || (string.IsNullOrEmpty(request.eventName) && request.DataRequest == null && request.ConstrainedStringDataRequest == null && request.DataExportRequest == null);
             try
             {
                 page.CallXmlFileLoading();
                 if (!LoadDefinition(page, request, answer))
                     return answer;
                 page.CallXmlFileLoaded();
+                if (opening && request.MetaObjects.Count == 0)
+                    FillFoundValues(page);
                 if (dialog != null)
                 {
                     dialog.CallDialogInit();
@@ -105,7 +115,7 @@ namespace Pridavex.AppFoundation.Presentation
                 answer.RootDataObject = page.RootDataObject;
             answer.InteractiveObjects = page.InteractiveObjects;
             answer.MarkedObjects = page.MarkedObjects;
-            if (opening)
+            if (opening || request.MetaObjects.Count > 0)
             {
                 answer.MetaObjects = page.MetaObjects.ToList();
                 answer.Controls = page.Controls;
@@ -169,7 +179,27 @@ namespace Pridavex.AppFoundation.Presentation
             page.MetaObjects.AddRange(screen.MetaObjects);
             page.Controls.AddRange(screen.View);
             page.RootDataObject.name = screen.MetaObjects.Count > 0 ? screen.MetaObjects[0].name : request.controller;
+            // The meta-objects the request carries back stand in for the definition's of the same name.
+            foreach (MetaObjectType carried in request.MetaObjects)
+            {
+                int at = page.MetaObjects.FindIndex(m => m.name == carried.name);
+                if (at >= 0)
+                    page.MetaObjects[at] = carried;
+            }
             return true;
+        }
+
+        /// <summary>On opening, fills each constrained field that a [ConstrainedStringDataHandler] of event FIND answers with its values.</summary>
+        private static void FillFoundValues(InteractionPage page)
+        {
+            foreach (MetaObjectType metaObject in page.MetaObjects)
+                foreach (ConstrainedStringField field in metaObject.Items.OfType<ConstrainedStringField>())
+                {
+                    Tuple<MethodInfo, ConstrainedStringDataHandlerAttribute> handler = Handlers<ConstrainedStringDataHandlerAttribute>(page)
+                        .FirstOrDefault(h => h.Item2.HasEventType && h.Item2.EventType == ConstrainedStringDataEventType.FIND && h.Item2.Matches(metaObject.name, field.name, ConstrainedStringDataEventType.FIND));
+                    if (handler != null)
+                        field.FieldValidValue = (FieldValidValueCollection)Invoke(page, handler.Item1, null);
+                }
         }
 
         /// <summary>The handler methods of the page's class and its bases, with their attributes of type A.</summary>

@@ -45,7 +45,7 @@ namespace ServiceDesk.Operations.KnowledgeBase.ContextScreens
                         var serviceDeskChosen = string.Empty;
                         var viewChosen = string.Empty;
                         var searchChosen = string.Empty;
-                        DesksDataProvider.GetLastFilterBarValues(AdminId,  hermes.HermesHeader.agentGuid ,PartitionId, PAGE_TYPE,out searchChosen, out _viewChosenID, out serviceDeskChosen, out viewChosen);
+                        DesksDataProvider.GetLastFilterBarValues(AdminId,  hermes.HermesHeader.agentGuid ,PartitionId, PAGE_TYPE,out _serviceDeskChosen, out _viewChosenID, out searchChosen, out viewChosen);
                     }
                 }
                 var serviceDeskName = "";
@@ -164,7 +164,7 @@ namespace ServiceDesk.Operations.KnowledgeBase.ContextScreens
 #pragma warning restore 612,618
                                     }
                                     break;
-                                case "orgame":
+                                case "orgname":
                                 case "staffid":
                                 case "submittername":
                                 case "owner":
@@ -417,7 +417,7 @@ namespace ServiceDesk.Operations.KnowledgeBase.ContextScreens
         protected override FieldValidValueCollection OnUnhandledConstrainedStringDataRequest(string metaobjectName, string fieldName)
         {
             var fvvCollection = new FieldValidValueCollection();
-            if (metaobjectName.Equals("sbo_SDIncidents_List"))
+            if (metaobjectName.Equals("KnowledgeBase_List"))
             {
                 var deskChosen = getDeskChosen();
 

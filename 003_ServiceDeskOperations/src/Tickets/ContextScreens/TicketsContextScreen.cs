@@ -262,7 +262,7 @@ namespace ServiceDesk.Operations.Tickets.ContextScreens
                                         MetaobjectExtensions.Find<ConstrainedStringField>(tickets, row.Key).filterable = FilterChoice.NOT_SHOW;
                                     }
                                     break;
-                                case "orgame":
+                                case "orgname":
                                 case "staffid":
                                 case "submittername":
                                 case "owner":
