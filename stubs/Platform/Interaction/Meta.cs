@@ -46,7 +46,13 @@ namespace Pridavex.Model.Interaction
         public string dbColumn { get; set; }
 
         [XmlAttribute]
-        public bool visible { get; set; }
+        public bool visible
+        {
+            get { return isVisible; }
+            set { isVisible = value; visibleSpecified = true; }
+        }
+
+        private bool isVisible;
 
         [XmlIgnore]
         public bool visibleSpecified { get; set; }

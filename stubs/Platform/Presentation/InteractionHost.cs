@@ -10,7 +10,7 @@
 //   for a dialog: Dialog_Init, and Dialog_Start when the request opens it (KS_CMD_INIT_SCREEN), Dialog_Canceled
 //   when it cancels it (CANCEL);
 //   for a controller event: checks the dialog's record against its root meta-object (required fields,
-//   lengths; a failure is a validation error and the handler does not run), then runs the
+//   lengths; a failure is a validation error and the handler does not run; not for a dialog event), then runs the
 //   [InteractionControllerHandler] of that event name and command type;
 //   for a data request: the [DataRequestHandler] of that meta-object and request type; for a value-list
 //   request: the [ConstrainedStringDataHandler] of that meta-object and field, else
@@ -230,7 +230,9 @@ namespace Pridavex.AppFoundation.Presentation
                 });
                 return;
             }
-            if (page is DialogPage && !(page is WindowlessControllerDialog) && request.commandType != KS_REQUEST_ACTION_CMD_TYPES.KS_CMD_INIT_SCREEN && !Validate(page, answer))
+            // A dialog event (a change inside the open dialog: a format chosen, a list value added) is not checked.
+            if (page is DialogPage && !(page is WindowlessControllerDialog) && request.commandType != KS_REQUEST_ACTION_CMD_TYPES.KS_CMD_INIT_SCREEN
+                && request.commandType != KS_REQUEST_ACTION_CMD_TYPES.CMD_DIALOG_EVENT && !Validate(page, answer))
             {
                 page.SetInteractionResponse(KS_RESPONSE_CODES.KS_CODE_DIALOG_VALIDATION_ERROR, false, true);
                 return;

@@ -168,6 +168,9 @@ namespace ServiceDesk.DeskConfiguration.CustomField.Dialogs
                 if (commands.Count > 0)
                     CommonFunctions.ProcessSqlCommandsInTransaction(commands);
 
+                // Update Template Files for this desk
+                SendMessageOneWay(string.Format("{0}|{1}", PartitionId, deskID), "ServiceDesk", "ServiceDesk.Common", "HandleTemplateFiles");
+
                 base.SetInteractionResponse(KS_RESPONSE_CODES.OK, true, true);
             }
             catch (Exception ex)
