@@ -118,8 +118,8 @@ namespace Pridavex.Model.Interaction
     {
         private List<MetaObjectType> metaObjects;
 
-        /// <summary>The page's meta-objects as its last response left them (a dialog's lists the user has added to): they
-        /// stand in for the definition's objects of the same name.</summary>
+        /// <summary>The page's meta-objects as its last response left them (a dialog's lists the user has added to): their
+        /// fields stand in for the definition's fields of the same name.</summary>
         [XmlElement("MetaObject")]
         public List<MetaObjectType> MetaObjects
         {

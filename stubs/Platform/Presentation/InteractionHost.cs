@@ -4,8 +4,8 @@
 // gives it the signed-in header, the request, its marked and interactive objects and its root data record,
 // then
 //   XmlFile_Loading, reads the screen definition the page names (else the request's xmlFile) from the XML
-//   folder (Util.GetPathXML) into MetaObjects and Controls (meta-objects the request carries back replace
-//   those of the same name), XmlFile_Loaded; on opening (KS_CMD_INIT_SCREEN, or a request that asks for
+//   folder (Util.GetPathXML) into MetaObjects and Controls (the fields of meta-objects the request carries
+//   back replace those of the same name), XmlFile_Loaded; on opening (KS_CMD_INIT_SCREEN, or a request that asks for
 //   nothing else), fills the constrained fields that a [ConstrainedStringDataHandler] of event FIND answers;
 //   for a dialog: Dialog_Init, and Dialog_Start when the request opens it (KS_CMD_INIT_SCREEN), Dialog_Canceled
 //   when it cancels it (CANCEL);
@@ -179,12 +179,20 @@ namespace Pridavex.AppFoundation.Presentation
             page.MetaObjects.AddRange(screen.MetaObjects);
             page.Controls.AddRange(screen.View);
             page.RootDataObject.name = screen.MetaObjects.Count > 0 ? screen.MetaObjects[0].name : request.controller;
-            // The meta-objects the request carries back stand in for the definition's of the same name.
+            // The fields of the meta-objects the request carries back stand in for the definition's of the same name.
             foreach (MetaObjectType carried in request.MetaObjects)
             {
-                int at = page.MetaObjects.FindIndex(m => m.name == carried.name);
-                if (at >= 0)
-                    page.MetaObjects[at] = carried;
+                MetaObjectType loaded = page.MetaObjects.Find(carried.name);
+                if (loaded == null)
+                    continue;
+                foreach (Field field in carried.Items)
+                {
+                    int at = loaded.Items.FindIndex(f => f.name == field.name);
+                    if (at >= 0)
+                        loaded.Items[at] = field;
+                    else
+                        loaded.Items.Add(field);
+                }
             }
             return true;
         }
