@@ -4,7 +4,6 @@ using Pridavex.AppFoundation.Common;
 using Pridavex.AppFoundation.Presentation;
 using Pridavex.Model.Interaction;
 
-using ServiceDesk.Common;
 using ServiceDesk.Common.DataAccess.ArchivedTickets;
 
 

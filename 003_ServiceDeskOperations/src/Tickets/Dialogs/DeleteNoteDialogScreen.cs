@@ -11,7 +11,6 @@ using System.IO;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using System.Xml;
-using ServiceDesk.Common.DataAccess.Tickets;
 using ServiceDesk.Common;
 using ServiceDesk.Common.DataAccess.Notes;
 using ServiceDesk.Common.Models;

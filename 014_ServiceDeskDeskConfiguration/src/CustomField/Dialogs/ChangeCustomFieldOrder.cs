@@ -7,7 +7,6 @@ using Pridavex.AppFoundation.Presentation;
 using Pridavex.Model.Interaction;
 
 using ServiceDesk.Common;
-using ServiceDesk.Common.DataAccess.Categories;
 using Pridavex.AppFoundation;
 using ServiceDesk.Common.DataAccess.CustomFields;
 using Pridavex.AppFoundation.Data;

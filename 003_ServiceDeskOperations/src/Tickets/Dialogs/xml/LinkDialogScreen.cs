@@ -1,9 +1,7 @@
 using System;
 using System.Linq;
-using System.Web.UI.WebControls;
 using Pridavex.Model.Interaction;
 using Pridavex.AppFoundation.Presentation;
-using System.Xml.Serialization;
 using Pridavex.AppFoundation.Common;
 using ServiceDesk.Common.DataAccess.Tickets;
 using ServiceDesk.Common.DataAccess.Desks;
