@@ -6,7 +6,7 @@
 //   XmlFile_Loading, reads the screen definition the page names (else the request's xmlFile) from the XML
 //   folder (Util.GetPathXML) into MetaObjects and Controls (the fields of meta-objects the request carries
 //   back replace those of the same name), XmlFile_Loaded; on opening (KS_CMD_INIT_SCREEN, or a request that asks for
-//   nothing else), fills the constrained fields that a [ConstrainedStringDataHandler] of event FIND answers;
+//   nothing else and does not cancel), fills the constrained fields that a [ConstrainedStringDataHandler] of event FIND answers;
 //   for a dialog: Dialog_Init, and Dialog_Start when the request opens it (KS_CMD_INIT_SCREEN), Dialog_Canceled
 //   when it cancels it (CANCEL);
 //   for a controller event: checks the dialog's record against its root meta-object (required fields,
@@ -68,10 +68,11 @@ namespace Pridavex.AppFoundation.Presentation
                 page.RootDataObject.DataRecord[0] = request.RootDataRecord;
 
             var dialog = page as DialogPage;
-            // A request opens the page when it says so, or when it asks for nothing else (how a dialog opened from a
-            // controller arrives, whatever its command type).
+            // A request opens the page when it says so, or when it asks for nothing else and does not cancel (how a
+            // dialog opened from a controller arrives, whatever its command type).
             bool opening = request.commandType == KS_REQUEST_ACTION_CMD_TYPES.KS_CMD_INIT_SCREEN
-                || (string.IsNullOrEmpty(request.eventName) && request.DataRequest == null && request.ConstrainedStringDataRequest == null && request.DataExportRequest == null);
+                || (string.IsNullOrEmpty(request.eventName) && request.DataRequest == null && request.ConstrainedStringDataRequest == null
+                    && request.DataExportRequest == null && request.commandType != KS_REQUEST_ACTION_CMD_TYPES.CANCEL);
             try
             {
                 page.CallXmlFileLoading();
