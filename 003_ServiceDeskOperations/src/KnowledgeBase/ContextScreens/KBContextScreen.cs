@@ -4,7 +4,6 @@ using System.Linq;
 using Pridavex.AppFoundation.Common; 
 using Pridavex.AppFoundation.Data;
 using Pridavex.AppFoundation.Presentation;
-using Pridavex.Model.CoreModels.Framework;
 using Pridavex.Model.Interaction;
 using ServiceDesk.Common;
 using ServiceDesk.Common.DataAccess.Common;
@@ -14,17 +13,11 @@ using ServiceDesk.Common.DataAccess.Notes;
 using ServiceDesk.Common.DataAccess.Preferences;
 using ServiceDesk.Common.DataAccess.Tickets;
 using ServiceDesk.ContextFilters;
-using ServiceDesk.ContextFilters.BusinessLogic;
 using ServiceDesk.ContextFilters.DataAccess.ContextFilters;
 using ServiceDesk.ContextFilters.enums;
 using ServiceDesk.Common.DataAccess.Categories;
 using ServiceDesk.Common.DataAccess.SDViews;
-using Pridavex.AppFoundation.SystemLogging;
-using ServiceDesk.Operations.RenderingSupport;
 
-using TranslationHelpers = Pridavex.Model.Interaction.TranslationHelpers;
-using TranslationHelperContainer = Pridavex.Model.Interaction.TranslationHelperContainer;
-using TranslationHelper = Pridavex.Model.Interaction.TranslationHelper;
 
 namespace ServiceDesk.Operations.KnowledgeBase.ContextScreens
 {
@@ -52,7 +45,7 @@ namespace ServiceDesk.Operations.KnowledgeBase.ContextScreens
                         var serviceDeskChosen = string.Empty;
                         var viewChosen = string.Empty;
                         var searchChosen = string.Empty;
-                        DesksDataProvider.GetLastFilterBarValues(AdminId,  hermes.HermesHeader.agentGuid ,PartitionId, PAGE_TYPE,out searchChosen, out _viewChosenID, out serviceDeskChosen, out viewChosen);
+                        DesksDataProvider.GetLastFilterBarValues(AdminId,  hermes.HermesHeader.agentGuid ,PartitionId, PAGE_TYPE,out _serviceDeskChosen, out _viewChosenID, out searchChosen, out viewChosen);
                     }
                 }
                 var serviceDeskName = "";
@@ -150,7 +143,7 @@ namespace ServiceDesk.Operations.KnowledgeBase.ContextScreens
                     decimal viewID;
                     decimal.TryParse(vchosen, out viewID);
                     var curFilterSpecField= new Dictionary<string, string>();
-                    filterSpec = ContextFiltersDataProvider.GetViewFilter(viewID, ref curFilterSpecField);
+                    filterSpec = ContextFiltersDataProvider.GetViewFilter(viewID, out curFilterSpecField);
                     foreach (var fff in curFilterSpecField)
                     {                        
                         if (fff.Value.ToLower() == "disabled")
@@ -171,7 +164,7 @@ namespace ServiceDesk.Operations.KnowledgeBase.ContextScreens
 #pragma warning restore 612,618
                                     }
                                     break;
-                                case "orgame":
+                                case "orgname":
                                 case "staffid":
                                 case "submittername":
                                 case "owner":
@@ -424,7 +417,7 @@ namespace ServiceDesk.Operations.KnowledgeBase.ContextScreens
         protected override FieldValidValueCollection OnUnhandledConstrainedStringDataRequest(string metaobjectName, string fieldName)
         {
             var fvvCollection = new FieldValidValueCollection();
-            if (metaobjectName.Equals("sbo_SDIncidents_List"))
+            if (metaobjectName.Equals("KnowledgeBase_List"))
             {
                 var deskChosen = getDeskChosen();
 

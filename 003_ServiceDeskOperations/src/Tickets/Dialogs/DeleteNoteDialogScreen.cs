@@ -3,7 +3,6 @@ using Pridavex.Model.Interaction;
 
 using Pridavex.AppFoundation.Common;
 using Pridavex.AppFoundation.Presentation;
-using Pridavex.Shell.Session;
 
 using System.Web;
 using System.Web.Security;
@@ -12,7 +11,6 @@ using System.IO;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using System.Xml;
-using ServiceDesk.Common.DataAccess.Tickets;
 using ServiceDesk.Common;
 using ServiceDesk.Common.DataAccess.Notes;
 using ServiceDesk.Common.Models;
