@@ -3,6 +3,8 @@
 # ./run.sh host ARGS...  build, start the SQL Server replacement, run the host (stubs/Host) with ARGS, stop it;
 #                        when a replacement already listens on the port (./run.sh sql), the host uses that one
 # ./run.sh sql           build and run the SQL Server replacement in the foreground, until Ctrl+C
+# ./run.sh mail          build and run the mail server replacement (stubs/MailServer) in the foreground, until Ctrl+C:
+#                        POP3 on $POP3_PORT (11110) and IMAP on $IMAP_PORT (11143) of 127.0.0.1, serving $MAIL_DIR/USER/*.eml
 set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all DOTNET_CLI_TELEMETRY_OPTOUT=1 DOTNET_NOLOGO=1
@@ -64,6 +66,10 @@ PY
   sql)
     build_sql
     exec dotnet stubs/SqlServer/bin/Release/net10.0/SqlServer.dll --port "$SQL_PORT" --database Database ;;
+  mail)
+    dotnet build stubs/MailServer/MailServer.csproj -c Release -nologo -v q -clp:ErrorsOnly
+    exec dotnet stubs/MailServer/bin/Release/net10.0/MailServer.dll --root "${MAIL_DIR:-work/mail}" \
+      --pop3 "${POP3_PORT:-11110}" --imap "${IMAP_PORT:-11143}" ;;
   *)
-    sed -n '2,5p' "$0"; exit 2 ;;
+    sed -n '2,7p' "$0"; exit 2 ;;
 esac
