@@ -40,8 +40,5 @@ namespace Hermes
         {
             return DeSerializeObject(message.MTTransaction.Request.Data, type);
         }
-
-        /// <summary>The web site's root (setting PathVSARoot).</summary>
-        public static string GetPathVSARoot() { return PathSetting("PathVSARoot", Path.Combine("work", "WebPages")); }
     }
 }
