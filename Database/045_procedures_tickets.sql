@@ -81,7 +81,12 @@ BEGIN
     SELECT codeRef AS CodeRef, ref AS Ref, id AS ID FROM kasadmin.SDPriority WHERE orgServDeskDefnFK = @deskId ORDER BY codeRef
     SELECT codeRef AS CodeRef, ref AS Ref, id AS ID FROM kasadmin.SDSeverity WHERE orgServDeskDefnFK = @deskId ORDER BY codeRef
     SELECT codeRef AS CodeRef, ref AS Ref, id AS ID FROM kasadmin.SDSolutionType WHERE orgServDeskDefnFK = @deskId ORDER BY codeRef
-    SELECT id AS ID, ref, categoryPath AS fullpath FROM kasadmin.vSDCategoryTree WHERE orgServDeskDefnFK = @deskId ORDER BY categoryPath, id
+    -- One row per category, and per sub-category of the two-level layout (kasadmin.SDSubCategory) beside it.
+    SELECT c.id AS ID, c.ref, c.categoryPath AS fullpath, s.id AS subID, s.ref AS subRef, s.codeRef AS subCategory
+    FROM kasadmin.vSDCategoryTree c
+    LEFT JOIN kasadmin.SDSubCategory s ON s.sdCategoryFK = c.id
+    WHERE c.orgServDeskDefnFK = @deskId
+    ORDER BY c.categoryPath, c.id
 
     SELECT s.codeRef AS CodeRef, s.ref AS Ref, s.id AS ID, s.rowDesc, s.stageTranType,
            ent.ref AS stageKProcRef, ext.ref AS exitKProcRef, esc.ref AS EscKProcRef, s.escTime, s.escTimeUnit,

@@ -130,6 +130,9 @@ namespace ServiceDesk.Tests
         {
             string name = NewName("Gd");
             decimal desk = CreateDesk(name, Definition(name, name));
+            // A sub-category of the two-level layout comes under its category.
+            Db.Exec("INSERT INTO kasadmin.SDSubCategory (id, ref, partitionId, codeRef, orgServDeskDefnFK, sdCategoryFK) SELECT @id, @ref, 1, 'Editor', @d, id FROM kasadmin.SDCategory WHERE ref = @cat",
+                "@id", Db.NewId(), "@ref", name + "||Software||Editor", "@d", desk, "@cat", name + "||Software");
 
             string byName = TicketJobTests.Api("rGetServiceDeskDefinition", "<ServiceDeskDefinitionRequest xmlns=\"" + Ns + "\"><ServiceDeskName>" + name + "</ServiceDeskName></ServiceDeskDefinitionRequest>");
             string byId = TicketJobTests.Api("rGetServiceDeskDefinition", "<ServiceDeskDefinitionRequest xmlns=\"" + Ns + "\"><ServiceDeskID>" + desk + "</ServiceDeskID></ServiceDeskDefinitionRequest>");
@@ -137,6 +140,7 @@ namespace ServiceDesk.Tests
             {
                 Assert.Contains("<Name>" + name + "</Name>", answer);
                 Assert.Contains("ref=\"" + name + "||Hardware||Printer\"", answer);
+                Assert.Contains("<SubCategory ref=\"" + name + "||Software||Editor\"", answer);
             }
 
             ServiceDeskDefinition template = new rGetServiceDeskDefinition(new CallerHost()).ExportServiceDeskDefinition(name, true);

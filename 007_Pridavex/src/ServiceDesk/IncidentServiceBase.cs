@@ -261,6 +261,12 @@ namespace Pridavex.ServiceDesk
                         if (!string.IsNullOrEmpty(parent.Item.Value) && !string.IsNullOrEmpty(parent.Item.@ref))
                             values.Add(parent);
                     }
+                    string subRef = safeReader.GetString("subRef");
+                    if (!string.IsNullOrEmpty(subRef)) {
+                        if (subList == null)
+                            subList = new List<RefItem>();
+                        subList.Add(new RefItem { id = safeReader.GetDecimal("subID"), @ref = subRef, Value = safeReader.GetString("subCategory") });
+                    }
                 }
                 if (subList != null) {
                     parent.SubCategory = subList.ToArray();
