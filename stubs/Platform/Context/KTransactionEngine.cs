@@ -1,7 +1,8 @@
 // Stand-in for the platform's transaction engine (Pridavex.Context): a transaction (KTransaction: the
 // context class, the engine class and the tables of Add/Change/Delete rows, as XML
 //   <Transaction context="Namespace.cxX" engine="Namespace.txY"><Add name="T">...</Add></Transaction>)
-// runs on a new context through its engine: Execute parses each input table into the context's DataSet
+// runs on a new context, first filled with the rows its <Fill name="T" column="C">value</Fill> elements name,
+// through its engine: Execute parses each input table into the context's DataSet
 // (ParseInput); the runner then saves the context. A new row gets its id, partition and transaction ids; a changed or
 // deleted row is found by its REF (else its ID), in the DataSet or else in the database (LocateFirst); a
 // text value of a numeric column that a relation of the DataSet ties to a lookup table is the REF of a row
@@ -236,10 +237,12 @@ namespace Pridavex.Context
             return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
         }
 
-        /// <summary>What a new row starts with: a new id, the partition, transaction and effective ids, and the columns' defaults.</summary>
+        /// <summary>What a new row starts with: a new id (its REF until one is given), the partition, transaction and effective ids, and the columns' defaults.</summary>
         public virtual void DefaultDataRowFields(DataRow row)
         {
             SetIfNull(row, "id", Util.GetKID());
+            if (row.Table.Columns.Contains("id"))
+                SetIfNull(row, "ref", row["id"]);
             SetIfNull(row, "partitionId", PartitionId);
             SetIfNull(row, "tranId", TransactionId);
             SetIfNull(row, "effId", EffectiveId);
@@ -396,11 +399,15 @@ namespace Pridavex.Context
         public KTransaction()
         {
             Tables = new List<TransactionTable>();
+            Fills = new List<Tuple<string, string, string>>();
         }
 
         public string ContextClass { get; set; }
         public string EngineClass { get; set; }
         public List<TransactionTable> Tables { get; private set; }
+
+        /// <summary>The rows the context is filled with before the engine runs: (table, column, value), as &lt;Fill name="T" column="C"&gt;value&lt;/Fill&gt;.</summary>
+        public List<Tuple<string, string, string>> Fills { get; private set; }
 
         public static KTransaction Read(string xml)
         {
@@ -412,7 +419,12 @@ namespace Pridavex.Context
                 EngineClass = document.DocumentElement.GetAttribute("engine"),
             };
             foreach (XmlElement table in document.DocumentElement.ChildNodes.OfType<XmlElement>())
-                transaction.Tables.Add(TransactionTable.Read(table));
+            {
+                if (table.LocalName == "Fill")
+                    transaction.Fills.Add(Tuple.Create(table.GetAttribute("name"), table.GetAttribute("column"), table.InnerText));
+                else
+                    transaction.Tables.Add(TransactionTable.Read(table));
+            }
             return transaction;
         }
 
@@ -424,6 +436,14 @@ namespace Pridavex.Context
             root.SetAttribute("context", ContextClass ?? "");
             root.SetAttribute("engine", EngineClass ?? "");
             document.AppendChild(root);
+            foreach (Tuple<string, string, string> fill in Fills)
+            {
+                XmlElement element = document.CreateElement("Fill");
+                element.SetAttribute("name", fill.Item1);
+                element.SetAttribute("column", fill.Item2);
+                element.InnerText = fill.Item3;
+                root.AppendChild(element);
+            }
             foreach (TransactionTable table in Tables)
                 root.AppendChild(table.ToXml(document));
             return root;
@@ -462,6 +482,9 @@ namespace Pridavex.Context
                 part.DataManager = dataManager;
                 part.ConnAsHdm = dataManager.ADOConnection;
             }
+            foreach (Tuple<string, string, string> fill in Fills)
+                if (engine.LocateFirst(context.ContextContent(fill.Item1), fill.Item2, fill.Item3, partition) == null)
+                    throw new ArgumentException(string.Format("There is no {0} with {1} {2}", fill.Item1, fill.Item2, fill.Item3));
             var input = new KTransactionBase();
             input.InputElementNodes.AddRange(Tables);
             engine.Execute(input, context);

@@ -6,6 +6,7 @@
 //       <Add name="Child" data="Notes"><inCol name="column" field="Text"/>  (one row per row of the data's "Notes" table)
 //         <Add name="Grandchild"><inCol name="c" field="Hours"/></Add>      (from the same row; left out when it has no value)
 //       </Add></Add></Transaction>
+// <Fill name="Table" column="REF" field="DataField"/> fills the context with that row before the engine runs.
 // A row's TemplateAction (Insert, Update, Delete) overrides the element's Add/Change/Delete; value="..." is
 // a fixed value. A top-level table with data="X" for which the data gives no table takes the data's fields.
 using System;
@@ -50,7 +51,17 @@ namespace Pridavex.Context
                 EngineClass = template.DocumentElement.GetAttribute("engine"),
             };
             foreach (XmlElement element in template.DocumentElement.ChildNodes.OfType<XmlElement>())
-                transaction.Tables.AddRange(Fill(element, data, null, true, fieldValue, tableRows));
+            {
+                if (element.LocalName == "Fill")
+                {
+                    TransactionColumn key = ToColumn(element.GetAttribute("column"), data == null ? null : fieldValue(data, element.GetAttribute("field")));
+                    if (key == null)
+                        throw new ArgumentException("The data gives no " + element.GetAttribute("field") + " to fill the context with");
+                    transaction.Fills.Add(Tuple.Create(element.GetAttribute("name"), key.name, key.Text[0]));
+                }
+                else
+                    transaction.Tables.AddRange(Fill(element, data, null, true, fieldValue, tableRows));
+            }
             return transaction;
         }
 

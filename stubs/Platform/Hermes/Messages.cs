@@ -294,7 +294,10 @@ namespace Hermes
             }
             try
             {
-                var target = (TransactionGenericBase)Activator.CreateInstance(type, true);
+                // A plug-in made to be used by another one (only a caller constructor) is reached with no caller.
+                bool callerOnly = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null
+                                  && type.GetConstructor(new[] { typeof(TransactionPluginBase) }) != null;
+                var target = (TransactionGenericBase)(callerOnly ? Activator.CreateInstance(type, new object[] { null }) : Activator.CreateInstance(type, true));
                 target.hermes = message;
                 if (target.Initialize() && target.Process())
                     target.OnProcessed();
