@@ -2845,7 +2845,6 @@ namespace Pridavex.Context.SDIncidents
 
                 // Fill in all the things
                 note.UserName = KContextUtility.HermesHeader.UserName;
-                note.IncidentNumber = currentIncident._ref;
                 note.NoteText = text;
                 note.Hidden = hidden;
                 note.EditTime = DateTime.Now;
@@ -2865,6 +2864,7 @@ namespace Pridavex.Context.SDIncidents
                 // bound again each time and replaces the previous request data.
                 foreach (RelatedIncident incident in relatedIncidentList)
                 {
+                    note.IncidentNumber = incident.IncidentNumber;
                     Transaction transaction = new Transaction("tAddRelatedNote.xml");
                     System.Xml.XmlElement data = transaction.DataBind(source, note);
                     message.MTTransaction.Request.Data = data.OuterXml;

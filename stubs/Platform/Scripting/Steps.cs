@@ -193,7 +193,7 @@ namespace Pridavex.Scripting.Conditions
         Equal = 0,
         NotEqual = 1,
         Contains = 2,
-        NotContains = 3,
+        NotContains = 3, DoesNotContain = 3,
         BeginsWith = 4,
         EndsWith = 5,
         GreaterThan = 6,
