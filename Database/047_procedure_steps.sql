@@ -3,6 +3,7 @@
 --                              leaves them (SendMessageToPool: one to each pool member)
 --   dbo.sp_addMailMessage      a message to a user (OUTPUT: its id)
 --   kasadmin.sp_GetIncidentAssociations  the tickets related to a ticket (both ways round): ID, REF, Summary
+--   dbo.vMachine               the machines, as a procedure step reads a column of one (GetAgentInfo)
 
 CREATE TABLE dbo.mailMessage (
     id            numeric(26,0)  NOT NULL,
@@ -55,4 +56,10 @@ BEGIN
     WHERE (s.sdIncident1FK = @IncidentID OR s.sdIncident2FK = @IncidentID) AND r.partitionId = @PArtitionID
     ORDER BY r.ref
 END
+GO
+
+-- The platform's machines as procedure steps read them (GetAgentInfo: a column of a ticket's machine).
+CREATE VIEW dbo.vMachine AS
+SELECT m.agentGuid, m.machName, m.displayName, m.machGroupGuid, m.partitionId
+FROM dbo.machNameTab m
 GO

@@ -68,7 +68,7 @@ namespace ServiceDesk.Tests
                 Db.Exec("INSERT INTO kasadmin.SDStatus (id, ref, partitionId, codeRef, orgServDeskDefnFK) VALUES (@id, @ref, 1, @code, @desk)",
                     "@id", Db.NewId(), "@ref", name + "||" + status, "@code", status, "@desk", desk);
             Db.Exec("INSERT INTO kasadmin.KProc (id, ref, partitionId, procBody) VALUES (@id, @ref, 1, @body)", "@id", proc, "@ref", name + " New",
-                "@body", "<Block xmlns=\"http://www.pridavex.com/vsa/2008/12/Scripting\"><Statement name=\"AddNote\"><Parameter name=\"NoteText\" value=\"Received: [$Summary$]\" /></Statement></Block>");
+                "@body", "<Block><Statement name=\"AddNote\"><Parameter name=\"NoteText\" value=\"Received: [$Summary$]\" /></Statement></Block>");
             Db.Exec("INSERT INTO kasadmin.SDStage (id, ref, partitionId, codeRef, orgServDeskDefnFK, stageTranType, stageKProcFK) VALUES (@id, @ref, 1, 'New', @desk, 'Begin', @proc)",
                 "@id", Db.NewId(), "@ref", name + "||New", "@desk", desk, "@proc", proc);
             Db.Exec("INSERT INTO kasadmin.SDStage (id, ref, partitionId, codeRef, orgServDeskDefnFK, stageTranType) VALUES (@id, @ref, 1, 'Closed', @desk, 'End')",

@@ -13,7 +13,7 @@ INSERT INTO kasadmin.SDPriority (id, ref, partitionId, codeRef, orgServDeskDefnF
 INSERT INTO kasadmin.SDStage (id, ref, partitionId, codeRef, orgServDeskDefnFK, stageTranType, stageKProcFK) VALUES (131, 'Standard||New', 1, 'New', 101, 'Begin', 141)
 INSERT INTO kasadmin.SDStage (id, ref, partitionId, codeRef, orgServDeskDefnFK, stageTranType) VALUES (132, 'Standard||Closed', 1, 'Closed', 101, 'End')
 INSERT INTO kasadmin.KProc (id, ref, partitionId, procBody) VALUES (141, 'Standard New', 1,
-    '<Block xmlns="http://www.pridavex.com/vsa/2008/12/Scripting"><Statement name="AddNote"><Parameter name="NoteText" value="Received: [$Summary$]" /></Statement></Block>')
+    '<Block><Statement name="AddNote"><Parameter name="NoteText" value="Received: [$Summary$]" /></Statement></Block>')
 INSERT INTO JALDETRO.CustomFields (id, ref, partitionId, caption, fieldNameRef, fieldFormat, fieldOrder, deskID) VALUES (151, 'Standard||Location', 1, 'Location', 'Location', 'String', 1, 101)
 INSERT INTO kasadmin.SDPolicy (id, ref, partitionId, SDHoursFK, orgServDeskDefnFK) VALUES (161, 'Standard Hours', 1, 171, 101)
 INSERT INTO kasadmin.SDHoursDtl (id, ref, partitionId, SDHoursFK, SDDaysCovered, SDBegHour, SDEndHour) VALUES (172, 'Weekdays', 1, 171, '1', 28800, 61200)

@@ -5,7 +5,7 @@
 -- runs, after 2 hours the stage goal procedure, and at the ticket's due date the desk's ticket goal procedure.
 INSERT INTO kasadmin.SDPool (id, ref, partitionId, poolRef, orgServDeskDefnFK) VALUES (181, 'Standard||Helpdesk', 1, 'Helpdesk', 101)
 INSERT INTO kasadmin.SDPoolUser (id, ref, partitionId, sdPoolFK, partnerUserFK) VALUES (182, 'Helpdesk||admin', 1, 181, 1)
-UPDATE kasadmin.KProc SET procBody = '<Block xmlns="http://www.pridavex.com/vsa/2008/12/Scripting">
+UPDATE kasadmin.KProc SET procBody = '<Block>
   <Statement name="AddNote"><Parameter name="NoteText" value="Received: [$Summary$]" /></Statement>
   <If>
     <Condition name="TestCustomField"><Parameter name="PropertyName" value="Location" /><Parameter name="Condition" value="Contains" /><Parameter name="Value" value="Floor" /></Condition>
@@ -25,11 +25,11 @@ UPDATE kasadmin.KProc SET procBody = '<Block xmlns="http://www.pridavex.com/vsa/
   </If>
 </Block>' WHERE id = 141
 INSERT INTO kasadmin.KProc (id, ref, partitionId, procBody) VALUES (143, 'Standard Escalation', 1,
-    '<Block xmlns="http://www.pridavex.com/vsa/2008/12/Scripting"><Statement name="AddNote"><Parameter name="NoteText" value="Escalated: still new after 30 minutes" /></Statement><Statement name="AssignIncidentProperty"><Parameter name="PropertyName" value="Status" /><Parameter name="Value" value="Waiting" /></Statement></Block>')
+    '<Block><Statement name="AddNote"><Parameter name="NoteText" value="Escalated: still new after 30 minutes" /></Statement><Statement name="AssignIncidentProperty"><Parameter name="PropertyName" value="Status" /><Parameter name="Value" value="Waiting" /></Statement></Block>')
 INSERT INTO kasadmin.KProc (id, ref, partitionId, procBody) VALUES (144, 'Standard Stage Goal', 1,
-    '<Block xmlns="http://www.pridavex.com/vsa/2008/12/Scripting"><Statement name="AddNote"><Parameter name="NoteText" value="The stage goal of 2 hours was missed" /></Statement></Block>')
+    '<Block><Statement name="AddNote"><Parameter name="NoteText" value="The stage goal of 2 hours was missed" /></Statement></Block>')
 INSERT INTO kasadmin.KProc (id, ref, partitionId, procBody) VALUES (145, 'Standard Ticket Goal', 1,
-    '<Block xmlns="http://www.pridavex.com/vsa/2008/12/Scripting"><Statement name="AddNote"><Parameter name="NoteText" value="The ticket is overdue" /></Statement></Block>')
+    '<Block><Statement name="AddNote"><Parameter name="NoteText" value="The ticket is overdue" /></Statement></Block>')
 UPDATE kasadmin.SDStage SET escKProcFK = 143, escTime = 30, escTimeUnit = 1, goalKProcFK = 144, goalTime = 2, goalTimeUnit = 2 WHERE id = 131
 UPDATE kasadmin.orgServDeskDefn SET defaultGoalKprocFK = 145 WHERE id = 101
 GO

@@ -1,9 +1,14 @@
 // Stand-in for the platform's procedure runner (Pridavex.ScriptEngine): a procedure is the KProc body the
-// database holds (kasadmin.KProc), a Block of steps in the scripting namespace:
-//   <Block xmlns="http://www.pridavex.com/vsa/2008/12/Scripting">
-//     <Statement name="AddNote"><Parameter name="NoteText" value="..."/></Statement>
-//     <If><Condition name="TestIncidentProperty"><Parameter .../></Condition><Then>...</Then><Else>...</Else></If>
+// database holds (kasadmin.KProc), a Block of steps (the steps in the scripting namespace, as the procedure
+// editor saves them; the runner reads the elements by local name):
+//   <Block>
+//     <Statement name="AddNote" continueOnFail="false"><Parameter name="NoteText" value="..."/></Statement>
+//     <If><Condition name="TestIncidentProperty"><Parameter name="PropertyName" value="Status"/>
+//       <Parameter name="Condition" value="Equal"/><Parameter name="Value" value="Open"/></Condition>
+//       <Then>...</Then><Else>...</Else></If>
 //   </Block>
+// A parameter names a public field of the step's class; booleans are Y/N, true/false; the Condition is a
+// ConditionType by name.
 // The runner makes a Context, lets the initializer (then the instance, when it is one too) prepare it,
 // and runs each step: a Statement's class is made by name (beside the instance's class first, then the
 // platform's steps), its parameters set (with [$fields$] replaced), Validate, then Execute; an If runs
