@@ -251,7 +251,7 @@ namespace Pridavex.Model.Interaction
     /// </summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
     [XmlRoot("InteractionRequest", Namespace = InteractionNamespace.Uri)]
-    public class InteractionRequest
+    public partial class InteractionRequest
     {
         public InteractionRequest()
         {
@@ -399,6 +399,12 @@ namespace Pridavex.Model.Interaction
         [XmlArrayItem("SectionContainer", typeof(ViewSectionContainer))]
         [XmlArrayItem("FlashContainer", typeof(ViewFlashContainer))]
         [XmlArrayItem("TabstripContainer", typeof(ViewTabstripContainer))]
+        [XmlArrayItem("GridContainer", typeof(ViewGridContainer))]
+        [XmlArrayItem("Selection", typeof(ViewSelection))]
+        [XmlArrayItem("ButtonField", typeof(ViewButtonField))]
+        [XmlArrayItem("ComboboxField", typeof(ViewComboboxField))]
+        [XmlArrayItem("CheckboxField", typeof(ViewCheckboxField))]
+        [XmlArrayItem("ControllerReference", typeof(ViewControllerReference))]
         public ViewControlCollection Controls { get; set; }
 
         public bool ShouldSerializeControls() { return Controls != null && Controls.Count > 0; }
@@ -434,7 +440,7 @@ namespace Pridavex.Model.Interaction
     }
 
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class ViewStringField : ViewControl
+    public partial class ViewStringField : ViewControl
     {
         public ViewStringField() { editable = true; }
 
@@ -489,6 +495,12 @@ namespace Pridavex.Model.Interaction
         [XmlArrayItem("SectionContainer", typeof(ViewSectionContainer))]
         [XmlArrayItem("FlashContainer", typeof(ViewFlashContainer))]
         [XmlArrayItem("TabstripContainer", typeof(ViewTabstripContainer))]
+        [XmlArrayItem("GridContainer", typeof(ViewGridContainer))]
+        [XmlArrayItem("Selection", typeof(ViewSelection))]
+        [XmlArrayItem("ButtonField", typeof(ViewButtonField))]
+        [XmlArrayItem("ComboboxField", typeof(ViewComboboxField))]
+        [XmlArrayItem("CheckboxField", typeof(ViewCheckboxField))]
+        [XmlArrayItem("ControllerReference", typeof(ViewControllerReference))]
         public ViewControlCollection View { get; set; }
 
         public static Screen Load(string path)
