@@ -1,7 +1,8 @@
 // Procedures on a ticket (004 through the platform's procedure runner): a stage entry procedure in the
 // database with notes, a property assigned, a property and a custom field tested (the If and the Else branch)
-// and a message to a pool; the scheduled escalation and goal procedures run from the Hermes events once due;
-// a step refused with its message; and a procedure saved through the procedure editor (015) run on a ticket.
+// a message to a pool and an email; the scheduled escalation and goal procedures run from the Hermes events once
+// due; a step refused with its message; a note for the related tickets; and a procedure saved through the
+// procedure editor (015) run on a ticket.
 using System;
 using Hermes;
 using Newtonsoft.Json;
@@ -66,7 +67,8 @@ namespace ServiceDesk.Tests
             EntryProcedure(name, Step("AddNote", "NoteText", "Received: [$Summary$]") +
                 If("TestCustomField", "Location", "Contains", "Floor", Step("AssignIncidentProperty", "PropertyName", "Priority", "Value", "High"),
                    Step("AddNote", "NoteText", "No location given", "Hidden", "Y")) +
-                If("TestIncidentProperty", "Priority", "Equal", "High", Step("SendMessageToPool", "Pool", "Helpdesk", "Subject", "High priority: [$TicketId$]", "Message", "[$Summary$]")));
+                If("TestIncidentProperty", "Priority", "Equal", "High", Step("SendMessageToPool", "Pool", "Helpdesk", "Subject", "High priority: [$TicketId$]", "Message", "[$Summary$]") +
+                   Step("SendEmail", "To", "printers@example.com", "From", "helpdesk@example.com", "Subject", "[$TicketId$] received", "Body", "On it")));
             decimal escalation = Procedure(name + " Escalation", Step("AddNote", "NoteText", "Escalated"));
             decimal stageGoal = Procedure(name + " Stage Goal", Step("AddNote", "NoteText", "Stage goal missed"));
             decimal ticketGoal = Procedure(name + " Ticket Goal", Step("AddNote", "NoteText", "Overdue"));
@@ -80,6 +82,7 @@ namespace ServiceDesk.Tests
             Assert.Equal(1, Notes(floor, "Received: Printer jams"));
             Assert.Equal("High", Db.Scalar<string>("SELECT p.codeRef FROM kasadmin.SDIncident i JOIN kasadmin.SDPriority p ON p.id = i.sdPriorityFK WHERE i.ref = @ref", "@ref", floor));
             Assert.Equal("Printer jams", Db.Scalar<string>("SELECT messageBody FROM dbo.mailMessage WHERE toName = 'admin' AND subject = @s", "@s", "High priority: " + floor));
+            Assert.Equal(floor + " received", Db.Scalar<string>("SELECT subject FROM dbo.Email WHERE uniqueTag = @tag AND toAddress = 'printers@example.com' AND sendStatus = 0", "@tag", floor));
             Assert.Equal(0, Notes(floor, "No location given", "Y"));
             Assert.Equal(1, Notes(nowhere, "No location given", "Y"));
             Assert.Equal(0m, Ticket<decimal>(nowhere, "sdPriorityFK"));
@@ -110,6 +113,25 @@ namespace ServiceDesk.Tests
             Assert.Contains("'NoSuchColumn' is not a valid property.", output);
             Assert.Equal(0, Notes(name + "-000001", "After the machine"));
             Assert.Equal("No machine", Ticket<string>(name + "-000001", "sdSummary"));
+        }
+
+        [Fact]
+        public void ANoteForTheRelatedTicketsLandsOnEachOfThem()
+        {
+            string name = "Rn" + Db.NewId() % 100000000;
+            decimal desk = TicketJobTests.Desk(name);
+            string first = TicketJobTests.Create(name, "Printer jams"), second = TicketJobTests.Create(name, "Printer jams too");
+            Db.Exec("INSERT INTO kasadmin.SDIncidentAssoc (id, ref, partitionId, sdIncident1FK, sdIncident2FK) VALUES (@id, @ref, 1, @a, @b)",
+                "@id", Db.NewId(), "@ref", first + "||" + second, "@a", Ticket<decimal>(first, "id"), "@b", Ticket<decimal>(second, "id"));
+            decimal proc = Procedure(name + " Related", Step("AddNoteToRelatedTickets", "NoteText", "Related to [$TicketId$]: tray ordered"));
+            Db.Exec("INSERT INTO kasadmin.SDStage (id, ref, partitionId, codeRef, orgServDeskDefnFK, stageTranType, stageKProcFK) VALUES (@id, @ref, 1, 'Working', @desk, 'Middle', @proc)",
+                "@id", Db.NewId(), "@ref", name + "||Working", "@desk", desk, "@proc", proc);
+
+            TicketJobTests.Api("rUpdateIncident", "<Incident xmlns=\"" + Ns + "\"><ServiceDeskName>" + name + "</ServiceDeskName><IncidentNumber>" + first +
+                                                  "</IncidentNumber><Summary>Printer jams</Summary><Stage>Working</Stage></Incident>");
+
+            Assert.Equal(1, Notes(second, "Related to " + first + ": tray ordered"));
+            Assert.Equal(0, Notes(first, "Related to " + first + ": tray ordered"));
         }
 
         [Fact]
