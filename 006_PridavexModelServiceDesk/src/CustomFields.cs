@@ -122,20 +122,25 @@ namespace Pridavex.Model.ServiceDesk {
         
         DoubleField,
         
-        // The other spellings of these formats that the ticket code reads.
-        TrueFalseField = Boolean, Checkbox = Boolean,
+        // The other spellings the ticket code names: members of their own, so that a format's name
+        // (ToString, as a desk stores it) is always the one it was given.
+        TrueFalseField,
         
-        FloatingPointField = Decimal,
+        Checkbox,
         
-        ShortDateField = Date,
+        FloatingPointField,
         
-        DateTimeField = DateTime, DateAndTime = DateTime,
+        ShortDateField,
         
-        ListField = List,
+        DateTimeField,
         
-        IntegerField = Number,
+        DateAndTime,
         
-        CurrencyField = Currency,
+        ListField,
+        
+        IntegerField,
+        
+        CurrencyField,
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
