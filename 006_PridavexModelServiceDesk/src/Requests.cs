@@ -406,7 +406,7 @@ namespace Pridavex.Model.ServiceDesk {
         Pool,
         
         // The other spellings the service code reads.
-        Individual = User,
+        Individual = User, Person = User,
         
         Group = Pool,
     }

@@ -5,13 +5,11 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Text;
 using Pridavex.Application;
-using Pridavex.Application.Base;
 using Pridavex.Scripting;
 using Pridavex.Scripting.Conditions;
 using Pridavex.Scripting.Actions;
 using Pridavex.Model.Interaction;
 using Pridavex.Model.ServiceDesk;
-using Pridavex.Model.CoreModels;
 using Pridavex.AppFoundation.Common;
 using ServiceDesk.Common;
 

@@ -5,6 +5,7 @@ using Pridavex.AppFoundation.Data;
 using Pridavex.AppFoundation.Common;
 using ServiceDesk.Common.DataAccess.ProcessEmail;
 using Hermes;
+using Commands = ServiceDesk.Common.DataAccess.ProcessEmail.Commands;
 
 namespace ServiceDesk.ProcessEmail
 {

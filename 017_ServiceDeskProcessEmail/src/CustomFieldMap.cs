@@ -66,9 +66,9 @@ namespace ServiceDesk.ProcessEmail
             {
                 var Fields = new CustomField[Count];
                 int i = 0;
-                foreach (var field in this.Values)
+                foreach (var @field in this.Values)
                 {
-                    Fields[i++] = field;
+                    Fields[i++] = @field;
                 }
                 return Fields;
             }

@@ -3,10 +3,10 @@ using System;
 namespace ServiceDesk.ProcessEmail
 {
   /// <summary>
-  /// Marks a property as referencing a code table. The defaults are schema kasadmin, column CodeRef
+  /// Marks a property or field as referencing a code table. The defaults are schema kasadmin, column CodeRef
   /// and UseServiceDesk true.
   /// </summary>
-  [ AttributeUsage ( AttributeTargets.Property, Inherited = true, AllowMultiple = true ) ]
+  [ AttributeUsage ( AttributeTargets.Property | AttributeTargets.Field, Inherited = true, AllowMultiple = true ) ]
   internal class ForeignKeyAttribute : Attribute
   {
     private string incidentFieldName;

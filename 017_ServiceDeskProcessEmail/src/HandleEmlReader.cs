@@ -12,10 +12,7 @@ using System.Xml.Serialization;
 using HtmlAgilityPack;
 
 using Pridavex.AppFoundation.Common;
-using Pridavex.Model.CoreModels;
-using Pridavex.Model.CoreModels.ModelManager;
 using Pridavex.Model.Interaction;
-using Pridavex.Model.Interaction.AppFoundation;
 using Pridavex.Model.ServiceDesk;
 using ServiceDesk.Common.DataAccess.ProcessEmail;
 
@@ -29,7 +26,7 @@ using ServiceDesk.Common.DataAccess.IgnoreSubject;
 using ServiceDesk.Common.DataAccess.Defaults;
 using ServiceDesk.Common.DataAccess.Common;
 using ServiceDesk.Common.DataAccess.OrgServDesk;
-using ServiceDesk.Common.DataAccess.CustFields;
+using enums = ServiceDesk.Common.enums;
 
 namespace ServiceDesk.ProcessEmail
   {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Pridavex.AppFoundation.Common;
 
 namespace ServiceDesk.ProcessEmail
 {
@@ -31,7 +32,7 @@ namespace ServiceDesk.ProcessEmail
 
 
 				// The update status job runs every 10 minutes
-				Pridavex.Model.Interaction.DataRecord defaultsRecord = ServiceDesk.Common.DataAccess.Defaults.DefaultsDataProvider.GetDefault(1, Common.enums.defaults.HandleAlarms); // Handle Alarms Processing
+				Pridavex.Model.Interaction.DataRecord defaultsRecord = ServiceDesk.Common.DataAccess.Defaults.DefaultsDataProvider.GetDefault(1, global::ServiceDesk.Common.enums.defaults.HandleAlarms); // Handle Alarms Processing
 				DateTime? latestCompleted = null;
 				if (defaultsRecord != null)
 				{
@@ -47,12 +48,12 @@ namespace ServiceDesk.ProcessEmail
 				// before the message is sent, so a second tick inside the window skips it.
 				if (latestCompleted.IsNull() || (!latestCompleted.IsNull() && latestCompleted.Value <= dtEvalTime))
 				{
-					Common.DataAccess.Defaults.DefaultsDataProvider.AddEditDefault(1, DateTime.Now.ToString(), Common.enums.defaults.HandleAlarms, "Handle Alarms");
+					global::ServiceDesk.Common.DataAccess.Defaults.DefaultsDataProvider.AddEditDefault(1, DateTime.Now.ToString(), global::ServiceDesk.Common.enums.defaults.HandleAlarms, "Handle Alarms");
 					SendMessageOneWay("", "ServiceDeskProcessEmail", "ServiceDesk.ProcessEmail", "HandleTicRequestReader");
 				}
 
 				// The update status job runs every 10 minutes
-				defaultsRecord = ServiceDesk.Common.DataAccess.Defaults.DefaultsDataProvider.GetDefault(1, Common.enums.defaults.HandleQueuedTicketRequests);
+				defaultsRecord = ServiceDesk.Common.DataAccess.Defaults.DefaultsDataProvider.GetDefault(1, global::ServiceDesk.Common.enums.defaults.HandleQueuedTicketRequests);
 				latestCompleted = null;
 				if (defaultsRecord != null)
 				{
@@ -63,7 +64,7 @@ namespace ServiceDesk.ProcessEmail
 
 				if (latestCompleted.IsNull() || (!latestCompleted.IsNull() && latestCompleted.Value <= dtEvalTime))
 				{
-					Common.DataAccess.Defaults.DefaultsDataProvider.AddEditDefault(1, DateTime.Now.ToString(), Common.enums.defaults.HandleQueuedTicketRequests, "Handle TicketRequests");
+					global::ServiceDesk.Common.DataAccess.Defaults.DefaultsDataProvider.AddEditDefault(1, DateTime.Now.ToString(), global::ServiceDesk.Common.enums.defaults.HandleQueuedTicketRequests, "Handle TicketRequests");
 					SendMessageOneWay("", "ServiceDeskProcessEmail", "ServiceDesk.ProcessEmail", "HandleQueuedTicketRequestReader");
 				}
 
@@ -71,7 +72,7 @@ namespace ServiceDesk.ProcessEmail
 				// not trigger them a second time.
 				if (_PartitionId == 1)
 				{
-					defaultsRecord = ServiceDesk.Common.DataAccess.Defaults.DefaultsDataProvider.GetDefault(1, Common.enums.defaults.ProcessIncomingEmails);
+					defaultsRecord = ServiceDesk.Common.DataAccess.Defaults.DefaultsDataProvider.GetDefault(1, global::ServiceDesk.Common.enums.defaults.ProcessIncomingEmails);
 
 					latestCompleted = null;
 					if (defaultsRecord != null)
@@ -83,8 +84,8 @@ namespace ServiceDesk.ProcessEmail
 
 					if (latestCompleted.IsNull() || (!latestCompleted.IsNull() && latestCompleted.Value <= dtEvalTime))
 					{
-						Common.DataAccess.Defaults.DefaultsDataProvider.AddEditDefault(1, DateTime.Now.ToString(), Common.enums.defaults.ProcessIncomingEmails, "Process Incoming Emails");
-						SendMessageOneWay(Common.CommonStrings.PROCESSEMAIL_INCOMING.ToString(), "ServiceDeskProcessEmail", "ServiceDesk.ProcessEmail", "HandleEmlReader");
+						global::ServiceDesk.Common.DataAccess.Defaults.DefaultsDataProvider.AddEditDefault(1, DateTime.Now.ToString(), global::ServiceDesk.Common.enums.defaults.ProcessIncomingEmails, "Process Incoming Emails");
+						SendMessageOneWay(global::ServiceDesk.Common.CommonStrings.PROCESSEMAIL_INCOMING.ToString(), "ServiceDeskProcessEmail", "ServiceDesk.ProcessEmail", "HandleEmlReader");
 					}
 
 					SendMessageOneWay("", "ServiceDeskProcessEmail", "ServiceDesk.ProcessEmail", "HandleFileCleanup");
@@ -92,7 +93,7 @@ namespace ServiceDesk.ProcessEmail
 			}
 			catch (Exception ex)
 			{
-				Common.CommonFunctions.LogException(Common.ServiceDeskLogs.Transaction, 1, ex, "HandleProcessEmailAndAlarms");
+				global::ServiceDesk.Common.CommonFunctions.LogException(global::ServiceDesk.Common.ServiceDeskLogs.Transaction, 1, ex, "HandleProcessEmailAndAlarms");
 			}
 
 			// With no readers, or an exception before any were queued, one status row is still
@@ -107,7 +108,7 @@ namespace ServiceDesk.ProcessEmail
 			}
 
 			if (cmdList.Count > 0)
-				Common.CommonFunctions.ProcessSqlCommandsInTransaction(cmdList);
+				global::ServiceDesk.Common.CommonFunctions.ProcessSqlCommandsInTransaction(cmdList);
 				
 			return true;
 		}
@@ -115,7 +116,7 @@ namespace ServiceDesk.ProcessEmail
 		internal void LoadActiveEmailReaders()
 		{
 			ReaderList = new List<EmailReader>();
-			Pridavex.Model.Interaction.DataObject ObjDataObject = Common.DataAccess.ProcessEmail.ProcessEmailDataProvider.GetEmailReaders(false, _PartitionId);
+			Pridavex.Model.Interaction.DataObject ObjDataObject = global::ServiceDesk.Common.DataAccess.ProcessEmail.ProcessEmailDataProvider.GetEmailReaders(false, _PartitionId);
 			
 			if (ObjDataObject != null)
 			{
@@ -142,7 +143,7 @@ namespace ServiceDesk.ProcessEmail
 					if (Reader.CurrentStatus.IsNull() || (!Reader.CurrentStatus.IsNull() && Reader.CurrentStatus.Value <= dtEvalTime))
 					{
 						Reader.CurrentStatus = DateTime.Now;
-						Common.DataAccess.ProcessEmail.ProcessEmailDataProvider.UpdateEmailReaderStatus(Reader.Id, Reader.CurrentStatus);
+						global::ServiceDesk.Common.DataAccess.ProcessEmail.ProcessEmailDataProvider.UpdateEmailReaderStatus(Reader.Id, Reader.CurrentStatus);
 						SendMessageOneWay(Reader.Id.ToString(), "ServiceDeskProcessEmail", "ServiceDesk.ProcessEmail", "HandleEmlReader");
 					}
 
@@ -150,7 +151,7 @@ namespace ServiceDesk.ProcessEmail
 				}
 				catch (Exception ex)
 				{
-					Common.CommonFunctions.LogException(Common.ServiceDeskLogs.Transaction, Helpers.DefaultsHelper.GetDefaultPartition(), ex, "Error walking email readers");
+					global::ServiceDesk.Common.CommonFunctions.LogException(global::ServiceDesk.Common.ServiceDeskLogs.Transaction, Helpers.DefaultsHelper.GetDefaultPartition(), ex, "Error walking email readers");
 					// A failing reader is logged and skipped so the other readers still run.
 					continue;
 				}

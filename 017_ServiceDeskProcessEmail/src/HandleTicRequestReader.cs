@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Pridavex.AppFoundation.Common;
 
 namespace ServiceDesk.ProcessEmail
 {
@@ -22,14 +23,14 @@ namespace ServiceDesk.ProcessEmail
 			DateTime dtLastUpdate = DateTime.Now;
 			TimeSpan processSpan = TimeSpan.FromMinutes(5);
 
-			Pridavex.Model.Interaction.DataRecord dr = ServiceDesk.Common.DataAccess.Defaults.DefaultsDataProvider.GetDefault(base.PartitionID, Common.enums.defaults.MaxTicRequestsInGetRequest);
+			Pridavex.Model.Interaction.DataRecord dr = ServiceDesk.Common.DataAccess.Defaults.DefaultsDataProvider.GetDefault(base.PartitionID, global::ServiceDesk.Common.enums.defaults.MaxTicRequestsInGetRequest);
 			// The batch size comes from the partition default, falling back to the built-in value
 			// when no row exists.
-			int maxTicRequests = Common.CommonStrings.Default_MaxTicRequests;
+			int maxTicRequests = global::ServiceDesk.Common.CommonStrings.Default_MaxTicRequests;
 			if (dr != null)
 				maxTicRequests = dr.FindValue("value", maxTicRequests);
 
-			Pridavex.Model.Interaction.DataObject dt = Common.DataAccess.ProcessEmail.ProcessEmailDataProvider.GetTicRequests(base.PartitionID, maxTicRequests);
+			Pridavex.Model.Interaction.DataObject dt = global::ServiceDesk.Common.DataAccess.ProcessEmail.ProcessEmailDataProvider.GetTicRequests(base.PartitionID, maxTicRequests);
 			if (dt != null)
 			{
 				foreach (Pridavex.Model.Interaction.DataRecord dtr in dt.DataRecord)
@@ -56,7 +57,7 @@ namespace ServiceDesk.ProcessEmail
 					}
 					catch (Exception ex)
 					{
-						Common.CommonFunctions.LogException(1, ex, "Error processing TicRequest");
+						global::ServiceDesk.Common.CommonFunctions.LogException(1, ex, "Error processing TicRequest");
 					}
 					// Runs after each request, success or failure, so a long batch keeps the stamp
 					// fresh and the scheduler does not start a second reader.
@@ -67,7 +68,7 @@ namespace ServiceDesk.ProcessEmail
 			// Close tickets
 			try
 			{
-				Pridavex.Model.Interaction.DataObject closeTickets = Common.DataAccess.ProcessEmail.ProcessEmailDataProvider.GetTicRequestClosed();
+				Pridavex.Model.Interaction.DataObject closeTickets = global::ServiceDesk.Common.DataAccess.ProcessEmail.ProcessEmailDataProvider.GetTicRequestClosed();
 				Pridavex.ServiceDesk.rCloseTicket closer = new Pridavex.ServiceDesk.rCloseTicket(this);
 				foreach (Pridavex.Model.Interaction.DataRecord closeTicket in closeTickets.DataRecord)
 				{
@@ -83,7 +84,7 @@ namespace ServiceDesk.ProcessEmail
 						// The auto-close row is deleted only after the ticket is closed, so failed
 						// closes are retried on the next run.
 						if (id > 0)
-							Common.DataAccess.ProcessEmail.ProcessEmailDataProvider.DeleteTicRequestClosed(id);
+							global::ServiceDesk.Common.DataAccess.ProcessEmail.ProcessEmailDataProvider.DeleteTicRequestClosed(id);
 					}
 					updateStatusTime(processSpan, ref dtLastUpdate);
 				}
@@ -91,11 +92,11 @@ namespace ServiceDesk.ProcessEmail
 			}
 			catch (Exception ex)
 			{
-				Common.CommonFunctions.LogException(1, ex, "Error closing tickets in dbo.ticRequestAutoClose");
+				global::ServiceDesk.Common.CommonFunctions.LogException(1, ex, "Error closing tickets in dbo.ticRequestAutoClose");
 			}
 
 			// Final update of status table.
-			Common.DataAccess.Defaults.DefaultsDataProvider.AddEditDefault(1, "", Common.enums.defaults.HandleAlarms, "Handle Alarms");
+			global::ServiceDesk.Common.DataAccess.Defaults.DefaultsDataProvider.AddEditDefault(1, "", global::ServiceDesk.Common.enums.defaults.HandleAlarms, "Handle Alarms");
 
 			return true;
 		}
@@ -112,12 +113,12 @@ namespace ServiceDesk.ProcessEmail
 				if (dtLastUpdate <= dtEvalTime)
 				{
 					dtLastUpdate = DateTime.Now;
-					Common.DataAccess.Defaults.DefaultsDataProvider.AddEditDefault(1, dtLastUpdate.ToString(), Common.enums.defaults.HandleAlarms, "Handle Alarms");
+					global::ServiceDesk.Common.DataAccess.Defaults.DefaultsDataProvider.AddEditDefault(1, dtLastUpdate.ToString(), global::ServiceDesk.Common.enums.defaults.HandleAlarms, "Handle Alarms");
 				}
 			}
 			catch (Exception ex)
 			{
-				Common.CommonFunctions.LogException(1, ex, "Error updating Default table");
+				global::ServiceDesk.Common.CommonFunctions.LogException(1, ex, "Error updating Default table");
 			}
 		}
 
@@ -146,7 +147,7 @@ namespace ServiceDesk.ProcessEmail
 				dft.AlarmServiceDesk = ticRMsg.AlarmServiceDesk;
 				dft.DefaultServiceDesk = ticRMsg.DefaultServiceDesk;
 
-				Common.CommonFunctions.LogDebug(Common.ServiceDeskLogs.Transaction, dft.PartitionID, "Processing ticket request {0}", Ctx.Ref);
+				global::ServiceDesk.Common.CommonFunctions.LogDebug(global::ServiceDesk.Common.ServiceDeskLogs.Transaction, dft.PartitionID, "Processing ticket request {0}", Ctx.Ref);
 
 				string sd = dft.AlarmServiceDesk;
 				// An empty alarm service desk falls back to the partition's default desk.
@@ -158,7 +159,7 @@ namespace ServiceDesk.ProcessEmail
 
 				TicketRequest TR = new TicketRequest(Ctx, this, sd);
 
-				Common.CommonFunctions.LogDebug(Common.ServiceDeskLogs.Transaction, dft.PartitionID, "Executing procedures for ticket request");
+				global::ServiceDesk.Common.CommonFunctions.LogDebug(global::ServiceDesk.Common.ServiceDeskLogs.Transaction, dft.PartitionID, "Executing procedures for ticket request");
 				TR.ExecuteProcedures(this, dft.AlarmMapProc, dft.AlarmDupProc);
 
 				bDup = Ctx.DuplicateTicketRequest;
@@ -170,12 +171,12 @@ namespace ServiceDesk.ProcessEmail
 				}
 				else
 				{
-					Common.CommonFunctions.LogInfo(Common.ServiceDeskLogs.Transaction, dft.PartitionID, "CancelTicketCreation for '{0}'", Ctx.Ref);
+					global::ServiceDesk.Common.CommonFunctions.LogInfo(global::ServiceDesk.Common.ServiceDeskLogs.Transaction, dft.PartitionID, "CancelTicketCreation for '{0}'", Ctx.Ref);
 				}
 
 				if (bCreated)
 				{
-					Pridavex.Model.Interaction.DataRecord drTicReqTic = Common.DataAccess.ProcessEmail.ProcessEmailDataProvider.GetTicRequestTicketCount(Ctx.Ref);
+					Pridavex.Model.Interaction.DataRecord drTicReqTic = global::ServiceDesk.Common.DataAccess.ProcessEmail.ProcessEmailDataProvider.GetTicRequestTicketCount(Ctx.Ref);
 					if (drTicReqTic != null)
 					{
 						int cnt = drTicReqTic.FindValue("cnt", 0);
@@ -183,19 +184,19 @@ namespace ServiceDesk.ProcessEmail
 						// again, even though a new incident was just created.
 						if (cnt != 0)
 						{
-							Common.CommonFunctions.LogInfo(dft.PartitionID, "Attempt to add duplicate ticRequestTicket entry, ticRequest id: {0} and incident id: {1}", Ctx.Ref, incident.id);
-							Common.CommonFunctions.LogDebug(dft.PartitionID, "Setting the sdIncidentFK column to a value of -100 for the row in the ticRequest table where id: {0}", Ctx.Ref);
+							global::ServiceDesk.Common.CommonFunctions.LogInfo(dft.PartitionID, "Attempt to add duplicate ticRequestTicket entry, ticRequest id: {0} and incident id: {1}", Ctx.Ref, incident.id);
+							global::ServiceDesk.Common.CommonFunctions.LogDebug(dft.PartitionID, "Setting the sdIncidentFK column to a value of -100 for the row in the ticRequest table where id: {0}", Ctx.Ref);
 
-							Common.DataAccess.ProcessEmail.ProcessEmailDataProvider.UpdateTicRequest(Ctx.Ref, "-110", string.Format("Attempt to add duplicate ticRequestTicket entry, ticRequest id: {0} and incident id: {1}", Ctx.Ref, incident.id));
+							global::ServiceDesk.Common.DataAccess.ProcessEmail.ProcessEmailDataProvider.UpdateTicRequest(Ctx.Ref, "-110", string.Format("Attempt to add duplicate ticRequestTicket entry, ticRequest id: {0} and incident id: {1}", Ctx.Ref, incident.id));
 							return;
 						}
 					}
 
-					Common.DataAccess.ProcessEmail.ProcessEmailDataProvider.UpdateTicRequest(Ctx.Ref, incident.IncidentNumber, incident.id);
-					Common.DataAccess.ProcessEmail.ProcessEmailDataProvider.InsertTicRequestTicket(dft.PartitionID, Hermes.Util.GetKID(), incident.IncidentNumber, Ctx.Ref);
+					global::ServiceDesk.Common.DataAccess.ProcessEmail.ProcessEmailDataProvider.UpdateTicRequest(Ctx.Ref, incident.IncidentNumber, incident.id);
+					global::ServiceDesk.Common.DataAccess.ProcessEmail.ProcessEmailDataProvider.InsertTicRequestTicket(dft.PartitionID, Hermes.Util.GetKID(), incident.IncidentNumber, Ctx.Ref);
 				}
 				else
-					Common.DataAccess.ProcessEmail.ProcessEmailDataProvider.UpdateTicRequest(Ctx.Ref, "Cancelled", -2000);
+					global::ServiceDesk.Common.DataAccess.ProcessEmail.ProcessEmailDataProvider.UpdateTicRequest(Ctx.Ref, "Cancelled", -2000);
 			}
 			catch (Exception ex)
 			{
@@ -212,9 +213,9 @@ namespace ServiceDesk.ProcessEmail
 
 				// Timeouts are logged as warnings because the request is expected to be retried.
 				if (ex.Message.Contains("Timeout expired"))
-					Common.CommonFunctions.LogWarn(Common.ServiceDeskLogs.Transaction, dft.PartitionID, "Timeout processing TicRequest message: will retry '{0}' ({1}) : {2}.", refID, strMsg, ex.Message);
+					global::ServiceDesk.Common.CommonFunctions.LogWarn(global::ServiceDesk.Common.ServiceDeskLogs.Transaction, dft.PartitionID, "Timeout processing TicRequest message: will retry '{0}' ({1}) : {2}.", refID, strMsg, ex.Message);
 				else
-					Common.CommonFunctions.LogException(Common.ServiceDeskLogs.Transaction, dft.PartitionID, ex, "Error processing TicRequest message '{0}' ({1}) : {2}.", refID, strMsg, ex.Message);
+					global::ServiceDesk.Common.CommonFunctions.LogException(global::ServiceDesk.Common.ServiceDeskLogs.Transaction, dft.PartitionID, ex, "Error processing TicRequest message '{0}' ({1}) : {2}.", refID, strMsg, ex.Message);
 
 				// For duplicates or name clashes the incident number is dropped, so the request
 				// row gets no ticket number.
@@ -227,14 +228,14 @@ namespace ServiceDesk.ProcessEmail
 				if (strError.Length > 2000)
 					strError = strError.Substring(0, 2000);
 
-				Common.DataAccess.Common.CommonDataProvider.AddAdminLogEntry(strError);
+				global::ServiceDesk.Common.DataAccess.Common.CommonDataProvider.AddAdminLogEntry(strError);
 
 				if (!string.IsNullOrEmpty(refID))
 				{
 					if(incident != null && !incident.IncidentNumber.IsNullOrEmpty())
-						Common.DataAccess.ProcessEmail.ProcessEmailDataProvider.UpdateTicRequest(true, refID, ex.Message, incident.IncidentNumber);
+						global::ServiceDesk.Common.DataAccess.ProcessEmail.ProcessEmailDataProvider.UpdateTicRequest(true, refID, ex.Message, incident.IncidentNumber);
 					else
-						Common.DataAccess.ProcessEmail.ProcessEmailDataProvider.UpdateTicRequest(true, refID, ex.Message, string.Empty);
+						global::ServiceDesk.Common.DataAccess.ProcessEmail.ProcessEmailDataProvider.UpdateTicRequest(true, refID, ex.Message, string.Empty);
 				}
 			}
 		}

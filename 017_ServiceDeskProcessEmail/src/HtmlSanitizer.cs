@@ -210,7 +210,7 @@ namespace ServiceDesk.ProcessEmail
 			}
 			catch (Exception ex)
 			{
-				Common.CommonFunctions.LogException(PartitionId, ex, "Error handling SDEmail");
+				global::ServiceDesk.Common.CommonFunctions.LogException(PartitionId, ex, "Error handling SDEmail");
 			}
 
 			return document;

@@ -4,13 +4,11 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Xml.Serialization;
 using Pridavex.Application;
-using Pridavex.Application.Base;
 using Pridavex.Scripting;
 using Pridavex.Scripting.Conditions;
 using Pridavex.Scripting.Actions;
 using Pridavex.Model.Interaction;
 using Pridavex.Model.ServiceDesk;
-using Pridavex.Model.CoreModels;
 using Pridavex.AppFoundation.Common;
 using ServiceDesk.Common;
 

@@ -1,7 +1,6 @@
 using System.Xml.Serialization;
 using Pridavex.AppFoundation.Common;
 using Pridavex.Application;
-using Pridavex.Application.Base;
 using Pridavex.Scripting;
 using Pridavex.Scripting.Conditions;
 

@@ -4,8 +4,6 @@ using System.Xml.Serialization;
 using Hermes;
 using Pridavex.AppFoundation.Common;
 using Pridavex.Application;
-using Pridavex.Application.Base;
-using Pridavex.Model.CoreModels;
 using Pridavex.Model.Interaction;
 using Pridavex.Model.ServiceDesk;
 using Pridavex.ScriptEngine;
@@ -14,7 +12,6 @@ using Pridavex.Scripting.Conditions;
 
 using Rebex.Mail;
 using Rebex.Net;
-using Rebex.Security.Cryptography;
 using ServiceDesk.Common;
 
 namespace ServiceDesk.ProcessEmail

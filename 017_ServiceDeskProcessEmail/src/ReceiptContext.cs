@@ -5,13 +5,11 @@ using System.Collections.Generic;
 using System.Data;
 
 using Pridavex.AppFoundation.Common;
-using Pridavex.Model.CoreModels;
 using Pridavex.Model.Interaction;
 using Pridavex.Model.ServiceDesk;
 using Pridavex.Scripting;
 
 using ServiceDesk.Common.DataAccess.Asset;
-using ServiceDesk.Common.DataAccess.Receipt;
 
 #endregion
 

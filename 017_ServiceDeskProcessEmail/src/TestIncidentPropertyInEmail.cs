@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using Pridavex.Scripting;
 using Pridavex.Scripting.Conditions;
 using Pridavex.Application;
-using Pridavex.Application.Base;
 using Pridavex.AppFoundation.Common;
 using ServiceDesk.Common;
 

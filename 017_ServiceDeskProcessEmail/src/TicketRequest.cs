@@ -11,10 +11,7 @@ using System.IO;
 using Hermes;
 using Pridavex.ServiceDesk;
 using System.Linq.Expressions;
-using Pridavex.Model.CoreModels;
-using Pridavex.Model.CoreModels.Core;
 using ServiceDesk.Common;
-using ServiceDesk.Common.DataAccess.System;
 using System.Reflection;
 using Pridavex.AppFoundation.Common;
 using Pridavex.Model.TimeEvent;
@@ -24,15 +21,12 @@ using ServiceDesk.Common.DataAccess.Notes;
 using ServiceDesk.Common.DataAccess.Users;
 using HtmlAgilityPack;
 using System.Xml;
-using Pridavex.ServiceDesk.Interop;
 using ServiceDesk.Common.DataAccess;
 using ServiceDesk.Common.DataAccess.OrgServDesk;
 using ServiceDesk.Common.DataAccess.Globals;
 using Pridavex.Scripting;
 using Pridavex.AppFoundation;
-using Pridavex.Scripting.Notification;
 using Pridavex.Application;
-using ServiceDesk.Common.Utils;
 
 namespace ServiceDesk.ProcessEmail
 {
@@ -1236,7 +1230,7 @@ namespace ServiceDesk.ProcessEmail
                             {
                                 if (cfield.FieldName.Equals(name_str, StringComparison.InvariantCultureIgnoreCase))
                                 {
-                                    if (cfield.FieldFormat == FieldFormat.LIST)
+                                    if (cfield.FieldFormat == FieldFormat.List)
                                     {
                                         foreach (RefItem refItems in cfield.Values)
                                         {
@@ -1244,23 +1238,23 @@ namespace ServiceDesk.ProcessEmail
                                                 bValidCustomVariable = false;
                                         }
                                     }
-                                    else if (cfield.FieldFormat == FieldFormat.CURRENCY || cfield.FieldFormat == FieldFormat.NUMERIC
-                                       || cfield.FieldFormat == FieldFormat.FLOAT)
+                                    else if (cfield.FieldFormat == FieldFormat.Currency || cfield.FieldFormat == FieldFormat.Decimal
+                                       || cfield.FieldFormat == FieldFormat.DoubleField)
                                     {
                                         decimal currencyNumber;
                                         bValidCustomVariable = !decimal.TryParse(value, out currencyNumber);
                                     }
-                                    else if (cfield.FieldFormat == FieldFormat.INTEGER)
+                                    else if (cfield.FieldFormat == FieldFormat.Number)
                                     {
                                         int intNumber;
                                         bValidCustomVariable = !int.TryParse(value, out intNumber);
                                     }
-                                    else if (cfield.FieldFormat == FieldFormat.DATETIME || cfield.FieldFormat == FieldFormat.DATE)
+                                    else if (cfield.FieldFormat == FieldFormat.DateTime || cfield.FieldFormat == FieldFormat.Date)
                                     {
                                         DateTime dateValue;
                                         bValidCustomVariable = !DateTime.TryParse(value, out dateValue);
                                     }
-                                    else if (cfield.FieldFormat == FieldFormat.BOOLEAN)
+                                    else if (cfield.FieldFormat == FieldFormat.Boolean)
                                     {
                                         bool booleanValue;
                                         bValidCustomVariable = !bool.TryParse(value, out booleanValue);

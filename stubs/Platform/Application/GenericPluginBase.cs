@@ -78,7 +78,12 @@ namespace Pridavex.Application
         /// <summary>The request, as DeserializeRequest read it.</summary>
         public object Request { get; protected set; }
 
-        public decimal PartitionID { get { return decimal.Parse(hermes.HermesHeader.PartitionId, CultureInfo.InvariantCulture); } }
+        /// <summary>The header's partition; setting it moves the message to that partition.</summary>
+        public decimal PartitionID
+        {
+            get { return decimal.Parse(hermes.HermesHeader.PartitionId, CultureInfo.InvariantCulture); }
+            set { hermes.HermesHeader.PartitionId = value.ToString(CultureInfo.InvariantCulture); }
+        }
         /// <summary>The session ("0" when there is none).</summary>
         public string SessionID { get { return string.IsNullOrEmpty(hermes.HermesHeader.AppSessionId) ? "0" : hermes.HermesHeader.AppSessionId; } }
         public int UserID { get { return hermes.HermesHeader.AdminID; } }

@@ -8,7 +8,7 @@ using System.Text;
 
 namespace Hermes.shared
 {
-    public static class MaskData
+    public static partial class MaskData
     {
         private static byte[] Key(string coverKey)
         {

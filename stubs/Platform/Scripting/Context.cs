@@ -39,7 +39,7 @@ namespace Pridavex.Scripting
 
     public enum LogType { Scripting }
 
-    public class Context
+    public partial class Context
     {
         [ThreadStatic] private static Context current;
         [ThreadStatic] private static hermesHeader header;

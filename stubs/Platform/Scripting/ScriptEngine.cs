@@ -89,19 +89,20 @@ namespace Pridavex.ScriptEngine
             RunBlock(context, Parse(LoadProcedure("ref", procedureName, out name)));
         }
 
-        private static XmlElement Parse(string body)
+        internal static XmlElement Parse(string body)
         {
             var document = new XmlDocument { XmlResolver = null };
             document.LoadXml(string.IsNullOrEmpty(body) ? "<Block xmlns=\"" + Namespace + "\"/>" : body);
             return document.DocumentElement;
         }
 
-        private static void RunBlock(Context context, XmlElement block)
+        internal static void RunBlock(Context context, XmlElement block)
         {
             foreach (XmlElement element in block.ChildNodes.OfType<XmlElement>())
             {
                 if (element.GetAttribute("isDisabled") == "true")
                     continue;
+                Context.Current = context; // a step runs in its procedure's context, whatever context a step before it made
                 if (element.LocalName == "Statement")
                 {
                     var action = (Action)Create(context, element.GetAttribute("name"), typeof(Action), element);

@@ -90,7 +90,7 @@ namespace Pridavex.Scripting.Actions
 
         public override void Execute()
         {
-            Context.SetMemberValue(Context.Instance, PropertyName, Value);
+            Context.SetMemberValue(Context.Current.Instance, PropertyName, Value);
         }
     }
 

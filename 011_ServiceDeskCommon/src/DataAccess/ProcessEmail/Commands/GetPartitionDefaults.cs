@@ -66,7 +66,10 @@ namespace ServiceDesk.Common.DataAccess.ProcessEmail.Commands
         public enum SearchType
         {
             Base,
-            Org
+            Org,
+            // The names 017 reads them by.
+            PartitionDefaults = Base,
+            DefaultServiceDesk = Org
         }
     }
 }
