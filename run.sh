@@ -25,6 +25,7 @@ build() {
 
 SQL_PID=""
 sql_listening() { (exec 3<>"/dev/tcp/127.0.0.1/$SQL_PORT") 2>/dev/null; }
+build_mail() { dotnet build stubs/MailServer/MailServer.csproj -c Release -nologo -v q -clp:ErrorsOnly; }
 build_sql() { dotnet build stubs/SqlServer/SqlServer.csproj -c Release -nologo -v q -clp:ErrorsOnly; }
 start_sql() {
   if sql_listening; then echo "using the SQL Server replacement already on port $SQL_PORT" >&2; return; fi
@@ -84,7 +85,7 @@ stop_sql() { if [ -n "$SQL_PID" ]; then kill "$SQL_PID" 2>/dev/null || true; wai
 
 case "${1:-}" in
   test)
-    ensure_mono; build; start_sql
+    ensure_mono; build; build_mail; start_sql
     runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
     out=$(mktemp)
     set +e
@@ -112,7 +113,7 @@ PY
     build_sql
     exec dotnet stubs/SqlServer/bin/Release/net10.0/SqlServer.dll --port "$SQL_PORT" --database Database ;;
   mail)
-    dotnet build stubs/MailServer/MailServer.csproj -c Release -nologo -v q -clp:ErrorsOnly
+    build_mail
     exec dotnet stubs/MailServer/bin/Release/net10.0/MailServer.dll --root "${MAIL_DIR:-work/mail}" \
       --pop3 "${POP3_PORT:-11110}" --imap "${IMAP_PORT:-11143}" ;;
   *)

@@ -673,6 +673,15 @@ CREATE TABLE kasadmin.SDReceipt (
     sdIncidentRef   nvarchar(100)  NULL,
     sdIncidentFK    numeric(26,0)  NULL,
     sdTimeStamp     datetime       NULL,
+    -- what a duplicate check (017 IsDuplicate) compares a new email with
+    submitterName        nvarchar(256)  NULL,
+    submitterEmailAddr   nvarchar(1000) NULL,
+    sdSubj               nvarchar(1000) NULL,
+    sdSourceType         nvarchar(50)   NULL,
+    sdSourceRef1         nvarchar(1000) NULL,
+    sdSourceRef2         nvarchar(1000) NULL,
+    assocMachineId       nvarchar(356)  NULL,
+    assocMachineGroupID  nvarchar(256)  NULL,
     CONSTRAINT PKSDReceipt PRIMARY KEY (id)
 )
 GO

@@ -604,6 +604,9 @@ namespace Pridavex.Context.SDIncidents {
                 base.Columns.Add(this.columnsdIncidentRef = new DataColumn("sdIncidentRef", typeof(string)));
                 base.Columns.Add(this.columnsdIncidentFK = new DataColumn("sdIncidentFK", typeof(decimal)));
                 base.Columns.Add(this.columnsdTimeStamp = new DataColumn("sdTimeStamp", typeof(DateTime)));
+                // What a duplicate check of the email readers (017 IsDuplicate) compares.
+                foreach (string name in new[] { "submitterName", "submitterEmailAddr", "sdSubj", "sdSourceType", "sdSourceRef1", "sdSourceRef2", "assocMachineId", "assocMachineGroupID" })
+                    base.Columns.Add(new DataColumn(name, typeof(string)));
                 this.columnhasUserData.MaxLength = 1;
                 this.Constraints.Add(new UniqueConstraint("Constraint1", new DataColumn[] { this.columnid }, true));
             }
