@@ -69,7 +69,7 @@ namespace ServiceDesk.Tests
         internal decimal Reader(string desk, string login, bool imap, decimal? mapProc = null, decimal? dupProc = null)
         {
             decimal id = Db.NewId();
-            Db.Exec("UPDATE kasadmin.orgServDeskDefn SET defaultServDeskDefnFlag = 'Y' WHERE ref = @desk AND partitionId = 1", "@desk", desk);
+            Db.Exec("UPDATE kasadmin.orgServDeskDefn SET defaultServDeskDefnFlag = CASE WHEN ref = @desk THEN 'Y' ELSE 'N' END WHERE partitionId = 1", "@desk", desk);
             Db.Exec("INSERT INTO kasadmin.SDEmailConfigure (id, ref, partitionId, emailAddress, hostName, hostType, hostPort, hostLoginName, hostLoginPassword, " +
                     "useSSLFlag, hostReply, parseHtmlFlag, kProcReceiptMapFK, kProcReceiptDupFK, defaultServiceDeskFK, disableReaderFlag) " +
                     "VALUES (@id, @login, 1, @login, '127.0.0.1', @type, @port, @login, 'secret', 'N', @login, 'N', @map, @dup, " +
@@ -79,24 +79,184 @@ namespace ServiceDesk.Tests
             return id;
         }
 
+        internal static string Send(string className, string data)
+        {
+            string output;
+            using (Jobs.Setting("LogLevel", "Debug"))
+                Assert.True(Jobs.Send("ServiceDesk.ProcessEmail", className, data, out output) == 0, className + ": " + output);
+            return output;
+        }
+
+        private static int Tickets(string desk)
+        {
+            return Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDIncident i JOIN kasadmin.orgServDeskDefn d ON d.id = i.orgServDeskDefnFK WHERE d.ref = @desk", "@desk", desk);
+        }
+
+        private static string Number(string desk, string summary)
+        {
+            return Db.Scalar<string>("SELECT i.ref FROM kasadmin.SDIncident i JOIN kasadmin.orgServDeskDefn d ON d.id = i.orgServDeskDefnFK WHERE d.ref = @desk AND i.sdSummary = @s",
+                "@desk", desk, "@s", summary);
+        }
+
+        private static bool HasNote(string number, string text)
+        {
+            return Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDIncidentActivity a JOIN kasadmin.SDIncident i ON i.id = a.sdIncidentFK WHERE i.ref = @ref AND a.sdNote LIKE @text",
+                "@ref", number, "@text", "%" + text + "%") > 0;
+        }
+
+        private static string MailLog(string name)
+        {
+            return Path.Combine(Hermes.Util.GetPathVSARoot(), "Logs", "ServiceDesk", "MailLog", name);
+        }
+
+        /// <summary>A new desk of partition 1, made the default one, and its reader over POP3 or IMAP; returns the reader's login.</summary>
+        private string DeskAndReader(out string desk, bool imap = false, decimal? mapProc = null)
+        {
+            desk = "Em" + Db.NewId() % 100000000;
+            TicketJobTests.Desk(desk);
+            string login = desk.ToLower() + "@desk.local";
+            Reader(desk, login, imap, mapProc);
+            return login;
+        }
+
         [Fact]
         public void ProcessEmailEventTurnsMailOfAPop3ReaderIntoTickets()
         {
-            string desk = "Em" + Db.NewId() % 100000000;
-            TicketJobTests.Desk(desk);
-            string login = desk.ToLower() + "@desk.local";
-            Reader(desk, login, false);
+            string desk, login = DeskAndReader(out desk);
             mail.Deliver(login, "1.eml", Eml("Ann Lee <ann@example.com>", login, "Printer jams", "The printer on floor 2 jams.", desk + ".1@example.com"));
-            mail.Deliver(login, "2.eml", Eml("Bob Day <bob@example.com>", login, "No network", "Cable unplugged?", desk + ".2@example.com"));
+            mail.Deliver(login, "2.eml", "From: Bob Day <bob@example.com>\nTo: " + login + "\nSubject: No network\nMessage-ID: <" + desk + ".2@example.com>\n" +
+                "MIME-Version: 1.0\nContent-Type: multipart/mixed; boundary=\"b1\"\n\n--b1\nContent-Type: text/plain\n\nCable unplugged?\n" +
+                "--b1\nContent-Type: text/plain; name=\"ipconfig.txt\"\nContent-Disposition: attachment; filename=\"ipconfig.txt\"\n\nIPv4 none\n--b1--\n");
 
             int ev = Jobs.AddEvent("ServiceDeskProcessEmail.ServiceDesk.ProcessEmail.ProcessEmail", "1", 20, 2, DateTime.Now.AddMinutes(-1), null);
             string output;
             using (Jobs.Setting("LogLevel", "Debug")) output = Jobs.Events();
             Jobs.DropEvent(ev);
 
-            Assert.True(2 == Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDIncident i JOIN kasadmin.orgServDeskDefn d ON d.id = i.orgServDeskDefnFK WHERE d.ref = @desk", "@desk", desk), output);
-            Assert.Equal("ann@example.com", Db.Scalar<string>("SELECT submitterEmailAddr FROM kasadmin.SDIncident WHERE sdSummary = 'Printer jams' AND ref LIKE @p", "@p", desk + "%"));
+            Assert.True(2 == Tickets(desk), output);
+            string first = Number(desk, "Printer jams"), second = Number(desk, "No network");
+            Assert.Equal("ann@example.com", Db.Scalar<string>("SELECT submitterEmailAddr FROM kasadmin.SDIncident WHERE ref = @ref", "@ref", first));
+            Assert.Equal("Ann Lee", Db.Scalar<string>("SELECT submitterName FROM kasadmin.SDIncident WHERE ref = @ref", "@ref", first));
+            Assert.True(HasNote(first, "The printer on floor 2 jams."), output);
+            Assert.True(HasNote(second, "_ipconfig.txt"), output);
+            Assert.Single(Directory.GetFiles(Path.Combine(Hermes.Util.GetPathWebManagedFiles(), "VSATicketFiles", desk + "-"), "*_ipconfig.txt", SearchOption.AllDirectories));
+            Assert.Equal(first, Db.Scalar<string>("SELECT sdIncidentRef FROM kasadmin.SDReceipt WHERE ref = @m", "@m", "<" + desk + ".1@example.com>"));
             Assert.Empty(Directory.GetFiles(Path.Combine(mail.Root, login)));
+            Assert.True(File.Exists(MailLog(desk + ".1@example.com.eml")));
+        }
+
+        [Fact]
+        public void ImapReaderReadsItsMailbox()
+        {
+            string desk, login = DeskAndReader(out desk, true);
+            decimal reader = Db.Scalar<decimal>("SELECT id FROM kasadmin.SDEmailConfigure WHERE hostLoginName = @l", "@l", login);
+            mail.Deliver(login, "1.eml", Eml("Ann Lee <ann@example.com>", login, "Screen flickers", "Since Monday.", desk + ".1@example.com"));
+
+            string output = Send("HandleEmlReader", reader.ToString());
+
+            Assert.True(HasNote(Number(desk, "Screen flickers"), "Since Monday."), output);
+            Assert.Empty(Directory.GetFiles(Path.Combine(mail.Root, login)));
+        }
+
+        [Fact]
+        public void IncomingFolderMailBecomesATicketOfTheAddressedReader()
+        {
+            string desk, login = DeskAndReader(out desk);
+            Directory.CreateDirectory(MailLog("Incoming"));
+            string file = Path.Combine(MailLog("Incoming"), desk + ".eml");
+            File.WriteAllText(file, Eml("Ann Lee <ann@example.com>", login, "Desk phone dead", "No dial tone.", desk + ".in@example.com").Replace("\n", "\r\n"));
+
+            string output = Send("HandleEmlReader", "-1");
+
+            Assert.True(HasNote(Number(desk, "Desk phone dead"), "No dial tone."), output);
+            Assert.False(File.Exists(file));
+        }
+
+        [Fact]
+        public void ReplyCarryingTheTicketNumberInItsSubjectAddsANote()
+        {
+            string desk, login = DeskAndReader(out desk);
+            decimal reader = Db.Scalar<decimal>("SELECT id FROM kasadmin.SDEmailConfigure WHERE hostLoginName = @l", "@l", login);
+            mail.Deliver(login, "1.eml", Eml("Ann Lee <ann@example.com>", login, "Printer jams", "Floor 2.", desk + ".1@example.com"));
+            Send("HandleEmlReader", reader.ToString());
+            string number = Number(desk, "Printer jams");
+
+            mail.Deliver(login, "2.eml", Eml("Ann Lee <ann@example.com>", login, "Re: Printer jams ~ticid='" + number + "'", "It works again.", desk + ".2@example.com"));
+            string output = Send("HandleEmlReader", reader.ToString());
+
+            Assert.Equal(1, Tickets(desk));
+            Assert.True(HasNote(number, "It works again."), output);
+        }
+
+        [Fact]
+        public void DuplicateMessageIdMailLoopAndIgnoredSubjectMakeNoTicket()
+        {
+            string desk, login = DeskAndReader(out desk);
+            decimal reader = Db.Scalar<decimal>("SELECT id FROM kasadmin.SDEmailConfigure WHERE hostLoginName = @l", "@l", login);
+            mail.Deliver(login, "1.eml", Eml("Ann Lee <ann@example.com>", login, "Printer jams", "Floor 2.", desk + ".1@example.com"));
+            Send("HandleEmlReader", reader.ToString());
+            Db.Exec("DELETE FROM JALDETRO.IgnoreSubject WHERE partitionId = 1; INSERT INTO JALDETRO.IgnoreSubject (id, partitionId, value) VALUES (@id, 1, @v)",
+                "@id", Db.NewId(), "@v", "out of office\n|ping|");
+
+            mail.Deliver(login, "2.eml", Eml("Ann Lee <ann@example.com>", login, "Printer jams again", "Same id.", desk + ".1@example.com"));
+            mail.Deliver(login, "3.eml", Eml("Desk <" + login + ">", login, "Loop", "From the reader itself.", desk + ".3@example.com"));
+            mail.Deliver(login, "4.eml", Eml("Ann Lee <ann@example.com>", login, "Out of Office: Ann", "Back Monday.", desk + ".4@example.com"));
+            mail.Deliver(login, "5.eml", Eml("Ann Lee <ann@example.com>", login, "PING", "Exact match.", desk + ".5@example.com"));
+            mail.Deliver(login, "6.eml", Eml("Ann Lee <ann@example.com>", login, "ping me", "Not an exact match.", desk + ".6@example.com"));
+            string output = Send("HandleEmlReader", reader.ToString());
+            Db.Exec("DELETE FROM JALDETRO.IgnoreSubject WHERE partitionId = 1");
+
+            Assert.True(2 == Tickets(desk), output);
+            Assert.NotNull(Number(desk, "ping me"));
+            Assert.True(File.Exists(MailLog(desk + ".3@example.com.eml.ERROR")));
+        }
+
+        [Fact]
+        public void ReadersArePolledAtMostEveryTenMinutes()
+        {
+            string desk, login = DeskAndReader(out desk);
+            string recent = desk.ToLower() + "2@desk.local";
+            decimal reader = Db.Scalar<decimal>("SELECT id FROM kasadmin.SDEmailConfigure WHERE hostLoginName = @l", "@l", login);
+            decimal recentReader = Reader(desk, recent, false);
+            Db.Exec("UPDATE kasadmin.SDEmailConfigure SET currentStatus = DATEADD(minute, -11, GETDATE()) WHERE id = @id", "@id", reader);
+            Db.Exec("UPDATE kasadmin.SDEmailConfigure SET currentStatus = DATEADD(minute, -9, GETDATE()) WHERE id = @id", "@id", recentReader);
+            mail.Deliver(login, "1.eml", Eml("Ann Lee <ann@example.com>", login, "Due reader", "Read.", desk + ".1@example.com"));
+            mail.Deliver(recent, "1.eml", Eml("Ann Lee <ann@example.com>", recent, "Recent reader", "Not yet.", desk + ".2@example.com"));
+
+            string output = Send("HandleProcessEmailAndAlarms", "1");
+
+            Assert.True(Number(desk, "Due reader") != null, output);
+            Assert.Null(Number(desk, "Recent reader"));
+            Assert.Single(Directory.GetFiles(Path.Combine(mail.Root, recent)));
+        }
+
+        [Fact]
+        public void FileCleanupDeletesMailFilesAndReceiptsOlderThanThirtyDays()
+        {
+            typeof(ServiceDesk.ProcessEmail.HandleProcessEmailAndAlarms).Assembly.GetType("ServiceDesk.ProcessEmail.HandleFileCleanup")
+                .GetField("nextPurge", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, DateTime.MinValue);
+            string tag = "Cl" + Db.NewId();
+            Directory.CreateDirectory(MailLog("Incoming"));
+            string old = MailLog(tag + "-old.eml"), recent = MailLog(tag + "-new.eml"), incoming = Path.Combine(MailLog("Incoming"), tag + "-old.eml");
+            foreach (string file in new[] { old, recent, incoming })
+                File.WriteAllText(file, "x");
+            foreach (string file in new[] { old, incoming })
+            {
+                File.SetCreationTime(file, DateTime.Now.AddDays(-31));
+                File.SetLastWriteTime(file, DateTime.Now.AddDays(-31));
+            }
+            foreach (int days in new[] { 31, 29 })
+                Db.Exec("INSERT INTO kasadmin.SDReceipt (id, ref, partitionId, sdTimeStamp) VALUES (@id, @ref, 1, DATEADD(day, -@days, GETDATE()))",
+                    "@id", Db.NewId(), "@ref", tag + days, "@days", days);
+
+            Send("HandleFileCleanup", "");
+
+            Assert.False(File.Exists(old));
+            Assert.True(File.Exists(recent));
+            Assert.True(File.Exists(incoming));
+            Assert.Equal(0, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDReceipt WHERE ref = @ref", "@ref", tag + 31));
+            Assert.Equal(1, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDReceipt WHERE ref = @ref", "@ref", tag + 29));
+            File.Delete(incoming);
         }
     }
 }

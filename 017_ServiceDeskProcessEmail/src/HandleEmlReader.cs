@@ -301,7 +301,7 @@ namespace ServiceDesk.ProcessEmail
           {
           dtLastUpdate = DateTime.Now;
           DateTime? dt = new DateTime?(dtLastUpdate );
-          ProcessEmailDataProvider.UpdateEmailReaderStatus(emailReader.PartitionId, dt);
+          ProcessEmailDataProvider.UpdateEmailReaderStatus(emailReader.Id, dt);
           }
         }
       catch (Exception ex)

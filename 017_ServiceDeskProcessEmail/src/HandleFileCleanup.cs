@@ -96,7 +96,7 @@ namespace ServiceDesk.ProcessEmail
                     {
                         // Files under an incoming folder are never deleted, since they may not
                         // have been processed yet.
-                        if (!file.DirectoryName.ToLower().Contains("\\incoming\\") && file.CreationTime < minDate)
+                        if (!(file.DirectoryName + "\\").Replace('/', '\\').ToLower().Contains("\\incoming\\") && file.CreationTime < minDate)
                         {
                             try
                             {
