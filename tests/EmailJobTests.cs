@@ -258,5 +258,120 @@ namespace ServiceDesk.Tests
             Assert.Equal(1, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDReceipt WHERE ref = @ref", "@ref", tag + 29));
             File.Delete(incoming);
         }
+
+        /// <summary>The desk of partition 1 that ticket requests go to (the alarm desk of kasadmin.SDEmailStatus).</summary>
+        private static void AlarmDesk(string desk)
+        {
+            Db.Exec("DELETE FROM kasadmin.SDEmailStatus WHERE partitionId = 1; " +
+                    "INSERT INTO kasadmin.SDEmailStatus (id, ref, partitionId, pollInterval, ticRequestServiceDeskFK) " +
+                    "VALUES (@id, 'Std', 1, 2, (SELECT id FROM kasadmin.orgServDeskDefn WHERE ref = @desk AND partitionId = 1))", "@id", Db.NewId(), "@desk", desk);
+        }
+
+        [Fact]
+        public void TicketRequestsBecomeLinkedTicketsAndAutoCloseClosesThem()
+        {
+            string desk = "Tr" + Db.NewId() % 100000000;
+            TicketJobTests.Desk(desk);
+            AlarmDesk(desk);
+            decimal request = Db.NewId();
+            Db.Exec("INSERT INTO dbo.ticRequest (id, partitionId, subj, body, submitterEmailAddr, submitterName, assocMachineID, sourceType) " +
+                    "VALUES (@id, 1, @subj, 'Disk C: is 95% full', 'agent@example.com', 'Monitor', '', 'Alarm')", "@id", request, "@subj", desk + " disk space");
+
+            string output = Send("HandleTicRequestReader", "");
+            string number = Number(desk, desk + " disk space");
+
+            Assert.True(number != null, output);
+            Assert.Equal(number, Db.Scalar<string>("SELECT ticId FROM dbo.ticRequestTicket WHERE ticRequestFK = @id", "@id", request));
+            Assert.Equal(number, Db.Scalar<string>("SELECT sdIncidentRef FROM dbo.ticRequest WHERE id = @id", "@id", request));
+
+            Db.Exec("INSERT INTO dbo.ticRequestAutoClose (id, partitionId, ticRequestFK, adminId, closeNote) VALUES (@id, 1, @request, 1, 'Alarm cleared')",
+                "@id", Db.NewId(), "@request", request);
+            output = Send("HandleTicRequestReader", "");
+
+            Assert.True(Db.Scalar<string>("SELECT s.codeRef FROM kasadmin.SDIncident i JOIN kasadmin.SDStatus s ON s.id = i.sdStatusFK WHERE i.ref = @ref", "@ref", number) == "Closed", output);
+            Assert.True(HasNote(number, "Alarm cleared"));
+            Assert.Equal(0, Db.Scalar<int>("SELECT COUNT(*) FROM dbo.ticRequestAutoClose WHERE ticRequestFK = @id", "@id", request));
+        }
+
+        [Fact]
+        public void QueuedTicketRequestBecomesATicketAndRecordsItsNumber()
+        {
+            string desk = "Qr" + Db.NewId() % 100000000;
+            TicketJobTests.Desk(desk);
+            decimal request = Db.NewId();
+            Db.Exec("INSERT INTO JALDETRO.QueuedTicketRequest (id, partitionId, serviceDeskName, subj, submitterEmailAddr, submitterName, xmlCommand) " +
+                    "VALUES (@id, 1, @desk, 'Queued', 'ann@example.com', 'Ann Lee', @xml)", "@id", request, "@desk", desk,
+                "@xml", "<Incident xmlns=\"http://www.pridavex.com/vsa/2007/12/ServiceDeskDefinition.xsd\"><ServiceDeskName>" + desk +
+                        "</ServiceDeskName><Summary>Queued printer ticket</Summary><Submitter>Ann Lee</Submitter><Status>Open</Status></Incident>");
+
+            string output = Send("HandleQueuedTicketRequestReader", "");
+            string number = Number(desk, "Queued printer ticket");
+
+            Assert.True(number != null, output);
+            Assert.Equal(number, Db.Scalar<string>("SELECT sdIncidentRef FROM JALDETRO.QueuedTicketRequest WHERE id = @id", "@id", request));
+        }
+
+        private const string Scripting = "http://www.pridavex.com/vsa/2008/12/Scripting";
+
+        private static decimal Procedure(string name, string steps)
+        {
+            decimal id = Db.NewId();
+            Db.Exec("INSERT INTO kasadmin.KProc (id, ref, partitionId, procBody) VALUES (@id, @ref, 1, @body)",
+                "@id", id, "@ref", name, "@body", "<Block xmlns=\"" + Scripting + "\">" + steps + "</Block>");
+            return id;
+        }
+
+        private static string Step(string element, string name, params string[] parameters)
+        {
+            var text = new System.Text.StringBuilder("<" + element + " name=\"" + name + "\">");
+            for (int i = 0; i < parameters.Length; i += 2)
+                text.Append("<Parameter name=\"" + parameters[i] + "\" value=\"" + parameters[i + 1] + "\"/>");
+            return text.Append("</" + element + ">").ToString();
+        }
+
+        [Fact]
+        public void EmailProcedureStepsMapTheReceiptCancelADuplicateReopenAndQueueAReply()
+        {
+            string desk = "Pr" + Db.NewId() % 100000000;
+            TicketJobTests.Desk(desk);
+            string login = desk.ToLower() + "@desk.local";
+            decimal map = Procedure(desk + " map",
+                "<If>" + Step("Condition", "IsTicketClosed") + "<Then><If>" + Step("Condition", "TestIncidentPropertyInEmail", "PropertyName", "Status", "Condition", "EndsWith", "Value", "Closed") +
+                "<Then>" + Step("Statement", "ReopenTicket") + "</Then></If></Then></If>" +
+                "<If>" + Step("Condition", "TestIncidentProperty", "PropertyName", "Subject", "Condition", "Contains", "Value", "urgent") +
+                "<Then>" + Step("Statement", "AssignIncidentProperty", "PropertyName", "Status", "Value", "Waiting") + "</Then></If>" +
+                Step("Statement", "AssignCustomProperty", "PropertyName", "Location", "Value", "Floor 3") +
+                Step("Statement", "AddNote", "NoteText", "Mapped from [$SubmitterEmail$]") +
+                Step("Statement", "SendEmail", "To", "[$SubmitterEmail$]", "Subject", "Received: [$Subject$]", "Body", "We are on it."));
+            decimal dup = Procedure(desk + " dup",
+                "<If>" + Step("Condition", "IsDuplicate", "MatchSubject", "true", "TimeUnits", "1", "TimeInterval", "Hours") +
+                "<Then>" + Step("Statement", "CancelTicketCreation") + "</Then></If>");
+            decimal reader = Reader(desk, login, false, map, dup);
+            Db.Exec("DELETE FROM kasadmin.SDIncidentAdmin WHERE partitionId = 1 AND adminGroupId = 2; " +
+                    "INSERT INTO kasadmin.SDIncidentAdmin (id, partitionId, adminGroupId, emailSendDelay) VALUES (@id, 1, 2, 15)", "@id", Db.NewId());
+            mail.Deliver(login, "1.eml", Eml("Ann Lee <ann@example.com>", login, "Printer urgent", "Floor 3.", desk + ".1@example.com"));
+            mail.Deliver(login, "2.eml", Eml("Bob Day <bob@example.com>", login, "Printer urgent", "Me too.", desk + ".2@example.com"));
+
+            string output = Send("HandleEmlReader", reader.ToString());
+
+            Assert.True(1 == Tickets(desk), output);
+            string number = Number(desk, "Printer urgent");
+            Assert.Equal("Waiting", Db.Scalar<string>("SELECT s.codeRef FROM kasadmin.SDIncident i JOIN kasadmin.SDStatus s ON s.id = i.sdStatusFK WHERE i.ref = @ref", "@ref", number));
+            Assert.True(HasNote(number, "Mapped from ann@example.com"), output);
+            string slot = Db.Scalar<string>("SELECT f.cfvRef FROM JALDETRO.CustomFields f JOIN kasadmin.orgServDeskDefn d ON d.id = f.deskID WHERE d.ref = @desk", "@desk", desk);
+            Assert.Equal("Floor 3", Db.Scalar<string>("SELECT v.[" + slot + "] FROM JALDETRO.CustomFieldsValues v JOIN kasadmin.SDIncident i ON i.id = v.entityId WHERE i.ref = @ref", "@ref", number));
+            DateTime sendAt = Db.Scalar<DateTime>("SELECT created FROM dbo.Email WHERE toAddress = 'ann@example.com' AND subject = 'Received: Printer urgent'");
+            Assert.InRange(sendAt, DateTime.Now.AddMinutes(14), DateTime.Now.AddMinutes(16));
+
+            Db.Exec("UPDATE kasadmin.SDIncident SET incidentClosedFlag = 'Y', sdStatusFK = (SELECT id FROM kasadmin.SDStatus WHERE ref = @status) WHERE ref = @ref",
+                "@status", desk + "||Closed", "@ref", number);
+            mail.Deliver(login, "3.eml", Eml("Ann Lee <ann@example.com>", login, "Re: ~ticid=" + number, "It jams again.", desk + ".3@example.com"));
+            output = Send("HandleEmlReader", reader.ToString());
+
+            Assert.True(Db.Scalar<string>("SELECT incidentClosedFlag FROM kasadmin.SDIncident WHERE ref = @ref", "@ref", number) == "N", output);
+            Assert.True(HasNote(number, "It jams again."), output);
+            Assert.Equal(1, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDEmailIncident e JOIN kasadmin.SDIncident i ON i.id = e.incidentIdFK " +
+                "JOIN dbo.Email m ON CAST(m.id AS nvarchar(40)) = e.messageId WHERE i.ref = @ref AND m.subject LIKE 'Received: Re:%'", "@ref", number));
+        }
     }
 }
