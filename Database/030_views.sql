@@ -166,7 +166,7 @@ GO
 
 CREATE VIEW kasadmin.vbo_OrgServDeskDefns_List
 AS
-SELECT d.*, d.defaultServDeskDefnFlag AS org_serv_desk_default
+SELECT d.*, d.defaultServDeskDefnFlag AS org_serv_desk_default, d.rowDesc AS org_serv_desk_desc
 FROM kasadmin.orgServDeskDefn d
 GO
 
@@ -179,7 +179,9 @@ GO
 CREATE VIEW kasadmin.vbo_SDTemplates_General
 AS
 SELECT t.id, t.ref, t.partitionId, t.tranId, t.effId, t.status, t.hasUserData, t.rowDesc,
-       t.sdTo, t.sdFrom, t.sdSubj, t.sdBody
+       t.sdTo, t.sdFrom, t.sdSubj, t.sdBody,
+       t.rowDesc AS org_serv_desk_desc, t.sdFrom AS org_serv_desk_from, t.sdTo AS org_serv_desk_to,
+       t.sdSubj AS org_serv_desk_subj, t.sdBody AS org_serv_desk_body
 FROM kasadmin.SDTemplate t
 GO
 
