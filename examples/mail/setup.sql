@@ -28,7 +28,9 @@ INSERT INTO kasadmin.SDEmailConfigure (id, ref, partitionId, emailAddress, hostN
 VALUES (202, 'imap@desk.local', 1, 'imap@desk.local', '127.0.0.1', 'IMAP', 11143, 'imap@desk.local', 'secret', 'N', 'imap@desk.local', 'N', 101, 'N')
 INSERT INTO kasadmin.SDIncidentAdmin (id, partitionId, adminGroupId, emailSendDelay) VALUES (221, 1, 2, 15)
 INSERT INTO JALDETRO.IgnoreSubject (id, partitionId, value) VALUES (231, 1, 'out of office')
+DECLARE @now datetime
+SET @now = GETDATE()
 EXEC hermes.AddUpdateEvent @EventID = 0, @EventDesc = 'Service Desk Email Reader', @EventEndpoint = 'ServiceDeskProcessEmail.ServiceDesk.ProcessEmail.ProcessEmail',
-    @Data = '1', @EventIntervalTypeId = 20, @EffectiveDate = '2020-01-01T00:00:00', @ExpirationDate = '2199-12-31T00:00:00', @IntervalIncrement = 2,
+    @Data = '1', @EventIntervalTypeId = 20, @EffectiveDate = @now, @ExpirationDate = '2199-12-31T00:00:00', @IntervalIncrement = 2,
     @SuspenseIntervalTypeID = 2, @SuspenseIntervalIncrement = 5, @OwnerUserName = '*System*', @Active = 1, @PartitionId = 1
 GO
