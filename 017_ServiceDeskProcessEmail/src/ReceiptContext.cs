@@ -395,7 +395,7 @@ namespace ServiceDesk.ProcessEmail
             this.RawEml = receipt.RawEml;
             this.EmailHeaders = receipt.EmailHeaders;
             this.ReplyToAddr = receipt.ReplyToAddr;
-            this.EmailPriority = receipt.EmailHeaders;
+            this.EmailPriority = receipt.EmailPriority;
             this.bExceededMaxChars = receipt.bExceededMaxChars;
             this.ReuseIncidentId = receipt.ReuseIncidentId;
             // IsTicketRequestVal is 0 for contexts built from a received email.
