@@ -83,7 +83,8 @@ namespace ServiceDesk.Tests
                 {
                     File.WriteAllText(Path.Combine(folder, files[i]), files[i]);
                     decimal request = Db.NewId();
-                    Db.Exec("INSERT INTO dbo.ticRequest (id, partitionId, sdTimestamp, subj) VALUES (@id, @p, DATEADD(day, -@age, GETDATE()), 'attached')",
+                    // Requests that became tickets long ago (sdIncidentFK set), so no ticket request reader takes them up.
+                    Db.Exec("INSERT INTO dbo.ticRequest (id, partitionId, sdTimestamp, subj, sdIncidentFK) VALUES (@id, @p, DATEADD(day, -@age, GETDATE()), 'attached', 1)",
                         "@id", request, "@p", pid, "@age", ages[i]);
                     Db.Exec("INSERT INTO dbo.ticRequestAttachment (id, partitionId, ticRequestFK, ticAttchmentName, ticAttachmentLoc) VALUES (@id, @p, @r, @name, @loc)",
                         "@id", Db.NewId(), "@p", pid, "@r", request, "@name", files[i], "@loc", folder);
