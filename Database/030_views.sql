@@ -187,7 +187,7 @@ GO
 
 CREATE VIEW kasadmin.vbo_SDTemplates_List
 AS
-SELECT t.id, t.ref, t.partitionId, t.rowDesc, t.sdTo, t.sdFrom, t.sdSubj
+SELECT t.id, t.ref, t.partitionId, t.rowDesc, t.sdTo, t.sdFrom, t.sdSubj, t.rowDesc AS org_serv_desk_desc
 FROM kasadmin.SDTemplate t
 GO
 

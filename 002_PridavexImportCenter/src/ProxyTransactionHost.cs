@@ -1,6 +1,7 @@
 using System.Data.SqlClient;
 using Hermes;
 using Pridavex.Application;
+using Pridavex.Model.Interaction;
 
 namespace Pridavex.ImportCenter
 {

@@ -17,6 +17,9 @@ namespace Host
   events                                 runs the Hermes events that are due (scheduled tasks); prints each run
   interact REQUEST-FILE                  an interaction request to a screen, dialog or controller; prints the response
   sql SQL-FILE                           runs the file's batches (split on GO) on the platform database; prints result rows
+  import NAME FILE [FIELD=VALUE...]      the Import Center: uploads the file and imports it with the importer NAME
+  export NAME [FIELD=VALUE...] [search:COLUMN=TEXT|COLUMN<VALUE|COLUMN>VALUE...] [page:N] [rows:N] [ITEM...]
+                                         the Import Center: the exporter NAME's grid; with items, exports them to a file
 ";
 
         private static readonly Assembly project;
@@ -50,6 +53,14 @@ namespace Host
                     if (args.Length < 2)
                         break;
                     return Sql(args[1]);
+                case "import":
+                    if (args.Length < 3)
+                        break;
+                    return Import(args[1], args[2], args.Skip(3).ToArray());
+                case "export":
+                    if (args.Length < 2)
+                        break;
+                    return Export(args[1], args.Skip(2).ToArray());
                 default:
                     break;
             }

@@ -185,11 +185,19 @@ namespace Pridavex.ImportCenter.ServiceDesk
                     }
                 }
             }
+            else
+            {
+                // The prefix typed on the form (checked above) replaces the file's.
+                if (!string.IsNullOrEmpty(serviceDeskPrefix))
+                {
+                    plugin.GetServDesk.SDPrefix = plugin.Prefix = serviceDeskPrefix;
+                }
+                this.plugin = plugin;
+            }
         }
 
         /// <summary>
-        /// Processing uses the plugin field, but IsValid returns its plugin through a local out
-        /// variable, so the field is not set by the code shown.
+        /// Processes the definition that ValidateImport loaded and checked.
         /// </summary>
         public void ProcessImport(ImportRequest request, ImportResponse response)
         {

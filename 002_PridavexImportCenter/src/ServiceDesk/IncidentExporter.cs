@@ -6,8 +6,7 @@ using System.Xml;
 using System.Collections.Generic;
 using ServiceDesk.Common;
 using Pridavex.Model.Interaction;
-using Pridavex.Model.CoreModels;
-using Pridavex.ServiceDesk.Core;
+using Pridavex.Module;
 
 namespace Pridavex.ImportCenter.ServiceDesk
 {
@@ -20,7 +19,7 @@ namespace Pridavex.ImportCenter.ServiceDesk
     [PridavexModule(AssociatedModuleId = 18)]//Service Desk module
     class IncidentExporter : ExporterUI, IPridavexExporter
     {
-        private Pridavex.ImportCenter.State _state;
+        private Pridavex.Model.Interaction.State _state;
 
         private readonly List<String> sjTableFields = new List<string>()
         {
@@ -41,7 +40,7 @@ namespace Pridavex.ImportCenter.ServiceDesk
 
         #region IPridavexExporter Members
 
-        public Pridavex.ImportCenter.State SessionState
+        public Pridavex.Model.Interaction.State SessionState
         {
             set { _state = value; }
         }
@@ -460,9 +459,7 @@ namespace Pridavex.ImportCenter.ServiceDesk
                 filterFields.Add("OrganizationName");
                 filterFields.Add("StaffName");
                 filterFields.Add("Machine");
-                // The name here differs from the grid column "CreationDateTime", so a filter on it
-                // becomes si.[CreateDateTime].
-                filterFields.Add("CreateDateTime");
+                filterFields.Add("CreationDateTime");
                 filterFields.Add("IncidentEditDateTime");
                 filterFields.Add("ClosedDateTime");
                 filterFields.Add("ExpectedDueDate");

@@ -8,6 +8,7 @@ using System.IO;
 using System.Data.SqlClient;
 using Hermes;
 using Pridavex.Model.Interaction;
+using Pridavex.Module;
 using ServiceDesk.Common;
 using Pridavex.ServiceDesk;
 
@@ -21,11 +22,11 @@ namespace Pridavex.ImportCenter.ServiceDesk
     [PridavexModule(AssociatedModuleId = 18)]//Service Desk module
     class IncidentImporter : ImporterUI, IPridavexImporter
     {
-        private Pridavex.ImportCenter.State _state;
+        private Pridavex.Model.Interaction.State _state;
         private const string INCIDENT_ROOTNODE = "TicketExport";
         private const string INCIDENT_NAMESPACE = "http://www.pridavex.com/vsa/2007/12/ServiceDeskDefinition.xsd";
 
-        public Pridavex.ImportCenter.State SessionState
+        public Pridavex.Model.Interaction.State SessionState
         {
             set { _state = value; }
         }

@@ -21,8 +21,9 @@ namespace Hermes
         /// <summary>The web site's managed files: uploads, ticket attachments, session folders (setting PathWebManagedFiles); there on an installed platform.</summary>
         public static string GetPathWebManagedFiles() { return Directory.CreateDirectory(PathSetting("PathWebManagedFiles", Path.Combine("work", "ManagedFiles"))).FullName; }
 
-        /// <summary>The web site's root folder, where its pages and managed files lie (setting PathWebRoot).</summary>
-        public static string GetPathWebRoot() { return PathSetting("PathWebRoot", Path.Combine("work", "WebPages")); }
+        /// <summary>The web site's root folder, where its pages and managed files (ManagedFiles) lie (setting PathWebRoot), with a
+        /// closing separator as callers append to it.</summary>
+        public static string GetPathWebRoot() { return PathSetting("PathWebRoot", "work") + Path.DirectorySeparatorChar; }
 
         /// <summary>The bytes of a file from that offset.</summary>
         public static byte[] ReadFile(string path, int offset)

@@ -42,7 +42,7 @@ namespace Pridavex.Model.Interaction
     }
 
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class FilterSpecification
+    public partial class FilterSpecification
     {
         public FilterSpecification() { Value = new List<string>(); }
 
