@@ -76,7 +76,7 @@ namespace Pridavex.ServiceDesk
 
       // Category values become full pipe-joined paths where a matching id is found; categories
       // with no match keep their original value.
-      foreach (CategoryItem cat in export.Categories)
+      foreach (CategoryItem cat in export.Categories ?? new CategoryItem[0])
       {
         // set the full category name back into the value
         CategoryFullPath cfp = fullNames.Find(cE => (cE.Id == cat.Item.id));
