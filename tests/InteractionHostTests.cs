@@ -197,7 +197,7 @@ namespace ServiceDesk.Tests
             Assert.Equal("ChainedTestDialog", followed.className);
             Assert.Equal("R-7", followed.InteractionResponse.RootDataObject.DataRecord[0].FindValue<string>("shown"));
 
-            ChainedResponse missing = Chain("MaintServDesk/MaintServDesk/rIncidentArchive").Chained;
+            ChainedResponse missing = Chain("MaintServDesk/MaintServDesk/rNotInTheBuild").Chained;
             Assert.False(missing.followed);
             Assert.Equal("not in the build", missing.reason);
             Assert.Null(missing.InteractionResponse);

@@ -140,9 +140,11 @@ namespace Pridavex.Model.ServiceDesk {
         // The other spellings of these rights that the service code reads.
         Allow = Edit, ReadWrite = Edit,
         
-        Mandatory = Required, MandatoryWrite = Required,
+        Mandatory = Required, MandatoryWrite = Required, MustCreate = Required,
         
         Disabled = NoAccess, None = NoAccess,
+        
+        optional = Edit, Writeable = Edit, hidden = Hidden, required = Required, view = ReadOnly, Visible = ReadOnly,
     }
     
     /// <summary>

@@ -136,6 +136,10 @@ namespace Pridavex.Model.ServiceDesk {
         IntegerField = Number,
         
         CurrencyField = Currency,
+        
+        Bit = Boolean, fBool = Boolean, DateOnly = Date, fDateTime = Date, fDateTime_Time = DateTime, fString = NVarChar,
+        
+        fMoney = Currency, fNumber = Number, fQuantity = Decimal, fRate = DoubleField, fList = List,
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]

@@ -409,6 +409,8 @@ namespace Pridavex.Model.ServiceDesk {
         Individual = User,
         
         Group = Pool,
+        
+        Unassigned = None,
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]

@@ -9,17 +9,18 @@ using System.Xml.Serialization;
 using System.Security;
 using System.IO;
 using Hermes;
-using Hermes.DatabaseHandler.SqlServer;
 using Pridavex.Application;
 using Pridavex.KID;
-using Pridavex.Common;
 using Pridavex.AppFoundation.Common;
 using Pridavex.Model.Interaction;
 using Pridavex.Model.ViewDefinition;
 using Pridavex.Model.ServiceDesk;
 using Field = Pridavex.Model.ViewDefinition.Field;
 using FieldInstance = Pridavex.Model.ViewDefinition.FieldInstance;
-using Pridavex.Definitions.ReportTemplate;
+using StringField = Pridavex.Model.ViewDefinition.StringField;
+using DateTimeField = Pridavex.Model.ViewDefinition.DateTimeField;
+using BooleanField = Pridavex.Model.ViewDefinition.BooleanField;
+using ConstrainedStringField = Pridavex.Model.ViewDefinition.ConstrainedStringField;
 using ServiceDesk.Common;
 
 namespace Pridavex.ServiceDesk

@@ -4,6 +4,7 @@ using System.Text;
 using Pridavex.Application;
 using Pridavex.Model.Interaction;
 using Pridavex.Model.ViewDefinition;
+using Field = Pridavex.Model.ViewDefinition.Field;
 using Hermes;
 using System.Data.SqlClient;
 using System.Data;

@@ -4,6 +4,7 @@ using ServiceDesk.Common.DataAccess.Orgs;
 using Hermes.shared;
 using Pridavex.Model.Interaction;
 using Pridavex.Model.ViewDefinition;
+using Field = Pridavex.Model.ViewDefinition.Field;
 using Pridavex.Application;
 using ServiceDesk.Common;
 using System.Security.Cryptography;

@@ -8,6 +8,7 @@ using Hermes;
 using Pridavex.Application;
 using ServiceDesk.Common;
 using Pridavex.Model.ViewDefinition;
+using ConstrainedStringField = Pridavex.Model.Interaction.ConstrainedStringField;
 using Pridavex.Model.Interaction;
 using Pridavex.Model.ServiceDesk;
 

@@ -9,6 +9,7 @@ using Pridavex.Application;
 using Pridavex.Model;
 using Pridavex.Model.Interaction;
 using Pridavex.Model.ViewDefinition;
+using Field = Pridavex.Model.ViewDefinition.Field;
 using Pridavex.AppFoundation.Common;
 using Pridavex.Model.ServiceDesk;
 using System.IO;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using ServiceDesk.Common;
 using Hermes;
 using Pridavex.Model.Interaction;
-using Pridavex.Model.Shared;
 using Pridavex.Application;
 using System.Xml.Serialization;
 using System.Xml;

@@ -12,6 +12,8 @@ using ServiceDesk.Common;
 using Pridavex.Model.ServiceDesk;
 using Pridavex.ServiceDesk;
 using Pridavex.Model.ViewDefinition;
+using Field = Pridavex.Model.ViewDefinition.Field;
+using KeyField = Pridavex.Model.ViewDefinition.KeyField;
 using System.Text;
 
 

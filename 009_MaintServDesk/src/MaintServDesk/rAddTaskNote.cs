@@ -6,17 +6,10 @@ using System.Xml.Serialization;
 using Hermes;
 
 using Pridavex.Model.Interaction;
-using Pridavex.Model.Permissions;
-using Pridavex.Model.Shared;
-using Pridavex.Model.CoreModels;
 using Pridavex.Model.ServiceDesk;
 using Pridavex.Reporting.Common;
-using Pridavex.Model.DocumentEngine;
 using Pridavex.AppFoundation;
 using Pridavex.AppFoundation.Presentation;
-using Pridavex.ScriptEngine.RetrieveData;
-using Pridavex.ScriptEngine.DocumentJobs;
-using Pridavex.ScriptEngine.Permissions;
 using Pridavex.ServiceDesk;
 
 namespace MaintServDesk

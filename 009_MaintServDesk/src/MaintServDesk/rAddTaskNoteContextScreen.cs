@@ -3,14 +3,10 @@ using System.Collections.Generic;
 using System.Text;
 using System.Data;
 using Hermes;
-using Hermes.Controls;
 
 using Pridavex.Application;
-using Pridavex.Application.Document;
-using Pridavex.Model.Shared;
 using Pridavex.Model.Interaction;
 using Pridavex.Model.ServiceDesk;
-using KID;
 
 using Pridavex.ServiceDesk;
 
@@ -311,7 +307,7 @@ namespace MaintServDesk
             GlobalSettings glset = new GlobalSettings(ADODataManager, PartitionID);
             // The task picker is shown only when task tracking is licensed and the incident has at
             // least one task.
-            if (!glset.HasFeature(ServiceDeskFeature.TaskTracking) || taskList == null)
+            if (!glset.HasFeature(ServiceDeskFeature.TaskManagement) || taskList == null)
             {
                 fld = FindMetaField("cboTaskNo");
                 fld.visible = false;

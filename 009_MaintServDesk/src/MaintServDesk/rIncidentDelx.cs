@@ -14,7 +14,7 @@ using ServiceDesk.Common.DataAccess.Common;
 using Pridavex.ServiceDesk;
 using Pridavex.Model.ServiceDesk;
 using ServiceDesk.Common.Models;
-using Pridavex.AppFoundation.DocumentEngine.Common;
+using enums = ServiceDesk.Common.enums;
 using System.Xml.Serialization;
 
 namespace MaintServDesk

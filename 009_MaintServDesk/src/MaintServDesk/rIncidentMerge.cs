@@ -7,7 +7,6 @@ using System.Xml;
 using System.Xml.Serialization;
 
 using Pridavex.AppFoundation;
-using Pridavex.Model.CoreModels;
 using Pridavex.Model.Interaction;
 using Pridavex.Model.ServiceDesk;
 using Pridavex.ServiceDesk;

@@ -14,7 +14,6 @@ using Pridavex.Model.ServiceDesk;
 using Pridavex.Model;
 using Pridavex.ServiceDesk;
 using ServiceDesk.Common;
-using Pridavex.Model.CoreModels;
 
 namespace MaintServDesk
 {
@@ -413,7 +412,7 @@ namespace MaintServDesk
                         ADODataManager.ClearParameterCache();
                         ADODataManager.AddParameter("@incidentID", SqlDbType.NVarChar, ParameterDirection.Input, 100, incident);
                         ADODataManager.AddParameter("@PartitionID", SqlDbType.Decimal, ParameterDirection.Input, 26, this.PartitionID);
-                        System.Data.DataSet res = ApplicationBase.ADODataManager.ExecuteDataSet("SELECT assigneePoolFK, assigneePartnerUserFK FROM obmera.SDIncident WHERE ref=@incidentID AND partitionid=@PartitionID", CommandType.Text);
+                        System.Data.DataSet res = ADODataManager.ExecuteDataSet("SELECT assigneePoolFK, assigneePartnerUserFK FROM kasadmin.SDIncident WHERE ref=@incidentID AND partitionid=@PartitionID", CommandType.Text);
 
                         System.Data.DataTable dt = res.Tables[0];
                         // Rows[0] assumes each marked reference resolves to exactly one incident
@@ -455,7 +454,7 @@ namespace MaintServDesk
                     // ExecuteScalar returns null when no row matches, and calling ToString on that
                     // throws; a DBNull value converts to an empty string and so counts as "no
                     // value".
-                    string strRetVal = ApplicationBase.ADODataManager.ExecuteScalar("SELECT " + partnerColumnName + " FROM obmera.SDIncident WHERE ref=@incidentID AND partitionid=@PartitionID", CommandType.Text).ToString();
+                    string strRetVal = ADODataManager.ExecuteScalar("SELECT " + partnerColumnName + " FROM kasadmin.SDIncident WHERE ref=@incidentID AND partitionid=@PartitionID", CommandType.Text).ToString();
                     if (!string.IsNullOrEmpty(strRetVal))
                     {
                         result = strRetVal;
@@ -488,7 +487,7 @@ namespace MaintServDesk
                 // parameters already added before.
                 DataMgr.AddParameter("@incidentID", SqlDbType.NVarChar, ParameterDirection.Input, 100, incident);
                 DataMgr.AddParameter("@PartitionID", SqlDbType.Decimal, ParameterDirection.Input, 26, this.PartitionID);
-                System.Data.DataSet res = DataMgr.ExecuteDataSet("SELECT * FROM obmera.SDIncident WHERE REF=@incidentID AND PartitionID=@PartitionID", CommandType.Text);
+                System.Data.DataSet res = DataMgr.ExecuteDataSet("SELECT * FROM kasadmin.SDIncident WHERE REF=@incidentID AND PartitionID=@PartitionID", CommandType.Text);
 
                 dt = res.Tables[0];
                 row = dt.Rows[0];
@@ -1065,7 +1064,7 @@ namespace MaintServDesk
                 {
                     DataMgr.AddParameter("@incidentID", SqlDbType.NVarChar, ParameterDirection.Input, 100, incident);
                     DataMgr.AddParameter("@PartitionID", SqlDbType.Decimal, ParameterDirection.Input, 26, this.PartitionID);
-                    System.Data.DataSet res = DataMgr.ExecuteDataSet("SELECT * FROM obmera.SDIncident WHERE REF=@incidentID AND PartitionID=@PartitionID", CommandType.Text);
+                    System.Data.DataSet res = DataMgr.ExecuteDataSet("SELECT * FROM kasadmin.SDIncident WHERE REF=@incidentID AND PartitionID=@PartitionID", CommandType.Text);
 
                     dt = res.Tables[0];
                     row = dt.Rows[0];
@@ -1091,7 +1090,7 @@ namespace MaintServDesk
                     {
                         // This parameter is added without clearing the parameter cache first.
                         ADODataManager.AddParameter("@NoteTemplateID", SqlDbType.NVarChar, ParameterDirection.Input, 26, responseTemplateId);
-                        object bodyVal = ADODataManager.ExecuteScalar("SELECT body FROM obmera.SDResponseTemplate WHERE id=@NoteTemplateID", CommandType.Text);
+                        object bodyVal = ADODataManager.ExecuteScalar("SELECT body FROM kasadmin.SDResponseTemplate WHERE id=@NoteTemplateID", CommandType.Text);
                         if (bodyVal != null)
                         {
                             rtnVal = bodyVal.ToString();
@@ -1228,7 +1227,7 @@ namespace MaintServDesk
                 ADODataManager.AddParameter("@PartitionID", SqlDbType.Decimal, ParameterDirection.Input, 26, this.PartitionID);
                 // The last non-null desk id wins; since ReadDataValues rejected mixed desks, all
                 // tickets are expected to agree.
-                object rtnval = ApplicationBase.ADODataManager.ExecuteScalar("SELECT orgServDeskDefnFK FROM obmera.SDIncident WHERE REF=@incidentID AND PartitionID=@PartitionID", CommandType.Text);
+                object rtnval = ADODataManager.ExecuteScalar("SELECT orgServDeskDefnFK FROM kasadmin.SDIncident WHERE REF=@incidentID AND PartitionID=@PartitionID", CommandType.Text);
                 if (rtnval != null)
                 {
                     servDeskId = (decimal)rtnval;
@@ -1278,7 +1277,7 @@ namespace MaintServDesk
                     ADODataManager.ClearParameterCache();
                     ADODataManager.AddParameter("@servDeskID", SqlDbType.Decimal, ParameterDirection.Input,0,servDeskId);
 
-                    object rtnRef = ApplicationBase.ADODataManager.ExecuteScalar("SELECT ref FROM obmera.OrgServDeskDefn WHERE ID=@servDeskID", CommandType.Text);
+                    object rtnRef = ADODataManager.ExecuteScalar("SELECT ref FROM kasadmin.OrgServDeskDefn WHERE ID=@servDeskID", CommandType.Text);
                     if (rtnRef != null)
                     {
                         servDeskRef = (string)rtnRef;
@@ -1313,7 +1312,7 @@ namespace MaintServDesk
                 // saving a wrong id.
                 DataMgr.AddParameter("@StageRef", SqlDbType.NVarChar, ParameterDirection.Input, 100, selectedStage);
                 DataMgr.AddParameter("@PartitionID", SqlDbType.Decimal, ParameterDirection.Input, 26, this.PartitionID);
-                System.Data.DataSet res = DataMgr.ExecuteDataSet("SELECT * FROM obmera.SDStage WHERE ref=@StageRef AND PartitionID=@PartitionID", CommandType.Text);
+                System.Data.DataSet res = DataMgr.ExecuteDataSet("SELECT * FROM kasadmin.SDStage WHERE ref=@StageRef AND PartitionID=@PartitionID", CommandType.Text);
 
                 System.Data.DataTable dt = res.Tables[0];
                 DataRow row = dt.Rows[0];
@@ -1331,7 +1330,7 @@ namespace MaintServDesk
             {
                 DataMgr.AddParameter("@StatusRef", SqlDbType.NVarChar, ParameterDirection.Input, 100, selectedStatus);
                 DataMgr.AddParameter("@PartitionID", SqlDbType.Decimal, ParameterDirection.Input, 26, this.PartitionID);
-                System.Data.DataSet res = DataMgr.ExecuteDataSet("SELECT * FROM obmera.SDStatus WHERE ref=@StatusRef AND PartitionID=@PartitionID", CommandType.Text);
+                System.Data.DataSet res = DataMgr.ExecuteDataSet("SELECT * FROM kasadmin.SDStatus WHERE ref=@StatusRef AND PartitionID=@PartitionID", CommandType.Text);
 
                 System.Data.DataTable dt = res.Tables[0];
                 DataRow row = dt.Rows[0];
@@ -1349,7 +1348,7 @@ namespace MaintServDesk
             {
                 DataMgr.AddParameter("@PriorityRef", SqlDbType.NVarChar, ParameterDirection.Input, 100, selectedPriority);
                 DataMgr.AddParameter("@PartitionID", SqlDbType.Decimal, ParameterDirection.Input, 26, this.PartitionID);
-                System.Data.DataSet res = DataMgr.ExecuteDataSet("SELECT * FROM obmera.SDPriority WHERE ref=@PriorityRef AND PartitionID=@PartitionID", CommandType.Text);
+                System.Data.DataSet res = DataMgr.ExecuteDataSet("SELECT * FROM kasadmin.SDPriority WHERE ref=@PriorityRef AND PartitionID=@PartitionID", CommandType.Text);
 
                 System.Data.DataTable dt = res.Tables[0];
                 DataRow row = dt.Rows[0];
@@ -1367,7 +1366,7 @@ namespace MaintServDesk
             {
                 DataMgr.AddParameter("@SeverityRef", SqlDbType.NVarChar, ParameterDirection.Input, 100, selectedSeverity);
                 DataMgr.AddParameter("@PartitionID", SqlDbType.Decimal, ParameterDirection.Input, 26, this.PartitionID);
-                System.Data.DataSet res = DataMgr.ExecuteDataSet("SELECT * FROM obmera.SDSeverity WHERE ref=@SeverityRef AND PartitionID=@PartitionID", CommandType.Text);
+                System.Data.DataSet res = DataMgr.ExecuteDataSet("SELECT * FROM kasadmin.SDSeverity WHERE ref=@SeverityRef AND PartitionID=@PartitionID", CommandType.Text);
 
                 System.Data.DataTable dt = res.Tables[0];
                 DataRow row = dt.Rows[0];
@@ -1402,7 +1401,7 @@ namespace MaintServDesk
                 }
                 DataMgr.AddParameter("@CategoryRef", SqlDbType.NVarChar, ParameterDirection.Input, 100, selectedCategory);
                 DataMgr.AddParameter("@PartitionID", SqlDbType.Decimal, ParameterDirection.Input, 26, this.PartitionID);
-                System.Data.DataSet res = DataMgr.ExecuteDataSet("SELECT * FROM obmera.SDCategory WHERE ref=@CategoryRef AND PartitionID=@PartitionID", CommandType.Text);
+                System.Data.DataSet res = DataMgr.ExecuteDataSet("SELECT * FROM kasadmin.SDCategory WHERE ref=@CategoryRef AND PartitionID=@PartitionID", CommandType.Text);
 
                 System.Data.DataTable dt = res.Tables[0];
                 DataRow row = dt.Rows[0];
@@ -1420,7 +1419,7 @@ namespace MaintServDesk
             {
                 DataMgr.AddParameter("@ResolutionRef", SqlDbType.NVarChar, ParameterDirection.Input, 100, selectedResolution);
                 DataMgr.AddParameter("@PartitionID", SqlDbType.Decimal, ParameterDirection.Input, 26, this.PartitionID);
-                System.Data.DataSet res = DataMgr.ExecuteDataSet("SELECT * FROM obmera.SDSolutionType WHERE ref=@ResolutionRef AND PartitionID=@PartitionID", CommandType.Text);
+                System.Data.DataSet res = DataMgr.ExecuteDataSet("SELECT * FROM kasadmin.SDSolutionType WHERE ref=@ResolutionRef AND PartitionID=@PartitionID", CommandType.Text);
 
                 System.Data.DataTable dt = res.Tables[0];
                 DataRow row = dt.Rows[0];

@@ -1,10 +1,8 @@
 using System;
 
 using Hermes;
-using Hermes.Core;
 
 using Pridavex.Application;
-using Pridavex.Model.Shared;
 using Pridavex.Model.Interaction;
 using Pridavex.Model.ServiceDesk;
 using Pridavex.AppFoundation.Common;

@@ -10,7 +10,6 @@ using ServiceDesk;
 using Pridavex.ServiceDesk;
 using Pridavex.Model.ServiceDesk;
 using ServiceDesk.Common.Models;
-using Pridavex.AppFoundation.DocumentEngine.Common;
 using System.Xml.Serialization;
 
 namespace MaintServDesk

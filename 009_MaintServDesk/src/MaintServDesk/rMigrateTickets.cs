@@ -6,7 +6,6 @@ using Pridavex.Application;
 using Pridavex.Model.Interaction;
 using Pridavex.Reporting.Common;
 using Hermes;
-using DataIsland;
 
 namespace MaintServDesk
 {

@@ -6,8 +6,6 @@ using System.Xml;
 using Hermes;
 using Pridavex.Model;
 using Pridavex.Model.Interaction;
-using Pridavex.Business;
-using Pridavex.Base;
 using Pridavex.AppFoundation.DocumentEngine;
 using Pridavex.Reporting.Rendering.DataAccess;
 using System.Data.SqlClient;

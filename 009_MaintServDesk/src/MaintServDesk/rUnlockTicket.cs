@@ -7,19 +7,14 @@ using System.Xml;
 using System.Data;
 
 using Hermes;
-using Hermes.Core;
 using ServiceDesk;
 
 using Pridavex.Application;
-using Pridavex.Model.Shared;
 using Pridavex.Model.Interaction;
-using Pridavex.Security;
 using Pridavex.ServiceDesk;
 using Pridavex.AppFoundation.Common;
-using Pridavex.AppFoundation.Presentation.Common;
 using ServiceDesk.Common;
 using ServiceDesk.ContextFilters;
-using ServiceDesk.ContextFilters.Model;
 
 
 namespace MaintServDesk
@@ -100,7 +95,7 @@ namespace MaintServDesk
             // The parameter host is built once, on first use, and then reused.
             if (this.m_ParameterHost == null)
             {
-                IncidentListBase _LB = new GetIncidentList(this);
+                GetIncidentList _LB = new GetIncidentList(this);
                 this.m_ParameterHost = new FilterParameterHost(_LB);
             }
 

@@ -49,7 +49,7 @@ namespace Pridavex.Application
         protected override Type GetRowType() { return typeof(TemplateDataRow); }
     }
 
-    public class GenericPluginBase : TransactionPluginBase
+    public partial class GenericPluginBase : TransactionPluginBase
     {
         private readonly string messageFile;
         private MessageMap messages;
@@ -129,7 +129,7 @@ namespace Pridavex.Application
 
         protected internal override void OnProcessed()
         {
-            object response = GetResponse();
+            object response = GetResponse() ?? GetDialogResponse();
             if (response != null)
                 SetResponseData(response);
         }

@@ -21,7 +21,7 @@ using Pridavex.Model.Interaction;
 
 namespace Pridavex.Context
 {
-    public class KTransactionTemplate
+    public partial class KTransactionTemplate
     {
         private readonly XmlDocument template;
 

@@ -36,7 +36,7 @@ namespace Hermes
             }
         }
 
-        public SqlParameterCollection GetParameterCollection() { return command.Parameters; }
+        public SqlParameterCollection GetParameterCollection { get { return command.Parameters; } }
 
         public SqlParameter AddParameter(string name, SqlDbType type, ParameterDirection direction, int size, object value)
         {

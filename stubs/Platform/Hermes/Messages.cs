@@ -14,7 +14,7 @@ using System.Xml.Serialization;
 
 namespace Hermes
 {
-    public class hermesHeader
+    public partial class hermesHeader
     {
         public string PartitionId { get; set; }
         public int AdminID { get; set; }
@@ -32,7 +32,7 @@ namespace Hermes
         public decimal EffectiveID { get; set; }
         public string CompanyName { get; set; }
         public string WindowID { get; set; }
-        public string TimeFormat { get; set; }
+        public int TimeFormat { get; set; }
         public bool IsSaaSAdmin { get; set; }
         public bool IsMasterAdmin { get; set; }
 

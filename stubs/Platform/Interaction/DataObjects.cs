@@ -14,7 +14,7 @@ namespace Pridavex.Model.Interaction
     }
 
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class FieldValue
+    public partial class FieldValue
     {
         [XmlText]
         public string value { get; set; }

@@ -116,7 +116,7 @@ namespace Pridavex.Model.Interaction
 
     /// <summary>A value a page keeps between requests or hands to the page that opened it; the platform carries it to and fro.</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class InteractiveObject
+    public partial class InteractiveObject
     {
         [XmlAttribute]
         public string name { get; set; }
@@ -399,6 +399,8 @@ namespace Pridavex.Model.Interaction
         [XmlArrayItem("SectionContainer", typeof(ViewSectionContainer))]
         [XmlArrayItem("FlashContainer", typeof(ViewFlashContainer))]
         [XmlArrayItem("TabstripContainer", typeof(ViewTabstripContainer))]
+        [XmlArrayItem("ContextScreen", typeof(ViewContextScreen))]
+        [XmlArrayItem("Container", typeof(ViewContainerBase))]
         public ViewControlCollection Controls { get; set; }
 
         public bool ShouldSerializeControls() { return Controls != null && Controls.Count > 0; }
@@ -427,23 +429,20 @@ namespace Pridavex.Model.Interaction
     // ---- view controls of a screen definition -------------------------------------------------------
 
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class ViewControl
+    public partial class ViewControl
     {
         [XmlAttribute]
         public string name { get; set; }
     }
 
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class ViewStringField : ViewControl
+    public partial class ViewStringField : ViewField
     {
         public ViewStringField() { editable = true; }
-
-        [XmlAttribute]
-        public bool editable { get; set; }
     }
 
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class ViewSectionContainer : ViewControl
+    public partial class ViewSectionContainer : ViewContainerBase
     {
         [XmlAttribute]
         public string title { get; set; }
@@ -489,6 +488,8 @@ namespace Pridavex.Model.Interaction
         [XmlArrayItem("SectionContainer", typeof(ViewSectionContainer))]
         [XmlArrayItem("FlashContainer", typeof(ViewFlashContainer))]
         [XmlArrayItem("TabstripContainer", typeof(ViewTabstripContainer))]
+        [XmlArrayItem("ContextScreen", typeof(ViewContextScreen))]
+        [XmlArrayItem("Container", typeof(ViewContainerBase))]
         public ViewControlCollection View { get; set; }
 
         public static Screen Load(string path)
@@ -552,7 +553,7 @@ namespace Pridavex.Model.Interaction
     }
 
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class DateTimeField : Field
+    public partial class DateTimeField : Field
     {
         [XmlAttribute]
         public DateTimeFieldPrecision precision { get; set; }

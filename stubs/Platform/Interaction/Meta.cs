@@ -9,7 +9,7 @@ using System.Xml.Serialization;
 namespace Pridavex.Model.Interaction
 {
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class Controller
+    public partial class Controller
     {
         public Controller() { enabled = true; }
 
@@ -21,15 +21,12 @@ namespace Pridavex.Model.Interaction
     }
 
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class InteractionController : Controller { }
+    public partial class InteractionController : Controller { }
 
     /// <summary>A field of a meta-object; IsValid checks a value against it (a required field needs a non-blank value).</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class Field
+    public partial class Field : MetaComponent
     {
-        [XmlAttribute]
-        public string name { get; set; }
-
         [XmlAttribute]
         public bool required { get; set; }
 
@@ -62,17 +59,14 @@ namespace Pridavex.Model.Interaction
 
     /// <summary>The description of a screen's object: its fields (Items) and its controllers (Items1).</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class MetaObjectType
+    public partial class MetaObjectType : AbstractMetaObject
     {
         public MetaObjectType()
         {
-            Items = new List<Field>();
+            Items = new MetaComponentCollection();
             Items1 = new List<Controller>();
             FilterSpecification = new FilterSpecificationCollection();
         }
-
-        [XmlAttribute]
-        public string name { get; set; }
 
         [XmlElement("Field", typeof(Field))]
         [XmlElement("StringField", typeof(StringField))]
@@ -82,7 +76,7 @@ namespace Pridavex.Model.Interaction
         [XmlElement("DateTimeField", typeof(DateTimeField))]
         [XmlElement("ConstrainedStringField", typeof(ConstrainedStringField))]
         [XmlElement("MultiValueConstrainedStringField", typeof(MultiValueConstrainedStringField))]
-        public List<Field> Items { get; set; }
+        public MetaComponentCollection Items { get; set; }
 
         [XmlElement("Controller", typeof(Controller))]
         [XmlElement("InteractionController", typeof(InteractionController))]
@@ -107,7 +101,7 @@ namespace Pridavex.Model.Interaction
     /// <summary>What a screen or dialog returns to the platform: its response code, whether the dialog ends,
     /// whether its data goes back (updateData), a message.</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class Response
+    public partial class Response
     {
         [XmlIgnore]
         public KS_RESPONSE_CODES code { get; set; }

@@ -42,7 +42,7 @@ namespace Pridavex.Model.Interaction
     }
 
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class FilterSpecification
+    public partial class FilterSpecification
     {
         public FilterSpecification() { Value = new List<string>(); }
 
@@ -153,7 +153,7 @@ namespace Pridavex.Model.Interaction
 
     /// <summary>A request for a page of a list: its sort, filters, page and columns.</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class DataRequest
+    public partial class DataRequest
     {
         public DataRequest()
         {

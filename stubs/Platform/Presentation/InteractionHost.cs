@@ -29,7 +29,7 @@ using Pridavex.Model.Interaction;
 
 namespace Pridavex.AppFoundation.Presentation
 {
-    public static class InteractionHost
+    public static partial class InteractionHost
     {
         private const int MaxChainDepth = 5;
 
@@ -52,7 +52,10 @@ namespace Pridavex.AppFoundation.Presentation
             string problem;
             Type type = FindPage(request.controller, out problem);
             if (type == null)
-                return Failed(answer, problem, "InteractionHost");
+            {
+                Type plugin = FindPlugin(request.controller);
+                return plugin == null ? Failed(answer, problem, "InteractionHost") : RunPlugin(plugin, request, header, depth);
+            }
 
             InteractionPage page;
             try
@@ -172,6 +175,8 @@ namespace Pridavex.AppFoundation.Presentation
                 return true;
             }
             string path = Path.Combine(Util.GetPathXML(), name.Replace('\\', Path.DirectorySeparatorChar).Replace('/', Path.DirectorySeparatorChar));
+            if (!File.Exists(path) && File.Exists(FormPath(name)))
+                path = FormPath(name);
             if (!File.Exists(path))
             {
                 Failed(answer, "Screen definition not found: " + path, page.GetType().FullName);
@@ -253,6 +258,13 @@ namespace Pridavex.AppFoundation.Presentation
                 request.DataRequest.FilterSpecification.AddRange(metaObject.FilterSpecification);
             Tuple<MethodInfo, DataRequestHandlerAttribute> handler = Handlers<DataRequestHandlerAttribute>(page)
                 .FirstOrDefault(h => h.Item2.Matches(objectName, request.dataRequestType));
+            if (handler == null && page is IDataRequestFallback)
+            {
+                var rows = ((IDataRequestFallback)page).OnDataRequest(request.DataRequest);
+                if (rows != null)
+                    answer.DataObjects.Add(rows);
+                return;
+            }
             if (handler == null)
             {
                 answer.SystemErrors.Add(new SystemError
@@ -298,12 +310,17 @@ namespace Pridavex.AppFoundation.Presentation
         /// <summary>Opens the chained target with this page's interactive and marked objects, when it is a page in the build.</summary>
         private static ChainedResponse Follow(InteractionPage page, hermesHeader header, int depth)
         {
-            string[] target = page.ChainedTarget;
+            return FollowTo(page.ChainedTarget, page.InteractionRequest.activeObjectName, page.MarkedObjects, page.InteractiveObjects, header, depth);
+        }
+
+        /// <summary>Opens the target (application, assembly, class) with these interactive and marked objects, when it is a page or plug-in in the build.</summary>
+        private static ChainedResponse FollowTo(string[] target, string activeObjectName, MarkedObjectCollection marked, InteractiveObjects interactive, hermesHeader header, int depth)
+        {
             var chained = new ChainedResponse { application = target[0], assembly = target[1], className = target[2] };
             Type type = MessageBus.FindTarget(target[1], target[2]);
             if (type == null)
                 chained.reason = "not in the build";
-            else if (!typeof(InteractionPage).IsAssignableFrom(type))
+            else if (!typeof(InteractionPage).IsAssignableFrom(type) && !IsPlugin(type))
                 chained.reason = type.FullName + " is not a screen, dialog or controller";
             else if (depth >= MaxChainDepth)
                 chained.reason = "chained too deep";
@@ -314,9 +331,9 @@ namespace Pridavex.AppFoundation.Presentation
                 controller = type.FullName,
                 commandType = KS_REQUEST_ACTION_CMD_TYPES.KS_CMD_INIT_SCREEN,
                 activeController = target[2],
-                activeObjectName = page.InteractionRequest.activeObjectName,
-                MarkedObjects = page.MarkedObjects,
-                InteractiveObjects = page.InteractiveObjects,
+                activeObjectName = activeObjectName,
+                MarkedObjects = marked,
+                InteractiveObjects = interactive,
             };
             chained.followed = true;
             chained.InteractionResponse = Run(next, header, depth + 1);

@@ -4,12 +4,10 @@ using System.Collections.Generic;
 
 using Hermes;
 
-using Pridavex.Model.Security;
-using Pridavex.Model.CoreModels.Identity;
-using Pridavex.Model.CoreModels.Security;
+using Pridavex.Model.CoreModels.Messaging;
+
 using Pridavex.Model.Interaction;
 using Pridavex.Model.ServiceDesk;
-using Pridavex.Model.CoreModels.Messaging;
 
 using Pridavex.Application;
 using ServiceDesk.Common;

@@ -7,19 +7,9 @@ using Hermes;
 
 using Pridavex.Model.ServiceDesk;
 using Pridavex.Model.Interaction;
-using Pridavex.Model.Interaction.Select;
 
 using Pridavex.Application;
-using Pridavex.Model.CoreModels.Security;
-using Pridavex.Model.CoreModels.Identity;
-using Pridavex.Model.CoreModels.Messaging;
-using Pridavex.Model.CoreModels.Reporting;
-using Pridavex.Model.CoreModels.Scripting;
-using Pridavex.Model.CoreModels.Session;
-using Pridavex.Model.Common;
 using Pridavex.Reporting.Common;
-using Pridavex.Model.CoreModels.Common;
-using Pridavex.Application.CoreModels.Identity;
         
 namespace Pridavex.ServiceDesk
 {

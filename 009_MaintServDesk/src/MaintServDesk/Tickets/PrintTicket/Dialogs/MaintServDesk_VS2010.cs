@@ -191,7 +191,7 @@ namespace MaintServDesk.Tickets.RelatedItem.Dialogs {
         {
             decimal relatedItemredId;
             // The ID comes from the marked row of the "FieldRelatedIncidentGrid" grid.
-            string strRelatedItemredId = MarkedObjectExtensions.Find(this.MarkedObjects, "FieldRelatedIncidentGrid");
+            MarkedObject strRelatedItemredId = MarkedObjectExtensions.Find(this.MarkedObjects, "FieldRelatedIncidentGrid");
             relatedItemredId = CommonFunctions.GetIdFromMarkedObject(strRelatedItemredId);
             deleteRelatedItem(relatedItemredId);
         }

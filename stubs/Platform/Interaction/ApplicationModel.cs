@@ -1,0 +1,513 @@
+// Stand-in for more of the platform's interaction model (Pridavex.Model.Interaction), as the application
+// plug-ins (Pridavex.Application: ApplicationBase and its kin) and the view engine use it: the request a
+// plug-in dialog gets over the bus (InteractionDialogRequest: its command, the controller pressed, the marked
+// rows, the interactive input, the posted record) and the members its response carries, the meta-components
+// and controllers of a form (meta-objects, URL controllers, pre-controller prompts), the nested view
+// components of a form (containers and fields, grids of a context screen), value lists (LIST, Item) and the
+// filter choices of a field. Enums declare every member name the project uses; spellings that mean the same
+// thing share a value.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using System.Xml.Serialization;
+
+namespace Pridavex.Model.Interaction
+{
+    /// <summary>Anything a meta-object holds (fields) or is (meta-objects): it has a name.</summary>
+    [XmlType(Namespace = InteractionNamespace.Uri)]
+    public abstract class MetaComponent
+    {
+        [XmlAttribute]
+        public string name { get; set; }
+    }
+
+    [XmlType(Namespace = InteractionNamespace.Uri)]
+    public abstract class AbstractMetaObject : MetaComponent { }
+
+    public class AbstractMetaObjectCollection : List<AbstractMetaObject> { }
+
+    /// <summary>The fields of a meta-object.</summary>
+    public class MetaComponentCollection : List<Field> { }
+
+    /// <summary>Whether and how a field can be filtered on.</summary>
+    public enum FilterChoice
+    {
+        None = 0, NoFiltering = 0, NOT_SHOW = 0, disabled = 0,
+        Optional = 1, available = 1, both = 1,
+        Contains = 2,
+        filterOnly = 3,
+    }
+
+    public partial class Field
+    {
+        [XmlAttribute]
+        public bool hidden { get; set; }
+
+        [XmlIgnore]
+        public bool hiddenSpecified { get; set; }
+
+        /// <summary>The data source (table or view) a constrained field's values are read from, and its name and value columns.</summary>
+        [XmlAttribute]
+        public string dataSource { get; set; }
+
+        [XmlAttribute]
+        public string nameColumn { get; set; }
+
+        [XmlAttribute]
+        public string valueColumn { get; set; }
+    }
+
+    public partial class DateTimeField
+    {
+        [XmlAttribute]
+        public bool useCustomSiteSetting { get; set; }
+    }
+
+    public partial class Controller
+    {
+        [XmlAttribute]
+        public string caption { get; set; }
+
+        [XmlAttribute]
+        public string tooltip { get; set; }
+
+        [XmlAttribute]
+        public string image { get; set; }
+
+        [XmlAttribute]
+        public int minSelectionRequirement { get; set; }
+
+        [XmlAttribute]
+        public int maxSelectionRequirement { get; set; }
+
+        /// <summary>A prompt shown before the controller runs (its answer comes back in the request).</summary>
+        public PreController PreController { get; set; }
+    }
+
+    public partial class InteractionController
+    {
+        public InteractionController() { SubInteractionController = new List<SubInteractionController>(); }
+
+        [XmlAttribute]
+        public string conduit { get; set; }
+
+        [XmlAttribute]
+        public string plugin { get; set; }
+
+        [XmlAttribute]
+        public string className { get; set; }
+
+        [XmlElement("SubInteractionController")]
+        public List<SubInteractionController> SubInteractionController { get; set; }
+    }
+
+    [XmlType(Namespace = InteractionNamespace.Uri)]
+    public class SubInteractionController : Controller { }
+
+    public enum KS_PAGE_LOCATIONS { Window = 0, Dialog = 1, Frame = 2 }
+
+    public enum ControllerHost { Toolbar = 0, Selection = 1, Menu = 2 }
+
+    [XmlType(Namespace = InteractionNamespace.Uri)]
+    public class ControllerProperty
+    {
+        [XmlAttribute]
+        public string name { get; set; }
+
+        [XmlAttribute]
+        public string value { get; set; }
+    }
+
+    /// <summary>A controller that opens a page by URL (with the marked rows as a parameter when asked).</summary>
+    [XmlType(Namespace = InteractionNamespace.Uri)]
+    public class UrlController : Controller
+    {
+        public UrlController() { ControllerProperties = new List<ControllerProperty>(); }
+
+        [XmlAttribute] public string pageName { get; set; }
+        [XmlAttribute] public bool includeWindowId { get; set; }
+        [XmlAttribute] public KS_PAGE_LOCATIONS pageLocation { get; set; }
+        [XmlIgnore] public bool pageLocationSpecified { get; set; }
+        [XmlAttribute] public ControllerHost host { get; set; }
+        [XmlAttribute] public bool includeMarkedObjects { get; set; }
+        [XmlAttribute] public string markedObjectParamName { get; set; }
+        [XmlAttribute] public string markedObjectName { get; set; }
+        [XmlAttribute] public bool rightClickFlag { get; set; }
+        [XmlIgnore] public bool rightClickFlagSpecified { get; set; }
+        [XmlAttribute] public bool isDefault { get; set; }
+
+        [XmlElement("ControllerProperty")]
+        public List<ControllerProperty> ControllerProperties { get; set; }
+    }
+
+    [XmlType(Namespace = InteractionNamespace.Uri)]
+    [XmlInclude(typeof(PreControllerPrompt))]
+    public class PreController
+    {
+        public object Item { get; set; }
+    }
+
+    /// <summary>A prompt for one text (its value comes back in the request's record under input).</summary>
+    [XmlType(Namespace = InteractionNamespace.Uri)]
+    public class PreControllerPrompt
+    {
+        [XmlAttribute] public string title { get; set; }
+        [XmlAttribute] public string text { get; set; }
+        [XmlAttribute] public string input { get; set; }
+    }
+
+    // ---- nested view components of a form ---------------------------------------------------------
+
+    public enum KS_UNIT_TYPE { UNIT_TYPE_PIXEL = 0, KS_PIXEL = 0, UNIT_TYPE_PERCENT = 1, KS_PERCENT = 1 }
+
+    public enum KS_CONTROL_TYPES { Text = 0, Percent = 1, Image = 2, Checkbox = 3 }
+
+    /// <summary>A control of a form's view: a field bound to a meta-field, or a container of controls.</summary>
+    [XmlType(Namespace = InteractionNamespace.Uri)]
+    public class ViewComponent : ViewControl
+    {
+        [XmlAttribute] public int width { get; set; }
+        [XmlIgnore] public bool widthSpecified { get { return width != 0; } set { } }
+        [XmlAttribute] public KS_UNIT_TYPE widthUnit { get; set; }
+        [XmlAttribute] public int height { get; set; }
+        [XmlIgnore] public bool heightSpecified { get { return height != 0; } set { } }
+        [XmlAttribute] public KS_UNIT_TYPE heightUnit { get; set; }
+    }
+
+    /// <summary>A control bound to a field of the form's record (fieldName, else its name).</summary>
+    [XmlType(Namespace = InteractionNamespace.Uri)]
+    public class ViewField : ViewComponent
+    {
+        private string field;
+
+        [XmlAttribute]
+        public string fieldName { get { return field ?? name; } set { field = value; } }
+
+        [XmlIgnore] public bool editable { get; set; }
+        [XmlIgnore] public bool editableSpecified { get; set; }
+        [XmlIgnore] public bool disabled { get; set; }
+        [XmlIgnore] public bool disabledSpecified { get; set; }
+
+        /// <summary>editable as written: always (reading it marks it given).</summary>
+        [XmlAttribute("editable")]
+        public bool editableAttribute { get { return editable; } set { editable = value; editableSpecified = true; } }
+
+        [XmlAttribute("disabled")]
+        public bool disabledAttribute { get { return disabled; } set { disabled = value; disabledSpecified = true; } }
+    }
+
+    [XmlType(Namespace = InteractionNamespace.Uri)] public class ViewComboboxField : ViewField { }
+    [XmlType(Namespace = InteractionNamespace.Uri)] public class ViewDateTimeField : ViewField { }
+    [XmlType(Namespace = InteractionNamespace.Uri)] public class ViewAmountField : ViewField { }
+    [XmlType(Namespace = InteractionNamespace.Uri)] public class ViewIntegerField : ViewField { }
+    [XmlType(Namespace = InteractionNamespace.Uri)] public class ViewQuantityField : ViewField { }
+    [XmlType(Namespace = InteractionNamespace.Uri)] public class ViewRateField : ViewField { }
+    [XmlType(Namespace = InteractionNamespace.Uri)] public class ViewCheckboxField : ViewField { }
+    [XmlType(Namespace = InteractionNamespace.Uri)] public class ViewMultiLineStringField : ViewField { }
+    [XmlType(Namespace = InteractionNamespace.Uri)] public class ViewRadioField : ViewField { }
+
+    /// <summary>A rich text (HTML) field; its images go to imageManagerFilePath.</summary>
+    [XmlType(Namespace = InteractionNamespace.Uri)]
+    public class ViewRichTextField : ViewField
+    {
+        [XmlAttribute] public string imageManagerFilePath { get; set; }
+    }
+
+    /// <summary>A container of controls (nested to any depth).</summary>
+    [XmlType(Namespace = InteractionNamespace.Uri)]
+    public class ViewContainerBase : ViewComponent
+    {
+        public ViewContainerBase() { Items = new List<ViewComponent>(); }
+
+        [XmlElement("StringField", typeof(ViewStringField))]
+        [XmlElement("MultiLineStringField", typeof(ViewMultiLineStringField))]
+        [XmlElement("ComboboxField", typeof(ViewComboboxField))]
+        [XmlElement("DateTimeField", typeof(ViewDateTimeField))]
+        [XmlElement("AmountField", typeof(ViewAmountField))]
+        [XmlElement("IntegerField", typeof(ViewIntegerField))]
+        [XmlElement("QuantityField", typeof(ViewQuantityField))]
+        [XmlElement("RateField", typeof(ViewRateField))]
+        [XmlElement("CheckboxField", typeof(ViewCheckboxField))]
+        [XmlElement("RadioField", typeof(ViewRadioField))]
+        [XmlElement("RichTextField", typeof(ViewRichTextField))]
+        [XmlElement("SectionContainer", typeof(ViewSectionContainer))]
+        [XmlElement("ChainedComboboxContainer", typeof(ChainedComboboxContainer))]
+        [XmlElement("Grid", typeof(ViewGridContainer))]
+        public List<ViewComponent> Items { get; set; }
+    }
+
+    public partial class ViewSectionContainer { }
+
+    /// <summary>Combo boxes whose lists hang on one another (a category and its sub-categories).</summary>
+    [XmlType(Namespace = InteractionNamespace.Uri)]
+    public class ChainedComboboxContainer : ViewContainerBase
+    {
+        [XmlAttribute] public string title { get; set; }
+        [XmlAttribute] public bool collapsed { get; set; }
+        [XmlIgnore] public bool collapsedSpecified { get; set; }
+        [XmlAttribute] public bool collapsible { get; set; }
+        [XmlIgnore] public bool collapsibleSpecified { get; set; }
+        [XmlAttribute] public bool editable { get; set; }
+        [XmlIgnore] public bool editableSpecified { get; set; }
+        [XmlAttribute] public bool disabled { get; set; }
+        [XmlIgnore] public bool disabledSpecified { get; set; }
+        [XmlAttribute] public bool border { get; set; }
+        [XmlIgnore] public bool borderSpecified { get; set; }
+    }
+
+    /// <summary>A column of a grid drawn by another renderer than text.</summary>
+    [XmlType(Namespace = InteractionNamespace.Uri)]
+    public class ViewGridColumn
+    {
+        [XmlAttribute] public string fieldName { get; set; }
+        [XmlAttribute] public bool editable { get; set; }
+        [XmlIgnore] public bool editableSpecified { get; set; }
+        [XmlAttribute] public KS_CONTROL_TYPES renderer { get; set; }
+    }
+
+    /// <summary>The grid of a context screen (its rows are the view's data; reloadInterval in seconds).</summary>
+    [XmlType(Namespace = InteractionNamespace.Uri)]
+    public class ViewGridContainer : ViewComponent
+    {
+        public ViewGridContainer() { GridColumnRenderer = new List<ViewGridColumn>(); }
+
+        [XmlAttribute] public int reloadInterval { get; set; }
+
+        [XmlElement("GridColumn")]
+        public List<ViewGridColumn> GridColumnRenderer { get; set; }
+    }
+
+    /// <summary>The part of a context screen that selects rows: a grid.</summary>
+    [XmlType(Namespace = InteractionNamespace.Uri)]
+    public class ViewSelector
+    {
+        [XmlElement("Grid", typeof(ViewGridContainer))]
+        public ViewComponent Item { get; set; }
+    }
+
+    /// <summary>A context screen: the selector (grid) and the pane that shows the selected row (_Selection, e.g. its notes).</summary>
+    [XmlType(Namespace = InteractionNamespace.Uri)]
+    public class ViewContextScreen : ViewContainerBase
+    {
+        public ViewSelector Selector { get; set; }
+
+        [XmlElement("Selection")]
+        public ViewContainerBase _Selection { get; set; }
+    }
+
+    // ---- value lists ---------------------------------------------------------------------------------
+
+    /// <summary>One choice of a list: the text shown (Name) and the value kept (Value).</summary>
+    [XmlType(Namespace = InteractionNamespace.Uri)]
+    public class Item
+    {
+        public Item() { }
+
+        public Item(string name, string value)
+        {
+            Name = name;
+            Value = value;
+        }
+
+        [XmlAttribute("name")]
+        public string Name { get; set; }
+
+        [XmlAttribute("value")]
+        public string Value { get; set; }
+    }
+
+    /// <summary>A list of choices, in order.</summary>
+    public class LIST : List<Item>
+    {
+        public void AddItem(string name, string value)
+        {
+            Add(new Item(name, value));
+        }
+    }
+
+    /// <summary>The machine a form was opened for (none here: the stand-in has no agents).</summary>
+    public class SelectedMachine
+    {
+        public decimal machineId { get; set; }
+        public string machineName { get; set; }
+    }
+
+    /// <summary>A key of a view's row kept for the user's later paging or selection.</summary>
+    public class ContextRow
+    {
+        public string Key { get; set; }
+    }
+
+    // ---- the request and response of a plug-in dialog -----------------------------------------------
+
+    /// <summary>
+    /// What a plug-in dialog gets: the command (its opening, a controller pressed, a save), the controller's name
+    /// (activeController), the list it was opened from (activeObjectName), an argument, the marked rows, the
+    /// interactive input the opener handed on, the posted record of the form (DataObject) and a pre-controller's answer.
+    /// </summary>
+    [XmlType(Namespace = InteractionNamespace.Uri)]
+    public class Request
+    {
+        public Request()
+        {
+            MarkedObjects = new MarkedObjectCollection();
+            InteractiveInput = new InteractiveObjects();
+        }
+
+        [XmlAttribute] public KS_REQUEST_ACTION_CMD_TYPES commandType { get; set; }
+        [XmlAttribute] public string activeController { get; set; }
+        [XmlAttribute] public string activeObjectName { get; set; }
+        [XmlAttribute] public string argument { get; set; }
+
+        [XmlElement("MarkedObject")]
+        public MarkedObjectCollection MarkedObjects { get; set; }
+
+        [XmlElement("InteractiveObject")]
+        public InteractiveObjects InteractiveInput { get; set; }
+
+        /// <summary>The form's record as the user left it.</summary>
+        public DataObject DataObject { get; set; }
+
+        public PreController PreController { get; set; }
+    }
+
+    [XmlType(Namespace = InteractionNamespace.Uri)]
+    [XmlRoot("InteractionDialogRequest", Namespace = InteractionNamespace.Uri)]
+    public class InteractionDialogRequest : Request
+    {
+        public string ToXml()
+        {
+            using (var writer = new StringWriter())
+            {
+                new XmlSerializer(typeof(InteractionDialogRequest)).Serialize(writer, this);
+                return writer.ToString();
+            }
+        }
+
+        public static InteractionDialogRequest Read(string xml)
+        {
+            using (var reader = new StringReader(xml))
+                return (InteractionDialogRequest)new XmlSerializer(typeof(InteractionDialogRequest)).Deserialize(reader);
+        }
+    }
+
+    /// <summary>The form a plug-in dialog answers with: its meta-objects, its view and the marked rows it carries on.</summary>
+    [XmlType(Namespace = InteractionNamespace.Uri)]
+    public class InteractiveInterface
+    {
+        public InteractiveInterface()
+        {
+            MarkedObjects = new MarkedObjectCollection();
+            Items = new AbstractMetaObjectCollection();
+        }
+
+        [XmlAttribute] public string topLevelObjectName { get; set; }
+        [XmlAttribute] public bool reconstructControlStructure { get; set; }
+
+        [XmlElement("MarkedObject")]
+        public MarkedObjectCollection MarkedObjects { get; set; }
+
+        [XmlElement("MetaObject", typeof(MetaObjectType))]
+        public AbstractMetaObjectCollection Items { get; set; }
+
+        public ViewContainerBase View { get; set; }
+    }
+
+    public partial class Response
+    {
+        /// <summary>The response code, under the plug-ins' name for it.</summary>
+        [XmlIgnore]
+        public KS_RESPONSE_CODES responseCode { get { return code; } set { code = value; } }
+
+        /// <summary>The message, under the plug-ins' name for it.</summary>
+        [XmlIgnore]
+        public string responseMessage { get { return message; } set { message = value; } }
+
+        [XmlAttribute] public string id { get; set; }
+        [XmlAttribute] public string activeAction { get; set; }
+        [XmlAttribute] public string windowTitle { get; set; }
+        [XmlAttribute] public string conduit { get; set; }
+        [XmlAttribute] public string plugin { get; set; }
+        [XmlAttribute] public string className { get; set; }
+        [XmlAttribute] public string downloadFilePath { get; set; }
+        [XmlAttribute] public bool reloadCurrentScreen { get; set; }
+        [XmlIgnore] public bool reloadCurrentScreenSpecified { get; set; }
+
+        public InteractiveInterface InteractiveInterface { get; set; }
+
+        /// <summary>Values the plug-in hands back to the platform (and the page it goes on to).</summary>
+        [XmlElement("InteractiveOutput")]
+        public List<InteractiveObject> InteractiveOutput_
+        {
+            get { return output ?? (output = new List<InteractiveObject>()); }
+            set { output = value; }
+        }
+
+        private List<InteractiveObject> output;
+
+        public bool ShouldSerializeInteractiveOutput_() { return output != null && output.Count > 0; }
+    }
+
+    public partial class InteractiveObject
+    {
+        /// <summary>The value as an XML element (what the platform carries).</summary>
+        [XmlIgnore]
+        public XmlElement Any
+        {
+            get { return Value is string ? Wrap((string)Value) : Element; }
+            set { Value = value; }
+        }
+
+        /// <summary>A text value as the element the XML serializer writes for a string.</summary>
+        private static XmlElement Wrap(string text)
+        {
+            var document = new XmlDocument();
+            using (XmlWriter writer = document.CreateNavigator().AppendChild())
+                new XmlSerializer(typeof(string)).Serialize(writer, text);
+            return document.DocumentElement;
+        }
+    }
+
+    public partial class FieldValue
+    {
+        [XmlAttribute]
+        public bool enabled { get; set; }
+    }
+
+    public partial class DataRecord
+    {
+        public DataField GetDataField(string name) { return Find(name); }
+    }
+
+    public partial class DataRequest
+    {
+        /// <summary>The view the request reads (the view engine's name of it).</summary>
+        [XmlAttribute]
+        public string viewName { get; set; }
+
+        /// <summary>The text the user searches for.</summary>
+        [XmlAttribute]
+        public string searchElement { get; set; }
+
+        /// <summary>The filters, as an array.</summary>
+        [XmlIgnore]
+        public FilterSpecification[] _FilterSpecification
+        {
+            get { return FilterSpecification.ToArray(); }
+            set
+            {
+                FilterSpecification.Clear();
+                if (value != null)
+                    FilterSpecification.AddRange(value);
+            }
+        }
+    }
+
+    public partial class FilterSpecification
+    {
+        [XmlIgnore]
+        public string[] _Value { get { return Value.ToArray(); } }
+    }
+}
