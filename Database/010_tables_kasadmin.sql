@@ -395,7 +395,7 @@ CREATE TABLE kasadmin.SDIncident (
     sdReceiptFK                 numeric(26,0)  NULL,
     ciElementFK                 numeric(26,0)  NULL,
     solutionNote                nvarchar(max)  NULL,
-    customFields                nvarchar(max)  NULL,
+    customFields                xml            NULL,
     escLevel                    int            NULL,
     lockTime                    datetime       NULL,
     lockPartnerUserFK           numeric(26,0)  NULL,

@@ -157,10 +157,10 @@ CREATE TABLE kasadmin.SDStandardField (
 GO
 
 CREATE TABLE dbo.sequenceDetail (
-    sequenceStr  nvarchar(30)   NOT NULL,
+    ref          nvarchar(30)   NOT NULL,
     partitionId  numeric(26,0)  NULL,
-    lastValue    numeric(10,0)  NOT NULL DEFAULT 0,
-    CONSTRAINT PKsequenceDetail PRIMARY KEY (sequenceStr)
+    nextSequence numeric(10,0)  NOT NULL DEFAULT 0,
+    CONSTRAINT PKsequenceDetail PRIMARY KEY (ref)
 )
 GO
 

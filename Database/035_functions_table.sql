@@ -236,21 +236,22 @@ GO
 -- Who a ticket can be assigned to: the users holding a service desk role type (100, 101) in
 -- the partition (only those of role @adminGroupId when given), and the pools of the desk
 -- @deskRef (of every desk the scope sees when @deskRef is NULL), shown through @poolFormat
--- ('{0} (Pool)'). NULL @partitionID or @scopeID means no restriction.
+-- ('{0} (Pool)'); filterValue is what a ticket filter on the assignee matches. NULL @partitionID or
+-- @scopeID means no restriction.
 CREATE FUNCTION kasadmin.fnGetAssigneesWithPools (@partitionID numeric(26,0), @scopeID numeric(26,0),
                                                   @deskRef nvarchar(100), @adminGroupId int,
                                                   @poolFormat nvarchar(100))
 RETURNS TABLE
 AS
 RETURN (
-    SELECT DISTINCT pu.ref AS adminText, pu.ref AS assigneeRef, 0 AS isPool
+    SELECT DISTINCT pu.ref AS adminText, pu.ref AS assigneeRef, 0 AS isPool, pu.ref AS filterValue
     FROM dbo.adminRoleTypeMap m
     JOIN dbo.partnerUser pu ON pu.adminId = m.adminID AND pu.partitionId = m.partitionID
     WHERE m.roleTypeFK IN (100, 101)
       AND (@partitionID IS NULL OR m.partitionID = @partitionID)
       AND (@adminGroupId IS NULL OR m.adminGroupId = @adminGroupId)
     UNION
-    SELECT DISTINCT REPLACE(ISNULL(@poolFormat, '{0}'), '{0}', p.poolRef), p.poolRef, 1
+    SELECT DISTINCT REPLACE(ISNULL(@poolFormat, '{0}'), '{0}', p.poolRef), p.poolRef, 1, p.poolRef
     FROM kasadmin.SDPool p
     JOIN kasadmin.orgServDeskDefn d ON d.id = p.orgServDeskDefnFK
     WHERE (@partitionID IS NULL OR d.partitionId = @partitionID)

@@ -17,10 +17,10 @@ CREATE PROCEDURE dbo.sp_GetNextSequence
 AS
 BEGIN
     SET NOCOUNT ON
-    IF NOT EXISTS (SELECT 1 FROM dbo.sequenceDetail WHERE sequenceStr = @SEQUENCESTR)
-        INSERT INTO dbo.sequenceDetail (sequenceStr, lastValue) VALUES (@SEQUENCESTR, 0)
-    UPDATE dbo.sequenceDetail SET lastValue = lastValue + 1 WHERE sequenceStr = @SEQUENCESTR
-    SELECT @NEXTSEQUENCE = lastValue FROM dbo.sequenceDetail WHERE sequenceStr = @SEQUENCESTR
+    IF NOT EXISTS (SELECT 1 FROM dbo.sequenceDetail WHERE ref = @SEQUENCESTR)
+        INSERT INTO dbo.sequenceDetail (ref, nextSequence) VALUES (@SEQUENCESTR, 0)
+    UPDATE dbo.sequenceDetail SET nextSequence = nextSequence + 1 WHERE ref = @SEQUENCESTR
+    SELECT @NEXTSEQUENCE = nextSequence FROM dbo.sequenceDetail WHERE ref = @SEQUENCESTR
 END
 GO
 
@@ -34,12 +34,12 @@ BEGIN
     DECLARE @n int
     SELECT @n = COUNT(*) + 1 FROM dbo.sequenceDetail WHERE partitionId = @PartitionId
     SET @SEQUENCESTR = 'SD' + CONVERT(nvarchar(20), @PartitionId) + '_' + CONVERT(nvarchar(10), @n)
-    WHILE EXISTS (SELECT 1 FROM dbo.sequenceDetail WHERE sequenceStr = @SEQUENCESTR)
+    WHILE EXISTS (SELECT 1 FROM dbo.sequenceDetail WHERE ref = @SEQUENCESTR)
     BEGIN
         SET @n = @n + 1
         SET @SEQUENCESTR = 'SD' + CONVERT(nvarchar(20), @PartitionId) + '_' + CONVERT(nvarchar(10), @n)
     END
-    INSERT INTO dbo.sequenceDetail (sequenceStr, partitionId, lastValue) VALUES (@SEQUENCESTR, @PartitionId, @STARTNO)
+    INSERT INTO dbo.sequenceDetail (ref, partitionId, nextSequence) VALUES (@SEQUENCESTR, @PartitionId, @STARTNO)
 END
 GO
 

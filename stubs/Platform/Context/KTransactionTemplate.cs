@@ -4,7 +4,8 @@
 //   <Transaction context="Ns.cxContext" engine="Ns.txEngine">
 //     <Add name="Table"><inCol name="column" field="DataField"/>            (a field of the data)
 //       <Add name="Child" data="Notes"><inCol name="column" field="Text"/>  (one row per row of the data's "Notes" table)
-//         <Add name="Grandchild"><inCol name="c" field="Hours"/></Add>      (from the same row; left out when it has no value)
+//         <Add name="Grandchild"><inCol name="c" field="Hours"/></Add>      (from the same row; left out when it has no value,
+//                                                                             or lacks the column its required="column" names)
 //       </Add></Add></Transaction>
 // A row's TemplateAction (Insert, Update, Delete) overrides the element's Add/Change/Delete; value="..." is
 // a fixed value. A top-level table with data="X" for which the data gives no table takes the data's fields.
@@ -78,7 +79,8 @@ namespace Pridavex.Context
                     return tables;
             }
             TransactionTable table = FillTable(element, action, data, row, fieldValue, tableRows);
-            if (top || table.Columns.Any())
+            // A nested table may name the column it needs (required="column"): it is left out without it.
+            if (top || (table.Columns.Any() && (!element.HasAttribute("required") || table.FindItem(element.GetAttribute("required")) != null)))
                 tables.Add(table);
             return tables;
         }

@@ -174,6 +174,9 @@ namespace Pridavex.Model.Interaction
         [XmlAttribute] public int height { get; set; }
         [XmlIgnore] public bool heightSpecified { get { return height != 0; } set { } }
         [XmlAttribute] public KS_UNIT_TYPE heightUnit { get; set; }
+
+        public bool ShouldSerializewidthUnit() { return width != 0; }
+        public bool ShouldSerializeheightUnit() { return height != 0; }
     }
 
     /// <summary>A control bound to a field of the form's record (fieldName, else its name).</summary>
@@ -474,6 +477,8 @@ namespace Pridavex.Model.Interaction
     {
         [XmlAttribute]
         public bool enabled { get; set; }
+
+        public bool ShouldSerializeenabled() { return enabled; }
     }
 
     public partial class DataRecord

@@ -5,7 +5,7 @@
 // IDataFilterHost when it keeps the user's filter itself) gives each SQL parameter and builds each row's
 // record. The engine runs the SQL with the filter's conditions (one per filtered field, by the field's
 // operator), the sort and the row limit on the caller's connection; it keeps the user's filter of a view
-// (dbo.viewAdminFilter) and the keys of a result for later paging (dbo.viewContextRow).
+// (dbo.adminFilterInstance) and the keys of a result for later paging (dbo.viewContextRow).
 // ViewEngine.Run is the order the platform's view screen calls a view's hosts in: ApplyFilter,
 // GetContextScreen, GetMetaComponents, GetValidValues per list field, then the query (GetParameter per SQL
 // parameter, CreateDataRecord per row), then Dispose.
@@ -490,12 +490,15 @@ namespace Pridavex.Application
         private static readonly Regex ParameterName = new Regex(@"@(\w+)");
 
         /// <summary>
-        /// Runs SQL on the host's connection: each @parameter it names is the data host's (GetParameter), else the
+        /// Runs SQL on the host's database: each @parameter it names is the data host's (GetParameter), else the
         /// parameter host's, else the platform's parameter of that name, else null.
         /// </summary>
         private SqlDataReader Execute(IFilterParameterHost host, string sql, List<SqlParameter> given)
         {
-            var command = new SqlCommand(sql, host.DataManager.ADOConnection);
+            // A connection of its own, closed with the reader: the hosts run their own queries while rows are read.
+            var connection = new SqlConnection(host.DataManager.ADOConnectionString);
+            connection.Open();
+            var command = new SqlCommand(sql, connection);
             var names = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             if (given != null)
                 foreach (SqlParameter parameter in given)
@@ -520,7 +523,7 @@ namespace Pridavex.Application
                 parameter.ParameterName = "@" + name;
                 command.Parameters.Add(parameter);
             }
-            return command.ExecuteReader();
+            return command.ExecuteReader(CommandBehavior.CloseConnection);
         }
 
         /// <summary>The records of a reader, built by the data host (or plainly when it builds none), with their keys.</summary>
@@ -545,18 +548,22 @@ namespace Pridavex.Application
 
         // ---- the user's filter and contexts ----------------------------------------------------------
 
-        private static decimal Admin(IFilterParameterHost host) { return Convert.ToDecimal(host.GetParameter(ParameterType.AdminID), CultureInfo.InvariantCulture); }
+        private static int Admin(IFilterParameterHost host) { return Convert.ToInt32(host.GetParameter(ParameterType.AdminID), CultureInfo.InvariantCulture); }
 
-        /// <summary>The filter the user keeps for the view, or an empty one.</summary>
+        private static decimal Partition(IFilterParameterHost host) { return Convert.ToDecimal(host.GetParameter(ParameterType.PartitionID), CultureInfo.InvariantCulture); }
+
+        /// <summary>The filter the user keeps for the view (dbo.adminFilterInstance on the view's dbo.context), or an empty one.</summary>
         public static FilterInstance GetAdminFilter(IFilterParameterHost host, string viewName)
         {
             DataManager dm = host.DataManager;
             dm.ClearParameterCache();
-            dm.AddParameter("@adminId", SqlDbType.Decimal, ParameterDirection.Input, 26, Admin(host));
-            dm.AddParameter("@viewName", SqlDbType.NVarChar, ParameterDirection.Input, 100, viewName);
-            object xml = dm.ExecuteScalar("SELECT filterXml FROM dbo.viewAdminFilter WHERE adminId = @adminId AND viewName = @viewName", CommandType.Text);
+            dm.AddParameter("@adminId", SqlDbType.Int, ParameterDirection.Input, 0, Admin(host));
+            dm.AddParameter("@viewName", SqlDbType.NVarChar, ParameterDirection.Input, 256, viewName);
+            dm.AddParameter("@partitionId", SqlDbType.Decimal, ParameterDirection.Input, 26, Partition(host));
+            object xml = dm.ExecuteScalar("SELECT afi.filterValues FROM dbo.adminFilterInstance afi INNER JOIN dbo.context c ON afi.contextFK = c.id " +
+                                          "WHERE afi.adminId = @adminId AND c.ref = @viewName AND c.partitionId = @partitionId", CommandType.Text);
             dm.ClearParameterCache();
-            return xml == null || xml is DBNull ? new FilterInstance() : FilterInstance.Read((string)xml);
+            return xml == null || xml is DBNull || string.IsNullOrEmpty((string)xml) ? new FilterInstance() : FilterInstance.Read((string)xml);
         }
 
         /// <summary>The filter of a list's marked object (its filter specifications).</summary>
@@ -570,16 +577,29 @@ namespace Pridavex.Application
 
         public FilterInstance GetAdminFilter(IFilterParameterHost host) { return GetAdminFilter(host, ViewName); }
 
+        /// <summary>Keeps the user's filter of the view (the view's context is made when it has none).</summary>
         public static void UpdateAdminFilter(IFilterParameterHost host, string viewName, FilterInstance filterInstance)
         {
             DeleteAdminFilter(host, viewName);
             if (filterInstance == null)
                 return;
             DataManager dm = host.DataManager;
-            dm.AddParameter("@adminId", SqlDbType.Decimal, ParameterDirection.Input, 26, Admin(host));
-            dm.AddParameter("@viewName", SqlDbType.NVarChar, ParameterDirection.Input, 100, viewName);
-            dm.AddParameter("@filterXml", SqlDbType.NVarChar, ParameterDirection.Input, -1, filterInstance.ToXml());
-            dm.ExecuteNonQuery("INSERT INTO dbo.viewAdminFilter (adminId, viewName, filterXml) VALUES (@adminId, @viewName, @filterXml)", CommandType.Text);
+            dm.AddParameter("@viewName", SqlDbType.NVarChar, ParameterDirection.Input, 256, viewName);
+            dm.AddParameter("@partitionId", SqlDbType.Decimal, ParameterDirection.Input, 26, Partition(host));
+            object context = dm.ExecuteScalar("SELECT id FROM dbo.context WHERE ref = @viewName AND partitionId = @partitionId", CommandType.Text);
+            if (context == null || context is DBNull)
+            {
+                context = Util.GetKID();
+                dm.AddParameter("@id", SqlDbType.Decimal, ParameterDirection.Input, 26, context);
+                dm.ExecuteNonQuery("INSERT INTO dbo.context (id, ref, partitionId) VALUES (@id, @viewName, @partitionId)", CommandType.Text);
+            }
+            dm.ClearParameterCache();
+            dm.AddParameter("@id", SqlDbType.Decimal, ParameterDirection.Input, 26, Util.GetKID());
+            dm.AddParameter("@partitionId", SqlDbType.Decimal, ParameterDirection.Input, 26, Partition(host));
+            dm.AddParameter("@context", SqlDbType.Decimal, ParameterDirection.Input, 26, context);
+            dm.AddParameter("@adminId", SqlDbType.Int, ParameterDirection.Input, 0, Admin(host));
+            dm.AddParameter("@filterValues", SqlDbType.NVarChar, ParameterDirection.Input, -1, filterInstance.ToXml());
+            dm.ExecuteNonQuery("INSERT INTO dbo.adminFilterInstance (id, partitionId, contextFK, adminId, filterValues) VALUES (@id, @partitionId, @context, @adminId, @filterValues)", CommandType.Text);
             dm.ClearParameterCache();
         }
 
@@ -587,9 +607,11 @@ namespace Pridavex.Application
         {
             DataManager dm = host.DataManager;
             dm.ClearParameterCache();
-            dm.AddParameter("@adminId", SqlDbType.Decimal, ParameterDirection.Input, 26, Admin(host));
-            dm.AddParameter("@viewName", SqlDbType.NVarChar, ParameterDirection.Input, 100, viewName);
-            dm.ExecuteNonQuery("DELETE FROM dbo.viewAdminFilter WHERE adminId = @adminId AND viewName = @viewName", CommandType.Text);
+            dm.AddParameter("@adminId", SqlDbType.Int, ParameterDirection.Input, 0, Admin(host));
+            dm.AddParameter("@viewName", SqlDbType.NVarChar, ParameterDirection.Input, 256, viewName);
+            dm.AddParameter("@partitionId", SqlDbType.Decimal, ParameterDirection.Input, 26, Partition(host));
+            dm.ExecuteNonQuery("DELETE FROM dbo.adminFilterInstance WHERE id IN (SELECT afi.id FROM dbo.adminFilterInstance afi INNER JOIN dbo.context c ON afi.contextFK = c.id " +
+                               "WHERE afi.adminId = @adminId AND c.ref = @viewName AND c.partitionId = @partitionId)", CommandType.Text);
             dm.ClearParameterCache();
         }
 

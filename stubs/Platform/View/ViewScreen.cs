@@ -1,9 +1,10 @@
 // Stand-in for the platform's view screen: a context screen whose list is a view of the view engine
 // (controller "ViewScreen"; the request's DataRequest names the view). On opening it runs the view's hosts
 // in the platform's order (ApplyFilter, GetContextScreen, GetMetaComponents, GetValidValues per list field)
-// and answers the screen (meta-objects with the filter applied, the context screen's view); a data request
-// answers a page of the view's rows (the data host's parameters and records); a value-list request answers
-// the view host's valid values of that field. The user's filter of the view is kept between requests.
+// and answers the screen (meta-objects with the filter applied, the context screen's view) with its first
+// page; a data request answers a page of the view's rows (the data host's parameters and records); a
+// value-list request answers the view host's valid values of that field. The filters a request gives become
+// the user's filter of the view, kept between requests.
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
@@ -50,7 +51,7 @@ namespace Pridavex.Application
         public ViewDocument Document { get; private set; }
         public FilterInstance Filter { get; private set; }
 
-        /// <summary>The user's filter, the request's filters over it, then the view host's ApplyFilter; kept when changed.</summary>
+        /// <summary>The user's filter with the request's filters over it (kept when the request gives some), then the view host's ApplyFilter.</summary>
         private FilterInstance ReadFilter()
         {
             var filterHost = Document.DataHost as IDataFilterHost;
@@ -66,17 +67,15 @@ namespace Pridavex.Application
                     fields.Add(ViewDocument.ToFieldInstance(specification));
                 }
                 filter.Field = fields.ToArray();
-                changed = true;
-            }
-            if (Document.ViewHost != null)
-                filter = Document.ViewHost.ApplyFilter(filter, viewName, ref changed, host) ?? filter;
-            if (changed)
-            {
                 if (filterHost != null)
                     filterHost.UpdateAdminFilter(host, viewName, filter);
                 else
                     ViewDocument.UpdateAdminFilter(host, viewName, filter);
             }
+            // The host's changes (a desk the scope cannot reach, a default desk) apply to this run and are
+            // answered with the screen; the user's own filter stays as he left it.
+            if (Document.ViewHost != null)
+                filter = Document.ViewHost.ApplyFilter(filter, viewName, ref changed, host) ?? filter;
             return filter;
         }
 
@@ -165,11 +164,17 @@ namespace Pridavex.Application
                 }
                 if (screen != null)
                     Controls.Add(screen);
+                // The screen opens with its first page, read by the same hosts.
+                opened = engine.Read();
             }
         }
 
+        private DataObject opened;
+
         public DataObject OnDataRequest(DataRequest request)
         {
+            if (opened != null)
+                return opened;
             using (var engine = new ViewEngine(hermes, ViewRequest()))
                 return engine.Read();
         }

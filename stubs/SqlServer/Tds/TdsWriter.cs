@@ -79,6 +79,7 @@ public sealed class TdsWriter
         else if (t.IsFloat) { Byte(0x6D); Byte((byte)(t.Name == "real" ? 4 : 8)); }
         else if (t.IsDate) { Byte(0x6F); Byte(8); }
         else if (t.IsGuid) { Byte(0x24); Byte(16); }
+        else if (t.Name == "xml") Bytes(new byte[] { 0xF1, 0 }); // XML without a schema collection; its value goes as UTF-16 PLP
         else if (t.IsBinary) { Byte(0xA5); UShort(IsPlp(t) ? 0xFFFF : Math.Min(8000, Math.Max(1, t.Length))); }
         else { Byte(0xE7); UShort(IsPlp(t) ? 0xFFFF : Math.Min(8000, Math.Max(1, t.Length) * 2)); Bytes(Collation); }
     }
