@@ -5,9 +5,10 @@
 // PostbackApplicationBase ([PostbackHandler] methods run for a controller of their name), FormManager (a
 // form's meta-objects and nested view) and GetView/GetData (the view and data plug-ins of a view screen).
 // ApplicationBase runs a request as the platform does:
-//   opening: OnStart, LoadForm, ReadDataValues (ReadDataList per list field, TranslateFieldValue per field),
+//   opening: OnStart, LoadForm, ReadDataValues (ReadDataList per list field with a data source, TranslateFieldValue
+//   per field),
 //   OnDataLoaded, ModifyControls; a controller: a postback handler, else OnActionCommand, else Save/Cancel;
-//   saving: LoadForm, Validate, SaveData (FillTemplateDataTable per data table of the template and
+//   saving: LoadForm, ReadDataValues (the plug-in is made anew for each request), Validate, SaveData (FillTemplateDataTable per data table of the template and
 //   TranslateFieldValue(field, true, posted value) per field -> GetMarkedObjectNameOfTransaction ->
 //   ExecuteTransaction), PostProcess; then GenerateCompleteResponse. A failure is answered as a system error.
 using System;
@@ -322,7 +323,7 @@ namespace Pridavex.Application
             catch (Exception ex)
             {
                 Exception inner = ex is TargetInvocationException && ex.InnerException != null ? ex.InnerException : ex;
-                AddSystemError(inner.Message, GetType().FullName);
+                AddSystemError(inner.Message, GetType().FullName); if (Environment.GetEnvironmentVariable("I11DEBUG") != null) Console.Error.WriteLine(inner);
                 InteractionDialogResponse.responseCode = KS_RESPONSE_CODES.ERROR;
                 InteractionDialogResponse.responseMessage = inner.Message;
             }
@@ -381,9 +382,12 @@ namespace Pridavex.Application
             ModifyControls();
         }
 
+        /// <summary>A save: the form read again from the posted record (the plug-in is made anew for each request), checked, saved.</summary>
         private void Save()
         {
             LoadForm();
+            ReadDataValues();
+            OnDataLoaded();
             if (fatal)
             {
                 InteractionDialogResponse.responseCode = KS_RESPONSE_CODES.ERROR;
@@ -469,7 +473,7 @@ namespace Pridavex.Application
             }
         }
 
-        /// <summary>Fills the form's record: the list of each list field (ReadDataList), each field's value (TranslateFieldValue).</summary>
+        /// <summary>Fills the form's record: the list of each list field with a data source (ReadDataList), each field's value (TranslateFieldValue).</summary>
         protected virtual void ReadDataValues()
         {
             MetaObjectType root = RootMetaObject;
@@ -480,7 +484,7 @@ namespace Pridavex.Application
                 DataRecord posted = PostedRecord;
                 string current = posted == null ? RootDataRecord[field.name] : posted[field.name];
                 var constrained = field as Pridavex.Model.Interaction.ConstrainedStringField;
-                if (constrained != null)
+                if (constrained != null && !string.IsNullOrEmpty(field.dataSource))
                 {
                     LIST list = ReadDataList(field.name, field.dataSource, field.nameColumn, field.valueColumn, true, ref current);
                     if (list != null)
@@ -810,7 +814,7 @@ namespace Pridavex.Application
             catch (Exception ex)
             {
                 Exception inner = ex is TargetInvocationException && ex.InnerException != null ? ex.InnerException : ex;
-                AddSystemError(inner.Message, GetType().FullName);
+                AddSystemError(inner.Message, GetType().FullName); if (Environment.GetEnvironmentVariable("I11DEBUG") != null) Console.Error.WriteLine(inner);
                 InteractionDialogResponse.responseCode = KS_RESPONSE_CODES.ERROR;
                 InteractionDialogResponse.responseMessage = inner.Message;
             }

@@ -121,6 +121,10 @@ namespace Pridavex.Context
                 SetParent(row, parent);
                 foreach (TransactionColumn column in xTable.Columns)
                     SetColumn(row, column);
+                // A new row given no REF, where one is required, is known by its id until its engine names it.
+                DataColumn refColumn = table.Columns["ref"];
+                if (refColumn != null && !refColumn.AllowDBNull && row.IsNull(refColumn) && table.Columns["id"] != null && !row.IsNull("id"))
+                    row[refColumn] = Convert.ToString(row["id"], CultureInfo.InvariantCulture);
                 table.Rows.Add(row);
             }
             else
@@ -222,10 +226,11 @@ namespace Pridavex.Context
                     .FirstOrDefault(k => k.Table.Columns["REF"] != null);
                 if (key == null)
                     throw new FormatException(string.Format("{0} is not a value of {1}.{2}", text, table.TableName, column.ColumnName));
-                DataRow found = LocateFirst(key.Table, "REF", text, PartitionId);
-                if (found == null || found.IsNull(key))
+                // A row looked up for its id only is read apart, not into the context's data.
+                DataRow found = Find(key.Table, "REF", text, null, PartitionId) ?? LocateFirst(key.Table.Clone(), "REF", text, PartitionId);
+                if (found == null || found.IsNull(key.ColumnName))
                     throw new ArgumentException(string.Format("There is no {0} {1}", key.Table.TableName, text));
-                return Convert.ToDecimal(found[key], CultureInfo.InvariantCulture);
+                return Convert.ToDecimal(found[key.ColumnName], CultureInfo.InvariantCulture);
             }
             if (type == typeof(bool))
                 return text == "Y" || text == "1" || text.Equals("true", StringComparison.OrdinalIgnoreCase);
