@@ -144,6 +144,7 @@ namespace Pridavex.Model.ServiceDesk {
         
         Disabled = NoAccess, None = NoAccess,
         
+        Write = Edit, Read = ReadOnly,
         optional = Edit, Writeable = Edit, hidden = Hidden, required = Required, view = ReadOnly, Visible = ReadOnly,
     }
     

@@ -122,24 +122,47 @@ namespace Pridavex.Model.ServiceDesk {
         
         DoubleField,
         
-        // The other spellings of these formats that the ticket code reads.
-        TrueFalseField = Boolean, Checkbox = Boolean,
+        // The other spellings the ticket code names: members of their own, so that a format's name
+        // (ToString, as a desk stores it) is always the one it was given.
+        TrueFalseField,
         
-        FloatingPointField = Decimal,
+        Checkbox,
         
-        ShortDateField = Date,
+        FloatingPointField,
         
-        DateTimeField = DateTime, DateAndTime = DateTime,
+        ShortDateField,
         
-        ListField = List,
+        DateTimeField,
         
-        IntegerField = Number,
+        DateAndTime,
         
-        CurrencyField = Currency,
+        ListField,
         
-        Bit = Boolean, fBool = Boolean, DateOnly = Date, fDateTime = Date, fDateTime_Time = DateTime, fString = NVarChar,
+        IntegerField,
         
-        fMoney = Currency, fNumber = Number, fQuantity = Decimal, fRate = DoubleField, fList = List,
+        CurrencyField,
+        
+        Bit,
+        
+        fBool,
+        
+        DateOnly,
+        
+        fDateTime,
+        
+        fDateTime_Time,
+        
+        fString,
+        
+        fMoney,
+        
+        fNumber,
+        
+        fQuantity,
+        
+        fRate,
+        
+        fList,
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]

@@ -406,11 +406,11 @@ namespace Pridavex.Model.ServiceDesk {
         Pool,
         
         // The other spellings the service code reads.
-        Individual = User,
+        Individual = User, Person = User,
         
         Group = Pool,
         
-        Unassigned = None,
+        USER = User, NONE = None, Unassigned = None,
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]

@@ -5,13 +5,11 @@ using System.Collections.Generic;
 using System.Data;
 
 using Pridavex.AppFoundation.Common;
-using Pridavex.Model.CoreModels;
 using Pridavex.Model.Interaction;
 using Pridavex.Model.ServiceDesk;
 using Pridavex.Scripting;
 
 using ServiceDesk.Common.DataAccess.Asset;
-using ServiceDesk.Common.DataAccess.Receipt;
 
 #endregion
 
@@ -397,7 +395,7 @@ namespace ServiceDesk.ProcessEmail
             this.RawEml = receipt.RawEml;
             this.EmailHeaders = receipt.EmailHeaders;
             this.ReplyToAddr = receipt.ReplyToAddr;
-            this.EmailPriority = receipt.EmailHeaders;
+            this.EmailPriority = receipt.EmailPriority;
             this.bExceededMaxChars = receipt.bExceededMaxChars;
             this.ReuseIncidentId = receipt.ReuseIncidentId;
             // IsTicketRequestVal is 0 for contexts built from a received email.

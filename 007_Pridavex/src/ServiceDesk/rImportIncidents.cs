@@ -11,6 +11,7 @@ using Pridavex.Model.Interaction;
 using Pridavex.Application;
 using Pridavex.AppFoundation.Common;
 using Pridavex.ImportCenter;
+using Request = Pridavex.ImportCenter.Request;
 
 using System.Data.SqlClient;
 
@@ -63,7 +64,7 @@ namespace Pridavex.ServiceDesk
             settings.Indent = true;
 
             XmlWriter writer = XmlWriter.Create(fileName);
-            ExportTickets(exportDetail.Url, writer, tickets);
+            ExportTickets(fileName, writer, tickets);
             writer.Close();
         }
 

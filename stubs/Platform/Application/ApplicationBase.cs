@@ -124,7 +124,7 @@ namespace Pridavex.Application
                 else if (element.LocalName == "View")
                     RootControl = Read<ViewContainerBase>(element);
                 else if (element.LocalName == "ContextScreen")
-                    RootControl = Read<ViewContextScreen>(element);
+                    RootControl = ReadContextScreen(element);
             }
             if (RootControl == null)
                 RootControl = new ViewContainerBase();
@@ -135,6 +135,21 @@ namespace Pridavex.Application
             var root = new XmlRootAttribute(element.LocalName) { Namespace = element.NamespaceURI };
             using (var reader = new XmlNodeReader(element))
                 return (T)new XmlSerializer(typeof(T), root).Deserialize(reader);
+        }
+
+        /// <summary>A context screen element's controls: the grid of its Selector and its Selection pane.</summary>
+        public static ViewContextScreen ReadContextScreen(XmlElement element)
+        {
+            var screen = new ViewContextScreen();
+            foreach (XmlElement child in element.ChildNodes.OfType<XmlElement>())
+            {
+                if (child.LocalName == "Selector")
+                    foreach (XmlElement grid in child.ChildNodes.OfType<XmlElement>())
+                        screen.Add(Read<ViewGridContainer>(grid));
+                else if (child.LocalName == "Selection")
+                    screen.Add(Read<ViewSelection>(child));
+            }
+            return screen;
         }
 
         public MetaObjectCollection MetaObjects { get { return metaObjects; } }
@@ -151,19 +166,13 @@ namespace Pridavex.Application
         private static ViewComponent Find(ViewComponent control, string name, ViewContainerBase container, out ViewContainerBase parent)
         {
             parent = container;
+            var single = control as ViewControl;
             var field = control as ViewField;
-            if (string.Equals(control.name, name, StringComparison.OrdinalIgnoreCase) || (field != null && string.Equals(field.fieldName, name, StringComparison.OrdinalIgnoreCase)))
+            if (single != null && (string.Equals(single.name, name, StringComparison.OrdinalIgnoreCase) || (field != null && string.Equals(field.fieldName, name, StringComparison.OrdinalIgnoreCase))))
                 return control;
-            var children = new List<ViewComponent>();
             var box = control as ViewContainerBase;
-            if (box != null)
-                children.AddRange(box.Items);
-            var screen = control as ViewContextScreen;
-            if (screen != null && screen.Selector != null && screen.Selector.Item != null)
-                children.Add(screen.Selector.Item);
-            if (screen != null && screen._Selection != null)
-                children.Add(screen._Selection);
-            foreach (ViewComponent child in children)
+            IEnumerable<ViewControl> children = box != null ? box.Items : control as ViewContextScreen ?? Enumerable.Empty<ViewControl>();
+            foreach (ViewControl child in children)
             {
                 ViewComponent found = Find(child, name, box, out parent);
                 if (found != null)

@@ -78,7 +78,14 @@ namespace Pridavex.Application
         /// <summary>The request, as DeserializeRequest read it.</summary>
         public object Request { get; protected set; }
 
-        public decimal PartitionID { get { return decimal.Parse(hermes.HermesHeader.PartitionId, CultureInfo.InvariantCulture); } }
+        private decimal? partitionId;
+
+        /// <summary>The partition of the message, unless the plug-in was given another one.</summary>
+        public decimal PartitionID
+        {
+            get { return partitionId ?? decimal.Parse(hermes.HermesHeader.PartitionId, CultureInfo.InvariantCulture); }
+            set { partitionId = value; }
+        }
         /// <summary>The session ("0" when there is none).</summary>
         public string SessionID { get { return string.IsNullOrEmpty(hermes.HermesHeader.AppSessionId) ? "0" : hermes.HermesHeader.AppSessionId; } }
         public int UserID { get { return hermes.HermesHeader.AdminID; } }
@@ -198,9 +205,20 @@ namespace Pridavex.Application
             KTransaction transaction = KTransactionTemplate.Load(templateName)
                 .Fill(data, GetFieldValue, (instance, name, action) => FillTemplateDataTable(instance, name, action));
             KContextUtility.HermesHeader = hermes.HermesHeader;
-            KContextUtility.DataManager = ADODataManager;
             Pridavex.Scripting.Context.HermesHeader = hermes.HermesHeader;
-            return transaction.Run(hermes.HermesHeader, ADODataManager);
+            // The platform runs a transaction as a message of its own: on a data manager of its own, which starts
+            // without the plug-in's parameters.
+            var dataManager = new DataManager(hermes.HermesHeader.ConnString ?? PlatformSettings.ConnectionString);
+            try
+            {
+                KContextUtility.DataManager = dataManager;
+                return transaction.Run(hermes.HermesHeader, dataManager);
+            }
+            finally
+            {
+                dataManager.CloseConnection();
+                KContextUtility.DataManager = ADODataManager;
+            }
         }
     }
 

@@ -1,27 +1,11 @@
-// Stand-in for the platform's backend transaction writer (Hermes target BackendTransaction/Common/Write):
-// a plug-in sends it a filled transaction (<Transaction context="..." engine="...">), which it runs on a new
-// context through the engine the transaction names, under the sender's header, on the platform connection.
-// And the platform's value-list readers (Hermes.ReadDataLists) that the desk plug-ins call: the rows of a
-// desk's lookup tables as (text, value) lists.
+// Stand-in for the platform's value-list readers (Hermes.ReadDataLists) that the desk plug-ins call: the rows
+// of a desk's lookup tables as (text, value) lists.
 using System;
 using System.Data;
 using System.Data.SqlClient;
 using System.Globalization;
 using Hermes;
-using Pridavex.Context;
 using Pridavex.Model.Interaction;
-
-namespace Common
-{
-    public class Write : TransactionGenericBase
-    {
-        public override bool Process()
-        {
-            KTransaction.Read(MTTransaction.Request.Data).Run(HermesHeader, ADODataManager);
-            return true;
-        }
-    }
-}
 
 namespace Hermes
 {

@@ -31,15 +31,6 @@ namespace Pridavex.Model.Interaction
     /// <summary>The fields of a meta-object.</summary>
     public class MetaComponentCollection : List<Field> { }
 
-    /// <summary>Whether and how a field can be filtered on.</summary>
-    public enum FilterChoice
-    {
-        None = 0, NoFiltering = 0, NOT_SHOW = 0, disabled = 0,
-        Optional = 1, available = 1, both = 1,
-        Contains = 2,
-        filterOnly = 3,
-    }
-
     public partial class Field
     {
         [XmlAttribute]
@@ -160,28 +151,39 @@ namespace Pridavex.Model.Interaction
 
     // ---- nested view components of a form ---------------------------------------------------------
 
-    public enum KS_UNIT_TYPE { UNIT_TYPE_PIXEL = 0, KS_PIXEL = 0, UNIT_TYPE_PERCENT = 1, KS_PERCENT = 1 }
+    public enum KS_UNIT_TYPE { UNIT_TYPE_PIXEL = 0, KS_PIXEL = 0, UNIT_TYPE_PERCENT = 1, KS_PERCENT = 1, PERCENT = 1 }
 
     public enum KS_CONTROL_TYPES { Text = 0, Percent = 1, Image = 2, Checkbox = 3 }
 
-    /// <summary>A control of a form's view: a field bound to a meta-field, or a container of controls.</summary>
-    [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class ViewComponent : ViewControl
+    /// <summary>A control of a form's view (any view control, or a context screen's controls): a field bound to a
+    /// meta-field, or a container of controls.</summary>
+    public interface ViewComponent
+    {
+        /// <summary>The control of that name and type within it (itself included), or null.</summary>
+        T Find<T>(string name) where T : ViewControl;
+    }
+
+    public partial class ViewControl : ViewComponent
     {
         [XmlAttribute] public int width { get; set; }
-        [XmlIgnore] public bool widthSpecified { get { return width != 0; } set { } }
         [XmlAttribute] public KS_UNIT_TYPE widthUnit { get; set; }
         [XmlAttribute] public int height { get; set; }
-        [XmlIgnore] public bool heightSpecified { get { return height != 0; } set { } }
         [XmlAttribute] public KS_UNIT_TYPE heightUnit { get; set; }
 
+        public bool ShouldSerializewidth() { return width != 0; }
         public bool ShouldSerializewidthUnit() { return width != 0; }
+        public bool ShouldSerializeheight() { return height != 0; }
         public bool ShouldSerializeheightUnit() { return height != 0; }
+
+        public virtual T Find<T>(string name) where T : ViewControl
+        {
+            return this as T != null && this.name == name ? (T)this : null;
+        }
     }
 
     /// <summary>A control bound to a field of the form's record (fieldName, else its name).</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class ViewField : ViewComponent
+    public class ViewField : ViewInputField
     {
         private string field;
 
@@ -190,24 +192,20 @@ namespace Pridavex.Model.Interaction
 
         [XmlIgnore] public bool editable { get; set; }
         [XmlIgnore] public bool editableSpecified { get; set; }
-        [XmlIgnore] public bool disabled { get; set; }
-        [XmlIgnore] public bool disabledSpecified { get; set; }
+
+        /// <summary>Whether disabled was set (it is always written).</summary>
+        [XmlIgnore] public bool disabledSpecified { get { return true; } set { } }
 
         /// <summary>editable as written: always (reading it marks it given).</summary>
         [XmlAttribute("editable")]
         public bool editableAttribute { get { return editable; } set { editable = value; editableSpecified = true; } }
-
-        [XmlAttribute("disabled")]
-        public bool disabledAttribute { get { return disabled; } set { disabled = value; disabledSpecified = true; } }
     }
 
-    [XmlType(Namespace = InteractionNamespace.Uri)] public class ViewComboboxField : ViewField { }
     [XmlType(Namespace = InteractionNamespace.Uri)] public class ViewDateTimeField : ViewField { }
     [XmlType(Namespace = InteractionNamespace.Uri)] public class ViewAmountField : ViewField { }
     [XmlType(Namespace = InteractionNamespace.Uri)] public class ViewIntegerField : ViewField { }
     [XmlType(Namespace = InteractionNamespace.Uri)] public class ViewQuantityField : ViewField { }
     [XmlType(Namespace = InteractionNamespace.Uri)] public class ViewRateField : ViewField { }
-    [XmlType(Namespace = InteractionNamespace.Uri)] public class ViewCheckboxField : ViewField { }
     [XmlType(Namespace = InteractionNamespace.Uri)] public class ViewMultiLineStringField : ViewField { }
     [XmlType(Namespace = InteractionNamespace.Uri)] public class ViewRadioField : ViewField { }
 
@@ -218,11 +216,17 @@ namespace Pridavex.Model.Interaction
         [XmlAttribute] public string imageManagerFilePath { get; set; }
     }
 
+    /// <summary>The controls of a container.</summary>
+    public class ViewComponentCollection : List<ViewControl>
+    {
+        public bool Remove(ViewComponent component) { return base.Remove(component as ViewControl); }
+    }
+
     /// <summary>A container of controls (nested to any depth).</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class ViewContainerBase : ViewComponent
+    public class ViewContainerBase : ViewControl
     {
-        public ViewContainerBase() { Items = new List<ViewComponent>(); }
+        public ViewContainerBase() { Items = new ViewComponentCollection(); }
 
         [XmlElement("StringField", typeof(ViewStringField))]
         [XmlElement("MultiLineStringField", typeof(ViewMultiLineStringField))]
@@ -235,10 +239,25 @@ namespace Pridavex.Model.Interaction
         [XmlElement("CheckboxField", typeof(ViewCheckboxField))]
         [XmlElement("RadioField", typeof(ViewRadioField))]
         [XmlElement("RichTextField", typeof(ViewRichTextField))]
+        [XmlElement("ButtonField", typeof(ViewButtonField))]
         [XmlElement("SectionContainer", typeof(ViewSectionContainer))]
         [XmlElement("ChainedComboboxContainer", typeof(ChainedComboboxContainer))]
-        [XmlElement("Grid", typeof(ViewGridContainer))]
-        public List<ViewComponent> Items { get; set; }
+        [XmlElement("GridContainer", typeof(ViewGridContainer))]
+        public ViewComponentCollection Items { get; set; }
+
+        public override T Find<T>(string name)
+        {
+            T self = base.Find<T>(name);
+            if (self != null)
+                return self;
+            foreach (ViewControl item in Items)
+            {
+                T found = item.Find<T>(name);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
     }
 
     public partial class ViewSectionContainer { }
@@ -270,34 +289,32 @@ namespace Pridavex.Model.Interaction
         [XmlAttribute] public KS_CONTROL_TYPES renderer { get; set; }
     }
 
-    /// <summary>The grid of a context screen (its rows are the view's data; reloadInterval in seconds).</summary>
-    [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class ViewGridContainer : ViewComponent
+    public partial class ViewGridContainer
     {
-        public ViewGridContainer() { GridColumnRenderer = new List<ViewGridColumn>(); }
-
-        [XmlAttribute] public int reloadInterval { get; set; }
-
         [XmlElement("GridColumn")]
-        public List<ViewGridColumn> GridColumnRenderer { get; set; }
+        public List<ViewGridColumn> GridColumnRenderer
+        {
+            get { return columns ?? (columns = new List<ViewGridColumn>()); }
+            set { columns = value; }
+        }
+
+        private List<ViewGridColumn> columns;
+
+        public bool ShouldSerializeGridColumnRenderer() { return columns != null && columns.Count > 0; }
     }
 
-    /// <summary>The part of a context screen that selects rows: a grid.</summary>
-    [XmlType(Namespace = InteractionNamespace.Uri)]
+    /// <summary>The part of a context screen that selects rows: its grid.</summary>
     public class ViewSelector
     {
-        [XmlElement("Grid", typeof(ViewGridContainer))]
-        public ViewComponent Item { get; set; }
+        public ViewControl Item { get; set; }
     }
 
-    /// <summary>A context screen: the selector (grid) and the pane that shows the selected row (_Selection, e.g. its notes).</summary>
-    [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class ViewContextScreen : ViewContainerBase
+    /// <summary>A context screen's controls as a component: its grid (Selector) and its selection pane (_Selection).</summary>
+    public partial class ViewContextScreen : ViewComponent
     {
-        public ViewSelector Selector { get; set; }
+        public ViewSelector Selector { get { return new ViewSelector { Item = this.OfType<ViewGridContainer>().FirstOrDefault() }; } }
 
-        [XmlElement("Selection")]
-        public ViewContainerBase _Selection { get; set; }
+        public ViewSelection _Selection { get { return Selection; } set { Selection = value; } }
     }
 
     // ---- value lists ---------------------------------------------------------------------------------
@@ -491,10 +508,6 @@ namespace Pridavex.Model.Interaction
         /// <summary>The view the request reads (the view engine's name of it).</summary>
         [XmlAttribute]
         public string viewName { get; set; }
-
-        /// <summary>The text the user searches for.</summary>
-        [XmlAttribute]
-        public string searchElement { get; set; }
 
         /// <summary>The filters, as an array.</summary>
         [XmlIgnore]

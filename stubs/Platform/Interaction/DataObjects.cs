@@ -184,14 +184,14 @@ namespace Pridavex.Model.Interaction
         }
     }
 
-    public class DataRecordCollection : List<DataRecord> { }
+    public partial class DataRecordCollection : List<DataRecord> { }
 
     /// <summary>What a record's items are (its fields).</summary>
     public abstract class DataComponent { }
 
     /// <summary>A named set of rows, as a data command or a screen returns it.</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class DataObject
+    public partial class DataObject
     {
         public DataObject()
         {

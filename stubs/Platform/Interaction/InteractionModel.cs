@@ -251,7 +251,7 @@ namespace Pridavex.Model.Interaction
     /// </summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
     [XmlRoot("InteractionRequest", Namespace = InteractionNamespace.Uri)]
-    public class InteractionRequest
+    public partial class InteractionRequest
     {
         public InteractionRequest()
         {
@@ -399,7 +399,12 @@ namespace Pridavex.Model.Interaction
         [XmlArrayItem("SectionContainer", typeof(ViewSectionContainer))]
         [XmlArrayItem("FlashContainer", typeof(ViewFlashContainer))]
         [XmlArrayItem("TabstripContainer", typeof(ViewTabstripContainer))]
-        [XmlArrayItem("ContextScreen", typeof(ViewContextScreen))]
+        [XmlArrayItem("GridContainer", typeof(ViewGridContainer))]
+        [XmlArrayItem("Selection", typeof(ViewSelection))]
+        [XmlArrayItem("ButtonField", typeof(ViewButtonField))]
+        [XmlArrayItem("ComboboxField", typeof(ViewComboboxField))]
+        [XmlArrayItem("CheckboxField", typeof(ViewCheckboxField))]
+        [XmlArrayItem("ControllerReference", typeof(ViewControllerReference))]
         [XmlArrayItem("Container", typeof(ViewContainerBase))]
         public ViewControlCollection Controls { get; set; }
 
@@ -488,7 +493,12 @@ namespace Pridavex.Model.Interaction
         [XmlArrayItem("SectionContainer", typeof(ViewSectionContainer))]
         [XmlArrayItem("FlashContainer", typeof(ViewFlashContainer))]
         [XmlArrayItem("TabstripContainer", typeof(ViewTabstripContainer))]
-        [XmlArrayItem("ContextScreen", typeof(ViewContextScreen))]
+        [XmlArrayItem("GridContainer", typeof(ViewGridContainer))]
+        [XmlArrayItem("Selection", typeof(ViewSelection))]
+        [XmlArrayItem("ButtonField", typeof(ViewButtonField))]
+        [XmlArrayItem("ComboboxField", typeof(ViewComboboxField))]
+        [XmlArrayItem("CheckboxField", typeof(ViewCheckboxField))]
+        [XmlArrayItem("ControllerReference", typeof(ViewControllerReference))]
         [XmlArrayItem("Container", typeof(ViewContainerBase))]
         public ViewControlCollection View { get; set; }
 

@@ -43,7 +43,13 @@ namespace Pridavex.Model.Interaction
         public string dbColumn { get; set; }
 
         [XmlAttribute]
-        public bool visible { get; set; }
+        public bool visible
+        {
+            get { return isVisible; }
+            set { isVisible = value; visibleSpecified = true; }
+        }
+
+        private bool isVisible;
 
         [XmlIgnore]
         public bool visibleSpecified { get; set; }
@@ -86,8 +92,8 @@ namespace Pridavex.Model.Interaction
         [XmlElement("FilterSpecification")]
         public FilterSpecificationCollection FilterSpecification { get; set; }
 
-        /// <summary>The field of that name, else the controller of that name, else null.</summary>
-        public object Find(string itemName)
+        /// <summary>The field of that name, else the controller of that name, else null (its members are reached by name).</summary>
+        public dynamic Find(string itemName)
         {
             return (object)Items.FirstOrDefault(f => f.name == itemName) ?? Items1.FirstOrDefault(c => c.name == itemName);
         }

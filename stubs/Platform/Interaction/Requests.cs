@@ -205,5 +205,5 @@ namespace Pridavex.Model.Interaction
     }
 
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class DataExportRequest : DataRequest { }
+    public partial class DataExportRequest : DataRequest { }
 }

@@ -4,21 +4,24 @@
 // gives it the signed-in header, the request, its marked and interactive objects and its root data record,
 // then
 //   XmlFile_Loading, reads the screen definition the page names (else the request's xmlFile) from the XML
-//   folder (Util.GetPathXML) into MetaObjects and Controls, for a dialog Dialog_Init (its mode is known to
-//   XmlFile_Loaded), XmlFile_Loaded, for a dialog Dialog_Start when the request opens it (KS_CMD_INIT_SCREEN);
-//   for a controller event: unless it is a value change or the start or completion of a sub-dialog, checks
-//   the dialog's record against its root meta-object (required fields, lengths; a failure is a validation
-//   error and the handler does not run), then runs the [InteractionControllerHandler] of that event name and
-//   command type;
+//   folder (Util.GetPathXML) into MetaObjects and Controls (the fields of meta-objects the request carries
+//   back replace those of the same name); for a dialog Dialog_Init (its mode is known to XmlFile_Loaded);
+//   XmlFile_Loaded; on opening (KS_CMD_INIT_SCREEN, or a request that asks for nothing else and does not
+//   cancel), fills the constrained fields that a [ConstrainedStringDataHandler] of event FIND answers; for a
+//   dialog Dialog_Start when the request opens it, Dialog_Canceled when it cancels it (CANCEL);
+//   for a controller event: unless it is a value change, the start or completion of a sub-dialog or a dialog
+//   event, checks the dialog's record against its root meta-object (required fields, lengths; a failure is a
+//   validation error and the handler does not run), then runs the [InteractionControllerHandler] of that event
+//   name and command type;
 //   for a data request: the [DataRequestHandler] of that meta-object and request type; for a value-list
 //   request: the [ConstrainedStringDataHandler] of that meta-object and field, else
 //   OnUnhandledConstrainedStringDataRequest; for an export: the [DataExportRequestHandler];
 //   for a dialog: Dialog_Return;
 // and answers with an InteractionResponse: the page's response, its errors, the validation errors, the data
 // objects and values, the dialog's root data object, the interactive and marked objects it carries on, the
-// meta-objects and view controls when the page was opened or changed them, and, for
-// SetInteractionResponseAsChained, the chained target, which is followed (opened with this page's interactive
-// and marked objects) when it is a page in the build.
+// meta-objects and view controls when the page was opened, the request carried them or the page changed them,
+// and, for SetInteractionResponseAsChained, the chained target, which is followed (opened with this page's
+// interactive and marked objects) when it is a page in the build.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -38,6 +41,7 @@ namespace Pridavex.AppFoundation.Presentation
         {
             KS_REQUEST_ACTION_CMD_TYPES.KS_CMD_INIT_SCREEN, KS_REQUEST_ACTION_CMD_TYPES.VALUE_CHANGED,
             KS_REQUEST_ACTION_CMD_TYPES.REQUEST_START, KS_REQUEST_ACTION_CMD_TYPES.REQUEST_COMPLETED,
+            KS_REQUEST_ACTION_CMD_TYPES.CMD_DIALOG_EVENT,
         };
 
         /// <summary>Runs the request under the signed-in user's header of the settings.</summary>
@@ -67,6 +71,9 @@ namespace Pridavex.AppFoundation.Presentation
                 return Failed(answer, ex.InnerException.Message, type.FullName);
             }
             page.hermes.HermesHeader = header;
+            // A context screen is always shown through a view; a request that brings none has none chosen.
+            if (page is ContextPage && request.ViewRequest == null)
+                request.ViewRequest = new ViewRequest();
             page.InteractionRequest = request;
             page.MarkedObjects = request.MarkedObjects ?? new MarkedObjectCollection();
             page.InteractiveObjects = request.InteractiveObjects ?? new InteractiveObjects();
@@ -74,7 +81,11 @@ namespace Pridavex.AppFoundation.Presentation
                 page.RootDataObject.DataRecord[0] = request.RootDataRecord;
 
             var dialog = page as DialogPage;
-            bool opening = request.commandType == KS_REQUEST_ACTION_CMD_TYPES.KS_CMD_INIT_SCREEN;
+            // A request opens the page when it says so, or when it asks for nothing else and does not cancel (how a
+            // dialog opened from a controller arrives, whatever its command type).
+            bool opening = request.commandType == KS_REQUEST_ACTION_CMD_TYPES.KS_CMD_INIT_SCREEN
+                || (string.IsNullOrEmpty(request.eventName) && request.DataRequest == null && request.ConstrainedStringDataRequest == null
+                    && request.DataExportRequest == null && request.commandType != KS_REQUEST_ACTION_CMD_TYPES.CANCEL);
             string loaded = null;
             try
             {
@@ -85,8 +96,12 @@ namespace Pridavex.AppFoundation.Presentation
                     dialog.CallDialogInit();
                 page.CallXmlFileLoaded();
                 loaded = Definition(page);
+                if (opening && request.MetaObjects.Count == 0)
+                    FillFoundValues(page);
                 if (dialog != null && opening)
                     dialog.CallDialogStart();
+                if (dialog != null && request.commandType == KS_REQUEST_ACTION_CMD_TYPES.CANCEL)
+                    dialog.CallDialogCanceled();
                 if (!string.IsNullOrEmpty(request.eventName))
                     RunControllerEvent(page, request, answer);
                 if (request.DataRequest != null)
@@ -114,7 +129,7 @@ namespace Pridavex.AppFoundation.Presentation
                 answer.RootDataObject = page.RootDataObject;
             answer.InteractiveObjects = page.InteractiveObjects;
             answer.MarkedObjects = page.MarkedObjects;
-            if (opening || (loaded != null && loaded != Definition(page)))
+            if (opening || request.MetaObjects.Count > 0 || (loaded != null && loaded != Definition(page)))
             {
                 answer.MetaObjects = page.MetaObjects.ToList();
                 answer.Controls = page.Controls;
@@ -186,7 +201,35 @@ namespace Pridavex.AppFoundation.Presentation
             page.MetaObjects.AddRange(screen.MetaObjects);
             page.Controls.AddRange(screen.View);
             page.RootDataObject.name = screen.MetaObjects.Count > 0 ? screen.MetaObjects[0].name : request.controller;
+            // The fields of the meta-objects the request carries back stand in for the definition's of the same name.
+            foreach (MetaObjectType carried in request.MetaObjects)
+            {
+                MetaObjectType loaded = page.MetaObjects.Find(carried.name);
+                if (loaded == null)
+                    continue;
+                foreach (Field field in carried.Items)
+                {
+                    int at = loaded.Items.FindIndex(f => f.name == field.name);
+                    if (at >= 0)
+                        loaded.Items[at] = field;
+                    else
+                        loaded.Items.Add(field);
+                }
+            }
             return true;
+        }
+
+        /// <summary>On opening, fills each constrained field that a [ConstrainedStringDataHandler] of event FIND answers with its values.</summary>
+        private static void FillFoundValues(InteractionPage page)
+        {
+            foreach (MetaObjectType metaObject in page.MetaObjects)
+                foreach (ConstrainedStringField field in metaObject.Items.OfType<ConstrainedStringField>())
+                {
+                    Tuple<MethodInfo, ConstrainedStringDataHandlerAttribute> handler = Handlers<ConstrainedStringDataHandlerAttribute>(page)
+                        .FirstOrDefault(h => h.Item2.HasEventType && h.Item2.EventType == ConstrainedStringDataEventType.FIND && h.Item2.Matches(metaObject.name, field.name, ConstrainedStringDataEventType.FIND));
+                    if (handler != null)
+                        field.FieldValidValue = (FieldValidValueCollection)Invoke(page, handler.Item1, null);
+                }
         }
 
         /// <summary>The handler methods of the page's class and its bases, with their attributes of type A.</summary>

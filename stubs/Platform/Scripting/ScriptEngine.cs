@@ -1,9 +1,14 @@
 // Stand-in for the platform's procedure runner (Pridavex.ScriptEngine): a procedure is the KProc body the
-// database holds (kasadmin.KProc), a Block of steps in the scripting namespace:
-//   <Block xmlns="http://www.pridavex.com/vsa/2008/12/Scripting">
-//     <Statement name="AddNote"><Parameter name="NoteText" value="..."/></Statement>
-//     <If><Condition name="TestIncidentProperty"><Parameter .../></Condition><Then>...</Then><Else>...</Else></If>
+// database holds (kasadmin.KProc), a Block of steps (the steps in the scripting namespace, as the procedure
+// editor saves them; the runner reads the elements by local name):
+//   <Block>
+//     <Statement name="AddNote" continueOnFail="false"><Parameter name="NoteText" value="..."/></Statement>
+//     <If><Condition name="TestIncidentProperty"><Parameter name="PropertyName" value="Status"/>
+//       <Parameter name="Condition" value="Equal"/><Parameter name="Value" value="Open"/></Condition>
+//       <Then>...</Then><Else>...</Else></If>
 //   </Block>
+// A parameter names a public field of the step's class; booleans are Y/N, true/false; the Condition is a
+// ConditionType by name.
 // The runner makes a Context, lets the initializer (then the instance, when it is one too) prepare it,
 // and runs each step: a Statement's class is made by name (beside the instance's class first, then the
 // platform's steps), its parameters set (with [$fields$] replaced), Validate, then Execute; an If runs
@@ -89,19 +94,20 @@ namespace Pridavex.ScriptEngine
             RunBlock(context, Parse(LoadProcedure("ref", procedureName, out name)));
         }
 
-        private static XmlElement Parse(string body)
+        internal static XmlElement Parse(string body)
         {
             var document = new XmlDocument { XmlResolver = null };
             document.LoadXml(string.IsNullOrEmpty(body) ? "<Block xmlns=\"" + Namespace + "\"/>" : body);
             return document.DocumentElement;
         }
 
-        private static void RunBlock(Context context, XmlElement block)
+        internal static void RunBlock(Context context, XmlElement block)
         {
             foreach (XmlElement element in block.ChildNodes.OfType<XmlElement>())
             {
                 if (element.GetAttribute("isDisabled") == "true")
                     continue;
+                Context.Current = context; // a step runs in its procedure's context, whatever context a step before it made
                 if (element.LocalName == "Statement")
                 {
                     var action = (Action)Create(context, element.GetAttribute("name"), typeof(Action), element);

@@ -298,7 +298,7 @@ namespace Pridavex.Application
             {
                 XmlElement element = screen.DocumentElement.ChildNodes.OfType<XmlElement>().FirstOrDefault(e => e.LocalName == "ContextScreen");
                 if (element != null)
-                    contextScreen = Read<ViewContextScreen>(element);
+                    contextScreen = FormManager.ReadContextScreen(element);
             }
             return contextScreen;
         }

@@ -162,8 +162,12 @@ namespace Pridavex.Application
                     }
                     MetaObjects.Add(metaObject);
                 }
-                if (screen != null)
-                    Controls.Add(screen);
+                var controls = screen as ViewContextScreen;
+                if (controls != null)
+                {
+                    Controls.Clear();
+                    Controls.AddRange(controls);
+                }
                 // The screen opens with its first page, read by the same hosts.
                 opened = engine.Read();
             }

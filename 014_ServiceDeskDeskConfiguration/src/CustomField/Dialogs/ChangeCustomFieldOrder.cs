@@ -1,14 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using hermes;
 
 using Pridavex.AppFoundation.Common;
 using Pridavex.AppFoundation.Presentation;
 using Pridavex.Model.Interaction;
 
 using ServiceDesk.Common;
-using ServiceDesk.Common.DataAccess.Categories;
 using Pridavex.AppFoundation;
 using ServiceDesk.Common.DataAccess.CustomFields;
 using Pridavex.AppFoundation.Data;
@@ -168,6 +166,9 @@ namespace ServiceDesk.DeskConfiguration.CustomField.Dialogs
                 // Only send the SQL commands if there is at least one
                 if (commands.Count > 0)
                     CommonFunctions.ProcessSqlCommandsInTransaction(commands);
+
+                // Update Template Files for this desk
+                SendMessageOneWay(string.Format("{0}|{1}", PartitionId, deskID), "ServiceDesk", "ServiceDesk.Common", "HandleTemplateFiles");
 
                 base.SetInteractionResponse(KS_RESPONSE_CODES.OK, true, true);
             }

@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
-using hermes;
 
 using Pridavex.AppFoundation.Common;
 using Pridavex.AppFoundation.Presentation;
 using Pridavex.Model.Interaction;
 
 using ServiceDesk.Common;
-using ServiceDesk.Common.DataAccess.Categories;
 using Pridavex.AppFoundation;
 using ServiceDesk.Common.DataAccess.CustomFields;
 using Pridavex.AppFoundation.Data;
