@@ -1,7 +1,7 @@
 // Stand-in for the platform's application plug-in bases (Pridavex.Application): CommonPluginBase (an
 // interaction plug-in without a form of its own: state kept per session, time formatting), ApplicationBase
 // (a dialog whose definition file rX.xml, under the XML folder's Form folder, holds its form - meta-objects
-// and view - its messages and the transaction template its save fills), WindowlessBase (saves at once),
+// and view - its messages and the transaction template its save fills, or the name of a template file), WindowlessBase (saves at once),
 // PostbackApplicationBase ([PostbackHandler] methods run for a controller of their name), FormManager (a
 // form's meta-objects and nested view) and GetView/GetData (the view and data plug-ins of a view screen).
 // ApplicationBase runs a request as the platform does:
@@ -595,7 +595,9 @@ namespace Pridavex.Application
                 : dialogDocument.DocumentElement.ChildNodes.OfType<XmlElement>().FirstOrDefault(e => e.LocalName == "Transaction");
             if (template == null)
                 return 0;
-            KTransaction transaction = KTransactionTemplate.FromElement(template).Fill(this,
+            // The definition holds the template, or names a template file of the XML folder (template="ServiceDesk\tX.xml").
+            KTransactionTemplate filled = template.HasAttribute("template") ? KTransactionTemplate.Load(template.GetAttribute("template")) : KTransactionTemplate.FromElement(template);
+            KTransaction transaction = filled.Fill(this,
                 (data, field) => Given(TranslateFieldValue(field, true, PostedValue(field))),
                 (data, name, action) => Given(FillTemplateDataTable(name, action)));
             XmlElement element = transaction.ToXml();
