@@ -83,10 +83,10 @@ namespace MaintServDesk
         protected string[] GetMarkedIncidents()
         {
             string activeview = base.InteractionDialogRequest.activeObjectName;
-            // This line throws when MarkedObjects is empty, even though the value is not used
-            // afterwards.
-            string viewname = base.InteractionDialogRequest.MarkedObjects[0].objectName;
-            return this.GetMarkedIncidents(activeview);
+            // (The first marked object's name was read here and not used; with no ticket marked the read threw.)
+            if (string.IsNullOrEmpty(activeview) && base.InteractionDialogRequest.MarkedObjects.Count > 0)
+                activeview = base.InteractionDialogRequest.MarkedObjects[0].objectName;
+            return string.IsNullOrEmpty(activeview) ? new string[0] : this.GetMarkedIncidents(activeview);
         }
 
         protected string[] GetMarkedIncidents(string sViewName)
@@ -131,8 +131,16 @@ namespace MaintServDesk
                     this.tickets = this.GetMarkedIncidents();
                 }
 
-                base.CreateTransaction("ServiceDesk\\tSetTicketStatus.xml", null);
                 Pridavex.Model.Interaction.Response _Response = base.InteractionDialogResponse;
+                if (this.tickets == null || this.tickets.Length == 0)
+                {
+                    // No ticket marked: answered with its message, nothing is unlocked.
+                    _Response.activeAction = base.InteractionDialogRequest.activeController;
+                    _Response.responseCode = KS_RESPONSE_CODES.ERROR;
+                    _Response.responseMessage = "Mark the tickets to unlock.";
+                    return true;
+                }
+                base.CreateTransaction("ServiceDesk\\tSetTicketStatus.xml", null);
                 _Response.activeAction = base.InteractionDialogRequest.activeController;
                 _Response.id = "InteractiveRulePluginResponse";
                 _Response.responseCode = KS_RESPONSE_CODES.kseSUCCESS;

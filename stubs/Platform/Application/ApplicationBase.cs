@@ -260,6 +260,12 @@ namespace Pridavex.Application
         {
             bool ok = base.Initialize();
             LoadDialogDefnFile();
+            // An action with nothing marked is answered at once: the plug-in neither reads its tickets nor runs.
+            if (ok && Req.commandType != KS_REQUEST_ACTION_CMD_TYPES.CANCEL && AnswerNoneMarked(Req))
+            {
+                OnProcessed();
+                return false;
+            }
             return ok;
         }
 
@@ -293,6 +299,37 @@ namespace Pridavex.Application
         private InteractionDialogRequest Req
         {
             get { return InteractionDialogRequest ?? (InteractionDialogRequest = new InteractionDialogRequest { commandType = KS_REQUEST_ACTION_CMD_TYPES.KS_CMD_INIT_SCREEN, activeController = "" }); }
+        }
+
+        /// <summary>
+        /// An action on marked rows names its answer to a request with none (no marked row, no row handed on, no
+        /// argument) in its dialog definition: the message "noneMarked". Such a request is answered with it, as an
+        /// error, and the action does not run (Initialize answers and gives false).
+        /// </summary>
+        protected bool AnswerNoneMarked(InteractionDialogRequest request)
+        {
+            string message;
+            if (messages == null || !messages.TryGetValue("noneMarked", out message) || AnyMarked(request))
+                return false;
+            InteractionDialogResponse.responseCode = KS_RESPONSE_CODES.ERROR;
+            InteractionDialogResponse.responseMessage = message;
+            AddMessage(KS_MESSAGE_TYPES.KS_MESSAGE_ERROR, message);
+            complete = true;
+            InteractionDialogResponse = GenerateCompleteResponse(request);
+            return true;
+        }
+
+        private static bool AnyMarked(InteractionDialogRequest request)
+        {
+            if (!string.IsNullOrEmpty(request.argument))
+                return true;
+            if (request.MarkedObjects != null && request.MarkedObjects.Any(m => m != null && (m.selectionMode == KS_SELECTION_MODES.selectAll || (m.ID != null && m.ID.Any(id => !string.IsNullOrEmpty(id))))))
+                return true;
+            return request.InteractiveInput != null && request.InteractiveInput.Any(o =>
+            {
+                XmlElement element = o.Any;
+                return element != null && element.LocalName == "DataObject" && element.ChildNodes.OfType<XmlElement>().Any(e => e.LocalName == "DataRecord");
+            });
         }
 
         private static readonly string[] SaveNames = { "Save", "OK", "Submit", "Finish", "Apply" };
