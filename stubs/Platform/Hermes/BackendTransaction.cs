@@ -37,7 +37,7 @@ namespace Hermes
         /// <summary>The ticket prefixes of the partition's desks: (desk, prefix).</summary>
         public static LIST ReadDataListServDeskDefnPrefix(hermes message, string partitionId)
         {
-            return Read(message, "SELECT ref, prefix FROM kasadmin.orgServDeskDefn WHERE partitionId = @PartitionID ORDER BY ref", m => Partition(m, partitionId));
+            return Read(message, "SELECT ref, sdPrefix FROM kasadmin.orgServDeskDefn WHERE partitionId = @PartitionID ORDER BY ref", m => Partition(m, partitionId));
         }
 
         /// <summary>The rows of a desk's lookup table (SDStatus, SDPriority, ...) of the desk with that id: (code, ref).</summary>

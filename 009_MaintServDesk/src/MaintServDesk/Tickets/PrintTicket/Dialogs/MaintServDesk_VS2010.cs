@@ -261,9 +261,9 @@ namespace MaintServDesk {
         }
         
         /// <summary>
-        /// Save is bound with the CANCEL command type.
+        /// Save (bound with the CANCEL command type in the first commit, so a save request found no handler).
         /// </summary>
-        [InteractionControllerHandlerAttribute("Save", KS_REQUEST_ACTION_CMD_TYPES.CANCEL)]
+        [InteractionControllerHandlerAttribute("Save", KS_REQUEST_ACTION_CMD_TYPES.SAVE)]
         public void HandleSave()
         {
             try {
