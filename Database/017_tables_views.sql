@@ -4,6 +4,7 @@
 -- and the legacy ticketing module's tickets that tickets are migrated from:
 --   dbo.ticSummary, dbo.ticNotes  the old tickets (id, summary, submitter, assignee, status) and their notes
 --   kasadmin.SDMigratedTickets    the old tickets already migrated, with the ticket each became
+-- and dbo.roleTypeList.roleTypeFK numeric (the ticket list's host reads it as a decimal).
 CREATE TABLE dbo.viewContextRow (
     sessionId    nvarchar(100)  NOT NULL,
     contextName  nvarchar(100)  NOT NULL,
@@ -55,4 +56,8 @@ GO
 
 -- The hover delay (ms) of an admin's grids (the ticket grid's status hover).
 ALTER TABLE dbo.adminDefaults ADD hoverDelay int NULL
+GO
+
+-- A role type of a role is a role type's id, numeric as the ids are (the ticket list reads it as a decimal).
+ALTER TABLE dbo.roleTypeList ALTER COLUMN roleTypeFK numeric(26,0) NOT NULL
 GO

@@ -314,6 +314,8 @@ namespace Hermes
 
         public static void SendOneWay(hermes message)
         {
+            // The bus log (at debug level) tells a one-way message from a synchronous one: the stand-in runs both at once.
+            Pridavex.AppFoundation.Common.SysLog.IfDebugThenLog(BusLog.Hermes, 0, string.Format("one-way {0}/{1}/{2}", message.MTTransaction.Conduit, message.MTTransaction.Plugin, message.MTTransaction.Class));
             hermes result = Send(message);
             if (result.MTTransaction.Response != null && result.MTTransaction.Response.errors != null && result.MTTransaction.Response.errors.SysError != null)
                 Console.Error.WriteLine("Hermes one-way {0}.{1}: {2}", message.MTTransaction.Plugin, message.MTTransaction.Class, result.MTTransaction.Response.errors.SysError.Message);
