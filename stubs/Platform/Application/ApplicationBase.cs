@@ -319,17 +319,19 @@ namespace Pridavex.Application
             return true;
         }
 
+        /// <summary>
+        /// Whether the request names rows to act on: the rows an opener handed on (an interactive DataObject: the
+        /// marked rows as the opener found them, which the plug-in reads first), else a marked row or an argument.
+        /// </summary>
         private static bool AnyMarked(InteractionDialogRequest request)
         {
+            List<XmlElement> handedOn = (request.InteractiveInput ?? new InteractiveObjects()).Select(o => o.Any)
+                .Where(e => e != null && e.LocalName == "DataObject").ToList();
+            if (handedOn.Count > 0)
+                return handedOn.Any(e => e.ChildNodes.OfType<XmlElement>().Any(r => r.LocalName == "DataRecord"));
             if (!string.IsNullOrEmpty(request.argument))
                 return true;
-            if (request.MarkedObjects != null && request.MarkedObjects.Any(m => m != null && (m.selectionMode == KS_SELECTION_MODES.selectAll || (m.ID != null && m.ID.Any(id => !string.IsNullOrEmpty(id))))))
-                return true;
-            return request.InteractiveInput != null && request.InteractiveInput.Any(o =>
-            {
-                XmlElement element = o.Any;
-                return element != null && element.LocalName == "DataObject" && element.ChildNodes.OfType<XmlElement>().Any(e => e.LocalName == "DataRecord");
-            });
+            return request.MarkedObjects != null && request.MarkedObjects.Any(m => m != null && (m.selectionMode == KS_SELECTION_MODES.selectAll || (m.ID != null && m.ID.Any(id => !string.IsNullOrEmpty(id)))));
         }
 
         private static readonly string[] SaveNames = { "Save", "OK", "Submit", "Finish", "Apply" };
