@@ -371,7 +371,8 @@ namespace Pridavex.Application
             catch (Exception ex)
             {
                 Exception inner = ex is TargetInvocationException && ex.InnerException != null ? ex.InnerException : ex;
-                AddSystemError(inner.Message, GetType().FullName); if (Environment.GetEnvironmentVariable("I11DEBUG") != null) Console.Error.WriteLine(inner);
+                AddSystemError(inner.Message, GetType().FullName);
+                Pridavex.AppFoundation.Common.SysLog.IfDebugThenLog(BusLog.Hermes, PartitionID, GetType().FullName + " failed: " + inner);
                 InteractionDialogResponse.responseCode = KS_RESPONSE_CODES.ERROR;
                 InteractionDialogResponse.responseMessage = inner.Message;
             }
@@ -864,7 +865,8 @@ namespace Pridavex.Application
             catch (Exception ex)
             {
                 Exception inner = ex is TargetInvocationException && ex.InnerException != null ? ex.InnerException : ex;
-                AddSystemError(inner.Message, GetType().FullName); if (Environment.GetEnvironmentVariable("I11DEBUG") != null) Console.Error.WriteLine(inner);
+                AddSystemError(inner.Message, GetType().FullName);
+                Pridavex.AppFoundation.Common.SysLog.IfDebugThenLog(BusLog.Hermes, PartitionID, GetType().FullName + " failed: " + inner);
                 InteractionDialogResponse.responseCode = KS_RESPONSE_CODES.ERROR;
                 InteractionDialogResponse.responseMessage = inner.Message;
             }

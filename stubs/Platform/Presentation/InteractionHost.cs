@@ -116,7 +116,7 @@ namespace Pridavex.AppFoundation.Presentation
             catch (Exception ex)
             {
                 Exception inner = ex is TargetInvocationException && ex.InnerException != null ? ex.InnerException : ex;
-                answer.SystemErrors.Add(new SystemError { message = inner.Message, location = type.FullName }); if (Environment.GetEnvironmentVariable("I11DEBUG") != null) Console.Error.WriteLine(inner);
+                answer.SystemErrors.Add(new SystemError { message = inner.Message, location = type.FullName });
             }
 
             response message = page.MTTransaction.Response;

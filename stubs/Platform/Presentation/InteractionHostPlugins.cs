@@ -53,7 +53,6 @@ namespace Pridavex.AppFoundation.Presentation
                 dialogRequest.DataObject = new DataObject(type.Name);
                 dialogRequest.DataObject.DataRecord.Add(request.RootDataRecord);
             }
-            if (Environment.GetEnvironmentVariable("I11DEBUG") != null) Console.Error.WriteLine(dialogRequest.ToXml());
             hermes message = MessageBus.Send(MessageBus.Create(header, dialogRequest.ToXml(), type.Namespace, type.Namespace, type.Name));
             response result = message.MTTransaction.Response;
             if (result.errors != null && result.errors.SysError != null)
