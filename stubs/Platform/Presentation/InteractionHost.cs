@@ -117,6 +117,7 @@ namespace Pridavex.AppFoundation.Presentation
             {
                 Exception inner = ex is TargetInvocationException && ex.InnerException != null ? ex.InnerException : ex;
                 answer.SystemErrors.Add(new SystemError { message = inner.Message, location = type.FullName });
+                Pridavex.AppFoundation.Common.SysLog.IfDebugThenLog(BusLog.Hermes, 0, type.FullName + " failed: " + inner);
             }
 
             response message = page.MTTransaction.Response;

@@ -4,7 +4,7 @@
 // and answers the screen (meta-objects with the filter applied, the context screen's view) with its first
 // page; a data request answers a page of the view's rows (the data host's parameters and records); a
 // value-list request answers the view host's valid values of that field. The filters a request gives become
-// the user's filter of the view, kept between requests.
+// the user's filter of the view, kept between requests (saved first, through hosts of their own).
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
@@ -37,13 +37,21 @@ namespace Pridavex.Application
     /// <summary>One run of a view: its document and hosts, the user's filter with the host's changes.</summary>
     public class ViewEngine : IDisposable
     {
-        private readonly FilterParameterHost host;
+        private FilterParameterHost host;
 
         public ViewEngine(Hermes.hermes message, DataRequest request)
         {
             Request = request;
-            host = new FilterParameterHost(new ViewRequestPlugin(message, request));
-            Document = ViewDocument.Create(request.viewName, host, message.HermesHeader.RoleName);
+            Open(message);
+            // The request's filters become the user's filter first, through hosts of their own (as the
+            // platform's filter bar saves them in a request of its own); the view then runs on new hosts,
+            // which read the filter as saved.
+            if (request.FilterSpecification.Count > 0)
+            {
+                SaveRequestFilter();
+                Dispose();
+                Open(message);
+            }
             Filter = ReadFilter();
         }
 
@@ -51,31 +59,45 @@ namespace Pridavex.Application
         public ViewDocument Document { get; private set; }
         public FilterInstance Filter { get; private set; }
 
-        /// <summary>The user's filter with the request's filters over it (kept when the request gives some), then the view host's ApplyFilter.</summary>
-        private FilterInstance ReadFilter()
+        private void Open(Hermes.hermes message)
+        {
+            host = new FilterParameterHost(new ViewRequestPlugin(message, Request));
+            Document = ViewDocument.Create(Request.viewName, host, message.HermesHeader.RoleName);
+        }
+
+        private FilterInstance AdminFilter()
         {
             var filterHost = Document.DataHost as IDataFilterHost;
-            string viewName = Document.ViewName;
-            FilterInstance filter = (filterHost != null ? filterHost.GetAdminFilter(host, viewName) : ViewDocument.GetAdminFilter(host, viewName)) ?? new FilterInstance();
-            bool changed = false;
-            if (Request.FilterSpecification.Count > 0)
+            return (filterHost != null ? filterHost.GetAdminFilter(host, Document.ViewName) : ViewDocument.GetAdminFilter(host, Document.ViewName)) ?? new FilterInstance();
+        }
+
+        /// <summary>The user's filter with the request's filters over it, saved as the user's filter.</summary>
+        private void SaveRequestFilter()
+        {
+            FilterInstance filter = AdminFilter();
+            List<FieldInstance> fields = (filter.Field ?? new FieldInstance[0]).ToList();
+            foreach (FilterSpecification specification in Request.FilterSpecification)
             {
-                List<FieldInstance> fields = (filter.Field ?? new FieldInstance[0]).ToList();
-                foreach (FilterSpecification specification in Request.FilterSpecification)
-                {
-                    fields.RemoveAll(f => string.Equals(f.name, specification.fieldName, StringComparison.OrdinalIgnoreCase));
-                    fields.Add(ViewDocument.ToFieldInstance(specification));
-                }
-                filter.Field = fields.ToArray();
-                if (filterHost != null)
-                    filterHost.UpdateAdminFilter(host, viewName, filter);
-                else
-                    ViewDocument.UpdateAdminFilter(host, viewName, filter);
+                fields.RemoveAll(f => string.Equals(f.name, specification.fieldName, StringComparison.OrdinalIgnoreCase));
+                fields.Add(ViewDocument.ToFieldInstance(specification));
             }
+            filter.Field = fields.ToArray();
+            var filterHost = Document.DataHost as IDataFilterHost;
+            if (filterHost != null)
+                filterHost.UpdateAdminFilter(host, Document.ViewName, filter);
+            else
+                ViewDocument.UpdateAdminFilter(host, Document.ViewName, filter);
+        }
+
+        /// <summary>The user's filter, then the view host's ApplyFilter.</summary>
+        private FilterInstance ReadFilter()
+        {
+            FilterInstance filter = AdminFilter();
+            bool changed = false;
             // The host's changes (a desk the scope cannot reach, a default desk) apply to this run and are
             // answered with the screen; the user's own filter stays as he left it.
             if (Document.ViewHost != null)
-                filter = Document.ViewHost.ApplyFilter(filter, viewName, ref changed, host) ?? filter;
+                filter = Document.ViewHost.ApplyFilter(filter, Document.ViewName, ref changed, host) ?? filter;
             return filter;
         }
 
