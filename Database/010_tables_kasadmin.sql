@@ -543,7 +543,7 @@ CREATE TABLE kasadmin.SDIncidentAdmin (
     defaultServDeskDefnFK         numeric(26,0)  NULL,
     emailSendDelay                int            NULL,
     showNotesPaneFlag             char(1)        NULL,
-    refreshInterval               int            NULL,
+    refreshInterval               int            NULL DEFAULT 10,  -- minutes; the ticket grid reads it as an int
     columnConstrainedStringField  nvarchar(256)  NULL,
     CONSTRAINT PKSDIncidentAdmin PRIMARY KEY (id)
 )
