@@ -238,7 +238,6 @@ namespace ServiceDesk.Tests
             InteractionResponse groupUpdate = null;
             foreach (string[] action in new[]
             {
-                new[] { "ArchiveDialogScreen", "INSERT", "archive", "chosenFromArchive", "rIncidentArchive" },
                 new[] { "LinkDialogScreen", "EXECUTE", "link_incidents", "chosenFromLink", "rIncidentMultiLink" },
                 new[] { "MergeDialogScreen", "EXECUTE", "merge_incidents", "chosenFromMerge", "rIncidentMerge" },
                 new[] { "StopNotificationDialogScreen", "EXECUTE", "stop_notification", "chosenFromStop", "rIncidentStopNotification" },
@@ -248,6 +247,8 @@ namespace ServiceDesk.Tests
                 new[] { "EditViewDialogScreen", "EXECUTE", "Edit", "chosenFromContextScreen", "rIncidentEdit" },
                 new[] { "EditViewDialogScreen", "EXECUTE", "View", "chosenFromContextScreen", "rIncidentView" },
                 new[] { "GroupUpdateDialogScreen", "EXECUTE", "group_update", "chosenFromGroupUpdate", "rIncidentMultiEdit" },
+                // Last: the chained archive runs and the tickets leave the list.
+                new[] { "ArchiveDialogScreen", "INSERT", "archive", "chosenFromArchive", "rIncidentArchive" },
             })
             {
                 InteractionResponse response = Screens.Interact(Screens.Request(
@@ -257,7 +258,8 @@ namespace ServiceDesk.Tests
                 Assert.True(chosen != null, action[2]);
                 Assert.Equal(new[] { "A1-" + pid, "A2-" + pid }, Refs(chosen).OrderBy(r => r).ToArray());
                 Assert.Equal(new[] { "MaintServDesk", "MaintServDesk", action[4] }, new[] { response.Chained.application, response.Chained.assembly, response.Chained.className });
-                groupUpdate = response;
+                if (action[4] == "rIncidentMultiEdit")
+                    groupUpdate = response;
             }
 
             // The tickets a group update changes are listed from what the controller handed on.

@@ -141,6 +141,28 @@ namespace Pridavex.Model.ServiceDesk {
         IntegerField,
         
         CurrencyField,
+        
+        Bit,
+        
+        fBool,
+        
+        DateOnly,
+        
+        fDateTime,
+        
+        fDateTime_Time,
+        
+        fString,
+        
+        fMoney,
+        
+        fNumber,
+        
+        fQuantity,
+        
+        fRate,
+        
+        fList,
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]

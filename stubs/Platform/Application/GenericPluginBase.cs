@@ -136,7 +136,7 @@ namespace Pridavex.Application
 
         protected internal override void OnProcessed()
         {
-            object response = GetResponse();
+            object response = GetResponse() ?? GetDialogResponse();
             if (response != null)
                 SetResponseData(response);
         }
