@@ -395,7 +395,7 @@ CREATE TABLE kasadmin.SDIncident (
     sdReceiptFK                 numeric(26,0)  NULL,
     ciElementFK                 numeric(26,0)  NULL,
     solutionNote                nvarchar(max)  NULL,
-    customFields                nvarchar(max)  NULL,
+    customFields                xml            NULL,
     escLevel                    int            NULL,
     lockTime                    datetime       NULL,
     lockPartnerUserFK           numeric(26,0)  NULL,
@@ -543,7 +543,7 @@ CREATE TABLE kasadmin.SDIncidentAdmin (
     defaultServDeskDefnFK         numeric(26,0)  NULL,
     emailSendDelay                int            NULL,
     showNotesPaneFlag             char(1)        NULL,
-    refreshInterval               int            NULL,
+    refreshInterval               int            NULL DEFAULT 10,  -- minutes; the ticket grid reads it as an int
     columnConstrainedStringField  nvarchar(256)  NULL,
     CONSTRAINT PKSDIncidentAdmin PRIMARY KEY (id)
 )

@@ -355,9 +355,9 @@ BEGIN
     WHERE orgServDeskDefnFK = @OrgServDeskDefnFK AND partitionId = @PartitionId AND ref LIKE @prefix + '%'
     IF @max IS NULL
         RETURN
-    IF NOT EXISTS (SELECT 1 FROM dbo.sequenceDetail WHERE sequenceStr = @seq)
-        INSERT INTO dbo.sequenceDetail (sequenceStr, lastValue) VALUES (@seq, @max)
+    IF NOT EXISTS (SELECT 1 FROM dbo.sequenceDetail WHERE ref = @seq)
+        INSERT INTO dbo.sequenceDetail (ref, nextSequence) VALUES (@seq, @max)
     ELSE
-        UPDATE dbo.sequenceDetail SET lastValue = @max WHERE sequenceStr = @seq AND lastValue < @max
+        UPDATE dbo.sequenceDetail SET nextSequence = @max WHERE ref = @seq AND nextSequence < @max
 END
 GO

@@ -140,11 +140,12 @@ namespace Pridavex.Model.ServiceDesk {
         // The other spellings of these rights that the service code reads.
         Allow = Edit, ReadWrite = Edit,
         
-        Mandatory = Required, MandatoryWrite = Required,
+        Mandatory = Required, MandatoryWrite = Required, MustCreate = Required,
         
         Disabled = NoAccess, None = NoAccess,
         
         Write = Edit, Read = ReadOnly,
+        optional = Edit, Writeable = Edit, hidden = Hidden, required = Required, view = ReadOnly, Visible = ReadOnly,
     }
     
     /// <summary>

@@ -410,7 +410,7 @@ namespace Pridavex.Model.ServiceDesk {
         
         Group = Pool,
         
-        USER = User, NONE = None,
+        USER = User, NONE = None, Unassigned = None,
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]

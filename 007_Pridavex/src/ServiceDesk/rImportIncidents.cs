@@ -11,6 +11,7 @@ using Pridavex.Model.Interaction;
 using Pridavex.Application;
 using Pridavex.AppFoundation.Common;
 using Pridavex.ImportCenter;
+using Request = Pridavex.ImportCenter.Request;
 
 using System.Data.SqlClient;
 

@@ -14,7 +14,7 @@ using System.Xml.Serialization;
 
 namespace Hermes
 {
-    public class hermesHeader
+    public partial class hermesHeader
     {
         public string PartitionId { get; set; }
         public int AdminID { get; set; }
@@ -32,7 +32,7 @@ namespace Hermes
         public decimal EffectiveID { get; set; }
         public string CompanyName { get; set; }
         public string WindowID { get; set; }
-        public string TimeFormat { get; set; }
+        public int TimeFormat { get; set; }
         public bool IsSaaSAdmin { get; set; }
         public bool IsMasterAdmin { get; set; }
 
@@ -314,6 +314,8 @@ namespace Hermes
 
         public static void SendOneWay(hermes message)
         {
+            // The bus log (at debug level) tells a one-way message from a synchronous one: the stand-in runs both at once.
+            Pridavex.AppFoundation.Common.SysLog.IfDebugThenLog(BusLog.Hermes, 0, string.Format("one-way {0}/{1}/{2}", message.MTTransaction.Conduit, message.MTTransaction.Plugin, message.MTTransaction.Class));
             hermes result = Send(message);
             if (result.MTTransaction.Response != null && result.MTTransaction.Response.errors != null && result.MTTransaction.Response.errors.SysError != null)
                 Console.Error.WriteLine("Hermes one-way {0}.{1}: {2}", message.MTTransaction.Plugin, message.MTTransaction.Class, result.MTTransaction.Response.errors.SysError.Message);

@@ -16,6 +16,14 @@ namespace Pridavex.Model.Interaction
         [XmlEnum("true")] available = 0,
         [XmlEnum("false")] NOT_SHOW = 1,
         disabled = 2,
+        // How a view's field is filtered (the view engine's spellings): optionally, by containing the text, in the
+        // filter bar and the grid, in the filter bar only, or not at all.
+        Optional = 3,
+        Contains = 4,
+        both = 5,
+        filterOnly = 6,
+        NoFiltering = 7,
+        None = 8,
     }
 
     public partial class Field

@@ -8,25 +8,19 @@ using System.Xml.Serialization;
 
 namespace Pridavex.Model.Interaction
 {
-    public partial class ViewStringField
-    {
-        [XmlAttribute]
-        public bool disabled { get; set; }
-    }
-
     /// <summary>A control that can be disabled.</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class ViewInputField : ViewControl
+    public partial class ViewInputField : ViewControl
     {
         [XmlAttribute]
         public bool disabled { get; set; }
     }
 
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class ViewComboboxField : ViewInputField { }
+    public class ViewComboboxField : ViewField { }
 
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class ViewCheckboxField : ViewInputField { }
+    public class ViewCheckboxField : ViewField { }
 
     /// <summary>A dialog's reference to one of its controllers (its save button, ...).</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
@@ -47,7 +41,7 @@ namespace Pridavex.Model.Interaction
 
     /// <summary>A grid: reloadInterval is in seconds.</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class ViewGridContainer : ViewControl
+    public partial class ViewGridContainer : ViewControl
     {
         [XmlAttribute]
         public int reloadInterval { get; set; }
@@ -58,7 +52,7 @@ namespace Pridavex.Model.Interaction
     public class ViewSelection : ViewControl { }
 
     /// <summary>A context screen's controls; Selection is its selection pane (null: the screen has none).</summary>
-    public class ViewContextScreen : ViewControlCollection
+    public partial class ViewContextScreen : ViewControlCollection
     {
         public ViewSelection Selection
         {
