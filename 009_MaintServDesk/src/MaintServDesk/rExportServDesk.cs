@@ -1,20 +1,14 @@
 namespace MaintServDesk
 {
     using Hermes;
-    using Hermes.GenericHeader;
     using Pridavex;
     using Pridavex.AppFoundation.DocumentEngine;
     using Pridavex.Application;
     using Pridavex.Model.Interaction;
     using Pridavex.Model.ServiceDesk;
-    using Pridavex.Model.Shared;
-    using Pridavex.Report.SQL;
     using Pridavex.Reporting.Common;
     using Pridavex.ServiceDesk;
-    using Pridavex.ServiceDesk.entities;
-    using Pridavex.ServiceDesk.entities.Checker;
     using ServiceDesk.Common;
-    using ServiceDesk.Common.CommonReport;
     using System;
     using System.Collections.Generic;
     using System.Data;

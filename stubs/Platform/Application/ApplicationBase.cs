@@ -154,6 +154,11 @@ namespace Pridavex.Application
 
         public MetaObjectCollection MetaObjects { get { return metaObjects; } }
 
+        internal ApplicationBase Owner { get; set; }
+
+        /// <summary>The root data object of the plug-in the form is open in (its record and messages).</summary>
+        public DataObject RootDataObject { get { return Owner.RootDataObject; } }
+
         /// <summary>The form's view.</summary>
         public ViewComponent RootControl { get; private set; }
 
@@ -501,7 +506,7 @@ namespace Pridavex.Application
         {
             if (form == null && dialogDocument != null)
             {
-                form = new FormManager(dialogDocument.DocumentElement);
+                form = new FormManager(dialogDocument.DocumentElement) { Owner = this };
                 MetaObjectType root = RootMetaObject;
                 if (root != null)
                     RootDataObject.name = root.name;
@@ -726,6 +731,9 @@ namespace Pridavex.Application
         }
 
         public ViewComponent FindControlByFieldName(string fieldName) { return FindControlByName(fieldName); }
+
+        /// <summary>The field of the record of that name, added when the record lacks it.</summary>
+        public DataField FindOrCreateDataField(string fieldName) { return FindDataField(fieldName); }
 
         public DataField FindDataField(string fieldName)
         {

@@ -82,6 +82,12 @@ namespace Pridavex.Model.Interaction
             {
                 owner.RemoveAll(c => c is ViewControllerReference && string.Equals(c.name, name, System.StringComparison.OrdinalIgnoreCase));
             }
+
+            /// <summary>Takes the dialog's controller reference at that position off it.</summary>
+            public void RemoveAt(int index)
+            {
+                owner.Remove(owner.OfType<ViewControllerReference>().ElementAt(index));
+            }
         }
     }
 }
