@@ -73,6 +73,20 @@ namespace ServiceDesk.Tests
         }
 
         [Fact]
+        public void ADeskDefinitionExportsWithItsProcedures()
+        {
+            string name = NewName("Ix");
+            DeskJobTests.CreateDesk(name, "<ServiceDeskExport xmlns=\"http://www.pridavex.com/vsa/2009/04/ServiceDesk/Export\"><ScriptExport xmlns=\"http://www.pridavex.com/vsa/2008/12/Scripting\">" +
+                "<Folder name=\"" + name + "\"><Procedure name=\"" + name + " New\"><Block><Statement name=\"AddNote\"><Parameter name=\"NoteText\" value=\"Seen\" /></Statement></Block>" +
+                "</Procedure></Folder></ScriptExport>" + DeskJobTests.Definition(name, name) + "</ServiceDeskExport>");
+            Assert.Contains("1 items", Export("SDDefinitionsExporter", "search:ID=" + name));
+            string file = ExportFile(Export("SDDefinitionsExporter", "chkExportProcedures=Y", name));
+            Assert.Contains("<Name>" + name + "</Name>", file);
+            Assert.Contains("<Procedure name=\"" + name + " New\">", file);
+            Assert.Contains("<Parameter name=\"NoteText\" value=\"Seen\" />", file);
+        }
+
+        [Fact]
         public void AFileOfAnotherKindIsRefusedByValidationWithItsMessage()
         {
             string name = NewName("Iw"), output;
