@@ -277,5 +277,11 @@ namespace Pridavex.Model.ServiceDesk {
         ChangeRequest = Change,
         
         WorkOrder = Request,
+        
+        // The ticket entry form's desk types (009) that have no other name: an employee incident desk and an
+        // asset manager desk.
+        EmployeeIncident,
+        
+        AssetManager,
     }
 }

@@ -40,7 +40,7 @@ namespace Pridavex.ServiceDesk.Web.Controls
         [PersistenceMode(PersistenceMode.InnerDefaultProperty)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 
-        public ControlCollection Columns
+        public System.Web.UI.ControlCollection Columns
         {
             get
             {

@@ -18,6 +18,12 @@ namespace ServiceDesk.ContextFilters.enums
         RecentConsole = Tickets,
         AllIncidents = SearchAll,
         search = SearchAll,
-        KB = KnowledgaBase
+        KB = KnowledgaBase,
+
+        // The ticket entry form's pages (009): none, the form itself (its category selection), the employee
+        // incidents page.
+        None = 0,
+        EditIncident = 5,
+        ServiceDeskIncidents = 6
     }
 }

@@ -33,7 +33,7 @@ using VField = Pridavex.Model.ViewDefinition.Field;
 namespace Pridavex.Application
 {
     /// <summary>An interaction plug-in: state kept for the session, the platform's time formats.</summary>
-    public class CommonPluginBase : GenericPluginBase
+    public partial class CommonPluginBase : GenericPluginBase
     {
         public CommonPluginBase() { }
 
@@ -110,7 +110,7 @@ namespace Pridavex.Application
     }
 
     /// <summary>A form: its meta-objects and its view (nested containers and fields).</summary>
-    public class FormManager
+    public partial class FormManager
     {
         private readonly MetaObjectCollection metaObjects = new MetaObjectCollection();
 
@@ -157,7 +157,7 @@ namespace Pridavex.Application
         internal ApplicationBase Owner { get; set; }
 
         /// <summary>The root data object of the plug-in the form is open in (its record and messages).</summary>
-        public DataObject RootDataObject { get { return Owner.RootDataObject; } }
+        public DataObject RootDataObject { get { return Owner != null ? Owner.RootDataObject : island; } }
 
         /// <summary>The form's view.</summary>
         public ViewComponent RootControl { get; private set; }
@@ -176,7 +176,7 @@ namespace Pridavex.Application
             if (single != null && (string.Equals(single.name, name, StringComparison.OrdinalIgnoreCase) || (field != null && string.Equals(field.fieldName, name, StringComparison.OrdinalIgnoreCase))))
                 return control;
             var box = control as ViewContainerBase;
-            IEnumerable<ViewControl> children = box != null ? box.Items : control as ViewContextScreen ?? Enumerable.Empty<ViewControl>();
+            IEnumerable<ViewControl> children = box != null ? box.Items : control as ViewControlCollection ?? Enumerable.Empty<ViewControl>();
             foreach (ViewControl child in children)
             {
                 ViewComponent found = Find(child, name, box, out parent);

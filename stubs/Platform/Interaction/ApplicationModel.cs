@@ -217,7 +217,7 @@ namespace Pridavex.Model.Interaction
     }
 
     /// <summary>The controls of a container.</summary>
-    public class ViewComponentCollection : List<ViewControl>
+    public partial class ViewComponentCollection : List<ViewControl>
     {
         public bool Remove(ViewComponent component) { return base.Remove(component as ViewControl); }
     }
@@ -243,6 +243,11 @@ namespace Pridavex.Model.Interaction
         [XmlElement("SectionContainer", typeof(ViewSectionContainer))]
         [XmlElement("ChainedComboboxContainer", typeof(ChainedComboboxContainer))]
         [XmlElement("GridContainer", typeof(ViewGridContainer))]
+        [XmlElement("FormContainer", typeof(ViewFormContainer))]
+        [XmlElement("ColumnContainer", typeof(ViewColumnContainer))]
+        [XmlElement("DivisionContainer", typeof(ViewDivisionContainer))]
+        [XmlElement("LabelField", typeof(ViewLabelField))]
+        [XmlElement("ControllerReference", typeof(ControllerReference))]
         public ViewComponentCollection Items { get; set; }
 
         public override T Find<T>(string name)
@@ -281,7 +286,7 @@ namespace Pridavex.Model.Interaction
 
     /// <summary>A column of a grid drawn by another renderer than text.</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class ViewGridColumn
+    public partial class ViewGridColumn
     {
         [XmlAttribute] public string fieldName { get; set; }
         [XmlAttribute] public bool editable { get; set; }
@@ -348,7 +353,7 @@ namespace Pridavex.Model.Interaction
     }
 
     /// <summary>The machine a form was opened for (none here: the stand-in has no agents).</summary>
-    public class SelectedMachine
+    public partial class SelectedMachine
     {
         public decimal machineId { get; set; }
         public string machineName { get; set; }
@@ -415,7 +420,7 @@ namespace Pridavex.Model.Interaction
 
     /// <summary>The form a plug-in dialog answers with: its meta-objects, its view and the marked rows it carries on.</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class InteractiveInterface
+    public partial class InteractiveInterface
     {
         public InteractiveInterface()
         {

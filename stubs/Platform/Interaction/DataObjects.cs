@@ -187,7 +187,14 @@ namespace Pridavex.Model.Interaction
     public partial class DataRecordCollection : List<DataRecord> { }
 
     /// <summary>What a record's items are (its fields).</summary>
-    public abstract class DataComponent { }
+    public abstract class DataComponent
+    {
+        /// <summary>The component's name (a field's, a nested object's).</summary>
+        [XmlIgnore]
+        public string name { get { return ComponentName; } }
+
+        protected abstract string ComponentName { get; }
+    }
 
     /// <summary>A named set of rows, as a data command or a screen returns it.</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]

@@ -15,7 +15,7 @@ namespace Pridavex.Model.Interaction
 
     /// <summary>A tab of a tabstrip.</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class ViewTabstripContainerTab : ViewControl
+    public partial class ViewTabstripContainerTab : ViewControl
     {
         [XmlAttribute]
         public string title { get; set; }

@@ -447,7 +447,7 @@ namespace Pridavex.Model.Interaction
     }
 
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public partial class ViewSectionContainer : ViewContainerBase
+    public partial class ViewSectionContainer : ViewContainer
     {
         [XmlAttribute]
         public string title { get; set; }
@@ -465,7 +465,7 @@ namespace Pridavex.Model.Interaction
         public bool borderSpecified { get; set; }
     }
 
-    public class ViewControlCollection : List<ViewControl>
+    public class ViewControlCollection : ViewComponentCollection
     {
         /// <summary>The control of that name and type, or null.</summary>
         public T Find<T>(string name) where T : ViewControl

@@ -66,28 +66,23 @@ namespace Pridavex.Model.Interaction
         }
     }
 
-    /// <summary>A dialog's controls; ControllerReference its controller references, by name.</summary>
-    public class ViewFormContainer : ViewControlCollection
+    /// <summary>A form: its controls; ControllerReference its controller references, by name. A dialog's controls
+    /// are taken as its form.</summary>
+    [XmlType(Namespace = InteractionNamespace.Uri)]
+    public partial class ViewFormContainer : ViewContainer
     {
-        public ControllerReferences ControllerReference { get { return new ControllerReferences(this); } }
-
-        public class ControllerReferences
+        [XmlIgnore]
+        public ControllerReferenceCollection ControllerReference
         {
-            private readonly ViewFormContainer owner;
-
-            internal ControllerReferences(ViewFormContainer owner) { this.owner = owner; }
-
-            /// <summary>Takes the controller of that name off the dialog.</summary>
-            public void Remove(string name)
+            get { return new ControllerReferenceCollection(Items); }
+            set
             {
-                owner.RemoveAll(c => c is ViewControllerReference && string.Equals(c.name, name, System.StringComparison.OrdinalIgnoreCase));
-            }
-
-            /// <summary>Takes the dialog's controller reference at that position off it.</summary>
-            public void RemoveAt(int index)
-            {
-                owner.Remove(owner.OfType<ViewControllerReference>().ElementAt(index));
+                Items.RemoveAll(c => c is ViewControllerReference);
+                if (value != null)
+                    Items.AddRange(value);
             }
         }
+
+        public static explicit operator ViewFormContainer(ViewControlCollection controls) { return new ViewFormContainer { Items = controls }; }
     }
 }

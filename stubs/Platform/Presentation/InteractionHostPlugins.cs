@@ -76,8 +76,10 @@ namespace Pridavex.AppFoundation.Presentation
                 answer.MetaObjects.AddRange(form.Items.OfType<MetaObjectType>());
                 if (form.View != null)
                     answer.Controls.Add(form.View);
+                else if (form.RootControlView != null)
+                    answer.Controls.Add(form.RootControlView);
             }
-            answer.RootDataObject = dialog.DataObject;
+            answer.RootDataObject = form != null && form.DataObject != null ? form.DataObject : dialog.DataObject;
             answer.ValidationErrors.AddRange(dialog.ValidationErrors);
             if (answer.SystemErrors.Count > 0 && response.code == KS_RESPONSE_CODES.OK)
                 response.code = KS_RESPONSE_CODES.ERROR;

@@ -8,15 +8,7 @@ using Pridavex.Model.Interaction;
 using Hermes;
 using Pridavex.AppFoundation;
 using Pridavex.AppFoundation.DocumentEngine;
-using Pridavex.IO;
-using Pridavex.Utilities;
-using Pridavex.AppFoundation.FilterBar;
-using ServiceDesk.Common.DataAccess.Organizations;
-using ServiceDesk.Common.DataAccess.Machines;
 using ServiceDesk.Common.DataAccess.Desks;
-using ServiceDesk.Common.CommonDataAccess;
-using ServiceDesk.Common.DataAccess.People;
-using Pridavex.DataAccess;
 using ServiceDesk.Common;
 
 namespace MaintServDesk.IncidentEntry

@@ -9,21 +9,14 @@ using System.Diagnostics;
 using ServiceDesk.Common;
 using Pridavex.AppFoundation.Common;
 using Pridavex.AppFoundation.DocumentEngine;
-using Pridavex.AppFoundation.Interaction;
 using Pridavex.Application;
 
 using System.Collections.Generic;
 using System.Text;
-using hermes;
 using Pridavex.Model.Interaction;
 using Pridavex.Model.ServiceDesk;
-using Pridavex.Model.ReportSignature;
-using Pridavex.ServiceDesk.Reporting;
 
-using Pridavex.Model.ServiceBilling;
-using PridavexExplorer;
 using Pridavex.Model.ViewDefinition;
-using Pridavex.Model.DocumentEngine;
 using Hermes;
 using Pridavex.Reporting.Common;
 using System.Data;
@@ -480,15 +473,15 @@ namespace Pridavex.ServiceDesk
             // ones, maps to Standard.
             if (templateType == 2)
             {
-                serviceDeskType = ServiceDeskType.Issue;
+                serviceDeskType = ServiceDeskType.Problem;
             }
             else if (templateType == 3)
             {
-                serviceDeskType = ServiceDeskType.Project;
+                serviceDeskType = ServiceDeskType.Request;
             }
             else
             {
-                serviceDeskType = ServiceDeskType.Standard;
+                serviceDeskType = ServiceDeskType.Incident;
             }
 
             ADODataManager.AddParameter("@TemplateType", SqlDbType.Int, ParameterDirection.Input, 0, templateType);
@@ -748,10 +741,10 @@ namespace Pridavex.ServiceDesk
                         if (reader.Read())
                         {
                             @return = new SelectedMachine();
-                            @return.Machine = new Pridavex.Model.Interaction.RefItem();
+                            @return.Machine = new Pridavex.Model.Interaction.MachineRefItem();
                             @return.Machine.id = reader.GetDecimal(0);
                             @return.Machine.@ref = reader.GetString(1);
-                            @return.MachineGroup = new Pridavex.Model.Interaction.RefItem();
+                            @return.MachineGroup = new Pridavex.Model.Interaction.MachineRefItem();
                             @return.MachineGroup.id = reader.GetDecimal(2);
                             @return.MachineGroup.@ref = reader.GetString(3);
                         }

@@ -1,6 +1,7 @@
 using Pridavex.AppFoundation.Common;
 using Pridavex.Application;
 using Pridavex.Model.Interaction;
+using Pridavex.Model.CoreModels.Messaging;
 using Pridavex.Model.ServiceDesk;
 using ServiceDesk.Common;
 using System;
@@ -196,14 +197,14 @@ namespace Pridavex.ServiceDesk
          control.disabled = false;
          control.disabledSpecified = true;
 
-         if (access == AccessType.REQ)
+         if (access == AccessType.Required)
          {
             field.required = true;
 
             control.editable = true;
             control.editableSpecified = true;
          }
-         else if (access == AccessType.SEE)
+         else if (access == AccessType.ReadOnly)
          {
             control.editable = false;
             control.editableSpecified = true;
@@ -213,7 +214,7 @@ namespace Pridavex.ServiceDesk
             if (cb != null)
                control.disabled = true;
          }
-         else if (access == AccessType.NOACCESS)
+         else if (access == AccessType.NoAccess)
          {
             // NOACCESS hides the field and leaves it not required, so a hidden field is never
             // mandatory.
@@ -243,13 +244,13 @@ namespace Pridavex.ServiceDesk
          // missing from the table gets OPT.
          if (accessRights == null)
          {
-            result = AccessType.NOACCESS;
+            result = AccessType.NoAccess;
          }
          else
          {
             if (!accessRights.TryGetValue(fieldName, out result))
             {
-               result = AccessType.OPT;
+               result = AccessType.Edit;
             }
          }
          return result;
@@ -444,15 +445,15 @@ namespace Pridavex.ServiceDesk
             {
                if (accessRights.ChangeHiddenNotes)
                {
-                  value = AccessType.OPT;
+                  value = AccessType.Edit;
                }
                else if (accessRights.ViewHiddenNotes)
                {
-                  value = AccessType.SEE;
+                  value = AccessType.ReadOnly;
                }
                else
                {
-                  value = AccessType.NOACCESS;
+                  value = AccessType.NoAccess;
                }
                this.accessRights.Add("HiddenNote", value);
             }
@@ -462,11 +463,11 @@ namespace Pridavex.ServiceDesk
             {
                if (sessionData.ServiceDeskDefinition != null && sessionData.ServiceDeskDefinition.RequireTime)
                {
-                  value = AccessType.REQ;
+                  value = AccessType.Required;
                }
                else
                {
-                  value = AccessType.OPT;
+                  value = AccessType.Edit;
                }
                this.accessRights.Add("NumHoursWorked", value);
             }
@@ -505,7 +506,7 @@ namespace Pridavex.ServiceDesk
             // stage stays empty when none is.
             foreach (StageItem item in serviceDeskDef.Stages)
             {
-               if (item.stageType == TransitionType.InitialState)
+               if (item.stageType == TransitionType.Begin)
                {
                   sessionData.sStage = item.Item.@ref;
                }
@@ -575,7 +576,7 @@ namespace Pridavex.ServiceDesk
                string fieldName = serviceDeskDef.CustomFields[i].FieldName.ToLower();
                string defaultValue = serviceDeskDef.CustomFields[i].DefaultValue;
 
-               if (serviceDeskDef.CustomFields[i].FieldFormat == FieldFormat.CR)     // custom rich text
+               if (serviceDeskDef.CustomFields[i].FieldFormat == FieldFormat.Html)     // custom rich text
                {
                   // Rich text fields with no default get the "!NULL!" marker instead of an empty
                   // value.

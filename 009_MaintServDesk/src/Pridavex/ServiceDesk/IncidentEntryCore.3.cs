@@ -1,18 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using Pridavex.Interaction;
 using Hermes;
 using Pridavex.Application;
 using Pridavex.ServiceDesk;
 using Pridavex.AppFoundation;
 using Pridavex.Model.Interaction;
 using Pridavex.Model.ServiceDesk;
-using Pridavex.Model.Shared;
-using Pridavex.Model.Dashboard;
-using Pridavex.Model.CoreModels.Scripting;
 using PridavexScriptEngine = Pridavex.ScriptEngine.ScriptEngine;
-using ServiceDesk.Common.CommonWeb;
 using ServiceDesk.Common;
 using System.Data.SqlClient;
 
@@ -115,12 +110,12 @@ namespace Pridavex.ServiceDesk
                 // example, "PDesk" becomes the Team "Desk" and "RAdmin" becomes the Role "Admin".
                 if (sessionData.sAssignee[0] == 'P')
                 {
-                    incident.AssigneeType = AssigneeType.Team;
+                    incident.AssigneeType = AssigneeType.Pool;
                     incident.Assignee = sessionData.sAssignee.Substring(1);
                 }
                 else
                 {
-                    incident.AssigneeType = AssigneeType.Role;
+                    incident.AssigneeType = AssigneeType.User;
                     incident.Assignee = sessionData.sAssignee.Substring(1);
                 }
             }
@@ -357,7 +352,7 @@ namespace Pridavex.ServiceDesk
                     // none. A field marked Required is collected for the error. Any other right
                     // turns the value into an empty string. A field with no matching right keeps
                     // "!NULL!".
-                    if( cf.FieldFormat == FieldFormat.DropDown && cfValue.Equals( "!NULL!" ) )
+                    if( cf.FieldFormat == FieldFormat.List && cfValue.Equals( "!NULL!" ) )
                     {
                         AccessRights ar = sessionData.ServiceDeskDefinition.AccessRights != null ? sessionData.ServiceDeskDefinition.AccessRights[0] : sessionData.DefaultAccessRights;
                         foreach (FieldRight fr in ar.FieldRights)
@@ -604,7 +599,7 @@ namespace Pridavex.ServiceDesk
 		{
 			// ValidateRequired fields are checked only when note text is present, so a save
 			// without a note skips this rule.
-			if( fieldItem.GetAccessRight( context ) == AccessType.ValidateRequired )
+			if( fieldItem.GetAccessRight( context ) == AccessType.Required )
 			{
 				Field field = FindMetaField( "unnamed", fieldItem.ControlFieldName );
 

@@ -7,34 +7,14 @@ using System.Web;
 using Pridavex.Application;
 using Pridavex.AppFoundation;
 using Pridavex.AppFoundation.Common;
-using Pridavex.AppFoundation.Configuration;
 using Pridavex.AppFoundation.DocumentEngine;
-using Pridavex.AppFoundation.Metadata;
-using Pridavex.AppFoundation.Shared;
-using Pridavex.Functions;
 using Pridavex.Model;
-using Pridavex.Model.Adapter;
-using Pridavex.Model.Application;
-using Pridavex.Model.Base;
 using Pridavex.Model.CoreModels;
-using Pridavex.Model.Debug;
 using Pridavex.Model.Interaction;
 using Pridavex.Model.ServiceDesk;
-using ResourceRepository = Pridavex.AppFoundation.Parameters.ResourceRepository;
-using Pridavex.Application.Exceptions;
-using Pridavex.AppFoundation.Context.Shared;
 using ServiceDesk.Common.DataAccess.Common;
-using ServiceDesk.Common.DataAccess.Module;
-using ServiceDesk.Common.DataAccess.Incident;
-using ServiceDesk.Common.DataAccess.Permission;
-using ServiceDesk.Common.DataAccess.KnowledgeBase;
-using ServiceDesk.Common.DataAccess.Organization;
-using ServiceDesk.Common.DataAccess.WorkOrder;
 using ServiceDesk.Common.DataAccess.Categories;
-using ServiceDesk.Common.Exceptions;
-using Pridavex.AppFoundation.Search;
 using ApplicationException = System.ApplicationException;
-using Pridavex.Model.Interaction.Definition;
 
 namespace Pridavex.ServiceDesk
 {

@@ -4,10 +4,10 @@ using System.Diagnostics;
 
 using Pridavex.Model;
 using Pridavex.Model.Interaction;
+using Pridavex.Model.CoreModels.Messaging;
 using Pridavex.Application;
 using Pridavex.Reporting;
 using Pridavex.Reporting.Common;
-using Pridavex.Model.Shared;
 using Pridavex.Model.ServiceDesk;
 using Pridavex.AppFoundation.Common;
 
@@ -476,7 +476,7 @@ namespace Pridavex.ServiceDesk
                     // display name, "P" is a participant reference, and an empty string means no
                     // assignee. For example, staff "jsmith" becomes "UJSMITH"-style "U" + name,
                     // giving "Ujsmith".
-                    if (inc.AssigneeType == AssigneeType.pool)
+                    if (inc.AssigneeType == AssigneeType.Pool)
                     {
                         // A pool-assigned incident shows the current user as assignee only on the
                         // exact IncidentEntryCoreEdit type. Subclasses of it do not match this
@@ -523,7 +523,7 @@ namespace Pridavex.ServiceDesk
                             }
                         }
                     }
-                    else if (inc.AssigneeType == AssigneeType.staff)
+                    else if (inc.AssigneeType == AssigneeType.User)
                     {
                         tempsd.sAssignee = "U" + inc.Assignee;
                     }

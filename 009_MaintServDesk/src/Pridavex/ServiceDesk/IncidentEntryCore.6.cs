@@ -2,17 +2,14 @@ using ServiceDesk.Common;
 
 namespace Pridavex.ServiceDesk
 {
-    using Pridavex.Model.ApplicationBase;
     using Pridavex.Model.Interaction;
     using Pridavex.AppFoundation.Common;
     using Pridavex.AppFoundation.Presentation;
-    using Pridavex.AppFoundation.WebPartExtensions;
     using Pridavex.Application;
     using Pridavex.Model.CoreModels;
     using Pridavex.Model.ServiceDesk;
     using Pridavex.Reporting.Common;
     using Pridavex.ScriptEngine;
-    using Pridavex.ServiceDesk.Core;
     using System;
     using System.ComponentModel;
     using System.Diagnostics;
@@ -49,7 +46,7 @@ namespace Pridavex.ServiceDesk
             DataBindingContext context = new DataBindingContext(sessionData, host, accessRights);
 
             // if there are no editable fields then we can't edit
-            if (!IncidentEntryCore.HasEditableFields(context, viewForm))
+            if (!HasEditableFields(context, viewForm))
             {
                 // This only moves Edit to View. Any other mode is left as it is.
                 if (sessionData.EditMode == EditMode.Edit)
@@ -87,7 +84,7 @@ namespace Pridavex.ServiceDesk
                 {
                     // Nested DataObject items go to the virtual overload, which does nothing by
                     // default. Their result never sets valuesChanged, so they cannot end the loop.
-                    DataObject infoObject = data.Items[i] as DataObject;
+                    DataObject infoObject = (object)data.Items[i] as DataObject;
                     if (infoObject != null)
                         this.UpdateData(infoObject);
                 }

@@ -1,22 +1,15 @@
 namespace Pridavex.ServiceDesk
 {
     using Pridavex.AppFoundation.Common;
-    using Pridavex.AppFoundation.Dataset;
     using Pridavex.Model.Interaction;
     using Pridavex.Model.ServiceDesk;
-    using ServiceDesk.Common;
-    using ServiceDesk.Common.Brander;
-    using ServiceDesk.Common.DataAccess.CustomFields;
-    using ServiceDesk.Common.DataAccess.Defaults;
-    using ServiceDesk.Common.DataAccess.MachineSys;
-    using ServiceDesk.Common.DataAccess.Misc;
-    using ServiceDesk.Common.DataAccess.ServiceDesk;
+    using global::ServiceDesk.Common;
+    using global::ServiceDesk.Common.DataAccess.Defaults;
     using System;
     using System.Collections.Generic;
     using System.Diagnostics;
     using System.Linq;
     using System.Text;
-    using Pridavex.AppFoundation.Common.Localization;
 
     public abstract partial class IncidentEntryCore
     {
@@ -360,7 +353,7 @@ namespace Pridavex.ServiceDesk
                             // read-only in this form.
                             if (sessionData.CurrentIncident.IsClosed)
                             {
-                                SetTicketStatus(sessionData.CurrentIncident.IncidentNumber, TicketStatus.OPENED);
+                                SetTicketStatus(sessionData.CurrentIncident.IncidentNumber, TicketStatus.Closed);
                                 DisableEdit(true);
                                 SessionData.EditMode = EditMode.View;
                                 this.AddValidationMessage(

@@ -2,13 +2,10 @@ using System;
 using System.Collections.Generic;
 
 using ServiceDesk.Common.DataAccess.Orgs;
-using ServiceDesk.Common.DataAccess.ServiceDesk;
 using ServiceDesk.Common.DataAccess.Defaults;
 
 using Pridavex.Model.Interaction;
 using Pridavex.Model.ServiceDesk;
-using SD_CommandCriteria = Pridavex.Model.ServiceDesk.CommandCriteria;
-using IR_CommandCriteria = Pridavex.Model.Interaction.CommandCriteria;
 using ServiceDesk.Common.DataAccess.Asset;
 
 namespace Pridavex.ServiceDesk

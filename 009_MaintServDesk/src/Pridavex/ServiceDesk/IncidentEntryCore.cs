@@ -5,16 +5,10 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using System.Xml.Serialization;
-using ApplicationBase;
-using ApplicationBase.Windows.UI;
 using Hermes;
-using Hermes.Exceptions;
-using Hermes.Security;
 using Pridavex.Application;
 using Pridavex.Model.Interaction;
 using Pridavex.Model.ServiceDesk;
-using Pridavex.Reporting.Core;
-using Pridavex.ServiceDesk.ComponentModel;
 using ComponentCollection = System.Collections.ObjectModel.Collection<System.ComponentModel.IComponent>;
 
 namespace Pridavex.ServiceDesk
@@ -466,19 +460,19 @@ namespace Pridavex.ServiceDesk
 				if (context.SessionData.WorkOrder.WorkOrderType == WorkOrderType.Detail)
 				{
 					AccessType right = context.AccessRights["BillRate"];
-					if (right != AccessType.Deny)
+					if (right != AccessType.NoAccess)
 					{
-						context.AccessRights["BillRate"] = AccessType.View;
+						context.AccessRights["BillRate"] = AccessType.ReadOnly;
 					}
 
 					right = context.AccessRights["ResourceType"];
-					if (right != AccessType.Deny)
+					if (right != AccessType.NoAccess)
 					{
-						context.AccessRights["ResourceType"] = AccessType.View;
+						context.AccessRights["ResourceType"] = AccessType.ReadOnly;
 					}
 
 					// The override rate is denied for detail work orders.
-					context.AccessRights["OverrideRate"] = AccessType.Deny;
+					context.AccessRights["OverrideRate"] = AccessType.NoAccess;
 				}
 
 				// Load the selected work orders lines.
@@ -603,13 +597,13 @@ namespace Pridavex.ServiceDesk
 							AccessType customRights = GetAccessRight(fieldName);
 							// In view mode, any right other than deny becomes view, so nothing can
 							// be edited or required.
-							if (this.sessionData.EditMode == TicketEditMode.View
-								&& customRights != AccessType.Deny)
+							if (this.sessionData.EditMode == EditMode.View
+								&& customRights != AccessType.NoAccess)
 							{
-								customRights = AccessType.View;
+								customRights = AccessType.ReadOnly;
 							}
 
-							if (customRights == AccessType.Deny)
+							if (customRights == AccessType.NoAccess)
 							{
 								// The visibility must also be set. We don't want the container or the field
 								// to be visible if the meta doesn't say it is.
@@ -625,7 +619,7 @@ namespace Pridavex.ServiceDesk
 								field.editable = true;
 								field.editableSpecified = true;
 							}
-							else if (customRights == AccessType.View || field is ViewLabelField)
+							else if (customRights == AccessType.ReadOnly || field is ViewLabelField)
 							{
 								// Read-only.
 								field.editable = false;
@@ -690,7 +684,7 @@ namespace Pridavex.ServiceDesk
 					// in the map, such as a custom field, counts as editable.
 					if (field.editableSpecified)
 					{
-						right = field.editable ? AccessType.Edit : AccessType.View;
+						right = field.editable ? AccessType.Edit : AccessType.ReadOnly;
 					}
 					else
 					{

@@ -10,15 +10,11 @@ using System.Xml;
 using System.Xml.Serialization;
 using Pridavex.AppFoundation;
 using Pridavex.AppFoundation.Common;
-using Pridavex.AppFoundation.Security;
 using Pridavex.Application;
 using Pridavex.Reporting.Common;
 using Pridavex.Model.Interaction;
-using Pridavex.Model.Security;
+using Pridavex.Model.CoreModels.Messaging;
 using Pridavex.Model.ServiceDesk;
-using Pridavex.Model.Shared;
-using Pridavex.Util;
-using Pridavex.ServiceDesk.Core.WebServices;
 using ServiceDesk.Common;
 using ServiceDesk.Common.DataAccess.Defaults;
 using ServiceDesk.Common.Models;
@@ -150,7 +146,7 @@ namespace Pridavex.ServiceDesk
             // mode.
             bool canEditHidden = (hiddenAccess == AccessType.Edit && (SessionData.EditMode != EditMode.View));
             // Hidden notes are shown for every access level except Hide.
-            bool canSeeHidden = (hiddenAccess != AccessType.Hide);
+            bool canSeeHidden = (hiddenAccess != AccessType.Hidden);
 		
             if (metaObj != null && noteGridView != null)
             {
@@ -170,7 +166,7 @@ namespace Pridavex.ServiceDesk
                         {
                             // A read-only note column is rendered as a plain string so no editor
                             // is offered for it.
-                            gridCol.renderer = KS_CONTROL_TYPES.@string;
+                            gridCol.renderer = KS_CONTROL_TYPES.Text;
                         }
                         gridCol.editable = canEditNotes;
                         gridCol.editableSpecified = true;
@@ -341,7 +337,7 @@ namespace Pridavex.ServiceDesk
             // never lock the ticket.
             if (SessionData.EditMode == EditMode.EditRequest)
             {
-                SetTicketStatus(TicketStatus.edit);
+                SetTicketStatus(TicketStatus.Open);
             }
         }
         /// <summary>
@@ -508,7 +504,7 @@ namespace Pridavex.ServiceDesk
                     // reload the current incident and lock
                     if (sessionData.EditMode == EditMode.Edit)
                     {
-                        SetTicketStatus(TicketStatus.edit);
+                        SetTicketStatus(TicketStatus.Open);
                     }
                 }
             }
@@ -533,7 +529,7 @@ namespace Pridavex.ServiceDesk
                     {
                         SetTicketStatus(
                             incidentNumber, 
-                            TicketStatus.requestIndicator);
+                            TicketStatus.Unlock);
                     }
                 }
 			}
@@ -549,7 +545,7 @@ namespace Pridavex.ServiceDesk
                         {
                             // The lock on the ticket being left is released before the next ticket
                             // loads.
-                            SetTicketStatus(sessionData.sIncidentNo, TicketStatus.requestIndicator);
+                            SetTicketStatus(sessionData.sIncidentNo, TicketStatus.Unlock);
                         }
                         //NOTE: this will fix issue with the 'Editing By: xxx', we have to set this to point the new ticket we are requesting.
                         sessionData.sIncidentNo = keys[i - 1];
@@ -568,13 +564,13 @@ namespace Pridavex.ServiceDesk
                         }
                         // update the actions
                         InteractionController action;
-                        action = this.form.FindActionByName(ActionSave);
+                        action = (InteractionController)this.form.FindActionByName(ActionSave);
                         if (action != null) 
                         { 
                             action.enabled = !sessionData.CurrentIncident.IsClosed;
                         }
                         action.enabled = false;
-                        action = this.form.FindActionByName(ActionSaveAndClose);
+                        action = (InteractionController)this.form.FindActionByName(ActionSaveAndClose);
                         if (action != null) 
                         { 
                             action.enabled = !sessionData.CurrentIncident.IsClosed;
@@ -599,7 +595,7 @@ namespace Pridavex.ServiceDesk
                     {
                         if (sessionData.EditMode == EditMode.Edit)
                         {
-                            SetTicketStatus(sessionData.sIncidentNo, TicketStatus.requestIndicator);
+                            SetTicketStatus(sessionData.sIncidentNo, TicketStatus.Unlock);
                         }
 						//NOTE: this will fix issue with the 'Editing By: xxx', we have to set this to point the new ticket we are requesting.
                         sessionData.sIncidentNo = keys[i + 1];
@@ -616,13 +612,13 @@ namespace Pridavex.ServiceDesk
                         }
                         // update the actions
                         InteractionController action;
-                        action = this.form.FindActionByName(ActionSave);
+                        action = (InteractionController)this.form.FindActionByName(ActionSave);
                         if (action != null) 
                         { 
                             action.enabled = !sessionData.CurrentIncident.IsClosed;
                         }
                         action.enabled = false;
-                        action = this.form.FindActionByName(ActionSaveAndClose);
+                        action = (InteractionController)this.form.FindActionByName(ActionSaveAndClose);
                         if (action != null) 
                         { 
                             action.enabled = !sessionData.CurrentIncident.IsClosed;
@@ -636,7 +632,7 @@ namespace Pridavex.ServiceDesk
             }
             else if (commandName == ActionEdit) // allow edits
             {
-                if (SetTicketStatus(TicketStatus.edit))
+                if (SetTicketStatus(TicketStatus.Open))
                 {
                     Create();
                     
@@ -782,7 +778,7 @@ namespace Pridavex.ServiceDesk
             if (sessionData.ServiceDeskDefinition != null && sessionData.ServiceDeskDefinition.AutoSaveClock)
             { 
                 // When the clock saves the time itself, the manual note-time field is hidden.
-                SetAccessRight("NoteTime", AccessType.Hide); 
+                SetAccessRight("NoteTime", AccessType.Hidden); 
             }
             if (sessionData.dtStart == DateTime.MinValue)
             {
@@ -900,7 +896,7 @@ namespace Pridavex.ServiceDesk
                     // Offers the current stage, or the start stage when none is set, plus its next
                     // stages. The loop stops at the first match, so only one stage's transitions
                     // are listed.
-                    if ((sessionData.sStage == null && item.stageType == TransitionType.start) ||
+                    if ((sessionData.sStage == null && item.stageType == TransitionType.Begin) ||
                         item.Item.@ref == sessionData.sStage)
                     {
                         AddFieldValidValue(stageDataField, item.Item.Value, item.Item.@ref);

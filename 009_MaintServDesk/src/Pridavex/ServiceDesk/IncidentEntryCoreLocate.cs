@@ -1,16 +1,7 @@
 using System;
-using Pridavex.Security;
 using Pridavex.Model.CoreModels;
 using Pridavex.ServiceDesk.Web;
 
-using Pridavex.ServiceDesk.Commands;
-using Pridavex.ServiceDesk.CurrentIncident;
-using Pridavex.ServiceDesk.ViewModel;
-using Pridavex.ServiceDesk.Common.Wizard;
-using Pridavex.ServiceDesk.DocumentEngine;
-using Pridavex.ServiceDesk.Common;
-using Pridavex.ServiceDesk.Common.LookupList;
-using Pridavex.ServiceDesk.Hermes;
 
 namespace Pridavex.ServiceDesk
 {

@@ -52,9 +52,9 @@ namespace Pridavex.ServiceDesk
                 // ticketing desks each need their own function right, and other desk types are
                 // always allowed.
                 if (form != null)
-                    if (incident.ServiceDeskDefinition.ServiceDeskType == ServiceDeskType.ChangeManagement)
+                    if (incident.ServiceDeskDefinition.ServiceDeskType == ServiceDeskType.Change)
                         return form.IsFunctionAllowed(18132);
-                    else if (incident.ServiceDeskDefinition.ServiceDeskType == ServiceDeskType.Ticketing)
+                    else if (incident.ServiceDeskDefinition.ServiceDeskType == ServiceDeskType.Incident)
                         return form.IsFunctionAllowed(18102);
                     else
                         return true;
@@ -88,7 +88,7 @@ namespace Pridavex.ServiceDesk
             if (commandName != null && commandName.Equals(ActionEdit))
             {
                 // Set ticket status
-                if (SetTicketStatus(TicketStatus.InProgress))
+                if (SetTicketStatus(TicketStatus.Open))
                     Create();
             }
             else if (commandName != null && commandName.Equals("OpenIncident"))
@@ -144,7 +144,7 @@ namespace Pridavex.ServiceDesk
             // is loaded.
             if (CurrentUserName != null && !string.IsNullOrEmpty(SessionData.sIncidentNo))
             {
-                SetTicketStatus(SessionData.sIncidentNo, TicketStatus.Viewing);
+                SetTicketStatus(SessionData.sIncidentNo, TicketStatus.Closed);
             }           
         }
 

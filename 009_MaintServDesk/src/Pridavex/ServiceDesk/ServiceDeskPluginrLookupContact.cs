@@ -13,7 +13,8 @@ using ServiceDesk.Common;
 
 namespace Pridavex.ServiceDesk
 {
-    using FilterChoice = Pridavex.Model.ViewDefinition.FilterChoice;
+    using FilterChoice = Pridavex.Model.Interaction.FilterChoice;
+    using StringField = Pridavex.Model.Interaction.StringField;
 
     /// <summary>
     /// Contact lookup filter passed in by the caller; only the first non-empty field is used, in
@@ -70,7 +71,7 @@ namespace Pridavex.ServiceDesk
                 {
                     instance.Field[0].filterable = FilterChoice.both;
                     instance.Field[0].dynamic = false;
-                    instance.Field[0].choice = Operator.eq;
+                    instance.Field[0].choice = Operator.Equal;
                     instance.Field[0].name = "orgRef";
                     instance.Field[0].Value = new string[] { filter.OrgRef };
 
@@ -89,7 +90,7 @@ namespace Pridavex.ServiceDesk
                 {
                     instance.Field[0].filterable = FilterChoice.filterOnly;
                     instance.Field[0].dynamic = true;
-                    instance.Field[0].choice = Operator.cnt;
+                    instance.Field[0].choice = Operator.Contains;
                     instance.Field[0].name = "orgName";
                     instance.Field[0].Value = new string[] { filter.OrganizationName };
                 }
@@ -97,7 +98,7 @@ namespace Pridavex.ServiceDesk
                 {
                     instance.Field[0].filterable = FilterChoice.filterOnly;
                     instance.Field[0].dynamic = true;
-                    instance.Field[0].choice = Operator.cnt;
+                    instance.Field[0].choice = Operator.Contains;
                     instance.Field[0].name = "staffFullName";
                     instance.Field[0].Value = new string[] { filter.ContactName };
                 }
@@ -105,7 +106,7 @@ namespace Pridavex.ServiceDesk
                 {
                     instance.Field[0].filterable = FilterChoice.filterOnly;
                     instance.Field[0].dynamic = true;
-                    instance.Field[0].choice = Operator.cnt;
+                    instance.Field[0].choice = Operator.Contains;
                     instance.Field[0].name = "phoneNumber";
                     instance.Field[0].Value = new string[] { filter.PhoneNumber };
                 }

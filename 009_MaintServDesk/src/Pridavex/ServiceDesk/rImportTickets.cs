@@ -7,7 +7,6 @@ using Pridavex.Model.Interaction;
 using Pridavex.AppFoundation.Common;
 using Pridavex.Model.ServiceDesk;
 
-using Pridavex.Model.Shared;
 using ServiceDesk.Common;
 
 using Hermes;

@@ -1,5 +1,3 @@
-using Pridavex.Presentation;
-using Pridavex.ServiceDesk.Model;
 
 namespace Pridavex.ServiceDesk
 {

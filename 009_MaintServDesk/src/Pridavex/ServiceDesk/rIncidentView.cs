@@ -1,7 +1,5 @@
 using Hermes;
 
-using Pridavex.Model.CoreModels.Identity;
-using Pridavex.Model.CoreModels.Security;
 using Pridavex.Model.Interaction;
 using ServiceDesk.Common;
 

@@ -457,5 +457,7 @@ namespace Pridavex.ServiceDesk {
         EditLocate = 3,
         
         FormSelect = 4,
+        
+        Create = 5,
     }
 }
