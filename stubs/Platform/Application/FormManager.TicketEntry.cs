@@ -63,11 +63,12 @@ namespace Pridavex.Application
             ViewControl control;
             switch (element.LocalName)
             {
-                case "Section": case "Column":
-                    var section = element.LocalName == "Section" ? (ViewContainerBase)new ViewSectionContainer { title = element.GetAttribute("title") } : new ViewColumnContainer();
+                case "Section": case "Column": case "ChainedCombobox":
+                    var section = element.LocalName == "Section" ? new ViewSectionContainer { title = element.GetAttribute("title") }
+                        : element.LocalName == "Column" ? (ViewContainerBase)new ViewColumnContainer() : new ChainedComboboxContainer { editable = true };
                     foreach (XmlElement child in element.ChildNodes.OfType<XmlElement>())
                         section.Items.Add(ReadControl(child));
-                    section.name = element.GetAttribute("containerName");
+                    section.name = element.HasAttribute("containerName") ? element.GetAttribute("containerName") : element.GetAttribute("name");
                     return section;
                 case "ControllerReference": control = new ControllerReference { funcListID = element.GetAttribute("funcListID") }; break;
                 case "Combobox": control = new ViewComboboxField(); break;

@@ -89,3 +89,12 @@ namespace Pridavex.Application
         }
     }
 }
+
+namespace Pridavex.Model.Interaction
+{
+    public partial class InteractionRequest
+    {
+        /// <summary>The argument the controller was started with (the ticket entry form's desk type).</summary>
+        [System.Xml.Serialization.XmlAttribute] public string argument { get; set; }
+    }
+}

@@ -123,10 +123,11 @@ namespace Pridavex.Context
             return table;
         }
 
-        /// <summary>A value as a transaction column: XML as it is, dates, numbers and booleans in the invariant form; null for none.</summary>
+        /// <summary>A value as a transaction column: XML as it is, dates, numbers and booleans in the invariant form; null for none
+        /// (a date left at DateTime's default is none: a form's unset date).</summary>
         public static TransactionColumn ToColumn(string name, object value)
         {
-            if (value == null || value is DBNull)
+            if (value == null || value is DBNull || (value is DateTime && (DateTime)value == DateTime.MinValue))
                 return null;
             var node = value as XmlNode;
             if (node != null)
