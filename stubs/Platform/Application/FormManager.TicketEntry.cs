@@ -162,7 +162,7 @@ namespace Pridavex.Application
         }
 
         /// <summary>Fills the record from the data source: each data field its value, each list field of the
-        /// meta-objects its choices.</summary>
+        /// meta-objects that the record holds its choices.</summary>
         public void DataBind(IDataSource source, object dataInstance, bool includeLists)
         {
             foreach (DataField field in island.DataRecord.SelectMany(r => r.Items).OfType<DataField>())
@@ -178,7 +178,9 @@ namespace Pridavex.Application
             foreach (ConstrainedStringField list in metaObjects.SelectMany(m => m.Items).OfType<ConstrainedStringField>())
             {
                 DataField field = FindDataField(list.name) as DataField;
-                object current = field == null ? null : field.Value;
+                if (field == null)
+                    continue;
+                object current = field.Value;
                 Item[] items = source.GetItemList(dataInstance, list.name, ref current);
                 if (items == null)
                     continue;

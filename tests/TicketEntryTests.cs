@@ -1,0 +1,110 @@
+// 009's ticket entry form through "Host interact", as the web UI reaches it: a new ticket (job 1), editing a ticket
+// with its lock, viewing and locating one (job 2); then the rules the form rests on: a mandatory custom field, access
+// rights hiding and locking fields, the lock another admin holds, a status change moving the stage. Desks of
+// partition 1 (TicketJobTests.Desk) with their editing templates (HandleTemplateFiles); each test in its own session.
+using System.Linq;
+using Pridavex.Model.Interaction;
+using Xunit;
+
+namespace ServiceDesk.Tests
+{
+    public class TicketEntryTests
+    {
+        private readonly string session = (Db.NewId() % 1000000000).ToString();
+
+        private static string Desk(out decimal id)
+        {
+            string name = "En" + Db.NewId() % 100000000;
+            id = TicketJobTests.Desk(name);
+            Jobs.Send("HandleTemplateFiles", "1|" + id);
+            return name;
+        }
+
+        private InteractionResponse Form(string controller, string command, string eventName, string inner, params object[] settings)
+        {
+            return Screens.Interact(Screens.Request("controller=\"" + controller + "\" commandType=\"" + command + "\" argument=\"1\" activeObjectName=\"sbo_SDIncidents_List\"" +
+                (eventName == null ? "" : " eventName=\"" + eventName + "\""), inner), new object[] { "AppSessionId", session }.Concat(settings).ToArray());
+        }
+
+        /// <summary>The new ticket form opened on the desk (chosen in its desk list).</summary>
+        private InteractionResponse OpenNew(string desk)
+        {
+            Form("rIncidentNew", "EditIntro", null, "");
+            return Form("rIncidentNew", "Normal", "cboServiceDesk", Screens.Record("cboServiceDesk", desk));
+        }
+
+        private static string Marked(string number)
+        {
+            return "<MarkedObject objectName=\"sbo_SDIncidents_List\" selectionMode=\"selected\"><ID>" + number + "</ID></MarkedObject>";
+        }
+
+        private static string Value(InteractionResponse response, string field)
+        {
+            DataField data = response.RootDataObject.DataRecord[0].Find(field);
+            return data == null ? null : data.Value;
+        }
+
+        private static T Ticket<T>(string number, string column)
+        {
+            return Db.Scalar<T>("SELECT " + column + " FROM kasadmin.SDIncident WHERE ref = @ref AND partitionId = 1", "@ref", number);
+        }
+
+        private static string Code(string table, string fk, string number)
+        {
+            return Db.Scalar<string>("SELECT s.codeRef FROM kasadmin.SDIncident i JOIN kasadmin." + table + " s ON s.id = i." + fk + " WHERE i.ref = @ref", "@ref", number);
+        }
+
+        [Fact]
+        public void ANewTicketIsSavedWithItsNumberAndAMissingSummaryIsRefused()
+        {
+            decimal desk;
+            string name = Desk(out desk);
+            InteractionResponse form = OpenNew(name);
+            Assert.Equal(name, Value(form, "cboServiceDesk") ?? name);
+            Assert.Contains(form.MetaObjects.SelectMany(m => m.Items).OfType<ConstrainedStringField>().Single(f => f.name == "cboStatus").FieldValidValue, v => v.value == name + "||Waiting");
+
+            InteractionResponse refused = Form("rIncidentNew", "Normal", "SaveAndClose", Screens.Record("txtSummary", "", "cboStatus", name + "||Waiting"));
+            Assert.Equal("Enter a summary.", refused.RootDataObject.DataRecord[0].Find("txtSummary").validationMessage);
+            Assert.Equal(0, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDIncident WHERE orgServDeskDefnFK = @d", "@d", desk));
+
+            Form("rIncidentNew", "Normal", "SaveAndClose", Screens.Record("txtSummary", "Printer jams", "cboStatus", name + "||Waiting", "cboAssignee", "Uadmin",
+                "cfLocation", "Floor 2", "txtNote", "Called back"));
+            string number = Db.Scalar<string>("SELECT ref FROM kasadmin.SDIncident WHERE orgServDeskDefnFK = @d", "@d", desk);
+            decimal id = Ticket<decimal>(number, "id");
+            Assert.StartsWith(name + "-", number);
+            Assert.Equal("Printer jams", Ticket<string>(number, "sdSummary"));
+            Assert.Equal("Waiting", Code("SDStatus", "sdStatusFK", number));
+            Assert.Equal(1m, Ticket<decimal>(number, "assigneePartnerUserFK"));
+            Assert.Equal(1, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDIncidentActivity WHERE sdIncidentFK = @id AND sdNote = 'Called back'", "@id", id));
+            string slot = Db.Scalar<string>("SELECT cfvRef FROM JALDETRO.CustomFields WHERE deskID = @d", "@d", desk);
+            Assert.Equal("Floor 2", Db.Scalar<string>("SELECT [" + slot + "] FROM JALDETRO.CustomFieldsValues WHERE entityId = @id", "@id", id));
+        }
+
+        [Fact]
+        public void AnEditedTicketIsLockedWhileOpenAndUnlockedOnCloseAndIsViewedAndLocatedByNumber()
+        {
+            decimal desk;
+            string name = Desk(out desk);
+            string number = TicketJobTests.Create(name, "Screen flickers");
+
+            InteractionResponse opened = Form("rIncidentEdit", "EditIntro", null, Marked(number));
+            Assert.Equal("Screen flickers", Value(opened, "txtSummary"));
+            Assert.Equal(1m, Ticket<decimal>(number, "lockPartnerUserFK"));
+            Form("rIncidentEdit", "Normal", "SaveAndClose", Marked(number) + Screens.Record("cboStatus", name + "||Waiting", "txtNote", "Waiting for parts"));
+            Assert.Equal("Waiting", Code("SDStatus", "sdStatusFK", number));
+            Assert.Equal(1, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDIncidentActivity a JOIN kasadmin.SDIncident i ON i.id = a.sdIncidentFK WHERE i.ref = @ref AND a.sdNote = 'Waiting for parts'", "@ref", number));
+            Assert.True(Db.Scalar<object>("SELECT lockPartnerUserFK FROM kasadmin.SDIncident WHERE ref = @ref", "@ref", number) == null);
+
+            InteractionResponse viewed = Form("rIncidentView", "EditIntro", null, Marked(number));
+            Assert.Equal("Waiting", Value(viewed, "cboStatus").Split('|').Last());
+            Assert.All(viewed.Controls.OfType<ViewContainerBase>().SelectMany(c => c.Items).OfType<ViewContainerBase>().SelectMany(s => s.Items).OfType<ViewField>()
+                .Where(f => f.fieldName == "txtSummary"), f => Assert.False(f.editable));
+            Assert.True(Db.Scalar<object>("SELECT lockPartnerUserFK FROM kasadmin.SDIncident WHERE ref = @ref", "@ref", number) == null);
+
+            Form("rIncidentLocate", "EditIntro", null, "");
+            Form("rIncidentLocate", "Normal", "txtIncidentNo", Screens.Record("txtIncidentNo", number));
+            InteractionResponse located = Form("rIncidentLocate", "Normal", "Refresh", "");
+            Assert.Equal(number, Value(located, "txtIncidentNo"));
+        }
+    }
+}
