@@ -106,5 +106,29 @@ namespace ServiceDesk.Tests
             InteractionResponse located = Form("rIncidentLocate", "Normal", "Refresh", "");
             Assert.Equal(number, Value(located, "txtIncidentNo"));
         }
+        [Fact]
+        public void TheLookupsFindATicketAndAContactByName()
+        {
+            decimal desk;
+            string name = Desk(out desk);
+            string number = TicketJobTests.Create(name, "Mouse broken", "<Description>The left button sticks.</Description>");
+            decimal org = Db.NewId(), staff = Db.NewId();
+            Db.Exec("INSERT INTO kasadmin.org (id, ref, partitionId, orgName) VALUES (@id, @ref, 1, 'Lookup Org')", "@id", org, "@ref", "lk" + org);
+            Db.Exec("INSERT INTO kasadmin.organization (id, ref, partitionId, orgFK) VALUES (@id, @ref, 1, @org)", "@id", Db.NewId(), "@ref", "lk" + org, "@org", org);
+            Db.Exec("INSERT INTO kasadmin.orgStaff (id, ref, partitionId, orgFK, staffFullName) VALUES (@id, @ref, 1, @org, 'Jane Lookup')", "@id", staff, "@ref", "lk.jane" + staff, "@org", org);
+            string found = "<MarkedObject objectName=\"FindIncidents\" selectionMode=\"selected\"><ID>" + number + "</ID></MarkedObject>";
+
+            InteractionResponse viewed = Screens.Interact(Screens.Request("controller=\"rLookupIncident\" commandType=\"EXECUTE\" eventName=\"ViewIncident\"", found));
+            InteractionResponse chosen = Screens.Interact(Screens.Request("controller=\"rLookupIncident\" commandType=\"SAVE\" eventName=\"Save\"", found));
+            Screens.Interact(Screens.Request("controller=\"rLookupContact\" commandType=\"KS_CMD_INIT_SCREEN\"",
+                "<InteractiveObject name=\"LookupFilter\"><LookupFilter xmlns=\"\"><ContactName>Jane</ContactName></LookupFilter></InteractiveObject>"));
+            InteractionResponse contact = Screens.Interact(Screens.Request("controller=\"rLookupContact\" commandType=\"SAVE\" eventName=\"Save\"",
+                "<MarkedObject objectName=\"ContactList\" selectionMode=\"selected\"><ID>OS" + staff + "</ID></MarkedObject>"));
+
+            Assert.Equal("The left button sticks.", viewed.RootDataObject.DataRecord[0].GetStringField("desc"));
+            Assert.Equal(number, chosen.InteractiveObjects.FindValue<string>("SelectedItem"));
+            Assert.Contains("<Value>Jane</Value>", Db.Scalar<string>("SELECT afi.filterValues FROM dbo.adminFilterInstance afi JOIN dbo.context c ON c.id = afi.contextFK WHERE c.ref = 'ContactList' AND afi.adminId = 1"));
+            Assert.Contains("Jane Lookup", contact.InteractiveObjects.Single(o => o.name == "SelectedContact").Element.OuterXml);
+        }
     }
 }

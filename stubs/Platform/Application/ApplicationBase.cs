@@ -274,9 +274,12 @@ namespace Pridavex.Application
             return ok;
         }
 
-        /// <summary>Reads the dialog definition (Xml/Form/rX.xml) and its messages.</summary>
+        /// <summary>Reads the dialog definition (Xml/Form/rX.xml; a plug-in that names none, the one of its class's name
+        /// when there is one) and its messages.</summary>
         protected virtual void LoadDialogDefnFile()
         {
+            if (string.IsNullOrEmpty(dialogFileName) && File.Exists(Path.Combine(Path.Combine(Util.GetPathXML(), FormFolder), GetType().Name + ".xml")))
+                dialogFileName = GetType().Name + ".xml";
             if (string.IsNullOrEmpty(dialogFileName) || dialogDocument != null)
                 return;
             string path = Path.Combine(Path.Combine(Util.GetPathXML(), FormFolder), dialogFileName.Replace('\\', Path.DirectorySeparatorChar));
