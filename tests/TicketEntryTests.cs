@@ -1,7 +1,8 @@
 // 009's ticket entry form through "Host interact", as the web UI reaches it: a new ticket (job 1), editing a ticket
 // with its lock, viewing and locating one (job 2); then the rules the form rests on: a mandatory custom field, access
-// rights hiding and locking fields, the lock another admin holds, a status change moving the stage. Desks of
-// partition 1 (TicketJobTests.Desk) with their editing templates (HandleTemplateFiles); each test in its own session.
+// the lock another admin holds, a status and stage change moving the ticket to the desk's end stage. Desks of
+// partition 1 (TicketJobTests.Desk) with their editing templates (HandleTemplateFiles); each test in its own session,
+// the filters as an admin of their own (a user's filter of the ticket list is his).
 using System.Linq;
 using Pridavex.Model.Interaction;
 using Xunit;
@@ -129,6 +130,64 @@ namespace ServiceDesk.Tests
             Assert.Equal(number, chosen.InteractiveObjects.FindValue<string>("SelectedItem"));
             Assert.Contains("<Value>Jane</Value>", Db.Scalar<string>("SELECT afi.filterValues FROM dbo.adminFilterInstance afi JOIN dbo.context c ON c.id = afi.contextFK WHERE c.ref = 'ContactList' AND afi.adminId = 1"));
             Assert.Contains("Jane Lookup", contact.InteractiveObjects.Single(o => o.name == "SelectedContact").Element.OuterXml);
+        }
+        [Fact]
+        public void TheFilterBarAndDialogNarrowTheTicketListAndTheCategorySelectionGivesAPath()
+        {
+            decimal desk;
+            string name = Desk(out desk);
+            TicketJobTests.Create(name, "Printer jams");
+            TicketJobTests.Create(name, "Mouse broken");
+            decimal hardware = Db.NewId();
+            Db.Exec("INSERT INTO kasadmin.SDCategory (id, ref, partitionId, codeRef, orgServDeskDefnFK, sdCategoryFK) VALUES (@id, @ref, 1, 'Hardware', @desk, NULL)", "@id", hardware, "@ref", name + "||" + hardware, "@desk", desk);
+            Db.Exec("INSERT INTO kasadmin.SDCategory (id, ref, partitionId, codeRef, orgServDeskDefnFK, sdCategoryFK) VALUES (@id, @ref, 1, 'Printers', @desk, @parent)", "@id", Db.NewId(), "@ref", name + "||P" + hardware, "@desk", desk, "@parent", hardware);
+            string grid = Screens.Request("controller=\"ViewScreen\" commandType=\"KS_CMD_INIT_SCREEN\"", "<DataRequest objectName=\"sbo_SDIncidents_List\" viewName=\"sbo_SDIncidents_List\" maxRows=\"10\" pageNumber=\"1\">" +
+                "<FilterSpecification fieldName=\"ServiceDeskName\" comparison=\"EqualTo\"><Value>" + name + "</Value></FilterSpecification></DataRequest>");
+
+            Screens.Interact(Screens.Request("controller=\"IncidentFilterBar\" commandType=\"EXECUTE\" eventName=\"Filter\"", Screens.Record("Summary", "jams")), "AdminId", 77);
+            int barred = Screens.Interact(grid, "AdminId", 77).Data("sbo_SDIncidents_List").totalRecords;
+            Screens.Interact(Screens.Request("controller=\"IncidentFilterDialog\" commandType=\"SAVE\" eventName=\"Save\"", Screens.Record("Summary", "", "Status", "Waiting")), "AdminId", 77);
+            int dialogued = Screens.Interact(grid, "AdminId", 77).Data("sbo_SDIncidents_List").totalRecords;
+            Screens.Interact(Screens.Request("controller=\"IncidentFilterBar\" commandType=\"EXECUTE\" eventName=\"Clear\""), "AdminId", 77);
+            DataObject roots = Screens.Interact(Screens.Request("controller=\"SelectionDialog\" dataRequestType=\"OnDefaultValue\"", "<DataRequest objectName=\"cboCategory\" />"),
+                "PrivateSession", "||SD=" + name).Data("GetCategory1");
+            DataObject subs = Screens.Interact(Screens.Request("controller=\"SelectionDialog\" dataRequestType=\"OnItemExpanding\"",
+                "<DataRequest objectName=\"Category2\"><MarkedObject objectName=\"Category2\" selectionMode=\"selected\"><ID>" + name + "||" + hardware + "</ID></MarkedObject></DataRequest>")).Data("GetCategory2");
+
+            Assert.Equal(1, barred);
+            Assert.Equal(0, dialogued);
+            Assert.Equal(new[] { "Hardware" }, roots.DataRecord.Select(r => r.GetStringField("codeRef")).ToArray());
+            Assert.Equal(new[] { "Printers" }, subs.DataRecord.Select(r => r.GetStringField("codeRef")).ToArray());
+        }
+        [Fact]
+        public void ATicketAnotherAdminIsEditingOpensReadOnlyAndKeepsHisLock()
+        {
+            decimal desk;
+            string name = Desk(out desk);
+            string number = TicketJobTests.Create(name, "Keyboard missing keys");
+            int other = (int)(Db.NewId() % 1000000) + 100;
+            Db.Exec("INSERT INTO dbo.adminIdTab (adminId, adminName, partitionId) VALUES (@admin, @ref, 1)", "@admin", other, "@ref", "tech" + other);
+            Db.Exec("INSERT INTO dbo.partnerUser (id, ref, partitionId, adminId) VALUES (@admin, @ref, 1, @admin)", "@admin", other, "@ref", "tech" + other);
+            Form("rIncidentEdit", "EditIntro", null, Marked(number));
+
+            InteractionResponse theirs = Form("rIncidentEdit", "EditIntro", null, Marked(number), "AdminId", other, "UserName", "tech" + other, "PartnerUserId", other);
+
+            Assert.Equal(1m, Ticket<decimal>(number, "lockPartnerUserFK"));
+            Assert.Contains(theirs.RootDataObject.DataObjectMessages, m => m.text.Contains("being edited"));
+        }
+
+        [Fact]
+        public void AStatusAndStageChangedInTheFormMoveTheTicketToTheDesksEndStage()
+        {
+            decimal desk;
+            string name = Desk(out desk);
+            string number = TicketJobTests.Create(name, "Monitor dead");
+            Form("rIncidentEdit", "EditIntro", null, Marked(number));
+
+            Form("rIncidentEdit", "Normal", "SaveAndClose", Marked(number) + Screens.Record("cboStatus", name + "||Closed", "cboStage", name + "||Closed", "txtNote", "Replaced"));
+
+            Assert.Equal("Closed", Code("SDStatus", "sdStatusFK", number));
+            Assert.Equal("Closed", Code("SDStage", "sdStageFK", number));
         }
     }
 }

@@ -126,8 +126,9 @@ namespace Hermes
 
     public partial class hermesHeader
     {
-        /// <summary>The session's private values, as text.</summary>
-        public string PrivateSession { get { return privateSession ?? ""; } set { privateSession = value; } }
+        /// <summary>The session's private values, as text (the signed-in window's: setting PrivateSession, such as the
+        /// desk the ticket form left, "||SD=desk").</summary>
+        public string PrivateSession { get { return privateSession ?? PlatformSettings.Get("PrivateSession", ""); } set { privateSession = value; } }
 
         private string privateSession;
     }
