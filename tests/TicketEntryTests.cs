@@ -1,6 +1,7 @@
 // 009's ticket entry form through "Host interact", as the web UI reaches it: a new ticket (job 1), editing a ticket
-// with its lock, viewing and locating one (job 2); then the rules the form rests on: a mandatory custom field, access
-// the lock another admin holds, a status and stage change moving the ticket to the desk's end stage. Desks of
+// with its lock, viewing and locating one (job 2), the lookups (job 3), the filters and category selection (job 4); then
+// the rules the form rests on: a missing summary (job 1's test), the lock another admin holds, a status and stage change
+// moving the ticket to the desk's end stage. Desks of
 // partition 1 (TicketJobTests.Desk) with their editing templates (HandleTemplateFiles); each test in its own session,
 // the filters as an admin of their own (a user's filter of the ticket list is his).
 using System.Linq;
@@ -188,6 +189,40 @@ namespace ServiceDesk.Tests
 
             Assert.Equal("Closed", Code("SDStatus", "sdStatusFK", number));
             Assert.Equal("Closed", Code("SDStage", "sdStageFK", number));
+        }
+        [Fact]
+        public void ThreeTicketsExportToAFileAndImportIntoAnotherPartitionsDesk()
+        {
+            decimal desk;
+            string name = Desk(out desk);
+            string[] tickets = { TicketJobTests.Create(name, "One"), TicketJobTests.Create(name, "Two"), TicketJobTests.Create(name, "Three") };
+            decimal other = Screens.NewPartition();
+            string output;
+            foreach (string step in new[] { "InstallLicense", "ActivateLicense" })
+                Jobs.Send("ServiceDesk.Common.Licensing", step, other.ToString(), out output);
+            Db.Exec("INSERT INTO kasadmin.SDPolicy (id, ref, partitionId, SDHoursFK) VALUES (@id, @ref, @p, 0)", "@id", Db.NewId(), "@ref", name + " Hours", "@p", other);
+            Db.Exec("INSERT INTO dbo.treePresNode (id, ref, partitionId) VALUES (@id, @ref, @p)", "@id", Db.NewId(), "@ref", name + " New", "@p", other);
+            Db.Exec("INSERT INTO kasadmin.KProc (id, ref, partitionId, procBody) VALUES (@id, @ref, @p, '<Block />')", "@id", Db.NewId(), "@ref", name + " New", "@p", other);
+            Screens.Interact(Screens.Request("controller=\"IncidentFilterBar\" commandType=\"EXECUTE\" eventName=\"Filter\"", Screens.Record("ServiceDeskName", name)), "AdminId", 78);
+
+            InteractionResponse exported = Screens.Interact(Screens.Request("controller=\"rExportTickets\" commandType=\"KS_CMD_INIT_SCREEN\"",
+                "<MarkedObject objectName=\"sbo_SDIncidents_List\" selectionMode=\"selected\">" + string.Concat(tickets.Select(t => "<ID>" + t + "</ID>")) + "</MarkedObject>"), "AdminId", 78);
+            string file = System.IO.Path.Combine(Hermes.Util.GetPathWebManagedFiles(), "admin", System.IO.Path.GetFileName(exported.Response.downloadFilePath));
+            string saved = Hermes.PlatformSettings.Get("PartitionId", "1");
+            Hermes.PlatformSettings.Set("PartitionId", other.ToString());
+            try
+            {
+                TicketJobTests.Api("rImportIncidents", "<ImportDetail xmlns=\"http://www.pridavex.com/vsa/2009/04/ServiceDesk/Export\"><FileName>" + file + "</FileName><Overwrite>false</Overwrite></ImportDetail>");
+            }
+            finally
+            {
+                Hermes.PlatformSettings.Set("PartitionId", saved);
+            }
+
+            Assert.Equal(3, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDIncident WHERE partitionId = @p", "@p", other));
+            Assert.Equal(new[] { "One", "Three", "Two" }, new[] { "One", "Three", "Two" }.Where(summary => Db.Scalar<int>(
+                "SELECT COUNT(*) FROM kasadmin.SDIncident i JOIN kasadmin.orgServDeskDefn d ON d.id = i.orgServDeskDefnFK WHERE i.partitionId = @p AND d.ref = @desk AND i.sdSummary = @s",
+                "@p", other, "@desk", name, "@s", summary) == 1).ToArray());
         }
     }
 }
