@@ -1,9 +1,9 @@
 // 009's ticket entry form through "Host interact", as the web UI reaches it: a new ticket (job 1), editing a ticket
-// with its lock, viewing and locating one (job 2), the lookups (job 3), the filters and category selection (job 4); then
-// the rules the form rests on: a missing summary (job 1's test), the lock another admin holds, a status and stage change
-// moving the ticket to the desk's end stage. Desks of
-// partition 1 (TicketJobTests.Desk) with their editing templates (HandleTemplateFiles); each test in its own session,
-// the filters as an admin of their own (a user's filter of the ticket list is his).
+// with its lock, splitting, viewing and locating one (job 2), the lookups (job 3), the filters and category selection
+// (job 4), the ticket export and import (job 5); then the rules the form rests on: a missing summary (job 1's test), a
+// mandatory custom field, the lock another admin holds, a status and stage change moving the ticket to the desk's end
+// stage. Desks of partition 1 (TicketJobTests.Desk) with their editing templates (HandleTemplateFiles); each test in its
+// own session, the filters as an admin of their own (a user's filter of the ticket list is his).
 using System.Linq;
 using Pridavex.Model.Interaction;
 using Xunit;
@@ -83,7 +83,7 @@ namespace ServiceDesk.Tests
         }
 
         [Fact]
-        public void AnEditedTicketIsLockedWhileOpenAndUnlockedOnCloseAndIsViewedAndLocatedByNumber()
+        public void AnEditedTicketIsLockedWhileOpenAndUnlockedOnCloseIsViewedSplitAndLocatedByNumber()
         {
             decimal desk;
             string name = Desk(out desk);
@@ -102,6 +102,12 @@ namespace ServiceDesk.Tests
             Assert.All(viewed.Controls.OfType<ViewContainerBase>().SelectMany(c => c.Items).OfType<ViewContainerBase>().SelectMany(s => s.Items).OfType<ViewField>()
                 .Where(f => f.fieldName == "txtSummary"), f => Assert.False(f.editable));
             Assert.True(Db.Scalar<object>("SELECT lockPartnerUserFK FROM kasadmin.SDIncident WHERE ref = @ref", "@ref", number) == null);
+
+            decimal note = Db.Scalar<decimal>("SELECT a.id FROM kasadmin.SDIncidentActivity a JOIN kasadmin.SDIncident i ON i.id = a.sdIncidentFK WHERE i.ref = @ref AND a.sdNote = 'Waiting for parts'", "@ref", number);
+            Form("rIncidentEdit", "EditIntro", null, Marked(number));
+            Form("rIncidentEdit", "Normal", "split", Marked(number) + "<MarkedObject objectName=\"noteGrid\" selectionMode=\"selected\"><ID>" + note + "</ID></MarkedObject>");
+            Assert.NotEqual(number, Db.Scalar<string>("SELECT i.ref FROM kasadmin.SDIncidentActivity a JOIN kasadmin.SDIncident i ON i.id = a.sdIncidentFK WHERE a.id = @note", "@note", note));
+            Assert.Equal(2, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDIncident WHERE orgServDeskDefnFK = @d", "@d", desk));
 
             Form("rIncidentLocate", "EditIntro", null, "");
             Form("rIncidentLocate", "Normal", "txtIncidentNo", Screens.Record("txtIncidentNo", number));
@@ -223,6 +229,23 @@ namespace ServiceDesk.Tests
             Assert.Equal(new[] { "One", "Three", "Two" }, new[] { "One", "Three", "Two" }.Where(summary => Db.Scalar<int>(
                 "SELECT COUNT(*) FROM kasadmin.SDIncident i JOIN kasadmin.orgServDeskDefn d ON d.id = i.orgServDeskDefnFK WHERE i.partitionId = @p AND d.ref = @desk AND i.sdSummary = @s",
                 "@p", other, "@desk", name, "@s", summary) == 1).ToArray());
+        }
+        [Fact]
+        public void AMandatoryCustomFieldOfTheRoleIsRequiredAndEditableOnTheForm()
+        {
+            decimal desk;
+            string name = Desk(out desk);
+            decimal role = Db.NewId();
+            Db.Exec("INSERT INTO kasadmin.SDRolePermission (id, ref, partitionId, adminGroupId, orgServDeskDefnFK) VALUES (@id, @ref, 1, 2, @desk)", "@id", role, "@ref", name + "||Master", "@desk", desk);
+            Db.Exec("INSERT INTO kasadmin.SDFieldPermission (id, ref, partitionId, fieldType, accessType, codeRef, sdRolePermissionFK) VALUES (@id, @ref, 1, 3, 4, 'Location', @role)",
+                "@id", Db.NewId(), "@ref", name + "||Master||Location", "@role", role);
+
+            InteractionResponse form = OpenNew(name);
+
+            Assert.True(form.MetaObjects.SelectMany(m => m.Items).Single(f => f.name == "cfLocation").required);
+            Assert.True(form.Controls.OfType<ViewContainerBase>().SelectMany(c => c.Items).OfType<ViewContainerBase>().SelectMany(c => c.Items).OfType<ViewField>()
+                .Single(f => f.fieldName == "cfLocation").editable);
+            Assert.False(form.MetaObjects.SelectMany(m => m.Items).Single(f => f.name == "txtDescription").required);
         }
     }
 }
