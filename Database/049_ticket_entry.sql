@@ -1,4 +1,4 @@
--- The ticket entry form (009): the platform functions a role may use (a form's controller references name them by
+-- The ticket entry form (009): the platform functions a role may use (the controller references of a form name them by
 -- funcListID; the master role may use all).
 CREATE TABLE dbo.roleFunction (
     roleId        int            NOT NULL,
