@@ -1,7 +1,7 @@
 // The ticket page (008) as ASP.NET runs it: the web root's pages and controls served by the xsp4 stand-in
-// (stubs/WebServer) from a copy of web/, for a session row the test inserts. Until the ticket API (007) answers
-// rGetIncident, the ticket the page works on is put in the ASP.NET session as the page keeps it, by a page of the
-// test's own (Seed.aspx) that takes the ticket's XML.
+// (stubs/WebServer) from a copy of web/, for a session row the test inserts. Save works on a ticket made through the
+// ticket API (007), which the page loads (rGetIncident); the other tests put the ticket the page works on in the
+// ASP.NET session as the page keeps it, by a page of the test's own (Seed.aspx) that takes the ticket's XML.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -43,6 +43,8 @@ namespace ServiceDesk.Tests
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
+            // The web root's application domain reads the tests' platform settings, as the server's own do (PLATFORM_SETTINGS).
+            Environment.SetEnvironmentVariable("PLATFORM_SETTINGS", Hermes.PlatformSettings.SettingsFile);
             server = WebServer.Server.Start(root, "127.0.0.1", port);
             Url = "http://127.0.0.1:" + port + "/";
         }
@@ -201,6 +203,31 @@ namespace ServiceDesk.Tests
             page = browser.PostBack(url, page, "promisedDate$DateTextBox", "31/12/2026", "promisedDate$hiddenTime", "10:30:00 am", "btnApply", "Apply");
             Assert.Contains("id=\"promisedDate_DateValidator\" style=\"color:Red;\">*</span>", page);
             Assert.Contains("value=\"12/24/2026\"", browser.Send(url));
+        }
+
+        [Fact]
+        public void SaveSendsTheKeptChangesOfATicketMadeThroughTheApi()
+        {
+            string desk = "Tp" + Db.NewId() % 100000000;
+            TicketJobTests.Desk(desk);
+            string number = TicketJobTests.Create(desk, "Toner low", "<Notes><Note><Text>Ordered toner</Text></Note><Note><Text>Wrong model</Text></Note></Notes>");
+            Func<string, decimal> note = text => Db.Scalar<decimal>("SELECT a.id FROM kasadmin.SDIncidentActivity a JOIN kasadmin.SDIncident i ON i.id = a.sdIncidentFK WHERE i.ref = @n AND a.sdNote = @t", "@n", number, "@t", text);
+            decimal ordered = note("Ordered toner"), wrong = note("Wrong model");
+            var browser = new Browser();
+            string url = site.Url + "vsaPres/sd/forms/ShowTicket.aspx?SessionID=" + Sessions.Add(1, 2) + "&IncidentNumber=" + number;
+
+            string page = browser.Send(url);
+            browser.Send(url + "&Command=HideOrShowNote&Value=note" + ordered);
+            browser.Send(url + "&Command=DeleteNote&Value=note" + wrong);
+            browser.PostBack(url, page, "promisedDate$DateTextBox", "12/24/2026", "promisedDate$TimeDropDownList", "10:30:00 am", "promisedDate$hiddenTime", "10:30:00 am", "btnSave", "Save");
+
+            Assert.Equal("Y", Db.Scalar<string>("SELECT hiddenFlag FROM kasadmin.SDIncidentActivity WHERE id = @id", "@id", ordered));
+            Assert.Equal(0, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDIncidentActivity WHERE id = @id", "@id", wrong));
+            Assert.Equal("Open", Db.Scalar<string>("SELECT s.codeRef FROM kasadmin.SDIncident i JOIN kasadmin.SDStatus s ON s.id = i.sdStatusFK WHERE i.ref = @n", "@n", number));
+            Assert.Equal(new DateTime(2026, 12, 24, 10, 30, 0), Db.Scalar<DateTime>("SELECT promiseDateTime FROM kasadmin.SDIncident WHERE ref = @n", "@n", number));
+            // Loaded anew, a note's time is written as the session's header formats it (PluginProxy).
+            DateTime created = Db.Scalar<DateTime>("SELECT creationDateTime FROM kasadmin.SDIncidentActivity WHERE id = @id", "@id", ordered);
+            Assert.Contains(created.ToString("MM/dd/yyyy hh:mm tt", System.Globalization.CultureInfo.InvariantCulture), browser.Send(url));
         }
 
         [Fact]

@@ -60,6 +60,7 @@ namespace Pridavex.ServiceDesk.Web
             {
                 ServiceDeskName = Incident.ServiceDeskName,
                 IncidentNumber = Incident.IncidentNumber,
+                Summary = Incident.Summary,
                 PromisedDate = Incident.PromisedDate,
                 PromisedDateSpecified = Incident.PromisedDateSpecified,
                 Notes = notes.ToArray(),

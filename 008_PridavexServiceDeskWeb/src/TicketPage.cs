@@ -97,9 +97,10 @@ namespace Pridavex.ServiceDesk.Web
             ticketState = null;
         }
 
+        /// <summary>A time as the session's user reads it (the platform's plug-in formatting, through PluginProxy).</summary>
         public string FormatDateTime(DateTime when)
         {
-            return when.ToString("g", CultureInfo.CurrentCulture);
+            return new PluginProxy(HermesHeader).FormatDateTime(when);
         }
 
         private Incident LoadIncident(string incidentNumber)
