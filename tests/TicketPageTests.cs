@@ -231,6 +231,34 @@ namespace ServiceDesk.Tests
         }
 
         [Fact]
+        public void TheGridPagesThroughTheTicketsAndItsLastPageKeepsNoNext()
+        {
+            decimal pid = Jobs.NewPartition();
+            decimal desk = Jobs.AddDesk(pid, "Grid" + pid);
+            for (int i = 0; i < 12; i++)
+                Jobs.AddTicket(pid, desk, null);
+            var browser = new Browser();
+            string url = site.Url + "vsaPres/sd/forms/Tickets.aspx?SessionID=" + Sessions.Add(pid, 2);
+            Func<string, string, string> click = (page, name) =>
+            {
+                string button = Regex.Match(page, "name=\"([^\"]*" + name + ")\"").Groups[1].Value;
+                return browser.PostBack(url, page, button + ".x", "1", button + ".y", "1");
+            };
+
+            string first = browser.Send(url);
+            string last = click(first, "btnPagerNext");
+
+            Assert.Contains("Viewing: 1-10 of 12", first);
+            Assert.Equal(10, Regex.Matches(first, ">T\\d+</a>").Count);
+            Assert.Contains("Viewing: 11-12 of 12", last);
+            Assert.Equal(2, Regex.Matches(last, ">T\\d+</a>").Count);
+            // The last page's next does nothing: it stays there, and previous goes back one page.
+            string after = click(last, "btnPagerNext");
+            Assert.Contains("Viewing: 11-12 of 12", after);
+            Assert.Contains("Viewing: 1-10 of 12", click(after, "btnPagerPrev"));
+        }
+
+        [Fact]
         public void ARequestWithoutASignedInSessionIsRefused()
         {
             var browser = new Browser();

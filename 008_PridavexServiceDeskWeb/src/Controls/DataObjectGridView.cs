@@ -10,6 +10,8 @@ using Pridavex.Model.Interaction;
 using Pridavex.Model.ViewDefinition;
 using Pridavex.ServiceDesk.Web.Data;
 using Color = System.Drawing.Color;
+using KeyField = Pridavex.Model.ViewDefinition.KeyField;
+using ListItem = System.Web.UI.WebControls.ListItem;
 
 
 
@@ -30,7 +32,7 @@ namespace Pridavex.ServiceDesk.Web.Controls
         
         /// <summary>
         /// The upper bound is not checked here; the handler is only attached while PageIndex is
-        /// below PageCount.
+        /// below the last page.
         /// </summary>
         private void OnNextPage(object sender, ImageClickEventArgs arg)
         {
@@ -247,7 +249,7 @@ namespace Pridavex.ServiceDesk.Web.Controls
                 // Workaround for DataObjectGridView not using themes, Cassini hardcodes to root of server
                 next.ImageUrl = "/vsaPres/App_Themes/0/images/SIZE16/General/next.png";
                 next.ID = "btnPagerNext";
-                if (PageIndex < PageCount)
+                if (PageIndex < PageCount - 1)
                 {
 
                     next.Click += OnNextPage;

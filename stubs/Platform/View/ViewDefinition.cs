@@ -57,7 +57,7 @@ namespace Pridavex.Model.ViewDefinition
 
     /// <summary>A column of a view: its name, the SQL column it reads (column, else its name) and how it shows.</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class Field
+    public partial class Field
     {
         [XmlAttribute] public string name { get; set; }
         [XmlAttribute] public string column { get; set; }
@@ -105,7 +105,7 @@ namespace Pridavex.Model.ViewDefinition
 
     /// <summary>A status image column (its hover text after a delay).</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class StatusField : Field
+    public partial class StatusField : Field
     {
         public HoverConfiguration HoverConfiguration { get; set; }
     }
