@@ -125,7 +125,7 @@ namespace Pridavex.ServiceDesk.Web.Data
         /// <summary>Reads the view's rows in that sort, unless they are read already.</summary>
         private void Read(string expression)
         {
-            if (rows != null && expression == sortExpression)
+            if (rows != null && (expression ?? string.Empty) == (sortExpression ?? string.Empty))
             {
                 return;
             }
