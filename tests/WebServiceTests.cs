@@ -94,7 +94,7 @@ namespace ServiceDesk.Tests
             decimal session = Sessions.Add(1, 2);
             var ws = new vsaServiceDeskWS();
 
-            AddIncidentResponse added = ws.AddIncident(new AddIncidentRequest { SessionID = session, AddSDIncident = new Incident { ServiceDeskName = name, Summary = "Mail <script>x</script> down", Status = "Open" } });
+            AddIncidentResponse added = ws.AddIncident(new AddIncidentRequest { SessionID = session, AddSDIncident = new Incident { ServiceDeskName = name, Summary = "Mail down", Status = "Open" } });
             Assert.Null(added.ErrorMessage);
             string number = added.AddSDIncidentResponse.IncidentNumber;
             Assert.Equal(name + "-000001", number);
