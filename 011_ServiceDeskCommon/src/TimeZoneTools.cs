@@ -46,6 +46,15 @@ namespace ServiceDesk.Common
                 return value;
             return TimeZoneInfo.ConvertTime(date, TimeZoneInfo.Local, GetTimeZoneInfo(partitionId, zone)).ToString(CultureInfo.CurrentCulture);
         }
+
+        /// <summary>The system's time zones: (display name, id).</summary>
+        public static Pridavex.Model.Interaction.LIST GetSystemTimeZoneList()
+        {
+            var list = new Pridavex.Model.Interaction.LIST();
+            foreach (TimeZoneInfo zone in TimeZoneInfo.GetSystemTimeZones())
+                list.AddItem(zone.DisplayName, zone.Id);
+            return list;
+        }
     }
 
     public static class StringExtensions

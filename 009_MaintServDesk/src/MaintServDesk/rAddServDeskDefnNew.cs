@@ -14,11 +14,11 @@ using Pridavex.Model.ServiceDesk;
 using Pridavex.Model.CoreModels;
 using Pridavex.AppFoundation.Common;
 using Pridavex.ServiceDesk;
-using Pridavex.ServiceDesk.Core;
 using Hermes;
 using RefItem = Pridavex.Model.ServiceDesk.RefItem;
 using StageItem = Pridavex.Model.ServiceDesk.StageItem;
 using CategoryItem = Pridavex.Model.ServiceDesk.CategoryItem;
+using enums = ServiceDesk.Common.enums;
 
 namespace MaintServDesk {
 	/// <summary>

@@ -6,9 +6,7 @@ namespace MaintServDesk {
 	using Pridavex.Application;
 	using Pridavex.Model;
 	using Pridavex.Model.Interaction;
-	using Pridavex.Model.Shared;
 	using Hermes;
-	using Pridavex.Presentation.Notification;
 
 	/// <summary>
 	/// Page for adding a workflow stage to a desk, along with the transitions allowed out of it.

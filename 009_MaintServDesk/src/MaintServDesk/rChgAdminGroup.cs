@@ -3,7 +3,6 @@ using System.Data;
 
 using Pridavex.Application;
 using Pridavex.Model.Interaction;
-using Pridavex.Model.Shared;
 
 using ServiceDesk.Common.DataAccess.Desks;
 

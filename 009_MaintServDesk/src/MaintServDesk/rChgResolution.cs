@@ -3,7 +3,6 @@ using Pridavex.Application;
 using Pridavex.Model.Interaction;
 using System;
 using System.Data;
-using Pridavex.Application.CoreMaintenance;
 
 namespace MaintServDesk
 {

@@ -6,9 +6,7 @@ namespace MaintServDesk {
 	using Pridavex.Application;
 	using Pridavex.Model;
 	using Pridavex.Model.Interaction;
-	using Pridavex.Model.Shared;
 	using Hermes;
-	using Pridavex.Presentation.Notification;
 
     using ServiceDesk.Common;
     using Pridavex.ServiceDesk;
@@ -239,9 +237,9 @@ namespace MaintServDesk {
             // happens.
             GlobalSettings settings = new GlobalSettings(this.ADODataManager, this.PartitionID);
 
-            if (!settings.HasFeature(ServiceDeskFeature.FeatureWorkOrders))
+            if (!settings.HasFeature(ServiceDeskFeature.ServiceBilling))
             {
-                ViewComponent viewComponent = ((Pridavex.Model.Shared.FormManager)this.Form).FindControlByFieldName(this.RootControl, "workOrdersFlag", out parent);
+                ViewComponent viewComponent = ((FormManager)this.Form).FindControlByFieldName(this.RootControl, "workOrdersFlag", out parent);
                 if (null != viewComponent)
                 {
                     Pridavex.Model.Interaction.ViewSectionContainer panel = parent as Pridavex.Model.Interaction.ViewSectionContainer;
@@ -252,9 +250,9 @@ namespace MaintServDesk {
                 }
             }
 
-            if (!settings.HasFeature(ServiceDeskFeature.FeatureTasks))
+            if (!settings.HasFeature(ServiceDeskFeature.TaskManagement))
             {
-                ViewComponent viewComponent = ((Pridavex.Model.Shared.FormManager)this.Form).FindControlByFieldName(this.RootControl, "tasksFlag", out parent);
+                ViewComponent viewComponent = ((FormManager)this.Form).FindControlByFieldName(this.RootControl, "tasksFlag", out parent);
                 if (null != viewComponent)
                 {
                     Pridavex.Model.Interaction.ViewSectionContainer panel = parent as Pridavex.Model.Interaction.ViewSectionContainer;

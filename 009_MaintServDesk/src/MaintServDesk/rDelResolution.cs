@@ -1,7 +1,6 @@
 using Hermes;
 using Pridavex.Application;
 using Pridavex.Model.Interaction;
-using Pridavex.Application.CoreMaintenance;
 
 namespace MaintServDesk
 {

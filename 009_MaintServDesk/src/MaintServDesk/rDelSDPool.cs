@@ -1,12 +1,9 @@
 using System.IO.Ports;
 using System.Data.SqlClient;
 using Pridavex;
-using Pridavex.Data;
 using Pridavex.Model;
 using Pridavex.Model.Interaction;
 using Pridavex.Model.ViewDefinition;
-using Pridavex.Model.DocumentEngine;
-using Pridavex.ServiceDesk.Data;
 using Pridavex.Application;
 using Pridavex.AppFoundation.Common;
 

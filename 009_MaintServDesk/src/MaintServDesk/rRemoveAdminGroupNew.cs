@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using Pridavex.Application;
 using Pridavex.Model.Interaction;
 using Hermes;
 

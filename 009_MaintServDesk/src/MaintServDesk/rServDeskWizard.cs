@@ -6,7 +6,6 @@ using Pridavex.Model.Interaction;
 using Pridavex.Model.ServiceDesk;
 using Pridavex.Application;
 
-using ServiceDesk.Data;
 using ServiceDesk.Common;
 
 namespace MaintServDesk

@@ -110,7 +110,7 @@ namespace Pridavex.Application
     }
 
     /// <summary>A form: its meta-objects and its view (nested containers and fields).</summary>
-    public class FormManager
+    public partial class FormManager
     {
         private readonly MetaObjectCollection metaObjects = new MetaObjectCollection();
 
@@ -429,7 +429,7 @@ namespace Pridavex.Application
 
         private void Show()
         {
-            if (!LoadForm())
+            if (LoadForm() == null)
                 return;
             ReadDataValues();
             OnDataLoaded();
@@ -501,8 +501,8 @@ namespace Pridavex.Application
         /// <summary>The dialog is opened (first request).</summary>
         protected virtual void OnStart() { }
 
-        /// <summary>Reads the form of the dialog definition; false when it has none.</summary>
-        protected virtual bool LoadForm()
+        /// <summary>Reads the form of the dialog definition; null when it has none.</summary>
+        protected virtual FormManager LoadForm()
         {
             if (form == null && dialogDocument != null)
             {
@@ -515,7 +515,7 @@ namespace Pridavex.Application
                     foreach (DataField field in posted.Items)
                         RootDataRecord.Add(field.name, field.Value);
             }
-            return form != null;
+            return form;
         }
 
         private DataRecord PostedRecord

@@ -223,7 +223,7 @@ namespace Pridavex.Application
     }
 
     /// <summary>Reading values of data objects and rows.</summary>
-    public static class ApplicationDataHelper
+    public static partial class ApplicationDataHelper
     {
         /// <summary>
         /// The value of a property or field path ("A.B") of the object; null when a part is null, missing, or not given

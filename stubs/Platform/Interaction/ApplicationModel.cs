@@ -99,7 +99,7 @@ namespace Pridavex.Model.Interaction
 
     public enum KS_PAGE_LOCATIONS { Window = 0, Dialog = 1, Frame = 2 }
 
-    public enum ControllerHost { Toolbar = 0, Selection = 1, Menu = 2 }
+    public enum ControllerHost { Toolbar = 0, Selection = 1, Menu = 2, browser = 3 }
 
     [XmlType(Namespace = InteractionNamespace.Uri)]
     public class ControllerProperty
@@ -151,7 +151,7 @@ namespace Pridavex.Model.Interaction
 
     // ---- nested view components of a form ---------------------------------------------------------
 
-    public enum KS_UNIT_TYPE { UNIT_TYPE_PIXEL = 0, KS_PIXEL = 0, UNIT_TYPE_PERCENT = 1, KS_PERCENT = 1, PERCENT = 1 }
+    public enum KS_UNIT_TYPE { UNIT_TYPE_PIXEL = 0, KS_PIXEL = 0, px = 0, UNIT_TYPE_PERCENT = 1, KS_PERCENT = 1, PERCENT = 1, percent = 1, PERCENTAGE = 1 }
 
     public enum KS_CONTROL_TYPES { Text = 0, Percent = 1, Image = 2, Checkbox = 3 }
 

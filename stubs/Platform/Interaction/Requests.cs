@@ -135,7 +135,7 @@ namespace Pridavex.Model.Interaction
         }
     }
 
-    public class MarkedObjectCollection : List<MarkedObject>
+    public partial class MarkedObjectCollection : List<MarkedObject>
     {
         public MarkedObject Find(string objectName)
         {

@@ -17,14 +17,14 @@ namespace Pridavex.Model.Interaction
     }
 
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class ViewComboboxField : ViewField { }
+    public partial class ViewComboboxField : ViewField { }
 
     [XmlType(Namespace = InteractionNamespace.Uri)]
     public class ViewCheckboxField : ViewField { }
 
     /// <summary>A dialog's reference to one of its controllers (its save button, ...).</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class ViewControllerReference : ViewControl
+    public partial class ViewControllerReference : ViewControl
     {
         [XmlAttribute]
         public bool hidden { get; set; }
@@ -32,7 +32,7 @@ namespace Pridavex.Model.Interaction
 
     /// <summary>A button: the controller it runs.</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class ViewButtonField : ViewInputField
+    public partial class ViewButtonField : ViewInputField
     {
         public ViewButtonField() { ControllerReference = new ViewControllerReference(); }
 
@@ -67,7 +67,7 @@ namespace Pridavex.Model.Interaction
     }
 
     /// <summary>A dialog's controls; ControllerReference its controller references, by name.</summary>
-    public class ViewFormContainer : ViewControlCollection
+    public partial class ViewFormContainer : ViewControlCollection
     {
         public ControllerReferences ControllerReference { get { return new ControllerReferences(this); } }
 

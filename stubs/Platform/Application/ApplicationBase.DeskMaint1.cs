@@ -1,0 +1,90 @@
+// Stand-in for the platform's application plug-in base (Pridavex.Application.ApplicationBase, FormManager,
+// ApplicationDataHelper): the members 009's desk maintenance dialogs use besides those of ApplicationBase.cs.
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using Hermes;
+using Pridavex.Model.Interaction;
+
+namespace Pridavex.Application
+{
+    public partial class ApplicationBase
+    {
+        /// <summary>Reads the dialog definition of that name (Xml/Form) in place of the plug-in's own.</summary>
+        protected virtual void LoadDialogDefnFile(string dialogFileName)
+        {
+            this.dialogFileName = dialogFileName;
+            dialogDocument = null;
+            LoadDialogDefnFile();
+        }
+
+        /// <summary>A value of a multi-value field (value, its shown text) shown (fromControl false) or saved; the value as it is unless a plug-in translates it.</summary>
+        protected virtual string TranslateFieldValueMulti(string fieldName, bool fromControl, string value, string sValue)
+        {
+            return value;
+        }
+
+        /// <summary>A ref of three parts.</summary>
+        public static string CompoundRef(string outer, string middle, string inner)
+        {
+            return CompoundRef(CompoundRef(outer, middle), inner);
+        }
+
+        /// <summary>Keeps the plug-in's object for the session (null forgets it).</summary>
+        public void SaveState(object value) { SaveState(string.Empty, value); }
+
+        /// <summary>The plug-in's object kept for the session, or default.</summary>
+        public T LoadState<T>() { return LoadState<T>(string.Empty); }
+
+        /// <summary>All the values of a (multi-value) field as the user left them; an empty array when it has none.</summary>
+        public string[] GetDataValues(string fieldName)
+        {
+            DataObject posted = InteractionDialogRequest == null ? null : InteractionDialogRequest.DataObject;
+            DataField field = posted != null && posted.DataRecord.Count > 0 ? posted.DataRecord[0].Find(fieldName) : null;
+            if (field == null)
+                field = RootDataRecord.Find(fieldName);
+            return field == null ? new string[0] : field.FieldValue.Where(v => !string.IsNullOrEmpty(v.value)).Select(v => v.value).ToArray();
+        }
+
+        /// <summary>A text in the user's language (one language: the text itself).</summary>
+        public string TranslateText(string text) { return Translate(text); }
+    }
+
+    public partial class FormManager
+    {
+        /// <summary>Makes the fields of a container (a section or the dialog's controls) editable or not, except those named.</summary>
+        public static void SetEditable(bool editable, object container, params string[] except)
+        {
+            IEnumerable<ViewControl> controls = container is ViewContainerBase ? ((ViewContainerBase)container).Items
+                : container as IEnumerable<ViewControl> ?? Enumerable.Empty<ViewControl>();
+            foreach (ViewControl control in controls)
+            {
+                if (except.Contains(control.name, StringComparer.OrdinalIgnoreCase))
+                    continue;
+                if (control is ViewInputField)
+                    ((ViewInputField)control).disabled = !editable;
+                if (control is ViewContainerBase)
+                    SetEditable(editable, control, except);
+            }
+        }
+
+        /// <summary>The data object of that name of the form's record, or null.</summary>
+        public DataObject FindDataObject(string name)
+        {
+            return Owner.FindDataObject(name);
+        }
+    }
+
+    public static partial class ApplicationDataHelper
+    {
+        /// <summary>The rows a select statement gives on the platform connection.</summary>
+        public static DataTable ExecuteDataTable(hermesHeader header, string commandText)
+        {
+            var manager = new DataManager(header.ConnString);
+            DataTable rows = manager.ExecuteDataSet(commandText, CommandType.Text).Tables[0];
+            manager.CloseConnection();
+            return rows;
+        }
+    }
+}
