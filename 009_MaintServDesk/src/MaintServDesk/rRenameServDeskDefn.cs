@@ -57,7 +57,7 @@ namespace MaintServDesk {
 			} else if (fieldName.Equals("serv_desk_id")) {
 				// Only the first marked row of the desk list is used; with none marked the name is
 				// empty.
-				var namesOfRowsFlaggedForDelete = GetMarkedItems("vbo_orgServDeskDefns_List");
+				var namesOfRowsFlaggedForDelete = GetMarkedItems("vbo_OrgServDeskDefns_List");
 				var sName = String.Empty;
 				foreach (var eachName in namesOfRowsFlaggedForDelete) {
 					sName = eachName;
@@ -70,7 +70,7 @@ namespace MaintServDesk {
 				decimal countHits = (decimal) ADODataManager.ExecuteScalar( "SELECT id FROM kasadmin.orgServDeskDefn WHERE ref=@ServDeskName AND PartitionID=@PartitionID", CommandType.Text );
 				return countHits;
 			} else if (fieldName.Equals("old_serv_desk_name")) {
-				var namesOfRowsFlaggedForDelete = GetMarkedItems("vbo_orgServDeskDefns_List");
+				var namesOfRowsFlaggedForDelete = GetMarkedItems("vbo_OrgServDeskDefns_List");
 				var sItem = String.Empty;
 				foreach (var eachName in namesOfRowsFlaggedForDelete) {
 					sItem = eachName;

@@ -88,3 +88,38 @@ namespace Pridavex.Application
         }
     }
 }
+
+namespace Pridavex.Application
+{
+    public partial class ApplicationBase
+    {
+        /// <summary>
+        /// A field bound to a column of a list (dbColumn="list.column", the list a view kasadmin.list) takes its
+        /// value from the list's marked row, as the platform fills a dialog opened on a marked row; the value is
+        /// kept in the posted record too, so that a save reads it as the user's.
+        /// </summary>
+        private string MarkedColumnValue(string fieldName, string dbColumn)
+        {
+            int dot = dbColumn.LastIndexOf('.');
+            if (dot <= 0 || GetMarkedItems(dbColumn.Substring(0, dot)).Length == 0)
+                return null;
+            string list = dbColumn.Substring(0, dot);
+            DataRow row = GetDataRow(hermes, list, "kasadmin." + list, list);
+            if (row == null || !row.Table.Columns.Contains(dbColumn.Substring(dot + 1)) || row[dbColumn.Substring(dot + 1)] is DBNull)
+                return null;
+            string value = Convert.ToString(row[dbColumn.Substring(dot + 1)], System.Globalization.CultureInfo.InvariantCulture);
+            DataObject posted = InteractionDialogRequest == null ? null : InteractionDialogRequest.DataObject;
+            if (posted != null && posted.DataRecord.Count > 0)
+                posted.DataRecord[0].Add(fieldName, value);
+            return value;
+        }
+
+        /// <summary>A template table's data that the plug-in does not give and that names a list the request marks: the list's marked rows (the view kasadmin.list).</summary>
+        private DataTable MarkedRowsOf(string listName)
+        {
+            if (string.IsNullOrEmpty(listName) || GetMarkedItems(listName).Length == 0)
+                return null;
+            return GetMarkedRows("kasadmin." + listName, listName);
+        }
+    }
+}

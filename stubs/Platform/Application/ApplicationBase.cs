@@ -548,6 +548,8 @@ namespace Pridavex.Application
                             constrained.FieldValidValue.Add(new FieldValidValue(item.Name, item.Value));
                     }
                 }
+                if (string.IsNullOrEmpty(current) && !string.IsNullOrEmpty(field.dbColumn))
+                    current = MarkedColumnValue(field.name, field.dbColumn);
                 object value = TranslateFieldValue(field.name, false, current);
                 if (value != null)
                     RootDataRecord.Add(field.name, value is DateTime ? ((DateTime)value).ToString("s", CultureInfo.InvariantCulture) : Convert.ToString(value, CultureInfo.InvariantCulture));
@@ -644,7 +646,7 @@ namespace Pridavex.Application
             KTransactionTemplate filled = template.HasAttribute("template") ? KTransactionTemplate.Load(template.GetAttribute("template")) : KTransactionTemplate.FromElement(template);
             KTransaction transaction = filled.Fill(this,
                 (data, field) => Given(TranslateFieldValue(field, true, PostedValue(field))),
-                (data, name, action) => Given(FillTemplateDataTable(name, action)));
+                (data, name, action) => Given(FillTemplateDataTable(name, action) ?? MarkedRowsOf(name)));
             XmlElement element = transaction.ToXml();
             string objectName;
             GetMarkedObjectNameOfTransaction(element, out objectName);
