@@ -5,7 +5,8 @@
 --   the columns policies, procedure variables and field rights keep (SDPolicy, KProcVar, SDFieldPermission)
 --   kasadmin.vbo_SDPolicies_General          a policy with its covered hours, as policy export reads it
 --   kasadmin.vbo_OrgServDeskDefns_Permissions the field rights of each role of a desk, as a desk export reads them
---   kasadmin.vbo_OrgServDeskDefns_StdStage,  a desk's stages and stage moves, as the stage graph draws them
+--   kasadmin.vbo_OrgServDeskDefns_StdStage,  a desk's stages (by name) and stage moves, as the stage graph draws them
+--                                            and desk maintenance reads them
 --     vbo_OrgServDeskDefns_StdStageTran
 --   dbo.sp_CheckTreeName                     the folder of that name under a tree folder (0 when none; a folder
 --                                            that is not there stands for the top, as sp_AddTreeNode has it)
@@ -222,7 +223,8 @@ GO
 
 CREATE VIEW kasadmin.vbo_OrgServDeskDefns_StdStage
 AS
-SELECT s.id AS ID, s.partitionId AS partitionID, d.ref AS base_ref, s.ref AS org_serv_desk_stage_ref,
+SELECT s.id AS ID, s.ref AS REF, s.partitionId AS partitionID, d.ref AS base_ref, s.codeRef AS org_serv_desk_stage_ref,
+       s.rowDesc AS org_serv_desk_stage_desc,
        CASE WHEN s.stageTranType IN ('Begin', 'End') THEN s.stageTranType ELSE 'Middle' END AS org_serv_deskstage_type,
        s.stageKProcFK AS org_serv_Desk_stage_proc,
        s.escKProcFK AS org_Serv_desk_stage_esc_proc, s.escTime AS org_serv_desk_stage_esc_time,
@@ -235,8 +237,8 @@ GO
 
 CREATE VIEW kasadmin.vbo_OrgServDeskDefns_StdStageTran
 AS
-SELECT t.id AS ID, t.partitionId AS partitionID, d.ref AS base_ref, f.ref AS org_serv_desk_stagetran_from,
-       o.ref AS org_serv_desk_Stagetran_to, o.stageTranType AS org_serv_desk_stagetran_trantype
+SELECT t.id AS ID, t.partitionId AS partitionID, d.ref AS base_ref, f.codeRef AS org_serv_desk_stagetran_from,
+       o.codeRef AS org_serv_desk_Stagetran_to, o.stageTranType AS org_serv_desk_stagetran_trantype
 FROM kasadmin.SDStageTran t
 JOIN kasadmin.orgServDeskDefn d ON d.id = t.orgServDeskDefnFK
 JOIN kasadmin.SDStage f ON f.id = t.fromStageFK

@@ -1,5 +1,6 @@
-// Desk maintenance of 009 through "Host interact", with the database checked: a desk's statuses (job 2). Then the
-// rules: the status Closed is not deleted, a duplicate name is refused, an empty name answers with its message.
+// Desk maintenance of 009 through "Host interact", with the database checked: a desk's statuses (job 2), a stage with
+// its transitions (job 3). Then the rules: the status Closed, the Begin stage and the last End stage are not
+// deleted, a duplicate name is refused, an empty name answers with its message.
 using System.Linq;
 using Pridavex.Model.Interaction;
 using Xunit;
@@ -72,6 +73,59 @@ namespace ServiceDesk.Tests
             InteractionResponse empty = Screens.Interact(Save("rAddStatusNew", deskMarked, "name", ""), "PartitionId", pid);
             Assert.Equal("Status is required.", Assert.Single(empty.ValidationErrors).message);
             Assert.Equal(2, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDStatus WHERE partitionId = @p", "@p", pid));
+        }
+
+        private static void Stage(decimal pid, decimal desk, string name, string kind)
+        {
+            Db.Exec("INSERT INTO kasadmin.SDStage (id, ref, partitionId, codeRef, orgServDeskDefnFK, stageTranType) VALUES (@id, @ref, @p, @code, @desk, @kind)",
+                "@id", Db.NewId(), "@ref", "Support||" + name, "@p", pid, "@code", name, "@desk", desk, "@kind", kind);
+        }
+
+        /// <summary>Whether the stage Working moves on to exactly the stages given (the transitions' refs: Working-stage).</summary>
+        private static void MovesOnTo(decimal pid, params string[] stages)
+        {
+            Assert.Equal(stages.Length, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDStageTran t JOIN kasadmin.SDStage f ON f.id = t.fromStageFK " +
+                "WHERE t.partitionId = @p AND f.ref = 'Support||Working'", "@p", pid));
+            foreach (string stage in stages)
+                Assert.Equal(1, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDStageTran t JOIN kasadmin.SDStage o ON o.id = t.toStageFK " +
+                    "WHERE t.partitionId = @p AND t.ref = @ref AND o.ref = @to", "@p", pid, "@ref", "Support||Working-" + stage, "@to", "Support||" + stage));
+        }
+
+        [Fact]
+        public void AStageIsAddedWithATransitionAndChanged()
+        {
+            decimal desk;
+            decimal pid = Desk(out desk);
+            Stage(pid, desk, "New", "Begin");
+            Stage(pid, desk, "Done", "End");
+            string deskMarked = Screens.Marked("vbo_OrgServDeskDefns_General", "Support");
+            Screens.Interact(Save("rAddStageNew", deskMarked, "name", "Working", "stage_type", "Middle", "stages", "Support||Done"), "PartitionId", pid);
+            Assert.Equal("Middle", Db.Scalar<string>("SELECT stageTranType FROM kasadmin.SDStage WHERE partitionId = @p AND ref = 'Support||Working'", "@p", pid));
+            MovesOnTo(pid, "Done");
+
+            string stageMarked = deskMarked + Screens.Marked("vbo_OrgServDeskDefns_StdStage", "Support||Working");
+            string change = Screens.Request("controller=\"rChgStageNew\" commandType=\"SAVE\" eventName=\"Save\"", stageMarked +
+                "<RootDataRecord><Field name=\"name\"><Value>Working</Value></Field><Field name=\"desc\"><Value>Hands back</Value></Field>" +
+                "<Field name=\"stages\"><Value>Support||Done</Value><Value>Support||New</Value></Field></RootDataRecord>");
+            Screens.Interact(change, "PartitionId", pid);
+            Assert.Equal("Hands back", Db.Scalar<string>("SELECT rowDesc FROM kasadmin.SDStage WHERE partitionId = @p AND ref = 'Support||Working'", "@p", pid));
+            MovesOnTo(pid, "Done", "New");
+        }
+
+        [Fact]
+        public void TheBeginStageAndTheLastEndStageAreNotDeleted()
+        {
+            decimal desk;
+            decimal pid = Desk(out desk);
+            Stage(pid, desk, "New", "Begin");
+            Stage(pid, desk, "Done", "End");
+            int exitCode;
+            foreach (string stage in new[] { "New", "Done" })
+            {
+                InteractionResponse response = Screens.Interact(Save("rDelStageNew", Screens.Marked("vbo_OrgServDeskDefns_StdStage", "Support||" + stage)), out exitCode, "PartitionId", pid);
+                Assert.Equal(stage == "New" ? "Cannot Delete Begin Stage" : "Cannot Delete the Only End Stage", response.Response.message);
+            }
+            Assert.Equal(2, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDStage WHERE partitionId = @p", "@p", pid));
         }
     }
 }
