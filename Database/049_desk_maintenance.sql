@@ -3,6 +3,7 @@
 --   kasadmin.vbo_OrgServDeskDefns_StdStatus,     a desk's statuses, priorities, severities, resolutions and task
 --     _StdPriority, _StdSeverity,                statuses (the desk's ref as base_ref, the name as code)
 --     _StdSolutionType, _StdTaskStatus
+--   kasadmin.vbo_OrgServDeskDefns_AssocPools   a desk's pools
 CREATE VIEW kasadmin.vbo_OrgServDeskDefns_General
 AS
 SELECT d.id AS ID, d.ref AS REF, d.partitionId AS PartitionID, d.rowDesc AS org_serv_desk_desc,
@@ -48,4 +49,12 @@ AS
 SELECT t.id AS ID, t.ref AS REF, t.partitionId AS PartitionID, d.ref AS base_ref, t.codeRef AS task_coderef
 FROM kasadmin.sdTaskStatus t
 JOIN kasadmin.orgServDeskDefn d ON d.id = t.orgServDeskDefnFK
+GO
+
+-- A desk's pools (kasadmin.vbo_OrgServDeskDefns_AssocPools: the pool's ref, its name as PoolRef, the desk's ref).
+CREATE VIEW kasadmin.vbo_OrgServDeskDefns_AssocPools
+AS
+SELECT p.id AS ID, p.ref AS REF, p.partitionId AS PartitionID, d.ref AS base_ref, p.poolRef AS PoolRef, p.rowDesc AS org_serv_desk_pool_desc
+FROM kasadmin.SDPool p
+JOIN kasadmin.orgServDeskDefn d ON d.id = p.orgServDeskDefnFK
 GO

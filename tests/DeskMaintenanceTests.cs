@@ -1,5 +1,5 @@
 // Desk maintenance of 009 through "Host interact", with the database checked: a desk's statuses (job 2), a stage with
-// its transitions (job 3). Then the rules: the status Closed, the Begin stage and the last End stage are not
+// its transitions (job 3), a pool of two users (job 4). Then the rules: the status Closed, the Begin stage and the last End stage are not
 // deleted, a duplicate name is refused, an empty name answers with its message.
 using System.Linq;
 using Pridavex.Model.Interaction;
@@ -126,6 +126,21 @@ namespace ServiceDesk.Tests
                 Assert.Equal(stage == "New" ? "Cannot Delete Begin Stage" : "Cannot Delete the Only End Stage", response.Response.message);
             }
             Assert.Equal(2, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDStage WHERE partitionId = @p", "@p", pid));
+        }
+
+        [Fact]
+        public void APoolIsAddedWithTwoUsers()
+        {
+            decimal desk;
+            decimal pid = Desk(out desk);
+            foreach (string user in new[] { "ann", "bob" })
+                Db.Exec("INSERT INTO dbo.partnerUser (id, ref, partitionId, adminId) VALUES (@id, @ref, @p, 1)", "@id", Db.NewId(), "@ref", user, "@p", pid);
+            string save = Screens.Request("controller=\"rAddSDPool\" commandType=\"SAVE\" eventName=\"Save\"", Screens.Marked("vbo_OrgServDeskDefns_General", "Support") +
+                "<RootDataRecord><Field name=\"ref\"><Value>Field</Value></Field><Field name=\"column_selector_control\"><Value>ann</Value><Value>bob</Value></Field></RootDataRecord>");
+            Screens.Interact(save, "PartitionId", pid);
+            Assert.Equal(desk, Db.Scalar<decimal>("SELECT orgServDeskDefnFK FROM kasadmin.SDPool WHERE partitionId = @p AND ref = 'Support||Field' AND poolRef = 'Field'", "@p", pid));
+            Assert.Equal(2, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDPoolUser u JOIN kasadmin.SDPool p ON p.id = u.sdPoolFK JOIN dbo.partnerUser m ON m.id = u.partnerUserFK " +
+                "WHERE p.partitionId = @p AND p.ref = 'Support||Field' AND m.ref IN ('ann', 'bob')", "@p", pid));
         }
     }
 }

@@ -243,6 +243,7 @@ namespace Pridavex.Model.Interaction
         [XmlElement("SectionContainer", typeof(ViewSectionContainer))]
         [XmlElement("ChainedComboboxContainer", typeof(ChainedComboboxContainer))]
         [XmlElement("GridContainer", typeof(ViewGridContainer))]
+        [XmlElement("ColumnSelectorField", typeof(ViewColumnSelectorField))]
         public ViewComponentCollection Items { get; set; }
 
         public override T Find<T>(string name)
