@@ -1,6 +1,7 @@
-// Desk maintenance of 009 through "Host interact", with the database checked: a desk's statuses (job 2), a stage with
+// Desk maintenance of 009 through "Host interact", with the database checked: a desk changed, renamed and deleted
+// (job 1), a desk's statuses (job 2), a stage with
 // its transitions (job 3), a pool of two users (job 4). Then the rules: the status Closed, the Begin stage and the last End stage are not
-// deleted, a duplicate name is refused, an empty name answers with its message.
+// deleted, a duplicate name is refused (a status, a desk's new name), an empty name answers with its message.
 using System.Linq;
 using Pridavex.Model.Interaction;
 using Xunit;
@@ -29,6 +30,38 @@ namespace ServiceDesk.Tests
         private static string Status(decimal pid, string statusRef, string column)
         {
             return Db.Scalar<string>("SELECT " + column + " FROM kasadmin.SDStatus WHERE partitionId = @p AND ref = @ref", "@p", pid, "@ref", statusRef);
+        }
+
+        private static string DeskColumn(decimal desk, string column)
+        {
+            return Db.Scalar<string>("SELECT " + column + " FROM kasadmin.orgServDeskDefn WHERE id = @id", "@id", desk);
+        }
+
+        [Fact]
+        public void ADeskIsChangedRenamedAndDeleted()
+        {
+            decimal desk;
+            decimal pid = Desk(out desk);
+            Screens.Interact(Save("rChgServDeskDefnNew", Screens.Marked("vbo_OrgServDeskDefns_General", "Support"),
+                "description", "First line", "prefix", "SP", "auto_insert_combobox", "hidden"), "PartitionId", pid);
+            Assert.Equal("First line|SP|N|Y", DeskColumn(desk, "rowDesc") + "|" + DeskColumn(desk, "sdPrefix") + "|" + DeskColumn(desk, "autoInsertNoteFlag") + "|" + DeskColumn(desk, "autoHiddenNoteFlag"));
+
+            Screens.Interact(Save("rRenameServDeskDefn", Screens.Marked("vbo_OrgServDeskDefns_List", "Support"), "ref", "Helpdesk"), "PartitionId", pid);
+            Assert.Equal("Helpdesk", DeskColumn(desk, "ref"));
+
+            Screens.Interact(Save("rDelServDeskDefnNew", Screens.Marked("vbo_OrgServDeskDefns_List", "Helpdesk")), "PartitionId", pid);
+            Assert.Null(DeskColumn(desk, "ref"));
+        }
+
+        [Fact]
+        public void ADeskIsNotRenamedAsAnother()
+        {
+            decimal desk;
+            decimal pid = Desk(out desk);
+            DataLayerTests.AddDesk(pid, "Field");
+            InteractionResponse response = Screens.Interact(Save("rRenameServDeskDefn", Screens.Marked("vbo_OrgServDeskDefns_List", "Support"), "ref", "Field"), "PartitionId", pid);
+            Assert.Equal("A service desk of that name exists already.", Assert.Single(response.ValidationErrors).message);
+            Assert.Equal("Support", DeskColumn(desk, "ref"));
         }
 
         [Fact]
