@@ -4,7 +4,8 @@
 --   desk (kasadmin.sdTaskDefinition: the tasks without a ticket); the platform's user inbox (dbo.inboxMessage)
 --   the columns policies, procedure variables and field rights keep (SDPolicy, KProcVar, SDFieldPermission)
 --   kasadmin.vbo_SDPolicies_General          a policy with its covered hours, as policy export reads it
---   kasadmin.vbo_OrgServDeskDefns_Permissions the field rights of each role of a desk, as a desk export reads them
+--   kasadmin.vbo_OrgServDeskDefns_Permissions the field rights of each role of a desk, as a desk export and the role
+--                                            access dialogs (009) read them
 --   kasadmin.vbo_OrgServDeskDefns_StdStage,  a desk's stages (by name) and stage moves, as the stage graph draws them
 --                                            and desk maintenance reads them
 --     vbo_OrgServDeskDefns_StdStageTran
@@ -214,7 +215,8 @@ CREATE VIEW kasadmin.vbo_OrgServDeskDefns_Permissions
 AS
 SELECT d.id AS ServDeskDefnID, d.ref AS ServDeskDefnRef, d.partitionId AS PartitionID, rp.adminGroupId AS adminGroupID,
        ag.adminGroupName, rp.editingTemplate AS roleEditingTemplate, fp.codeRef AS Field, fp.fieldType AS FieldType,
-       fp.accessType AS AccessCode, fp.fieldOrder
+       ISNULL(fp.accessType, 0) AS AccessCode, fp.fieldOrder, fp.ref AS Ref, fp.codeRef AS Caption, fp.customFieldFK AS id,
+       CASE WHEN fp.customFieldFK IS NULL THEN NULL ELSE d.ref + '||' + fp.codeRef END AS CustomFieldRef
 FROM kasadmin.SDRolePermission rp
 JOIN kasadmin.orgServDeskDefn d ON d.id = rp.orgServDeskDefnFK
 JOIN dbo.adminGroup ag ON ag.adminGroupId = rp.adminGroupId

@@ -4,6 +4,8 @@
 --     _StdPriority, _StdSeverity,                statuses (the desk's ref as base_ref, the name as code)
 --     _StdSolutionType, _StdTaskStatus
 --   kasadmin.vbo_OrgServDeskDefns_AssocPools   a desk's pools
+--   kasadmin.vbo_OrgServDeskDefns_StdCategory  a desk's categories (the top level)
+--   kasadmin.vbo_OrgServDeskDefns_AssocAdminGroups, vbo_AdminGroups_AssocOrgServDeskDefns   role access to desks
 CREATE VIEW kasadmin.vbo_OrgServDeskDefns_General
 AS
 SELECT d.id AS ID, d.ref AS REF, d.partitionId AS PartitionID, d.rowDesc AS org_serv_desk_desc,
@@ -58,4 +60,33 @@ AS
 SELECT p.id AS ID, p.ref AS REF, p.partitionId AS PartitionID, d.ref AS base_ref, p.poolRef AS PoolRef, p.rowDesc AS org_serv_desk_pool_desc
 FROM kasadmin.SDPool p
 JOIN kasadmin.orgServDeskDefn d ON d.id = p.orgServDeskDefnFK
+GO
+
+-- The roles with access to a desk (the desk's side, keyed by the role permission's ref) and the desks a role has
+-- access to (the role's side, keyed by the desk's ref).
+CREATE VIEW kasadmin.vbo_OrgServDeskDefns_AssocAdminGroups
+AS
+SELECT rp.id AS ID, rp.ref AS REF, rp.partitionId AS PartitionId, rp.adminGroupId, g.adminGroupName, d.ref AS ServDeskDefnRef,
+       d.id AS ServDeskDefnID, rp.editingTemplate
+FROM kasadmin.SDRolePermission rp
+JOIN kasadmin.orgServDeskDefn d ON d.id = rp.orgServDeskDefnFK
+JOIN dbo.adminGroup g ON g.adminGroupId = rp.adminGroupId
+GO
+
+CREATE VIEW kasadmin.vbo_AdminGroups_AssocOrgServDeskDefns
+AS
+SELECT rp.id AS ID, d.ref AS REF, rp.ref AS PermissionRef, rp.partitionId AS PartitionId, rp.adminGroupId, g.adminGroupName,
+       d.ref AS ServDeskDefnRef, d.id AS ServDeskDefnID, rp.editingTemplate
+FROM kasadmin.SDRolePermission rp
+JOIN kasadmin.orgServDeskDefn d ON d.id = rp.orgServDeskDefnFK
+JOIN dbo.adminGroup g ON g.adminGroupId = rp.adminGroupId
+GO
+
+-- A desk's categories, its top level (kasadmin.vbo_OrgServDeskDefns_StdCategory, keyed by ref).
+CREATE VIEW kasadmin.vbo_OrgServDeskDefns_StdCategory
+AS
+SELECT c.id AS ID, c.ref AS REF, c.partitionId AS PartitionID, d.ref AS base_ref, c.codeRef, c.rowDesc AS org_serv_desk_category_desc
+FROM kasadmin.SDCategory c
+JOIN kasadmin.orgServDeskDefn d ON d.id = c.orgServDeskDefnFK
+WHERE c.sdCategoryFK IS NULL
 GO

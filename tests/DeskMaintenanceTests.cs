@@ -1,6 +1,6 @@
-// Desk maintenance of 009 through "Host interact", with the database checked: a desk changed, renamed and deleted
-// (job 1), a desk's statuses (job 2), a stage with
-// its transitions (job 3), a pool of two users (job 4). Then the rules: the status Closed, the Begin stage and the last End stage are not
+// Desk maintenance of 009 through "Host interact", with the database checked: a desk added from a template (with a
+// category and its sub-category), changed, renamed and deleted (job 1), a desk's statuses (job 2), a stage with
+// its transitions (job 3), a pool of two users and a role's access to desks, from both sides (job 4). Then the rules: the status Closed, the Begin stage and the last End stage are not
 // deleted, a duplicate name is refused (a status, a desk's new name), an empty name answers with its message.
 using System.Linq;
 using Pridavex.Model.Interaction;
@@ -35,6 +35,17 @@ namespace ServiceDesk.Tests
         private static string DeskColumn(decimal desk, string column)
         {
             return Db.Scalar<string>("SELECT " + column + " FROM kasadmin.orgServDeskDefn WHERE id = @id", "@id", desk);
+        }
+
+        [Fact]
+        public void ADeskIsAddedFromATemplate()
+        {
+            decimal pid = Screens.NewPartition();
+            Screens.Interact(Save("rAddServDeskDefnNew", "", "template_radio", "select", "template", "Basic Desk.xml", "ref", "Network", "prefix", "NW",
+                "policy", "99999999999999999999999999", "email", "99999999999999999999999999"), "PartitionId", pid);
+            Assert.Equal("NW", Db.Scalar<string>("SELECT sdPrefix FROM kasadmin.orgServDeskDefn WHERE partitionId = @p AND ref = 'Network'", "@p", pid));
+            Assert.Equal("Hardware", Db.Scalar<string>("SELECT c.codeRef FROM kasadmin.SDCategory s JOIN kasadmin.SDCategory c ON c.id = s.sdCategoryFK " +
+                "WHERE s.partitionId = @p AND s.ref = 'Network||Hardware||Printer'", "@p", pid));
         }
 
         [Fact]
@@ -174,6 +185,37 @@ namespace ServiceDesk.Tests
             Assert.Equal(desk, Db.Scalar<decimal>("SELECT orgServDeskDefnFK FROM kasadmin.SDPool WHERE partitionId = @p AND ref = 'Support||Field' AND poolRef = 'Field'", "@p", pid));
             Assert.Equal(2, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDPoolUser u JOIN kasadmin.SDPool p ON p.id = u.sdPoolFK JOIN dbo.partnerUser m ON m.id = u.partnerUserFK " +
                 "WHERE p.partitionId = @p AND p.ref = 'Support||Field' AND m.ref IN ('ann', 'bob')", "@p", pid));
+        }
+
+        private static string Access(decimal pid, string permission, string column)
+        {
+            return Db.Scalar<string>("SELECT CONVERT(nvarchar(10), " + column + ") FROM kasadmin.SDFieldPermission WHERE partitionId = @p AND ref = @ref", "@p", pid, "@ref", permission);
+        }
+
+        [Fact]
+        public void ARoleIsGivenAccessAndChangedFromTheDeskAndTheRole()
+        {
+            decimal desk;
+            decimal pid = Desk(out desk);
+            DataLayerTests.AddDesk(pid, "Field");
+            decimal field = Db.Scalar<decimal>("SELECT id FROM kasadmin.orgServDeskDefn WHERE partitionId = @p AND ref = 'Field'", "@p", pid);
+            int role = (int)(Db.NewId() % 1000000000);
+            Db.Exec("INSERT INTO dbo.adminGroup (adminGroupId, adminGroupName, partitionId) VALUES (@id, 'Technician', @p)", "@id", role, "@p", pid);
+            string r = role.ToString();
+
+            Screens.Interact(Save("rAddAdminGroup", Screens.Marked("vbo_OrgServDeskDefns_General", "Support"), "admin_group_name", r, "Summary", "3"), "PartitionId", pid);
+            Assert.Equal(desk, Db.Scalar<decimal>("SELECT orgServDeskDefnFK FROM kasadmin.SDRolePermission WHERE partitionId = @p AND ref = @ref AND adminGroupId = @g", "@p", pid, "@ref", r + "||Support", "@g", role));
+            Assert.Equal("3", Access(pid, r + r + "||Support||Summary", "accessType"));
+            Screens.Interact(Save("rChgAdminGroup", Screens.Marked("vbo_OrgServDeskDefns_List", "Support") + Screens.Marked("vbo_OrgServDeskDefns_AssocAdminGroups", r + "||Support"),
+                "Summary", "1"), "PartitionId", pid);
+            Assert.Equal("1", Access(pid, r + r + "||Support||Summary", "accessType"));
+
+            Screens.Interact(Save("rAssignAdminGroup", Screens.Marked("vbo_AdminGroups_List", "Technician"), "serv_desk_ref", field.ToString(), "Summary", "3"), "PartitionId", pid);
+            Assert.Equal(field, Db.Scalar<decimal>("SELECT orgServDeskDefnFK FROM kasadmin.SDRolePermission WHERE partitionId = @p AND ref = @ref", "@p", pid, "@ref", r + "||Field"));
+            Screens.Interact(Save("rChangeAdminGroup", Screens.Marked("vbo_AdminGroups_List", "Technician") + Screens.Marked("vbo_AdminGroups_AssocOrgServDeskDefns", "Field"),
+                "noteDeleteFlag", "Y", "Summary", "2"), "PartitionId", pid);
+            Assert.Equal("Y", Db.Scalar<string>("SELECT noteDeleteFlag FROM kasadmin.SDRolePermission WHERE partitionId = @p AND ref = @ref", "@p", pid, "@ref", r + "||Field"));
+            Assert.Equal("2", Access(pid, r + "||Field||Summary", "accessType"));
         }
     }
 }

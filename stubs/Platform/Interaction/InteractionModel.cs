@@ -573,7 +573,7 @@ namespace Pridavex.Model.Interaction
     }
 
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class ConstrainedStringField : Field
+    public class ConstrainedStringField : StringField
     {
         public ConstrainedStringField() { FieldValidValue = new FieldValidValueCollection(); }
 
