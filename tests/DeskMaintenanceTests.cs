@@ -1,5 +1,5 @@
 // Desk maintenance of 009 through "Host interact", with the database checked: a desk added from a template (with a
-// category and its sub-category), changed, renamed and deleted (job 1), a desk's statuses (job 2), a stage with
+// category and its sub-category, then deleted), changed, renamed and deleted (job 1), a desk's statuses (job 2), a stage with
 // its transitions (job 3), a pool of two users and a role's access to desks, from both sides (job 4). Then the rules: the status Closed, the Begin stage and the last End stage are not
 // deleted, a duplicate name is refused (a status, a desk's new name), an empty name answers with its message.
 using System.Linq;
@@ -38,7 +38,7 @@ namespace ServiceDesk.Tests
         }
 
         [Fact]
-        public void ADeskIsAddedFromATemplate()
+        public void ADeskIsAddedFromATemplateAndItsCategoryDeleted()
         {
             decimal pid = Screens.NewPartition();
             Screens.Interact(Save("rAddServDeskDefnNew", "", "template_radio", "select", "template", "Basic Desk.xml", "ref", "Network", "prefix", "NW",
@@ -46,6 +46,9 @@ namespace ServiceDesk.Tests
             Assert.Equal("NW", Db.Scalar<string>("SELECT sdPrefix FROM kasadmin.orgServDeskDefn WHERE partitionId = @p AND ref = 'Network'", "@p", pid));
             Assert.Equal("Hardware", Db.Scalar<string>("SELECT c.codeRef FROM kasadmin.SDCategory s JOIN kasadmin.SDCategory c ON c.id = s.sdCategoryFK " +
                 "WHERE s.partitionId = @p AND s.ref = 'Network||Hardware||Printer'", "@p", pid));
+
+            Screens.Interact(Save("rDelCategoryNew", Screens.Marked("vbo_OrgServDeskDefns_StdCategory", "Network||Hardware")), "PartitionId", pid);
+            Assert.Equal(0, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDCategory WHERE partitionId = @p", "@p", pid));
         }
 
         [Fact]

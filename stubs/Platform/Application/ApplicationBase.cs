@@ -853,7 +853,7 @@ namespace Pridavex.Application
         }
     }
 
-    /// <summary>A plug-in that acts at once on what is marked: its save runs on the first request.</summary>
+    /// <summary>A plug-in that acts at once on what is marked: its form is read (its fields, from the marked rows) and its save runs on the first request.</summary>
     public class WindowlessBase : ApplicationBase
     {
         public WindowlessBase(string dialogFileName) : base(dialogFileName) { }
@@ -866,6 +866,7 @@ namespace Pridavex.Application
             try
             {
                 LoadForm();
+                ReadDataValues();
                 int rc = SaveData();
                 if (rc >= 0)
                     SetComplete();
