@@ -110,7 +110,7 @@ namespace Pridavex.Application
     }
 
     /// <summary>A form: its meta-objects and its view (nested containers and fields).</summary>
-    public class FormManager
+    public partial class FormManager
     {
         private readonly MetaObjectCollection metaObjects = new MetaObjectCollection();
 
@@ -429,7 +429,7 @@ namespace Pridavex.Application
 
         private void Show()
         {
-            if (!LoadForm())
+            if (LoadForm() == null)
                 return;
             ReadDataValues();
             OnDataLoaded();
@@ -501,8 +501,8 @@ namespace Pridavex.Application
         /// <summary>The dialog is opened (first request).</summary>
         protected virtual void OnStart() { }
 
-        /// <summary>Reads the form of the dialog definition; false when it has none.</summary>
-        protected virtual bool LoadForm()
+        /// <summary>Reads the form of the dialog definition; null when it has none.</summary>
+        protected virtual FormManager LoadForm()
         {
             if (form == null && dialogDocument != null)
             {
@@ -515,7 +515,7 @@ namespace Pridavex.Application
                     foreach (DataField field in posted.Items)
                         RootDataRecord.Add(field.name, field.Value);
             }
-            return form != null;
+            return form;
         }
 
         private DataRecord PostedRecord
@@ -548,6 +548,8 @@ namespace Pridavex.Application
                             constrained.FieldValidValue.Add(new FieldValidValue(item.Name, item.Value));
                     }
                 }
+                if (string.IsNullOrEmpty(current) && !string.IsNullOrEmpty(field.dbColumn))
+                    current = MarkedColumnValue(field.name, field.dbColumn);
                 object value = TranslateFieldValue(field.name, false, current);
                 if (value != null)
                     RootDataRecord.Add(field.name, value is DateTime ? ((DateTime)value).ToString("s", CultureInfo.InvariantCulture) : Convert.ToString(value, CultureInfo.InvariantCulture));
@@ -644,7 +646,7 @@ namespace Pridavex.Application
             KTransactionTemplate filled = template.HasAttribute("template") ? KTransactionTemplate.Load(template.GetAttribute("template")) : KTransactionTemplate.FromElement(template);
             KTransaction transaction = filled.Fill(this,
                 (data, field) => Given(TranslateFieldValue(field, true, PostedValue(field))),
-                (data, name, action) => Given(FillTemplateDataTable(name, action)));
+                (data, name, action) => Given(FillTemplateDataTable(name, action) ?? MarkedRowsOf(name)));
             XmlElement element = transaction.ToXml();
             string objectName;
             GetMarkedObjectNameOfTransaction(element, out objectName);
@@ -851,7 +853,7 @@ namespace Pridavex.Application
         }
     }
 
-    /// <summary>A plug-in that acts at once on what is marked: its save runs on the first request.</summary>
+    /// <summary>A plug-in that acts at once on what is marked: its form is read (its fields, from the marked rows) and its save runs on the first request.</summary>
     public class WindowlessBase : ApplicationBase
     {
         public WindowlessBase(string dialogFileName) : base(dialogFileName) { }
@@ -864,6 +866,7 @@ namespace Pridavex.Application
             try
             {
                 LoadForm();
+                ReadDataValues();
                 int rc = SaveData();
                 if (rc >= 0)
                     SetComplete();
