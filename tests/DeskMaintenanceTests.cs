@@ -1,5 +1,6 @@
 // Desk maintenance of 009 through "Host interact", with the database checked: a desk added from a template (with a
-// category and its sub-category, then deleted), changed, renamed and deleted (job 1), a desk's statuses (job 2), a stage with
+// category and its sub-category, then deleted), changed, renamed and deleted, a category added with a sub-category through its
+// dialog and changed (job 1), a desk's statuses (job 2), a stage with
 // its transitions (job 3), a pool of two users and a role's access to desks, from both sides (job 4). Then the rules: the status Closed, the Begin stage and the last End stage are not
 // deleted, a duplicate name is refused (a status, a desk's new name), an empty name answers with its message.
 using System.Linq;
@@ -49,6 +50,38 @@ namespace ServiceDesk.Tests
 
             Screens.Interact(Save("rDelCategoryNew", Screens.Marked("vbo_OrgServDeskDefns_StdCategory", "Network||Hardware")), "PartitionId", pid);
             Assert.Equal(0, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDCategory WHERE partitionId = @p", "@p", pid));
+        }
+
+        /// <summary>A request of the category dialog open in the test's session (its partition's id): a command, the controller pressed.</summary>
+        private static void Dialog(string controller, string command, string pressed, string inner, decimal pid)
+        {
+            Screens.Interact(Screens.Request("controller=\"" + controller + "\" commandType=\"" + command + "\" eventName=\"" + pressed + "\"", inner),
+                "PartitionId", pid, "AppSessionId", pid);
+        }
+
+        private static string Prompt(string input)
+        {
+            return "<PreController><Item xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:type=\"PreControllerPrompt\" input=\"" + input + "\" /></PreController>";
+        }
+
+        [Fact]
+        public void ACategoryIsAddedWithASubCategoryAndChangedThroughItsDialog()
+        {
+            decimal pid = Screens.NewPartition();
+            DataLayerTests.AddDesk(pid, "Catalogue");
+            string desk = Screens.Marked("vbo_OrgServDeskDefns_List", "Catalogue");
+            Dialog("rAddCategoryNew", "KS_CMD_INIT_SCREEN", "", desk, pid);
+            Dialog("rAddCategoryNew", "CMD_DIALOG_EVENT", "add_subcat_lvl1", desk + Screens.Record("name", "Hardware") + Prompt("Printer"), pid);
+            Dialog("rAddCategoryNew", "CMD_DIALOG_EVENT", "Save", desk + Screens.Record("name", "Hardware", "sub_category_lvl1", "Printer"), pid);
+            const string tree = "SELECT c.codeRef + '/' + s.codeRef FROM kasadmin.SDCategory c JOIN kasadmin.SDCategory s ON s.sdCategoryFK = c.id " +
+                "WHERE c.partitionId = @p AND c.ref = 'Catalogue||Hardware'";
+            Assert.Equal("Hardware/Printer", Db.Scalar<string>(tree, "@p", pid));
+
+            string category = desk + Screens.Marked("vbo_OrgServDeskDefns_StdCategory", "Catalogue||Hardware");
+            Dialog("rChgCategoryNew", "KS_CMD_INIT_SCREEN", "", category, pid);
+            Dialog("rChgCategoryNew", "CMD_DIALOG_EVENT", "chg_subcat_lvl1", category + Screens.Record("name", "Hardware", "sub_category_lvl1", "Printer") + Prompt("Scanner"), pid);
+            Dialog("rChgCategoryNew", "CMD_DIALOG_EVENT", "Save", category + Screens.Record("name", "Devices", "sub_category_lvl1", "Scanner"), pid);
+            Assert.Equal("Devices/Scanner", Db.Scalar<string>(tree, "@p", pid));
         }
 
         [Fact]

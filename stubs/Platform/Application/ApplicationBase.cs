@@ -10,7 +10,7 @@
 //   OnDataLoaded, ModifyControls; a controller: a postback handler, else OnActionCommand, else Save/Cancel;
 //   saving: LoadForm, ReadDataValues (the plug-in is made anew for each request), Validate, SaveData (FillTemplateDataTable per data table of the template and
 //   TranslateFieldValue(field, true, posted value) per field -> GetMarkedObjectNameOfTransaction ->
-//   ExecuteTransaction), PostProcess; then GenerateCompleteResponse. A failure is answered as a system error.
+//   ExecuteTransaction), PostProcess (also at the end of any other request the dialog stays open after); then GenerateCompleteResponse. A failure is answered as a system error.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -232,6 +232,7 @@ namespace Pridavex.Application
         private FormManager form;
         private bool fatal;
         private bool complete;
+        private bool postProcessed;
         private Dictionary<string, string> messages;
         private DataRecord original;
 
@@ -372,6 +373,9 @@ namespace Pridavex.Application
                         Act(request.activeController ?? "");
                         break;
                 }
+                // Each request of a dialog that stays open ends with PostProcess (a save runs it itself).
+                if (!postProcessed && !complete)
+                    PostProcess();
             }
             catch (Exception ex)
             {
@@ -463,6 +467,7 @@ namespace Pridavex.Application
                 InteractionDialogResponse.responseCode = KS_RESPONSE_CODES.KS_CODE_DIALOG_VALIDATION_ERROR;
                 return;
             }
+            postProcessed = true;
             if (PostProcess() && !complete)
                 SetComplete();
         }
@@ -694,7 +699,7 @@ namespace Pridavex.Application
             return 0;
         }
 
-        /// <summary>After a save; false keeps the dialog open.</summary>
+        /// <summary>After a save (false keeps the dialog open) and after each other request of an open dialog.</summary>
         public virtual bool PostProcess() { return true; }
 
         // ---- helpers -----------------------------------------------------------------------------

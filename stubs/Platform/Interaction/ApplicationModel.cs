@@ -135,6 +135,7 @@ namespace Pridavex.Model.Interaction
 
     [XmlType(Namespace = InteractionNamespace.Uri)]
     [XmlInclude(typeof(PreControllerPrompt))]
+    [XmlInclude(typeof(PreControllerYesNo))]
     public class PreController
     {
         public object Item { get; set; }
@@ -244,6 +245,8 @@ namespace Pridavex.Model.Interaction
         [XmlElement("ChainedComboboxContainer", typeof(ChainedComboboxContainer))]
         [XmlElement("GridContainer", typeof(ViewGridContainer))]
         [XmlElement("ColumnSelectorField", typeof(ViewColumnSelectorField))]
+        [XmlElement("DivisionContainer", typeof(ViewDivisionContainer))]
+        [XmlElement("LabelField", typeof(ViewLabelField))]
         public ViewComponentCollection Items { get; set; }
 
         public override T Find<T>(string name)

@@ -1,6 +1,6 @@
 // Stand-in for the parts of the platform's interaction model (Pridavex.Model.Interaction) and shared model
 // (Pridavex.Model.Shared) that 009's desk maintenance dialogs use: a tree node (the category tree a category
-// dialog keeps between requests), a row's record status.
+// dialog keeps between requests, the prompt its sub-category buttons ask before they run), a row's record status.
 using System.Collections.Generic;
 using System.Xml.Serialization;
 
@@ -116,6 +116,12 @@ namespace Pridavex.Model.Interaction
 
         /// <summary>The controls.</summary>
         public ViewControlCollection Items { get { return this; } }
+    }
+
+    public partial class InteractionRequest
+    {
+        /// <summary>A pre-controller's answer (the text a prompt asked for, as its input).</summary>
+        public PreController PreController { get; set; }
     }
 
     public partial class InteractionController

@@ -2,7 +2,7 @@
 // GenericPluginBase and its kin: ApplicationBase, WindowlessBase, ...) that an interaction reaches, by its
 // controller or by a page's chained response. The request goes to the plug-in over the bus as an
 // InteractionDialogRequest (command, controller pressed as eventName, list, marked rows, interactive objects,
-// the dialog's record); its DialogResponse comes back as the InteractionResponse (response, record and
+// the dialog's record, a pre-controller's answer); its DialogResponse comes back as the InteractionResponse (response, record and
 // messages, validation errors, the form's meta-objects and view, the interactive objects it hands on). A
 // response that forwards to another class (conduit, plugin, className) is followed as a chained response.
 using System;
@@ -47,6 +47,7 @@ namespace Pridavex.AppFoundation.Presentation
                 activeObjectName = request.activeObjectName,
                 MarkedObjects = request.MarkedObjects ?? new MarkedObjectCollection(),
                 InteractiveInput = request.InteractiveObjects ?? new InteractiveObjects(),
+                PreController = request.PreController,
             };
             if (request.RootDataRecord != null)
             {
