@@ -66,7 +66,7 @@ GO
 -- access to (the role's side, keyed by the desk's ref).
 CREATE VIEW kasadmin.vbo_OrgServDeskDefns_AssocAdminGroups
 AS
-SELECT rp.id AS ID, rp.ref AS REF, rp.partitionId AS PartitionId, rp.adminGroupId, g.adminGroupName, d.ref AS ServDeskDefnRef,
+SELECT rp.id AS ID, rp.ref AS REF, rp.partitionId AS PartitionId, rp.adminGroupId, g.adminGroupName, g.internalCode, d.ref AS ServDeskDefnRef,
        d.id AS ServDeskDefnID, rp.editingTemplate
 FROM kasadmin.SDRolePermission rp
 JOIN kasadmin.orgServDeskDefn d ON d.id = rp.orgServDeskDefnFK

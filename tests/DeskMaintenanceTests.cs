@@ -1,7 +1,7 @@
 // Desk maintenance of 009 through "Host interact", with the database checked: a desk added from a template (with a
 // category and its sub-category, then deleted), changed, renamed and deleted, a category added with a sub-category through its
 // dialog and changed (job 1), a desk's statuses (job 2), a stage with
-// its transitions (job 3), a pool of two users and a role's access to desks, from both sides (job 4). Then the rules: the status Closed, the Begin stage and the last End stage are not
+// its transitions (job 3), a pool of two users and a role's access to desks, from both sides, its dialog showing the field rights (job 4). Then the rules: the status Closed, the Begin stage and the last End stage are not
 // deleted, a duplicate name is refused (a status, a desk's new name), an empty name answers with its message.
 using System.Linq;
 using Pridavex.Model.Interaction;
@@ -252,6 +252,22 @@ namespace ServiceDesk.Tests
                 "noteDeleteFlag", "Y", "Summary", "2"), "PartitionId", pid);
             Assert.Equal("Y", Db.Scalar<string>("SELECT noteDeleteFlag FROM kasadmin.SDRolePermission WHERE partitionId = @p AND ref = @ref", "@p", pid, "@ref", r + "||Field"));
             Assert.Equal("2", Access(pid, r + "||Field||Summary", "accessType"));
+        }
+
+        [Fact]
+        public void TheRoleAccessDialogOpensWithTheFieldRights()
+        {
+            decimal desk;
+            decimal pid = Desk(out desk);
+            int role = (int)(Db.NewId() % 1000000000);
+            Db.Exec("INSERT INTO dbo.adminGroup (adminGroupId, adminGroupName, partitionId) VALUES (@id, 'Technician', @p)", "@id", role, "@p", pid);
+            Screens.Interact(Save("rAddAdminGroup", Screens.Marked("vbo_OrgServDeskDefns_General", "Support"), "admin_group_name", role.ToString(), "Summary", "3"), "PartitionId", pid);
+
+            InteractionResponse form = Screens.Interact(Screens.Request("controller=\"rChgAdminGroup\" commandType=\"KS_CMD_INIT_SCREEN\"",
+                Screens.Marked("vbo_OrgServDeskDefns_List", "Support") + Screens.Marked("vbo_OrgServDeskDefns_AssocAdminGroups", role + "||Support")), "PartitionId", pid);
+            ViewSectionContainer section = form.Controls.OfType<ViewContainerBase>().Single().Find<ViewSectionContainer>("sectControls");
+            Assert.Contains("Summary", section.Items.OfType<ViewComboboxField>().Select(f => f.fieldName));
+            Assert.Equal("3", form.RootDataObject.DataRecord[0]["Summary"]);
         }
     }
 }

@@ -218,7 +218,7 @@ namespace Pridavex.Model.Interaction
     }
 
     /// <summary>The controls of a container.</summary>
-    public class ViewComponentCollection : List<ViewControl>
+    public class ViewComponentCollection : ViewControlCollection
     {
         public bool Remove(ViewComponent component) { return base.Remove(component as ViewControl); }
     }

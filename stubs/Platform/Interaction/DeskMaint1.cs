@@ -112,10 +112,7 @@ namespace Pridavex.Model.Interaction
     public partial class ViewFormContainer
     {
         /// <summary>Whether the user may edit the controls.</summary>
-        public bool editable { get; set; }
-
-        /// <summary>The controls.</summary>
-        public ViewControlCollection Items { get { return this; } }
+        [XmlIgnore] public bool editable { get; set; }
     }
 
     public partial class InteractionRequest

@@ -447,7 +447,7 @@ namespace Pridavex.Model.Interaction
     }
 
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public partial class ViewSectionContainer : ViewContainerBase
+    public partial class ViewSectionContainer : ViewFormContainer
     {
         [XmlAttribute]
         public string title { get; set; }

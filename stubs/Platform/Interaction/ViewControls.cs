@@ -66,9 +66,19 @@ namespace Pridavex.Model.Interaction
         }
     }
 
-    /// <summary>A dialog's controls; ControllerReference its controller references, by name.</summary>
-    public partial class ViewFormContainer : ViewControlCollection
+    /// <summary>A dialog's controls, or a form of them in its view (a section is one); ControllerReference its controller
+    /// references, by name. A dialog page's controls read as one with the cast.</summary>
+    [XmlType(Namespace = InteractionNamespace.Uri)]
+    public partial class ViewFormContainer : ViewContainerBase
     {
+        public static explicit operator ViewFormContainer(ViewControlCollection controls)
+        {
+            var items = controls as ViewComponentCollection;
+            if (items == null)
+                throw new System.InvalidCastException();
+            return new ViewFormContainer { Items = items };
+        }
+
         public ControllerReferences ControllerReference { get { return new ControllerReferences(this); } }
 
         public class ControllerReferences
@@ -80,13 +90,13 @@ namespace Pridavex.Model.Interaction
             /// <summary>Takes the controller of that name off the dialog.</summary>
             public void Remove(string name)
             {
-                owner.RemoveAll(c => c is ViewControllerReference && string.Equals(c.name, name, System.StringComparison.OrdinalIgnoreCase));
+                owner.Items.RemoveAll(c => c is ViewControllerReference && string.Equals(c.name, name, System.StringComparison.OrdinalIgnoreCase));
             }
 
             /// <summary>Takes the dialog's controller reference at that position off it.</summary>
             public void RemoveAt(int index)
             {
-                owner.Remove(owner.OfType<ViewControllerReference>().ElementAt(index));
+                owner.Items.Remove(owner.Items.OfType<ViewControllerReference>().ElementAt(index));
             }
         }
     }

@@ -151,7 +151,7 @@ namespace Pridavex.AppFoundation.Presentation
             MarkedObjects = new MarkedObjectCollection();
             InteractiveObjects = new InteractiveObjects();
             MetaObjects = new MetaObjectCollection();
-            Controls = this is ContextPage ? new ViewContextScreen() : this is DialogPage ? new ViewFormContainer() : new ViewControlCollection();
+            Controls = this is ContextPage ? new ViewContextScreen() : this is DialogPage ? new ViewComponentCollection() : new ViewControlCollection();
             RootDataObject = new DataObject();
             RootDataObject.DataRecord.Add(new DataRecord());
             Response = new Response { code = KS_RESPONSE_CODES.OK };
