@@ -2,7 +2,7 @@
 // category and its sub-category, then deleted), changed, renamed and deleted, a category added with a sub-category through its
 // dialog and changed (job 1), a desk's statuses (job 2), a stage with
 // its transitions (job 3), a pool of two users and a role's access to desks, from both sides, its dialog showing the field rights (job 4). Then the rules: the status Closed, the Begin stage and the last End stage are not
-// deleted, a duplicate name is refused (a status, a desk's new name), an empty name answers with its message.
+// deleted, a duplicate name is refused (a status, a desk's new name, a category's name without its blanks), an empty name answers with its message.
 using System.Linq;
 using Pridavex.Model.Interaction;
 using Xunit;
@@ -53,9 +53,9 @@ namespace ServiceDesk.Tests
         }
 
         /// <summary>A request of the category dialog open in the test's session (its partition's id): a command, the controller pressed.</summary>
-        private static void Dialog(string controller, string command, string pressed, string inner, decimal pid)
+        private static InteractionResponse Dialog(string controller, string command, string pressed, string inner, decimal pid)
         {
-            Screens.Interact(Screens.Request("controller=\"" + controller + "\" commandType=\"" + command + "\" eventName=\"" + pressed + "\"", inner),
+            return Screens.Interact(Screens.Request("controller=\"" + controller + "\" commandType=\"" + command + "\" eventName=\"" + pressed + "\"", inner),
                 "PartitionId", pid, "AppSessionId", pid);
         }
 
@@ -82,6 +82,20 @@ namespace ServiceDesk.Tests
             Dialog("rChgCategoryNew", "CMD_DIALOG_EVENT", "chg_subcat_lvl1", category + Screens.Record("name", "Hardware", "sub_category_lvl1", "Printer") + Prompt("Scanner"), pid);
             Dialog("rChgCategoryNew", "CMD_DIALOG_EVENT", "Save", category + Screens.Record("name", "Devices", "sub_category_lvl1", "Scanner"), pid);
             Assert.Equal("Devices/Scanner", Db.Scalar<string>(tree, "@p", pid));
+        }
+
+        [Fact]
+        public void ACategoryOfATakenNameIsNotAdded()
+        {
+            decimal pid = Screens.NewPartition();
+            decimal desk = DataLayerTests.AddDesk(pid, "Taken");
+            Db.Exec("INSERT INTO kasadmin.SDCategory (id, ref, partitionId, codeRef, orgServDeskDefnFK) VALUES (@id, 'Taken||Software', @p, 'Software', @desk)",
+                "@id", Db.NewId(), "@p", pid, "@desk", desk);
+            string marked = Screens.Marked("vbo_OrgServDeskDefns_List", "Taken");
+            Dialog("rAddCategoryNew", "KS_CMD_INIT_SCREEN", "", marked, pid);
+            InteractionResponse response = Dialog("rAddCategoryNew", "CMD_DIALOG_EVENT", "Save", marked + Screens.Record("name", "Soft ware"), pid);
+            Assert.Equal("The service desk has a category of that name already.", Assert.Single(response.ValidationErrors).message);
+            Assert.Equal(1, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDCategory WHERE partitionId = @p", "@p", pid));
         }
 
         [Fact]
