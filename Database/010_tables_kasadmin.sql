@@ -549,9 +549,10 @@ CREATE TABLE kasadmin.SDIncidentAdmin (
 )
 GO
 
--- Partition-wide settings (note colours, attachment URL, ...); adminGroupID NULL = for everyone.
+-- Partition-wide settings (note colours, attachment URL, ...); adminGroupID NULL = for everyone. GlobalSettings.Save
+-- inserts its rows without an id: an identity.
 CREATE TABLE kasadmin.sdGlobals (
-    id            numeric(26,0)  NOT NULL,
+    id            numeric(26,0)  IDENTITY(1,1) NOT NULL,
     partitionId   numeric(26,0)  NOT NULL,
     adminGroupID  int            NULL,
     paramName     nvarchar(100)  NOT NULL,

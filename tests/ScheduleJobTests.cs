@@ -67,8 +67,8 @@ namespace ServiceDesk.Tests
             int rc = Jobs.Send(Licensing, "InstallLicense", pid.ToString(), out output);
 
             Assert.Equal(0, rc);
-            // 009's CreateDeskEndpoint is not in the build: the send reports the missing target.
-            Assert.Contains("No message target ServiceDesk/MaintServDesk/CreateDeskEndpoint", output);
+            // 009's CreateDeskEndpoint creates the partition's basic desk from its seed file.
+            Assert.Equal(1, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.orgServDeskDefn WHERE partitionId = @p AND ref = 'Customer_SD_Basic'", "@p", pid));
             Assert.Equal("1000000", Db.Scalar<string>("SELECT value FROM JALDETRO.defaults WHERE partitionId = @p AND relatedObjectId = 12", "@p", pid));
             Assert.Equal(0, Db.Scalar<int>("SELECT COUNT(*) FROM JALDETRO.ScheduledItem WHERE partitionId = @p", "@p", pid));
         }

@@ -6,7 +6,7 @@ namespace MaintServDesk
     /// Pridavex.ServiceDesk.rCreateServiceDesk
     /// when a WorkBench published desk is request.
     /// </summary>
-    public class CreateDeskEndpoint : Hermes.TransactionGenericBase
+    public class CreateDeskEndpoint : Hermes.TransactionPluginBase
     {
         #region Data
         /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using System.Xml;
-using Pridavex.Xml;
 using Pridavex.Application;
 using Pridavex.AppFoundation.Common;
 using Pridavex.AppFoundation.Presentation;
@@ -10,7 +9,6 @@ using Hermes;
 using Pridavex.Model.Interaction;
 using ServiceDesk.Common;
 using ServiceDesk.Common.DataAccess.Common;
-using ServiceDesk.Common.DataAccess.EmailDef;
 using Pridavex.AppFoundation.DocumentEngine;
 
 namespace MaintServDesk

@@ -5,6 +5,7 @@ using System.Data.SqlClient;
 using Pridavex.Application;
 using Pridavex.AppFoundation.Common;
 using Pridavex.Model.Interaction;
+using Pridavex.Model.ViewDefinition;
 using ServiceDesk.Common;
 using ServiceDesk.Common.DataAccess.Common;
 

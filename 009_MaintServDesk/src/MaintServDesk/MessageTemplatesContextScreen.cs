@@ -1,20 +1,12 @@
 using System.Data.SqlClient;
 using Hermes;
 using Pridavex.AppFoundation.Common;
-using Pridavex.AppFoundation.Models;
 using Pridavex.AppFoundation.Presentation;
-using Pridavex.AppFoundation.Presentation.ViewModels;
-using Pridavex.Model.CoreModels.Identity;
-using Pridavex.Model.CoreModels.Reporting;
-using Pridavex.Model.CoreModels.Security;
-using Pridavex.Model.CoreModels.Common;
 using Pridavex.Model.CoreModels.Messaging;
-using Pridavex.Model.CoreModels.Scripting;
 using Pridavex.Model.Interaction;
 using Pridavex.Model.ViewDefinition;
 using MaintServDesk;
 
-using Pridavex.ServiceDesk.Properties;
 using Pridavex.AppFoundation.DocumentEngine;
 
 namespace MaintServDesk

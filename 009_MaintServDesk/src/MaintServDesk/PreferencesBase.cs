@@ -3,13 +3,9 @@ using System.Data;
 using Pridavex;
 using Pridavex.AppFoundation.Common;
 using Pridavex.AppFoundation.Data;
-using Pridavex.AdapterLayer;
-using Pridavex.Data;
 using Pridavex.Model;
 using Pridavex.Model.Interaction;
 using Pridavex.Model.ViewDefinition;
-using Pridavex.Model.DocumentEngine;
-using Pridavex.ServiceDesk.Data;
 using Pridavex.Application;
 
 namespace MaintServDesk

@@ -1,7 +1,5 @@
 using Pridavex;
 using Pridavex.Application;
-using Pridavex.Data;
-using Pridavex.ServiceDesk.Views;
 using Pridavex.Model.Interaction;
 
 namespace MaintServDesk

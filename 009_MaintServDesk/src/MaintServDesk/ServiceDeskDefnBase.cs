@@ -7,7 +7,6 @@ using Pridavex.Model.ServiceDesk;
 using Pridavex.Application;
 
 using Hermes;
-using ServiceDesk.Data;
 using ServiceDesk.Common;
 
 namespace MaintServDesk

@@ -1,15 +1,10 @@
 using System;
 using System.Data;
 using Hermes;
-using Hermes.DCE;
-using Pridavex.ServiceDesk.BusinessLogic;
-using Hermes.DateRelatedFunc;
 using Pridavex.Application;
 using Pridavex.AppFoundation;
 using Pridavex.Model.CoreModels;
 using Pridavex.Model.Interaction;
-using VSA = Pridavex.ServiceDesk.BusinessLogic;
-using Hermes.ServDesk;
 using ServiceDesk.Common;
 
 namespace MaintServDesk

@@ -1,13 +1,9 @@
 using System;
 using Hermes;
-using Hermes.DCE;
-using Pridavex.ServiceDesk.BusinessLogic;
 using Pridavex.Application;
 using Pridavex.AppFoundation;
 using Pridavex.Model.CoreModels;
 using Pridavex.Model.Interaction;
-using VSA = Pridavex.ServiceDesk.BusinessLogic;
-using Hermes.ServDesk;
 
 namespace MaintServDesk
 {

@@ -1,16 +1,12 @@
 namespace MaintServDesk
 {
     using Hermes;
-    using Hermes.GenericHeader;
     using Pridavex;
     using Pridavex.AppFoundation.DocumentEngine;
     using Pridavex.Application;
     using Pridavex.Model.Interaction;
-    using Pridavex.Model.Shared;
     using Pridavex.ServiceDesk;
-    using Pridavex.ServiceDesk.entities;
     using ServiceDesk.Common;
-    using ServiceDesk.Common.entities;
     using System;
     using System.Collections.Generic;
     using System.Data;

@@ -1,7 +1,6 @@
 using System;
 using Pridavex.Application;
 using Pridavex.Model.Interaction;
-using Pridavex.Model.Shared;
 using Pridavex.Model.ServiceDesk;
 using Hermes;
 using System.Xml;

@@ -14,11 +14,7 @@ using Pridavex.AppFoundation.Presentation;
 using Pridavex.KID;
 using Pridavex.Reporting.Common;
 using Pridavex.ServiceDesk;
-using Pridavex.ServiceDesk.Core;
-using Pridavex.ServiceDesk.Interface;
-using Pridavex.ServiceDesk.Requests;
 using ServiceDesk.Common;
-using ServiceDesk.DataAccess;
 using ServiceDesk.Common.DataAccess.Preferences;
 
 namespace MaintServDesk

@@ -1,7 +1,6 @@
 using System;
 using System.Web;
 using Hermes;
-using Pridavex.Model.MaintenanceActivityType;
 using Pridavex.Model.ServiceDesk;
 using System.Data;
 using System.Data.SqlClient;

@@ -1,11 +1,8 @@
 using Hermes;
-using Hermes.DCE;
 using Pridavex.Application;
 using Pridavex.AppFoundation;
 using Pridavex.Model.CoreModels;
 using Pridavex.Model.Interaction;
-using VSA = Pridavex.ServiceDesk.BusinessLogic;
-using Hermes.ServDesk;
 
 namespace MaintServDesk
 {

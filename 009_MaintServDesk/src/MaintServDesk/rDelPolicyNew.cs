@@ -6,9 +6,7 @@ namespace MaintServDesk
     using Pridavex.Model.Interaction;
     using Pridavex.Model.ServiceDesk;
     using Pridavex.ServiceDesk;
-    using Pridavex.ServiceDesk.entities;
     using ServiceDesk.Common;
-    using ServiceDesk.Common.entities;
 
     /// <summary>
     /// rDelPolicy - delete Policies.

@@ -1,6 +1,5 @@
 using System.Web;
 using Hermes;
-using Pridavex.Model.MaintenanceActivityType;
 using Pridavex.Model.ServiceDesk;
 using System.Data.SqlClient;
 

@@ -1,16 +1,12 @@
 namespace MaintServDesk
 {
-    using Hermes.GenericHeader;
     using Pridavex;
     using Pridavex.AppFoundation.DocumentEngine;
     using Pridavex.Application;
     using Pridavex.Model.Interaction;
     using Pridavex.Model.ServiceDesk;
-    using Pridavex.Model.Shared;
     using Pridavex.ServiceDesk;
-    using Pridavex.ServiceDesk.entities;
     using ServiceDesk.Common;
-    using ServiceDesk.Common.CommonAppLog;
     using ServiceDesk.Common.enums;
     using System;
     using System.Collections.Generic;
@@ -153,7 +149,7 @@ namespace MaintServDesk
 
                 // Both the root name and the namespace must match, so an XML file with the right
                 // root name but another namespace is rejected.
-                check = doc.DocumentElement.LocalName.Equals("ServiceDeskExport") && doc.DocumentElement.NamespaceURI.Equals("http://www.vendor.example/vsa/2009/04/ServiceDesk/Export");
+                check = doc.DocumentElement.LocalName.Equals("ServiceDeskExport") && doc.DocumentElement.NamespaceURI.Equals("http://www.pridavex.com/vsa/2009/04/ServiceDesk/Export");
                 if (!check)
                 {
                     this.AddMessage(Pridavex.Model.Interaction.KS_MESSAGE_TYPES.KS_MESSAGE_SEVERITY_ERROR, this.GetMessage("FileNotImport"));

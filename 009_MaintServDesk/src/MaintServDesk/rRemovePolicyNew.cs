@@ -6,10 +6,7 @@ namespace MaintServDesk
     using Pridavex.Application;
     using Pridavex.Model.Interaction;
     using Pridavex.ServiceDesk;
-    using Pridavex.ServiceDesk.entities;
     using ServiceDesk.Common;
-    using ServiceDesk.Common.CommonViewCode;
-    using ServiceDesk.Common.entities;
 
     /// <summary>
     /// rRemovePolicy - remove Policies.

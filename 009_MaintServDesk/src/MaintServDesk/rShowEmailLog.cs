@@ -1,8 +1,6 @@
 using System;
 using Pridavex.Application;
-using Pridavex.Xml;
 using Pridavex.Model.Interaction;
-using Pridavex.Model.Shared;
 using Hermes;
 
 namespace MaintServDesk

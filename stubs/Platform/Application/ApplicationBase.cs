@@ -110,7 +110,7 @@ namespace Pridavex.Application
     }
 
     /// <summary>A form: its meta-objects and its view (nested containers and fields).</summary>
-    public class FormManager
+    public partial class FormManager
     {
         private readonly MetaObjectCollection metaObjects = new MetaObjectCollection();
 
@@ -429,7 +429,7 @@ namespace Pridavex.Application
 
         private void Show()
         {
-            if (!LoadForm())
+            if (LoadForm() == null)
                 return;
             ReadDataValues();
             OnDataLoaded();
@@ -502,7 +502,7 @@ namespace Pridavex.Application
         protected virtual void OnStart() { }
 
         /// <summary>Reads the form of the dialog definition; false when it has none.</summary>
-        protected virtual bool LoadForm()
+        protected virtual FormManager LoadForm()
         {
             if (form == null && dialogDocument != null)
             {
@@ -515,7 +515,7 @@ namespace Pridavex.Application
                     foreach (DataField field in posted.Items)
                         RootDataRecord.Add(field.name, field.Value);
             }
-            return form != null;
+            return form;
         }
 
         private DataRecord PostedRecord
@@ -854,6 +854,8 @@ namespace Pridavex.Application
     /// <summary>A plug-in that acts at once on what is marked: its save runs on the first request.</summary>
     public class WindowlessBase : ApplicationBase
     {
+        public WindowlessBase() { }
+
         public WindowlessBase(string dialogFileName) : base(dialogFileName) { }
 
         public override bool Process()
@@ -886,6 +888,8 @@ namespace Pridavex.Application
     /// <summary>A dialog whose controllers run [PostbackHandler] methods.</summary>
     public class PostbackApplicationBase : ApplicationBase
     {
+        public PostbackApplicationBase() { }
+
         public PostbackApplicationBase(string dialogFileName) : base(dialogFileName) { }
     }
 

@@ -212,7 +212,7 @@ namespace Pridavex.Application
             try
             {
                 KContextUtility.DataManager = dataManager;
-                return transaction.Run(hermes.HermesHeader, dataManager);
+                return transaction.Run(TransactionHeader(), dataManager);
             }
             finally
             {

@@ -53,6 +53,7 @@ namespace Pridavex.Application
     {
         DynVal,
         Form,
+        Language,
     }
 
     public static class XmlFileManager
@@ -82,6 +83,13 @@ namespace Pridavex.Application
         public MessageMap(string fileName, int langId)
         {
             InteractionDialog dialog = XmlFileManager.GetFile<InteractionDialog>(XmlFileType.DynVal, langId, fileName);
+            foreach (MessageText message in dialog.Messages)
+                if (!messages.ContainsKey(message.key))
+                    messages.Add(message.key, message.Value);
+        }
+
+        public MessageMap(InteractionDialog dialog)
+        {
             foreach (MessageText message in dialog.Messages)
                 if (!messages.ContainsKey(message.key))
                     messages.Add(message.key, message.Value);

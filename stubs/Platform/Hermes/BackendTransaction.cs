@@ -9,7 +9,7 @@ using Pridavex.Model.Interaction;
 
 namespace Hermes
 {
-    public static class ReadDataLists
+    public static partial class ReadDataLists
     {
         private static LIST Read(hermes message, string sql, Action<DataManager> parameters)
         {

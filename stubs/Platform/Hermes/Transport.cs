@@ -23,7 +23,7 @@ namespace Hermes.Transport
         public void SendOneWay(hermes message) { MessageBus.SendOneWay(message); }
     }
 
-    public class Transaction
+    public partial class Transaction
     {
         private readonly string templateName;
 

@@ -229,7 +229,7 @@ namespace Pridavex.Model.Interaction
 
     /// <summary>How a context screen is opened: its filter bar.</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class ViewRequest
+    public partial class ViewRequest
     {
         public ViewRequest() { FilterSpecification = new FilterSpecificationCollection(); }
 

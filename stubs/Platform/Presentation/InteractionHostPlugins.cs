@@ -45,6 +45,7 @@ namespace Pridavex.AppFoundation.Presentation
                 commandType = request.commandType,
                 activeController = request.eventName ?? request.activeController ?? "",
                 activeObjectName = request.activeObjectName,
+                argument = request.argument,
                 MarkedObjects = request.MarkedObjects ?? new MarkedObjectCollection(),
                 InteractiveInput = request.InteractiveObjects ?? new InteractiveObjects(),
             };

@@ -527,10 +527,10 @@ namespace Pridavex.Application
         }
 
         /// <summary>The records of a reader, built by the data host (or plainly when it builds none), with their keys.</summary>
-        public DataObject ReadRecords(SqlDataReader reader, int skip, int take, out int total)
+        public DataObject ReadRecords(SqlDataReader reader, int skip, int take, out int total, IDataRecordHost builder = null)
         {
             var records = new DataObject(ContextName);
-            var builder = DataHost as IDataRecordHost ?? new DataRecordHost();
+            builder = builder ?? DataHost as IDataRecordHost ?? new DataRecordHost();
             int[] map = FieldIndexMap(reader);
             VField[] fields = Fields;
             total = 0;

@@ -36,12 +36,11 @@ namespace Pridavex.ServiceDesk
         }
 
         /// <summary>
-        /// Builds XML file path from the given name.
+        /// Builds XML file path from the given name, in the export type's subdirectory.
         /// </summary>
         public static string GetExportFileName(ExportType exportType, string name)
         {
-            return Path.Combine(Path.Combine(Util.GetPathWebManagedFiles(),
-                "Export"), name + ".xml");
+            return Path.Combine(GetExportDirectory(exportType).FullName, name + ".xml");
         }
     }
 }

@@ -2,7 +2,6 @@ using System.Xml;
 
 using Pridavex.AppFoundation.Common;
 using Pridavex.Model.Interaction;
-using Pridavex.Model.Shared;
 using Pridavex.Model.ServiceDesk;
 using Pridavex.Application;
 

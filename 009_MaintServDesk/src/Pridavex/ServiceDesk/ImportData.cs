@@ -54,6 +54,7 @@ namespace Pridavex.ServiceDesk
         public override bool Process()
         {
             response = new DataObject();
+            response.DataRecord.Add(new DataRecord());
             // Built but not applied; files come in the order GetFiles returns them.
             var sortSpecification = new SortSpecification
             {

@@ -11,6 +11,7 @@ using Pridavex.Application;
 using Pridavex.AppFoundation.Common;
 
 using Hermes;
+using Hermes.Transport;
 using ServiceDesk.Common;
 
 namespace Pridavex.ServiceDesk
@@ -67,7 +68,7 @@ namespace Pridavex.ServiceDesk
             DataRow serviceDesk;
             // Rows[0] below assumes the REF exists in this partition; if the query returns no row,
             // the export fails with an exception before any file is written.
-            using (DataSet ds = dm.ExecuteDataSet(String.Format("SELECT * FROM obmera.OrgServDeskDefn WHERE REF=@ServDeskRef AND PartitionID=@PartitionID"), CommandType.Text))
+            using (DataSet ds = dm.ExecuteDataSet(String.Format("SELECT * FROM kasadmin.OrgServDeskDefn WHERE REF=@ServDeskRef AND PartitionID=@PartitionID"), CommandType.Text))
             {
                 serviceDesk = ds.Tables[0].Rows[0];
             }
@@ -189,7 +190,7 @@ namespace Pridavex.ServiceDesk
                         id = (decimal)iteratorCF["ID"];
                         // Each CustomField in iterator points to CustomFieldListValueses
                         // TemplateName holds real table name needed
-                        query = String.Format("SELECT * FROM obmera.{0} WHERE CustomFieldID=@ID", templateName);
+                        query = String.Format("SELECT * FROM kasadmin.{0} WHERE CustomFieldID=@ID", templateName);
                     }
                     else
                     {
@@ -206,19 +207,19 @@ namespace Pridavex.ServiceDesk
                     if (templateName.Equals("SDStageTran"))
                     {
                         // we read appropriate Stage ID's from the SDStage table                        
-                        query = String.Format("SELECT *, s1.REF as FromStageRef, s2.REF as ToStageRef FROM obmera.{0} INNER JOIN obmera.SDStage s1 ON s1.ID=FromStageFK INNER JOIN obmera.SDStage s2 ON S2.ID=ToStageFK WHERE {0}.OrgServDeskDefnFK=@ID", templateName);
+                        query = String.Format("SELECT *, s1.REF as FromStageRef, s2.REF as ToStageRef FROM kasadmin.{0} INNER JOIN kasadmin.SDStage s1 ON s1.ID=FromStageFK INNER JOIN kasadmin.SDStage s2 ON S2.ID=ToStageFK WHERE {0}.OrgServDeskDefnFK=@ID", templateName);
                     }
                     else if (templateName.Equals("SDStage"))
                     {
                         // we read appropriate REF fields from the corresponding Procedures
                         // Share Files Tree                        
-                        query = String.Format("SELECT *, p1.REF as StageKProcRef, p2.REF as EscKProcRef, p3.REF as GoalKProcRef FROM obmera.{0} LEFT JOIN dbo.TreePresNode p1 ON p1.ID=StageKProcFK LEFT JOIN dbo.TreePresNode p2 ON p2.ID=EscKProcFK LEFT JOIN dbo.TreePresNode p3 ON p3.ID=GoalKProcFK WHERE {0}.OrgServDeskDefnFK=@ID", templateName);
+                        query = String.Format("SELECT *, p1.REF as StageKProcRef, p2.REF as EscKProcRef, p3.REF as GoalKProcRef FROM kasadmin.{0} LEFT JOIN dbo.TreePresNode p1 ON p1.ID=StageKProcFK LEFT JOIN dbo.TreePresNode p2 ON p2.ID=EscKProcFK LEFT JOIN dbo.TreePresNode p3 ON p3.ID=GoalKProcFK WHERE {0}.OrgServDeskDefnFK=@ID", templateName);
                     }
                     else
                     {
                         // The template name is inserted into the SQL as a table name, so it must
-                        // be an existing obmera table with an OrgServDeskDefnFK column.
-                        query = String.Format("SELECT * FROM obmera.{0} WHERE OrgServDeskDefnFK=@ID", templateName);
+                        // be an existing kasadmin table with an OrgServDeskDefnFK column.
+                        query = String.Format("SELECT * FROM kasadmin.{0} WHERE OrgServDeskDefnFK=@ID", templateName);
                     }
                 }
 

@@ -5,7 +5,6 @@ using Pridavex.Model.Interaction;
 using Pridavex.Model.ViewDefinition;
 using Pridavex.Reporting.Common;
 using Pridavex.ServiceDesk;
-using Pridavex.Utility;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -93,7 +92,7 @@ namespace Pridavex.Application.ServiceDesk
 			}
 		} //End of class ModuleController
 
-        public class ShowSetupScreen : Pridavex.Application.ServiceDesk.GetView
+        public class ShowSetupScreen : Pridavex.Application.GetView
         {
             private Dictionary<string, InteractionController> controllerMap = new Dictionary<string, InteractionController>();
 
@@ -192,7 +191,7 @@ namespace Pridavex.Application.ServiceDesk
         }
 
     	//Complete response generation class
-    	public class rGetServDeskView : Pridavex.Application.ServiceDesk.GetView
+    	public class rGetServDeskView : Pridavex.Application.GetView
 		{
 			private Dictionary<string, InteractionController> controllerMap = new Dictionary<string, InteractionController>();
 
@@ -476,35 +475,35 @@ namespace Pridavex.Application.ServiceDesk
 				// passes fall through to the base translation.
 				if (isStart)
 				{
-					return ServDeskGlobalSettings.GetNoteColor(NoteColorType.PRIVATE);
+					return ServDeskGlobalSettings.GetNoteColor(NoteColorType.Private);
 				}
 			}
             else if (fieldName.Equals("system_color_picker"))
 			{
 				if (isStart)
 				{
-					return ServDeskGlobalSettings.GetNoteColor(NoteColorType.SYSTEM);
+					return ServDeskGlobalSettings.GetNoteColor(NoteColorType.System);
 				}
 			}
             else if (fieldName.Equals("task_color_picker"))
 			{
 				if (isStart)
 				{
-					return ServDeskGlobalSettings.GetNoteColor(NoteColorType.TASK);
+					return ServDeskGlobalSettings.GetNoteColor(NoteColorType.Task);
 				}
 			}
             else if (fieldName.Equals("hidden_task_color_picker"))
 			{
 				if (isStart)
 				{
-					return ServDeskGlobalSettings.GetNoteColor(NoteColorType.HIDDEN_TASK);
+					return ServDeskGlobalSettings.GetNoteColor(NoteColorType.HiddenTask);
 				}
 			}
             else if (fieldName.Equals("normal_color_picker"))
 			{
 				if (isStart)
 				{
-					return ServDeskGlobalSettings.GetNoteColor(NoteColorType.NORMAL);
+					return ServDeskGlobalSettings.GetNoteColor(NoteColorType.Normal);
 				}
 			}
 				// Any field not handled above, and the colour pickers after the first display, go
@@ -530,13 +529,13 @@ namespace Pridavex.Application.ServiceDesk
                 }
 
         		//Set the NoteColor type for each color data in the plugin
-        		ServDeskGlobalSettings.SetNoteColor(NoteColorType.PRIVATE, GetValueFromUpdatedFieldCollection("private_color_picker"));
+        		ServDeskGlobalSettings.SetNoteColor(NoteColorType.Private, GetValueFromUpdatedFieldCollection("private_color_picker"));
         		// All five note colours are written back from the posted fields every time the
         		// form is saved.
-        		ServDeskGlobalSettings.SetNoteColor(NoteColorType.SYSTEM, GetValueFromUpdatedFieldCollection("system_color_picker"));
-        		ServDeskGlobalSettings.SetNoteColor(NoteColorType.TASK, GetValueFromUpdatedFieldCollection("task_color_picker"));
-        		ServDeskGlobalSettings.SetNoteColor(NoteColorType.HIDDEN_TASK, GetValueFromUpdatedFieldCollection("hidden_task_color_picker"));
-        		ServDeskGlobalSettings.SetNoteColor(NoteColorType.NORMAL, GetValueFromUpdatedFieldCollection("normal_color_picker"));
+        		ServDeskGlobalSettings.SetNoteColor(NoteColorType.System, GetValueFromUpdatedFieldCollection("system_color_picker"));
+        		ServDeskGlobalSettings.SetNoteColor(NoteColorType.Task, GetValueFromUpdatedFieldCollection("task_color_picker"));
+        		ServDeskGlobalSettings.SetNoteColor(NoteColorType.HiddenTask, GetValueFromUpdatedFieldCollection("hidden_task_color_picker"));
+        		ServDeskGlobalSettings.SetNoteColor(NoteColorType.Normal, GetValueFromUpdatedFieldCollection("normal_color_picker"));
         		
                 //Save the settings
                 ServDeskGlobalSettings.Save(ADODataManager, PartitionID);

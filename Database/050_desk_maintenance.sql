@@ -1,0 +1,9 @@
+-- Issue 13 (second half): what the module setup and desk maintenance dialogs of 009 read.
+
+-- The menu screens (function list ids) a role other than master may open.
+CREATE TABLE dbo.roleFuncAccess (
+    roleId      int  NOT NULL,
+    funcListId  int  NOT NULL,
+    CONSTRAINT PKroleFuncAccess PRIMARY KEY (roleId, funcListId)
+)
+GO
