@@ -7,3 +7,12 @@ CREATE TABLE dbo.roleFuncAccess (
     CONSTRAINT PKroleFuncAccess PRIMARY KEY (roleId, funcListId)
 )
 GO
+
+-- The email readers configured (any partition); rAddEmailDefnNew schedules the reader event when there is none.
+CREATE PROCEDURE kasadmin.sp_GetConfiguredEmail
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, ref, partitionId FROM kasadmin.SDEmailConfigure
+END
+GO

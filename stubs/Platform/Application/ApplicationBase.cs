@@ -33,7 +33,7 @@ using VField = Pridavex.Model.ViewDefinition.Field;
 namespace Pridavex.Application
 {
     /// <summary>An interaction plug-in: state kept for the session, the platform's time formats.</summary>
-    public class CommonPluginBase : GenericPluginBase
+    public partial class CommonPluginBase : GenericPluginBase
     {
         public CommonPluginBase() { }
 
@@ -235,7 +235,12 @@ namespace Pridavex.Application
         private Dictionary<string, string> messages;
         private DataRecord original;
 
-        public ApplicationBase() { }
+        /// <summary>A dialog whose definition is named after its class (Xml/Form/ClassName.xml), when there is one.</summary>
+        public ApplicationBase()
+        {
+            if (File.Exists(Path.Combine(Path.Combine(Util.GetPathXML(), FormFolder), GetType().Name + ".xml")))
+                dialogFileName = GetType().Name + ".xml";
+        }
 
         public ApplicationBase(string dialogFileName)
         {
@@ -689,6 +694,7 @@ namespace Pridavex.Application
             TransactionContextResponse response = KTransaction.Read(transactionElement.OuterXml).Run(hermes.HermesHeader, ADODataManager);
             if (response.RecordPrimary != null)
                 ResponseId = response.RecordPrimary.uniqueId;
+            MTTransaction.Response.Result = "0";
             return 0;
         }
 

@@ -28,7 +28,7 @@ namespace Pridavex.Application
     [Logger]
     public enum ApplicationLog { Application }
 
-    public static class Log
+    public static partial class Log
     {
         public static bool IsDebugEnabled(Enum logType, decimal partitionId) { return SysLog.IsDebugEnabled(logType, partitionId); }
 
