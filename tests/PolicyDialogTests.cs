@@ -1,0 +1,42 @@
+// 009's policy and hours covered dialogs through "Host interact" (issue 13 job 5): covered hours with a holiday, a
+// policy measured against them, a procedure variable the policy sets, the policy assigned to a desk for an
+// organization type.
+using Xunit;
+
+namespace ServiceDesk.Tests
+{
+    public class PolicyDialogTests
+    {
+        private static void Save(string controller, string marked, params string[] fields)
+        {
+            Screens.Interact(Screens.Request("controller=\"" + controller + "\" commandType=\"SAVE\" eventName=\"Save\"", marked + Screens.Record(fields)));
+        }
+
+        private static decimal Id(string table, string name)
+        {
+            return Db.Scalar<decimal>("SELECT id FROM kasadmin." + table + " WHERE ref = @ref AND partitionId = 1", "@ref", name);
+        }
+
+        [Fact]
+        public void APolicyWithAVariableIsAssignedToADeskAndHoursCoveredGetAHoliday()
+        {
+            string name = "Po" + Db.NewId() % 100000000, hours = name + " hours", orgType = name + " customers";
+            decimal desk = DeskJobTests.CreateDesk(name, DeskJobTests.Definition(name, name));
+            Db.Exec("INSERT INTO kasadmin.OrgType (id, ref, partitionId) VALUES (@id, @ref, 1)", "@id", Db.NewId(), "@ref", orgType);
+
+            Save("rAddHoursCoveredNew", "", "ref", hours, "desc", "Weekdays");
+            Save("rAddHoursCoveredHolidaysNew", "", "hours_ref", hours, "date", "2031-12-25", "desc", name);
+            Save("rAddPolicyNew", "", "ref", name, "hours", hours, "time_measured", "Y");
+            Save("rAddVariableNew", "", "ref", name + "Var", "value", "8");
+            Save("rAddPolicyVariableNew", Screens.Marked("vbo_SDPolicies_List", Id("SDPolicy", name).ToString()), "variable", Id("KProcVar", name + "Var").ToString(), "value", "4");
+            Save("rAssignPolicyNew", Screens.Marked("vbo_OrgServDeskDefns_General", name), "parent_ref", name, "policy", name, "type", "OrgType", "org_type", orgType);
+
+            Assert.Equal(Id("SDHours", hours), Db.Scalar<decimal>("SELECT SDHoursFK FROM kasadmin.SDHoursHoliday WHERE ref = @ref", "@ref", "2031" + name));
+            Assert.Equal(Id("SDHours", hours), Db.Scalar<decimal>("SELECT SDHoursFK FROM kasadmin.SDPolicy WHERE id = @id", "@id", Id("SDPolicy", name)));
+            Assert.Equal("N", Db.Scalar<string>("SELECT InternalFlag FROM kasadmin.KProcVar WHERE ref = @ref", "@ref", name + "Var"));
+            Assert.Equal("4", Db.Scalar<string>("SELECT varValue FROM kasadmin.SDPolicyKVarAssoc WHERE ref = @ref", "@ref", name + "||" + name + "Var"));
+            Assert.Equal(desk, Db.Scalar<decimal>("SELECT orgServDeskDefnFK FROM kasadmin.SDPolicyAssoc WHERE ref = @ref AND sdPolicyFK = @policy",
+                "@ref", name + "||" + name + "||" + orgType, "@policy", Id("SDPolicy", name)));
+        }
+    }
+}
