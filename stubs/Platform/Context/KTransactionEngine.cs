@@ -156,7 +156,7 @@ namespace Pridavex.Context
             return value == null || value is DBNull ? 0 : Convert.ToDecimal(value, CultureInfo.InvariantCulture);
         }
 
-        /// <summary>The row a Change or Delete names by its REF, else by its ID.</summary>
+        /// <summary>The row a Change or Delete names by its REF, else by its ID (a Change whose REF is new: by its ID).</summary>
         private DataRow FindRow(DataTable table, TransactionTable xTable)
         {
             foreach (string key in new[] { "REF", "ID" })
@@ -166,6 +166,9 @@ namespace Pridavex.Context
                 if (string.IsNullOrEmpty(text) || table.Columns[key] == null)
                     continue;
                 DataRow row = LocateFirst(table, key, text, PartitionId);
+                // A Change giving a new REF with the row's ID renames it: the row is found by its ID.
+                if (row == null && key == "REF" && xTable.action == TransactionModel.Change && xTable.FindItem("ID") != null)
+                    continue;
                 if (row == null)
                     throw new ArgumentException(string.Format("There is no {0} with {1} {2}", table.TableName, key, text));
                 return row;
