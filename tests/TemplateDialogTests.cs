@@ -1,5 +1,6 @@
-// 009's note (response) template dialogs through "Host interact" (issue 13 job 6): a template added, changed,
-// renamed and deleted; then the rule: a second template of the same name is refused.
+// 009's note (response) and message template dialogs through "Host interact" (issue 13 job 6): a note template
+// added, changed, renamed and deleted, a message template added and changed; then the rule: a second note template
+// of the same name is refused.
 using Pridavex.Model.Interaction;
 using Xunit;
 
@@ -33,6 +34,22 @@ namespace ServiceDesk.Tests
             Assert.Equal("Reset it|Hold the button.", changed);
             Assert.Equal(1, afterRename);
             Assert.Equal(0, Templates(name) + Templates(renamed));
+        }
+
+        [Fact]
+        public void AMessageTemplateIsAddedAndChanged()
+        {
+            string name = "Mt" + Db.NewId() % 100000000, dialog = "controller=\"AddEditMessageTemplate\" commandType=\"CMD_DIALOG_EVENT\" eventName=\"Save\"";
+            string marked = "<MarkedObject objectName=\"MessageTemplates\" selectionMode=\"selected\" />";
+            Screens.Interact(Screens.Request(dialog, marked + Screens.Interactive("MaintServDesk.AddEditMessageTemplate_Mode", "Add") +
+                Screens.Record("ref", name, "desc", "Received", "subject", "We have it", "to_string", "a@desk.local", "from_string", "help@desk.local", "body", "Thanks")));
+            InteractionResponse opened = Screens.Interact(Screens.Request("controller=\"AddEditMessageTemplate\" commandType=\"KS_CMD_INIT_SCREEN\" activeController=\"rchgtemplatenew\"",
+                Screens.Marked("MessageTemplates", name)));
+            string id = opened.RootDataObject.DataRecord[0]["id"];
+            Screens.Interact(Screens.Request(dialog, Screens.Marked("MessageTemplates", name) + Screens.Interactive("MaintServDesk.AddEditMessageTemplate_Mode", "Edit") +
+                Screens.Record("id", id, "ref", name, "originalref", name, "desc", "Received", "subject", "Got it", "to_string", "a@desk.local", "from_string", "help@desk.local", "body", "Soon")));
+
+            Assert.Equal("Got it|Soon", Db.Scalar<string>("SELECT sdSubj + '|' + sdBody FROM kasadmin.SDTemplate WHERE ref = @ref AND partitionId = 1", "@ref", name));
         }
 
         [Fact]

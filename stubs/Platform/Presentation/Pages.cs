@@ -143,7 +143,7 @@ namespace Pridavex.AppFoundation.Presentation
     }
 
     /// <summary>What a page gets from the platform and hands back: the common base of screens, dialogs and windowless controllers.</summary>
-    public abstract class InteractionPage : TransactionGenericBase
+    public abstract class InteractionPage : TransactionPluginBase
     {
         protected InteractionPage()
         {
