@@ -69,10 +69,16 @@ namespace Pridavex.Application
             }
         }
 
-        /// <summary>The data object of that name of the form's record, or null.</summary>
+        /// <summary>The data object (a list) of that name of the form's record, added when the record lacks it.</summary>
         public DataObject FindDataObject(string name)
         {
-            return Owner.FindDataObject(name);
+            DataObject found = Owner.FindDataObject(name);
+            if (found != null)
+                return found;
+            if (RootDataObject.DataRecord.Count == 0)
+                RootDataObject.DataRecord.Add(new DataRecord());
+            RootDataObject.DataRecord[0].Add(found = new DataObject(name));
+            return found;
         }
     }
 
