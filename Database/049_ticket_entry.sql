@@ -1,10 +1,4 @@
--- The ticket entry form (009): the platform functions a role may use (the controller references of a form name them by
--- funcListID; the master role may use all).
-CREATE TABLE dbo.roleFunction (
-    roleId        int            NOT NULL,
-    funcListId    int            NOT NULL
-)
-GO
+-- The ticket entry form (009).
 
 -- The submitter of a new ticket: the admin signed in to the session (name, e-mail). An admin is no contact of an
 -- organization, so the contact columns stay empty.

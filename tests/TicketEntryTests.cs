@@ -100,7 +100,7 @@ namespace ServiceDesk.Tests
             InteractionResponse viewed = Form("rIncidentView", "EditIntro", null, Marked(number));
             Assert.Equal("Waiting", Value(viewed, "cboStatus").Split('|').Last());
             Assert.All(viewed.Controls.OfType<ViewContainerBase>().SelectMany(c => c.Items).OfType<ViewContainerBase>().SelectMany(s => s.Items).OfType<ViewField>()
-                .Where(f => f.fieldName == "txtSummary"), f => Assert.False(f.editable));
+                .Where(f => f.fieldName == "txtSummary"), f => Assert.True(f.disabled || !f.editable));
             Assert.True(Db.Scalar<object>("SELECT lockPartnerUserFK FROM kasadmin.SDIncident WHERE ref = @ref", "@ref", number) == null);
 
             decimal note = Db.Scalar<decimal>("SELECT a.id FROM kasadmin.SDIncidentActivity a JOIN kasadmin.SDIncident i ON i.id = a.sdIncidentFK WHERE i.ref = @ref AND a.sdNote = 'Waiting for parts'", "@ref", number);

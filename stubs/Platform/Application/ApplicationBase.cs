@@ -10,7 +10,7 @@
 //   OnDataLoaded, ModifyControls; a controller: a postback handler, else OnActionCommand, else Save/Cancel;
 //   saving: LoadForm, ReadDataValues (the plug-in is made anew for each request), Validate, SaveData (FillTemplateDataTable per data table of the template and
 //   TranslateFieldValue(field, true, posted value) per field -> GetMarkedObjectNameOfTransaction ->
-//   ExecuteTransaction), PostProcess; then GenerateCompleteResponse. A failure is answered as a system error.
+//   ExecuteTransaction), PostProcess (also at the end of any other request the dialog stays open after); then GenerateCompleteResponse. A failure is answered as a system error.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -232,10 +232,16 @@ namespace Pridavex.Application
         private FormManager form;
         private bool fatal;
         private bool complete;
+        private bool postProcessed;
         private Dictionary<string, string> messages;
         private DataRecord original;
 
-        public ApplicationBase() { }
+        /// <summary>A dialog whose definition is named after its class (Xml/Form/ClassName.xml), when there is one.</summary>
+        public ApplicationBase()
+        {
+            if (File.Exists(Path.Combine(Path.Combine(Util.GetPathXML(), FormFolder), GetType().Name + ".xml")))
+                dialogFileName = GetType().Name + ".xml";
+        }
 
         public ApplicationBase(string dialogFileName)
         {
@@ -375,6 +381,9 @@ namespace Pridavex.Application
                         Act(request.activeController ?? "");
                         break;
                 }
+                // Each request of a dialog that stays open ends with PostProcess (a save runs it itself).
+                if (!postProcessed && !complete)
+                    PostProcess();
             }
             catch (Exception ex)
             {
@@ -432,7 +441,7 @@ namespace Pridavex.Application
 
         private void Show()
         {
-            if (!LoadForm())
+            if (LoadForm() == null)
                 return;
             ReadDataValues();
             OnDataLoaded();
@@ -466,6 +475,7 @@ namespace Pridavex.Application
                 InteractionDialogResponse.responseCode = KS_RESPONSE_CODES.KS_CODE_DIALOG_VALIDATION_ERROR;
                 return;
             }
+            postProcessed = true;
             if (PostProcess() && !complete)
                 SetComplete();
         }
@@ -504,8 +514,8 @@ namespace Pridavex.Application
         /// <summary>The dialog is opened (first request).</summary>
         protected virtual void OnStart() { }
 
-        /// <summary>Reads the form of the dialog definition; false when it has none.</summary>
-        protected virtual bool LoadForm()
+        /// <summary>Reads the form of the dialog definition; null when it has none.</summary>
+        protected virtual FormManager LoadForm()
         {
             if (form == null && dialogDocument != null)
             {
@@ -518,7 +528,7 @@ namespace Pridavex.Application
                     foreach (DataField field in posted.Items)
                         RootDataRecord.Add(field.name, field.Value);
             }
-            return form != null;
+            return form;
         }
 
         private DataRecord PostedRecord
@@ -551,6 +561,8 @@ namespace Pridavex.Application
                             constrained.FieldValidValue.Add(new FieldValidValue(item.Name, item.Value));
                     }
                 }
+                if (string.IsNullOrEmpty(current) && !string.IsNullOrEmpty(field.dbColumn))
+                    current = MarkedColumnValue(field.name, field.dbColumn);
                 object value = TranslateFieldValue(field.name, false, current);
                 if (value != null)
                     RootDataRecord.Add(field.name, value is DateTime ? ((DateTime)value).ToString("s", CultureInfo.InvariantCulture) : Convert.ToString(value, CultureInfo.InvariantCulture));
@@ -647,7 +659,7 @@ namespace Pridavex.Application
             KTransactionTemplate filled = template.HasAttribute("template") ? KTransactionTemplate.Load(template.GetAttribute("template")) : KTransactionTemplate.FromElement(template);
             KTransaction transaction = filled.Fill(this,
                 (data, field) => Given(TranslateFieldValue(field, true, PostedValue(field))),
-                (data, name, action) => Given(FillTemplateDataTable(name, action)));
+                (data, name, action) => Given(FillTemplateDataTable(name, action) ?? MarkedRowsOf(name)));
             XmlElement element = transaction.ToXml();
             string objectName;
             GetMarkedObjectNameOfTransaction(element, out objectName);
@@ -692,10 +704,11 @@ namespace Pridavex.Application
             TransactionContextResponse response = KTransaction.Read(transactionElement.OuterXml).Run(hermes.HermesHeader, ADODataManager);
             if (response.RecordPrimary != null)
                 ResponseId = response.RecordPrimary.uniqueId;
+            MTTransaction.Response.Result = "0";
             return 0;
         }
 
-        /// <summary>After a save; false keeps the dialog open.</summary>
+        /// <summary>After a save (false keeps the dialog open) and after each other request of an open dialog.</summary>
         public virtual bool PostProcess() { return true; }
 
         // ---- helpers -----------------------------------------------------------------------------
@@ -854,9 +867,11 @@ namespace Pridavex.Application
         }
     }
 
-    /// <summary>A plug-in that acts at once on what is marked: its save runs on the first request.</summary>
+    /// <summary>A plug-in that acts at once on what is marked: its form is read (its fields, from the marked rows) and its save runs on the first request.</summary>
     public class WindowlessBase : ApplicationBase
     {
+        public WindowlessBase() { }
+
         public WindowlessBase(string dialogFileName) : base(dialogFileName) { }
 
         public override bool Process()
@@ -867,6 +882,7 @@ namespace Pridavex.Application
             try
             {
                 LoadForm();
+                ReadDataValues();
                 int rc = SaveData();
                 if (rc >= 0)
                     SetComplete();
@@ -889,6 +905,8 @@ namespace Pridavex.Application
     /// <summary>A dialog whose controllers run [PostbackHandler] methods.</summary>
     public class PostbackApplicationBase : ApplicationBase
     {
+        public PostbackApplicationBase() { }
+
         public PostbackApplicationBase(string dialogFileName) : base(dialogFileName) { }
     }
 

@@ -2,7 +2,7 @@
 // XML folder (a MetaForm: its RootDataObject - one record of data fields -, its MetaObjects and the layout of its
 // Form: sections of fields and controller references), the record's fields and messages, the meta-objects, data
 // binding (each data field gets its value, each list field its choices, from an IDataSource) and the role's
-// function rights (dbo.roleFunction). Pridavex.Model.Shared.FormManager is the platform's base view of a form.
+// function rights (dbo.roleFuncAccess). Pridavex.Model.Shared.FormManager is the platform's base view of a form.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -105,11 +105,6 @@ namespace Pridavex.Application
             return record.Find(fieldName);
         }
 
-        public DataObject FindDataObject(string objectName)
-        {
-            return string.Equals(island.name, objectName, StringComparison.OrdinalIgnoreCase) ? island : null;
-        }
-
         public void AddFieldValue(DataField field, string value)
         {
             field.FieldValue.Add(new FieldValue { value = value });
@@ -140,12 +135,6 @@ namespace Pridavex.Application
             var metaObject = new MetaObjectType { name = objectName };
             metaObjects.Add(metaObject);
             return metaObject;
-        }
-
-        public Field FindMetaField(string objectName, string fieldName)
-        {
-            var metaObject = FindMetaComponent(objectName) as MetaObjectType;
-            return metaObject == null ? null : metaObject.Items.FirstOrDefault(f => string.Equals(f.name, fieldName, StringComparison.OrdinalIgnoreCase));
         }
 
         public Field CreateStringField(MetaObjectType metaObject, string fieldName, string caption, int width)
@@ -191,7 +180,7 @@ namespace Pridavex.Application
         }
 
         /// <summary>Whether the signed-in role may use the platform function (the master role may use all;
-        /// another role those of dbo.roleFunction).</summary>
+        /// another role those of dbo.roleFuncAccess).</summary>
         public bool IsFunctionAllowed(int funcListId)
         {
             int role = Convert.ToInt32(parameterHost.GetParameter(ParameterType.RoleID), CultureInfo.InvariantCulture);
@@ -201,37 +190,9 @@ namespace Pridavex.Application
             dm.ClearParameterCache();
             dm.AddParameter("@roleId", SqlDbType.Int, ParameterDirection.Input, 0, role);
             dm.AddParameter("@funcListId", SqlDbType.Int, ParameterDirection.Input, 0, funcListId);
-            object found = dm.ExecuteScalar("SELECT COUNT(*) FROM dbo.roleFunction WHERE roleId = @roleId AND funcListId = @funcListId", CommandType.Text);
+            object found = dm.ExecuteScalar("SELECT COUNT(*) FROM dbo.roleFuncAccess WHERE roleId = @roleId AND funcListId = @funcListId", CommandType.Text);
             dm.ClearParameterCache();
             return Convert.ToInt32(found, CultureInfo.InvariantCulture) > 0;
-        }
-
-        /// <summary>Makes every field of the form editable or not, but the one named.</summary>
-        public static void SetEditable(bool editable, ViewFormContainer form, string exceptFieldName)
-        {
-            if (form == null)
-                return;
-            form.editable = editable;
-            foreach (ViewField field in Fields(form.Items))
-                if (!string.Equals(field.fieldName, exceptFieldName, StringComparison.OrdinalIgnoreCase))
-                {
-                    field.editable = editable;
-                    field.editableSpecified = true;
-                }
-        }
-
-        private static IEnumerable<ViewField> Fields(IEnumerable<ViewControl> controls)
-        {
-            foreach (ViewControl control in controls)
-            {
-                var field = control as ViewField;
-                if (field != null)
-                    yield return field;
-                var box = control as ViewContainerBase;
-                if (box != null)
-                    foreach (ViewField inner in Fields(box.Items))
-                        yield return inner;
-            }
         }
     }
 }

@@ -140,10 +140,10 @@ namespace Pridavex.Application
 {
     public partial class CommonPluginBase
     {
-        /// <summary>Keeps the plug-in's own state for the session (null clears it).</summary>
+        /// <summary>Keeps the plug-in's object for the session (null forgets it).</summary>
         public void SaveState(object value) { SaveState(string.Empty, value); }
 
-        /// <summary>The plug-in's own state kept for the session, or default.</summary>
+        /// <summary>The plug-in's object kept for the session, or default.</summary>
         public T LoadState<T>() { return LoadState<T>(string.Empty); }
     }
 
@@ -168,11 +168,3 @@ namespace Pridavex.Application
     }
 }
 
-namespace Pridavex.Model.Interaction
-{
-    public partial class InteractionRequest
-    {
-        /// <summary>The argument the controller was started with (the ticket entry form's desk type).</summary>
-        [System.Xml.Serialization.XmlAttribute] public string argument { get; set; }
-    }
-}

@@ -99,7 +99,7 @@ namespace Pridavex.Model.Interaction
 
     public enum KS_PAGE_LOCATIONS { Window = 0, Dialog = 1, Frame = 2 }
 
-    public enum ControllerHost { Toolbar = 0, Selection = 1, Menu = 2 }
+    public enum ControllerHost { Toolbar = 0, Selection = 1, Menu = 2, browser = 3 }
 
     [XmlType(Namespace = InteractionNamespace.Uri)]
     public class ControllerProperty
@@ -135,6 +135,7 @@ namespace Pridavex.Model.Interaction
 
     [XmlType(Namespace = InteractionNamespace.Uri)]
     [XmlInclude(typeof(PreControllerPrompt))]
+    [XmlInclude(typeof(PreControllerYesNo))]
     public class PreController
     {
         public object Item { get; set; }
@@ -151,7 +152,7 @@ namespace Pridavex.Model.Interaction
 
     // ---- nested view components of a form ---------------------------------------------------------
 
-    public enum KS_UNIT_TYPE { UNIT_TYPE_PIXEL = 0, KS_PIXEL = 0, UNIT_TYPE_PERCENT = 1, KS_PERCENT = 1, PERCENT = 1 }
+    public enum KS_UNIT_TYPE { UNIT_TYPE_PIXEL = 0, KS_PIXEL = 0, px = 0, UNIT_TYPE_PERCENT = 1, KS_PERCENT = 1, PERCENT = 1, percent = 1, PERCENTAGE = 1 }
 
     public enum KS_CONTROL_TYPES { Text = 0, Percent = 1, Image = 2, Checkbox = 3 }
 
@@ -217,7 +218,7 @@ namespace Pridavex.Model.Interaction
     }
 
     /// <summary>The controls of a container.</summary>
-    public partial class ViewComponentCollection : List<ViewControl>
+    public partial class ViewComponentCollection : ViewControlCollection
     {
         public bool Remove(ViewComponent component) { return base.Remove(component as ViewControl); }
     }
@@ -248,6 +249,7 @@ namespace Pridavex.Model.Interaction
         [XmlElement("DivisionContainer", typeof(ViewDivisionContainer))]
         [XmlElement("LabelField", typeof(ViewLabelField))]
         [XmlElement("ControllerReference", typeof(ControllerReference))]
+        [XmlElement("ColumnSelectorField", typeof(ViewColumnSelectorField))]
         public ViewComponentCollection Items { get; set; }
 
         public override T Find<T>(string name)

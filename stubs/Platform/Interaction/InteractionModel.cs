@@ -229,7 +229,7 @@ namespace Pridavex.Model.Interaction
 
     /// <summary>How a context screen is opened: its filter bar.</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class ViewRequest
+    public partial class ViewRequest
     {
         public ViewRequest() { FilterSpecification = new FilterSpecificationCollection(); }
 
@@ -447,7 +447,7 @@ namespace Pridavex.Model.Interaction
     }
 
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public partial class ViewSectionContainer : ViewContainer
+    public partial class ViewSectionContainer : ViewFormContainer
     {
         [XmlAttribute]
         public string title { get; set; }
@@ -465,7 +465,7 @@ namespace Pridavex.Model.Interaction
         public bool borderSpecified { get; set; }
     }
 
-    public class ViewControlCollection : ViewComponentCollection
+    public class ViewControlCollection : List<ViewControl>
     {
         /// <summary>The control of that name and type, or null.</summary>
         public T Find<T>(string name) where T : ViewControl
@@ -573,7 +573,7 @@ namespace Pridavex.Model.Interaction
     }
 
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class ConstrainedStringField : Field
+    public class ConstrainedStringField : StringField
     {
         public ConstrainedStringField() { FieldValidValue = new FieldValidValueCollection(); }
 

@@ -24,7 +24,6 @@ namespace Pridavex.Model.Interaction
 
     public partial class Field
     {
-        [XmlIgnore] public bool requiredSpecified { get; set; }
         [XmlIgnore] public bool filterableSpecified { get; set; }
     }
 
@@ -55,10 +54,9 @@ namespace Pridavex.Model.Interaction
         public const int One = 1;
     }
 
-    /// <summary>A form's reference to one of its meta-object's controllers (a button of its toolbar).</summary>
-    [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class ControllerReference : ViewControllerReference
+    public partial class ControllerReference
     {
+        /// <summary>The platform function the referenced controller needs (the role's function rights).</summary>
         [XmlAttribute] public string funcListID { get; set; }
     }
 
@@ -111,30 +109,14 @@ namespace Pridavex.Model.Interaction
         public bool Contains(ViewComponent component) { return base.Contains(component as ViewControl); }
     }
 
-    public partial class ViewFormContainer
-    {
-        [XmlAttribute] public bool editable { get; set; }
-    }
-
     /// <summary>A container of controls (a section, a column).</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
     public class ViewContainer : ViewContainerBase { }
 
-    [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class ViewColumnContainer : ViewContainer { }
-
-    /// <summary>Columns side by side.</summary>
-    [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class ViewDivisionContainer : ViewContainerBase
+    public partial class ViewDivisionContainer
     {
-        public ViewDivisionContainer() { Column = new List<ViewColumnContainer>(); }
-
-        [XmlElement("Column")]
-        public List<ViewColumnContainer> Column { get; set; }
-
         [XmlAttribute] public bool collapsed { get; set; }
         [XmlIgnore] public bool collapsedSpecified { get; set; }
-        [XmlAttribute] public bool collapsible { get; set; }
         [XmlIgnore] public bool collapsibleSpecified { get; set; }
 
         public override T Find<T>(string name)
@@ -146,17 +128,6 @@ namespace Pridavex.Model.Interaction
     /// <summary>Fields shown as one (an address).</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
     public class ViewCompositeField : ViewContainerBase { }
-
-    /// <summary>The attachments of a form (uploaded files).</summary>
-    [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class ViewAttachmentContainer : ViewField
-    {
-        [XmlAttribute] public string uploadPath { get; set; }
-    }
-
-    /// <summary>A field shown as text only.</summary>
-    [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class ViewLabelField : ViewField { }
 
     public partial class ViewStringField
     {

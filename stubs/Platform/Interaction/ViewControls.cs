@@ -17,14 +17,14 @@ namespace Pridavex.Model.Interaction
     }
 
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class ViewComboboxField : ViewField { }
+    public partial class ViewComboboxField : ViewField { }
 
     [XmlType(Namespace = InteractionNamespace.Uri)]
     public class ViewCheckboxField : ViewField { }
 
     /// <summary>A dialog's reference to one of its controllers (its save button, ...).</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class ViewControllerReference : ViewControl
+    public partial class ViewControllerReference : ViewControl
     {
         [XmlAttribute]
         public bool hidden { get; set; }
@@ -32,7 +32,7 @@ namespace Pridavex.Model.Interaction
 
     /// <summary>A button: the controller it runs.</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class ViewButtonField : ViewInputField
+    public partial class ViewButtonField : ViewInputField
     {
         public ViewButtonField() { ControllerReference = new ViewControllerReference(); }
 
@@ -66,11 +66,19 @@ namespace Pridavex.Model.Interaction
         }
     }
 
-    /// <summary>A form: its controls; ControllerReference its controller references, by name. A dialog's controls
-    /// are taken as its form.</summary>
+    /// <summary>A dialog's controls, or a form of them in its view (a section is one); ControllerReference its controller
+    /// references, by name. A dialog page's controls read as one with the cast.</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
     public partial class ViewFormContainer : ViewContainer
     {
+        public static explicit operator ViewFormContainer(ViewControlCollection controls)
+        {
+            var items = controls as ViewComponentCollection;
+            if (items == null)
+                throw new System.InvalidCastException();
+            return new ViewFormContainer { Items = items };
+        }
+
         [XmlIgnore]
         public ControllerReferenceCollection ControllerReference
         {
@@ -82,7 +90,5 @@ namespace Pridavex.Model.Interaction
                     Items.AddRange(value);
             }
         }
-
-        public static explicit operator ViewFormContainer(ViewControlCollection controls) { return new ViewFormContainer { Items = controls }; }
     }
 }

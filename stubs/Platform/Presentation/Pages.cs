@@ -143,7 +143,7 @@ namespace Pridavex.AppFoundation.Presentation
     }
 
     /// <summary>What a page gets from the platform and hands back: the common base of screens, dialogs and windowless controllers.</summary>
-    public abstract class InteractionPage : TransactionGenericBase
+    public abstract class InteractionPage : TransactionPluginBase
     {
         protected InteractionPage()
         {
@@ -151,7 +151,7 @@ namespace Pridavex.AppFoundation.Presentation
             MarkedObjects = new MarkedObjectCollection();
             InteractiveObjects = new InteractiveObjects();
             MetaObjects = new MetaObjectCollection();
-            Controls = this is ContextPage ? new ViewContextScreen() : new ViewControlCollection();
+            Controls = this is ContextPage ? new ViewContextScreen() : this is DialogPage ? new ViewComponentCollection() : new ViewControlCollection();
             RootDataObject = new DataObject();
             RootDataObject.DataRecord.Add(new DataRecord());
             Response = new Response { code = KS_RESPONSE_CODES.OK };

@@ -1,0 +1,67 @@
+// 009's note (response) and message template dialogs through "Host interact" (issue 13 job 6): a note template
+// added, changed, renamed and deleted, a message template added and changed; then the rule: a second note template
+// of the same name is refused.
+using Pridavex.Model.Interaction;
+using Xunit;
+
+namespace ServiceDesk.Tests
+{
+    public class TemplateDialogTests
+    {
+        private static InteractionResponse Run(string controller, string command, string marked, params string[] fields)
+        {
+            return Screens.Interact(Screens.Request("controller=\"" + controller + "\" commandType=\"" + command + "\" eventName=\"Save\"",
+                marked + Screens.Record(fields)));
+        }
+
+        private static int Templates(string name)
+        {
+            return Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDResponseTemplate WHERE ref = @ref AND partitionId = 1", "@ref", name);
+        }
+
+        [Fact]
+        public void ANoteTemplateIsAddedChangedRenamedAndDeleted()
+        {
+            string name = "Nt" + Db.NewId() % 100000000, renamed = name + " restart";
+            Run("rAddResponseTemplate", "SAVE", "", "ref", name, "subject", "Reset", "body", "Switch it off and on.");
+            Run("rChgResponseTemplate", "SAVE", Screens.Marked("vbo_SDResponseTemplates_List", name), "ref", name, "subject", "Reset it", "body", "Hold the button.");
+            string changed = Db.Scalar<string>("SELECT subject + '|' + body FROM kasadmin.SDResponseTemplate WHERE ref = @ref", "@ref", name);
+            decimal id = Db.Scalar<decimal>("SELECT id FROM kasadmin.SDResponseTemplate WHERE ref = @ref", "@ref", name);
+            Run("rRenameResponseTemplate", "SAVE", Screens.Marked("vbo_SDResponseTemplates_List", id.ToString()), "id", id.ToString(), "ref", renamed);
+            int afterRename = Templates(renamed);
+            Run("rDelResponseTemplate", "EXECUTE", Screens.Marked("vbo_SDResponseTemplates_List", renamed), "ref", renamed);
+
+            Assert.Equal("Reset it|Hold the button.", changed);
+            Assert.Equal(1, afterRename);
+            Assert.Equal(0, Templates(name) + Templates(renamed));
+        }
+
+        [Fact]
+        public void AMessageTemplateIsAddedAndChanged()
+        {
+            string name = "Mt" + Db.NewId() % 100000000, dialog = "controller=\"AddEditMessageTemplate\" commandType=\"CMD_DIALOG_EVENT\" eventName=\"Save\"";
+            string marked = "<MarkedObject objectName=\"MessageTemplates\" selectionMode=\"selected\" />";
+            Screens.Interact(Screens.Request(dialog, marked + Screens.Interactive("MaintServDesk.AddEditMessageTemplate_Mode", "Add") +
+                Screens.Record("ref", name, "desc", "Received", "subject", "We have it", "to_string", "a@desk.local", "from_string", "help@desk.local", "body", "Thanks")));
+            InteractionResponse opened = Screens.Interact(Screens.Request("controller=\"AddEditMessageTemplate\" commandType=\"KS_CMD_INIT_SCREEN\" activeController=\"rchgtemplatenew\"",
+                Screens.Marked("MessageTemplates", name)));
+            string id = opened.RootDataObject.DataRecord[0]["id"];
+            Screens.Interact(Screens.Request(dialog, Screens.Marked("MessageTemplates", name) + Screens.Interactive("MaintServDesk.AddEditMessageTemplate_Mode", "Edit") +
+                Screens.Record("id", id, "ref", name, "originalref", name, "desc", "Received", "subject", "Got it", "to_string", "a@desk.local", "from_string", "help@desk.local", "body", "Soon")));
+
+            Assert.Equal("Got it|Soon", Db.Scalar<string>("SELECT sdSubj + '|' + sdBody FROM kasadmin.SDTemplate WHERE ref = @ref AND partitionId = 1", "@ref", name));
+        }
+
+        [Fact]
+        public void ASecondNoteTemplateOfTheSameNameIsRefused()
+        {
+            string name = "Nd" + Db.NewId() % 100000000;
+            Run("rAddResponseTemplate", "SAVE", "", "ref", name, "subject", "First", "body", "One");
+            InteractionResponse refused = Run("rAddResponseTemplate", "SAVE", "", "ref", name, "subject", "Second", "body", "Two");
+
+            Assert.Equal(KS_RESPONSE_CODES.KS_CODE_DIALOG_VALIDATION_ERROR, refused.Response.code);
+            Assert.Contains(refused.ValidationErrors, e => e.fieldName == "ref" && e.message == "A note template of that name exists already.");
+            Assert.Equal(1, Templates(name));
+        }
+    }
+}
