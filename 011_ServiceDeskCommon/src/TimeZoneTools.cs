@@ -1,6 +1,7 @@
 using System;
 using System.Data.SqlClient;
 using System.Globalization;
+using System.Linq;
 using Hermes;
 
 namespace ServiceDesk.Common
@@ -52,6 +53,15 @@ namespace ServiceDesk.Common
         {
             var list = new Pridavex.Model.Interaction.LIST();
             foreach (TimeZoneInfo zone in TimeZoneInfo.GetSystemTimeZones())
+                list.AddItem(zone.DisplayName, zone.Id);
+            return list;
+        }
+
+        /// <summary>The system's time zones as a user picks one: (display name, id), in the order of their offsets.</summary>
+        public static Pridavex.Model.Interaction.LIST GetSystemTimeZoneListDisplay()
+        {
+            var list = new Pridavex.Model.Interaction.LIST();
+            foreach (TimeZoneInfo zone in TimeZoneInfo.GetSystemTimeZones().OrderBy(z => z.BaseUtcOffset))
                 list.AddItem(zone.DisplayName, zone.Id);
             return list;
         }

@@ -149,7 +149,7 @@ namespace Hermes
     }
 
     /// <summary>The platform's domain lists.</summary>
-    public static class DomainData
+    public static partial class DomainData
     {
         /// <summary>The access types of a desk field for a role: (name, code), as kasadmin.SDFieldPermission.accessType holds them (the codes of the model's AccessType).</summary>
         public static LIST GetAccessTypesList(hermesHeader header)

@@ -150,11 +150,16 @@ CREATE FUNCTION sys.dm_exec_sql_text(@handle varbinary(64)) RETURNS TABLE AS RET
         if (viewTypes.TryGetValue(key, out var cached)) return cached;
         var origin = eng.ColumnOrigin($"SELECT \"{column.Replace("\"", "\"\"")}\" FROM \"{sqlName}\"");
         var ty = origin.table == null ? origin.decl : ColumnType(eng, origin.table, origin.column, depth + 1) ?? origin.decl;
+        // A computed column of a view has the type of its expression, as its definition gives it.
+        if (ty == null && ViewHints.TryGetValue(sqlName, out var hints)) ty = hints.FirstOrDefault(x => string.Equals(x.Name, column, StringComparison.OrdinalIgnoreCase))?.Type;
         viewTypes[key] = ty;
         return ty;
     }
 
     readonly Dictionary<string, SqlType> viewTypes = new(StringComparer.OrdinalIgnoreCase);
+
+    /// <summary>The select-list types of each view's definition (computed columns have no declared type in SQLite).</summary>
+    public readonly Dictionary<string, List<ColHint>> ViewHints = new(StringComparer.OrdinalIgnoreCase);
 
     /// <summary>Forgets the view column types worked out so far (after any DDL).</summary>
     public void Changed() => viewTypes.Clear();

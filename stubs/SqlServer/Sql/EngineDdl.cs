@@ -412,6 +412,7 @@ public sealed partial class Engine
         if (Cat.Objects.ContainsKey(stored)) { ExecRaw($"DROP VIEW IF EXISTS \"{stored}\""); Cat.Unregister(this, stored); }
         ExecRaw($"CREATE VIEW \"{stored}\"{colList} AS {rw.Sql}");
         Cat.Register(this, stored, "V");
+        if (rw.Hints != null && colList == "") Cat.ViewHints[stored] = rw.Hints; else Cat.ViewHints.Remove(stored);
     }
 
     void CreateRoutine(Frame f, List<Token> t, int i, string kind, bool alter)

@@ -408,6 +408,10 @@ public static class Rewriter
             rw.AssignVars = assigns;
         }
         rw.Hints = star ? null : hints;
+        // SELECT * from one view: the view's columns, typed as its definition gives them.
+        if (star && items.Count == 1 && items[0].Count == 1 && aliases.Values.Distinct(StringComparer.OrdinalIgnoreCase).Count() == 1
+            && h.Cat.ViewHints.TryGetValue(aliases.Values.First(), out var viewHints))
+            rw.Hints = viewHints;
         t.RemoveRange(listStart, listEnd - listStart);
         t.InsertRange(listStart, newList);
         // SELECT ... INTO t FROM ...  ->  CREATE TABLE t AS SELECT ...

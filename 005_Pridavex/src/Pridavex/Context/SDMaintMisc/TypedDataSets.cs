@@ -69,7 +69,7 @@ namespace Pridavex.Context.SDMaintMisc {
 
         public class SDHoursDataTable : SDMaintMiscTable { public SDHoursDataTable() : base("SDHours", Base + "rowDesc") { } }
 
-        public class SDHoursDtlDataTable : SDMaintMiscTable { public SDHoursDtlDataTable() : base("SDHoursDtl", Base + "SDHoursFK:d SDDaysCovered SDBegHour:i SDEndHour:i startTime endTime sdTimeZone SDHoursHolidayFK:d") { } }
+        public class SDHoursDtlDataTable : SDMaintMiscTable { public SDHoursDtlDataTable() : base("SDHoursDtl", Base + "SDHoursFK:d SDDaysCovered SDBegHour:i SDEndHour:i startTime endTime sdTimeZone sdTimeZoneOffset:i SDHoursHolidayFK:d rowDesc") { } }
 
         public class SDHoursHolidayDataTable : SDMaintMiscTable { public SDHoursHolidayDataTable() : base("SDHoursHoliday", Base + "SDHoursFK:d holidayDate:t rowDesc") { } }
 
