@@ -252,7 +252,8 @@ CREATE TABLE kasadmin.SDHoursDtl (
 GO
 
 -- Per role and desk: the desk-wide flags a role may use, and through SDFieldPermission the
--- access type per field (accessType 2 = hidden).
+-- access type per field (accessType 2 = hidden); a row of a user (partnerUserFK, no role) keeps the user's
+-- editing template of a desk.
 CREATE TABLE kasadmin.SDRolePermission (
     id                 numeric(26,0)  NOT NULL,
     ref                nvarchar(256)  NOT NULL,
@@ -261,7 +262,8 @@ CREATE TABLE kasadmin.SDRolePermission (
     effId              numeric(26,0)  NOT NULL DEFAULT 0,
     status             int            NOT NULL DEFAULT 1,
     hasUserData        char(1)        NOT NULL DEFAULT 'N',
-    adminGroupId       int            NOT NULL,
+    adminGroupId       int            NULL,
+    partnerUserFK      numeric(26,0)  NULL,
     orgServDeskDefnFK  numeric(26,0)  NOT NULL,
     editingTemplate    nvarchar(100)  NULL,
     noteDeleteFlag     char(1)        NULL DEFAULT 'N',

@@ -1,6 +1,6 @@
-// 009's note (response) and message template dialogs through "Host interact" (issue 13 job 6): a note template
-// added, changed, renamed and deleted, a message template added and changed; then the rule: a second note template
-// of the same name is refused.
+// 009's note (response), message and user template dialogs through "Host interact" (issue 13 job 6): a note template
+// added, changed, renamed and deleted, a message template added and changed, a user's editing template of a desk
+// added and removed; then the rule: a second note template of the same name is refused.
 using Pridavex.Model.Interaction;
 using Xunit;
 
@@ -34,6 +34,20 @@ namespace ServiceDesk.Tests
             Assert.Equal("Reset it|Hold the button.", changed);
             Assert.Equal(1, afterRename);
             Assert.Equal(0, Templates(name) + Templates(renamed));
+        }
+
+        [Fact]
+        public void AUserGetsAnEditingTemplateOfADeskAndLosesIt()
+        {
+            string name = "Ut" + Db.NewId() % 100000000;
+            decimal desk = DeskJobTests.CreateDesk(name, DeskJobTests.Definition(name, name)), user = Db.NewId();
+            Screens.Interact(Screens.Request("controller=\"rAddUserTemplate\" commandType=\"SAVE\" eventName=\"Save\"",
+                Screens.Record("serv_desk_ref", name, "editing_template", "Default Ticket Entry.xml")), "PartnerUserId", user, "UserName", name);
+            decimal row = Db.Scalar<decimal>("SELECT id FROM kasadmin.SDRolePermission WHERE ref = @ref AND partnerUserFK = @user AND orgServDeskDefnFK = @desk AND editingTemplate = 'Default Ticket Entry.xml'",
+                "@ref", name + "||" + name, "@user", user, "@desk", desk);
+            Screens.Interact(Screens.Request("controller=\"rRemoveUserTemplate\"", Screens.Marked("vbo_PartnerUser_AssocOrgServDeskDefns", row.ToString())));
+
+            Assert.Equal(0, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDRolePermission WHERE id = @id", "@id", row));
         }
 
         [Fact]

@@ -427,9 +427,10 @@ namespace Pridavex.Application
                     foreach (PostbackHandlerAttribute attribute in method.GetCustomAttributes(typeof(PostbackHandlerAttribute), false))
                         if (attribute.Name.Equals(controller, StringComparison.OrdinalIgnoreCase))
                         {
-                            ReadDataValues();
+                            // The handler first, then the form read, so that its lists are those the handler left.
                             var args = new PostbackEventArgs { Name = controller, Argument = Req.argument };
                             method.Invoke(this, new object[] { args });
+                            ReadDataValues();
                             ModifyControls();
                             return true;
                         }

@@ -293,7 +293,7 @@ namespace Pridavex.Context.SDMaintMisc {
         }
 
         public class SDRolePermissionDataTable : SDMaintMiscTable {
-            public SDRolePermissionDataTable() : base("SDRolePermission", Base + "adminGroupId:i orgServDeskDefnFK:d editingTemplate noteDeleteFlag:f sessionTimersFlag:f tasksFlag:f workOrdersFlag:f") { }
+            public SDRolePermissionDataTable() : base("SDRolePermission", Base + "adminGroupId:i partnerUserFK:d orgServDeskDefnFK:d editingTemplate noteDeleteFlag:f sessionTimersFlag:f tasksFlag:f workOrdersFlag:f") { }
             internal SDRolePermissionDataTable(DataTable table) : base(table) { }
         }
 
