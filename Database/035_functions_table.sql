@@ -171,7 +171,8 @@ GO
 
 -- Service desk preferences that apply to an admin (@AdminId, PreferenceType 'User',
 -- ContextId = the partner user) and to a role (@AdminGroup = role name, PreferenceType
--- 'Role', ContextId = the role id), the admin's own first.
+-- 'Role', ContextId = the role id; 'Defaulted' for a role with none stored), the admin's own first; each
+-- with its ref (PreferenceRef).
 CREATE FUNCTION kasadmin.fn_SDPreferences (@PartitionId numeric(26,0), @AdminId numeric(26,0), @AdminGroup nvarchar(100))
 RETURNS TABLE
 AS
@@ -196,7 +197,8 @@ RETURN (
            a.emailSendDelay                AS EmailSendDelay,
            a.showNotesPaneFlag             AS ShowNotesPaneFlag,
            a.refreshInterval               AS RefreshInterval,
-           a.columnConstrainedStringField  AS ColumnConstrainedStringField
+           a.columnConstrainedStringField  AS ColumnConstrainedStringField,
+           a.ref                           AS PreferenceRef
     FROM kasadmin.SDIncidentAdmin a
     JOIN dbo.partnerUser pu ON pu.id = a.partnerUserFK
     WHERE a.partitionId = @PartitionId AND pu.adminId = @AdminId
@@ -204,10 +206,19 @@ RETURN (
     SELECT a.id, a.partitionId, 'Role', CAST(a.adminGroupId AS numeric(26,0)), a.adminGroupId, a.partnerUserFK,
            a.color1, a.color2, a.color3, a.incMethodFlag, a.incCalcMethod, a.incCalcParam1, a.incCalcParam2,
            a.incCalcParam3, a.incCalcParam4, a.columnSelect, a.defaultServDeskDefnFK, a.emailSendDelay,
-           a.showNotesPaneFlag, a.refreshInterval, a.columnConstrainedStringField
+           a.showNotesPaneFlag, a.refreshInterval, a.columnConstrainedStringField, a.ref
     FROM kasadmin.SDIncidentAdmin a
     JOIN dbo.adminGroup g ON g.adminGroupId = a.adminGroupId
     WHERE a.partitionId = @PartitionId AND a.partnerUserFK IS NULL AND g.adminGroupName = @AdminGroup
+    UNION ALL
+    -- A role with no preferences of its own: the defaults, not stored (no id, no AdminGroupId), ContextId the role.
+    SELECT NULL, @PartitionId, 'Defaulted', CAST(g.adminGroupId AS numeric(26,0)), NULL, NULL,
+           NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, 10, NULL,
+           'AdminGroup||' + g.adminGroupName
+    FROM dbo.adminGroup g
+    WHERE g.adminGroupName = @AdminGroup AND g.partitionId = @PartitionId
+      AND NOT EXISTS (SELECT 1 FROM kasadmin.SDIncidentAdmin a
+                      WHERE a.partitionId = @PartitionId AND a.partnerUserFK IS NULL AND a.adminGroupId = g.adminGroupId)
 )
 GO
 

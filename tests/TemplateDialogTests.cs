@@ -1,6 +1,7 @@
 // 009's note (response), message and user template dialogs through "Host interact" (issue 13 job 6): a note template
 // added, changed, renamed and deleted, a message template added and changed, a user's editing template of a desk
-// added and removed; then the rule: a second note template of the same name is refused.
+// added and removed, a role's incident preferences added and changed; then the rule: a second note template of the
+// same name is refused.
 using Pridavex.Model.Interaction;
 using Xunit;
 
@@ -48,6 +49,19 @@ namespace ServiceDesk.Tests
             Screens.Interact(Screens.Request("controller=\"rRemoveUserTemplate\"", Screens.Marked("vbo_PartnerUser_AssocOrgServDeskDefns", row.ToString())));
 
             Assert.Equal(0, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDRolePermission WHERE id = @id", "@id", row));
+        }
+
+        [Fact]
+        public void ARolesIncidentPreferencesAreAddedThenChanged()
+        {
+            string role = "Pr" + Db.NewId() % 100000000;
+            Db.Exec("INSERT INTO dbo.adminGroup (adminGroupId, adminGroupName, adminGroupType, internalCode, partitionId) VALUES (@id, @name, 0, 0, 1)", "@id", Db.NewId() % 1000000000, "@name", role);
+            string marked = Screens.Marked("vbo_AdminGroups_List", role) + Screens.Marked("vbo_AdminGroups_General", role);
+            Run("rChgIncidentPreferenceAdminGroup", "SAVE", marked, "column_selector_control", "Summary,Status", "refreshInterval", "20", "constrainedStringAssignee", "1", "constrainedStringCategory", "0");
+            Run("rChgIncidentPreferenceAdminGroup", "SAVE", marked, "column_selector_control", "Summary", "refreshInterval", "30");
+
+            Assert.Equal("Summary 30 assignee", Db.Scalar<string>("SELECT a.columnSelect + ' ' + CONVERT(varchar, a.refreshInterval) + ' ' + a.columnConstrainedStringField FROM kasadmin.SDIncidentAdmin a JOIN dbo.adminGroup g ON g.adminGroupId = a.adminGroupId WHERE a.ref = @ref AND g.adminGroupName = @name",
+                "@ref", "AdminGroup||" + role, "@name", role));
         }
 
         [Fact]

@@ -658,6 +658,9 @@ namespace Pridavex.Application
             KTransaction transaction = filled.Fill(this,
                 (data, field) => Given(TranslateFieldValue(field, true, PostedValue(field))),
                 (data, name, action) => Given(FillTemplateDataTable(name, action) ?? MarkedRowsOf(name)));
+            // A plug-in may set the action of the transaction's top-level table (Add or Update) itself.
+            if (!string.IsNullOrEmpty(ActionOverride))
+                transaction.Tables.ForEach(t => t.action = (TransactionModel)Enum.Parse(typeof(TransactionModel), ActionOverride, true));
             XmlElement element = transaction.ToXml();
             string objectName;
             GetMarkedObjectNameOfTransaction(element, out objectName);

@@ -1,11 +1,14 @@
-// Stand-in for the platform's id helpers (Pridavex.KID): the value of a foreign key that points nowhere,
+// Stand-in for the platform's id helpers (Pridavex.KID): a new id, the value of a foreign key that points nowhere,
 // and a partition id read from its text.
 using System.Globalization;
 
 namespace Pridavex.KID
 {
-    public static class PridavexID
+    public class PridavexID
     {
+        /// <summary>A new id.</summary>
+        public decimal dID { get; } = Hermes.Util.GetKID();
+
         /// <summary>A foreign key that points at no row.</summary>
         public const decimal NILL_FKEY = -1m;
     }

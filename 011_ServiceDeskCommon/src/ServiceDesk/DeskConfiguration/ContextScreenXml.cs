@@ -449,7 +449,7 @@ namespace ServiceDesk.DeskConfiguration
                                 .Select(a => a.element)
                                 .ToList();
 
-                        if (listEl != null && listEl.Count > 0)
+                        if (listEl != null && listEl.Count > 0 && listEl[0] != SDSummaryEl)
                         {
                             listEl[0].Remove();
                             SDSummaryEl.AddAfterSelf(listEl[0]);

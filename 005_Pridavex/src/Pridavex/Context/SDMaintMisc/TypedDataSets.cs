@@ -120,7 +120,7 @@ namespace Pridavex.Context.SDMaintMisc {
 
         public class SDAccessDataTable : SDMaintMiscTable { public SDAccessDataTable() : base("SDAccess", Base + "rowDesc sdRoleFK:d orgServDeskDefnFK:d") { } }
 
-        public class SDIncidentAdminDataTable : SDMaintMiscTable { public SDIncidentAdminDataTable() : base("SDIncidentAdmin", Base + "sdParticipantFK:d sdRoleFK:d adminGroupId:i partnerUserFK:d defaultServDeskDefnFK:d") { } }
+        public class SDIncidentAdminDataTable : SDMaintMiscTable { public SDIncidentAdminDataTable() : base("SDIncidentAdmin", Base + "sdParticipantFK:d sdRoleFK:d adminGroupId:i partnerUserFK:d defaultServDeskDefnFK:d color1 color2 color3 incCalcMethod incCalcParam1:i incCalcParam2:i columnSelect emailSendDelay:i refreshInterval:i") { } }
 
     }
 
