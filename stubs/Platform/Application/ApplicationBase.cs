@@ -430,9 +430,10 @@ namespace Pridavex.Application
                     foreach (PostbackHandlerAttribute attribute in method.GetCustomAttributes(typeof(PostbackHandlerAttribute), false))
                         if (attribute.Name.Equals(controller, StringComparison.OrdinalIgnoreCase))
                         {
-                            ReadDataValues();
+                            // The handler first, then the form read, so that its lists are those the handler left.
                             var args = new PostbackEventArgs { Name = controller, Argument = Req.argument };
                             method.Invoke(this, new object[] { args });
+                            ReadDataValues();
                             ModifyControls();
                             return true;
                         }
@@ -660,6 +661,9 @@ namespace Pridavex.Application
             KTransaction transaction = filled.Fill(this,
                 (data, field) => Given(TranslateFieldValue(field, true, PostedValue(field))),
                 (data, name, action) => Given(FillTemplateDataTable(name, action) ?? MarkedRowsOf(name)));
+            // A plug-in may set the action of the transaction's top-level table (Add or Update) itself.
+            if (!string.IsNullOrEmpty(ActionOverride))
+                transaction.Tables.ForEach(t => t.action = (TransactionModel)Enum.Parse(typeof(TransactionModel), ActionOverride, true));
             XmlElement element = transaction.ToXml();
             string objectName;
             GetMarkedObjectNameOfTransaction(element, out objectName);

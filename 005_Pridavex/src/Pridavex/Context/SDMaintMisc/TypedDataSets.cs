@@ -69,7 +69,7 @@ namespace Pridavex.Context.SDMaintMisc {
 
         public class SDHoursDataTable : SDMaintMiscTable { public SDHoursDataTable() : base("SDHours", Base + "rowDesc") { } }
 
-        public class SDHoursDtlDataTable : SDMaintMiscTable { public SDHoursDtlDataTable() : base("SDHoursDtl", Base + "SDHoursFK:d SDDaysCovered SDBegHour:i SDEndHour:i startTime endTime sdTimeZone SDHoursHolidayFK:d") { } }
+        public class SDHoursDtlDataTable : SDMaintMiscTable { public SDHoursDtlDataTable() : base("SDHoursDtl", Base + "SDHoursFK:d SDDaysCovered SDBegHour:i SDEndHour:i startTime endTime sdTimeZone sdTimeZoneOffset:i SDHoursHolidayFK:d rowDesc") { } }
 
         public class SDHoursHolidayDataTable : SDMaintMiscTable { public SDHoursHolidayDataTable() : base("SDHoursHoliday", Base + "SDHoursFK:d holidayDate:t rowDesc") { } }
 
@@ -120,7 +120,7 @@ namespace Pridavex.Context.SDMaintMisc {
 
         public class SDAccessDataTable : SDMaintMiscTable { public SDAccessDataTable() : base("SDAccess", Base + "rowDesc sdRoleFK:d orgServDeskDefnFK:d") { } }
 
-        public class SDIncidentAdminDataTable : SDMaintMiscTable { public SDIncidentAdminDataTable() : base("SDIncidentAdmin", Base + "sdParticipantFK:d sdRoleFK:d adminGroupId:i partnerUserFK:d defaultServDeskDefnFK:d") { } }
+        public class SDIncidentAdminDataTable : SDMaintMiscTable { public SDIncidentAdminDataTable() : base("SDIncidentAdmin", Base + "sdParticipantFK:d sdRoleFK:d adminGroupId:i partnerUserFK:d defaultServDeskDefnFK:d color1 color2 color3 incCalcMethod incCalcParam1:i incCalcParam2:i columnSelect emailSendDelay:i refreshInterval:i") { } }
 
     }
 
