@@ -96,7 +96,7 @@ namespace MaintServDesk
             foreach (Pridavex.Model.ViewDefinition.Field field in viewdocument.Fields)
             {
 
-                if (!(field is ColorField || field is StatusField || field is Pridavex.Model.ViewDefinition.KeyField))
+                if (!(field is ColorField || field is Pridavex.Model.ViewDefinition.StatusField || field is Pridavex.Model.ViewDefinition.KeyField))
                 {
                     string name = field.name;
                     string value = field.caption;

@@ -1,7 +1,6 @@
 // Stand-in for the platform (continued), as 009's incident preference dialogs call it: whether a response carries the
 // form's model (IncludeModel: the stand-in's responses always do), the action a plug-in sets for its transaction's
-// top-level table (ActionOverride, applied by SaveData), a data field of the form's record (FindDataField), and
-// the column list a desk role's incident preferences keep (ReadDataListIncidentAdmin).
+// top-level table (ActionOverride, applied by SaveData) and the column list a desk role's incident preferences keep (ReadDataListIncidentAdmin).
 using System.Data;
 using System.Globalization;
 using Pridavex.Model.Interaction;
@@ -15,15 +14,6 @@ namespace Pridavex.Application
 
         /// <summary>The action (a TransactionModel name: Add, Update) of the transaction's top-level table; null keeps the definition's.</summary>
         protected string ActionOverride { get; set; }
-    }
-
-    public partial class FormManager
-    {
-        /// <summary>The field of that name of the form's record, or null.</summary>
-        public DataField FindDataField(string fieldName)
-        {
-            return RootDataObject == null || RootDataObject.DataRecord.Count == 0 ? null : RootDataObject.DataRecord[0].Find(fieldName);
-        }
     }
 }
 
