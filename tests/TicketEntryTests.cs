@@ -231,6 +231,28 @@ namespace ServiceDesk.Tests
                 "@p", other, "@desk", name, "@s", summary) == 1).ToArray());
         }
         [Fact]
+        public void ARolesFieldRightsHideOneFieldAndLockAnotherOnTheForm()
+        {
+            decimal desk;
+            string name = Desk(out desk);
+            int group = (int)(Db.NewId() % 1000000) + 1000;
+            decimal role = Db.NewId();
+            Db.Exec("INSERT INTO dbo.adminGroup (adminGroupId, adminGroupName, partitionId) VALUES (@g, @name, 1)", "@g", group, "@name", "Tech" + group);
+            Db.Exec("INSERT INTO kasadmin.SDRolePermission (id, ref, partitionId, adminGroupId, orgServDeskDefnFK) VALUES (@id, @ref, 1, @g, @desk)", "@id", role, "@ref", name + "||Tech" + group, "@g", group, "@desk", desk);
+            foreach (object[] right in new[] { new object[] { "Priority", 2 }, new object[] { "Status", 1 } })
+                Db.Exec("INSERT INTO kasadmin.SDFieldPermission (id, ref, partitionId, fieldType, accessType, codeRef, sdRolePermissionFK) VALUES (@id, @ref, 1, 2, @access, @field, @role)",
+                    "@id", Db.NewId(), "@ref", name + "||Tech" + group + "||" + right[0], "@access", right[1], "@field", right[0], "@role", role);
+
+            Form("rIncidentNew", "EditIntro", null, "", "RoleId", group, "RoleName", "Tech" + group);
+            InteractionResponse form = Form("rIncidentNew", "Normal", "cboServiceDesk", Screens.Record("cboServiceDesk", name), "RoleId", group, "RoleName", "Tech" + group);
+
+            Assert.True(form.MetaObjects.SelectMany(m => m.Items).Single(f => f.name == "cboPriority").hidden);
+            ViewField[] fields = form.Controls.OfType<ViewContainerBase>().SelectMany(c => c.Items).OfType<ViewContainerBase>().SelectMany(c => c.Items).OfType<ViewField>().ToArray();
+            Assert.False(fields.Single(f => f.fieldName == "cboStatus").editable);
+            Assert.True(fields.Single(f => f.fieldName == "cboAssignee").editable);
+            Assert.False(form.MetaObjects.SelectMany(m => m.Items).Single(f => f.name == "cboStatus").hidden);
+        }
+        [Fact]
         public void AMandatoryCustomFieldOfTheRoleIsRequiredAndEditableOnTheForm()
         {
             decimal desk;
