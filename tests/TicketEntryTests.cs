@@ -111,8 +111,9 @@ namespace ServiceDesk.Tests
 
             Form("rIncidentLocate", "EditIntro", null, "");
             Form("rIncidentLocate", "Normal", "txtIncidentNo", Screens.Record("txtIncidentNo", number));
-            InteractionResponse located = Form("rIncidentLocate", "Normal", "Refresh", "");
+            InteractionResponse located = Form("rIncidentLocate", "Normal", "OpenIncident", "");
             Assert.Equal(number, Value(located, "txtIncidentNo"));
+            Assert.Equal("Screen flickers", Value(located, "txtSummary"));
         }
         [Fact]
         public void TheLookupsFindATicketAndAContactByName()
@@ -234,23 +235,45 @@ namespace ServiceDesk.Tests
         public void ARolesFieldRightsHideOneFieldAndLockAnotherOnTheForm()
         {
             decimal desk;
-            string name = Desk(out desk);
+            Desk(out desk);
+            // the form opens on the first desk of the partition's list
+            desk = Db.Scalar<decimal>("SELECT TOP 1 id FROM kasadmin.vbo_OrgServDeskDefns_List WHERE templateType = 1 AND PartitionId = 1");
+            Jobs.Send("HandleTemplateFiles", "1|" + desk);
             int group = (int)(Db.NewId() % 1000000) + 1000;
             decimal role = Db.NewId();
             Db.Exec("INSERT INTO dbo.adminGroup (adminGroupId, adminGroupName, partitionId) VALUES (@g, @name, 1)", "@g", group, "@name", "Tech" + group);
-            Db.Exec("INSERT INTO kasadmin.SDRolePermission (id, ref, partitionId, adminGroupId, orgServDeskDefnFK) VALUES (@id, @ref, 1, @g, @desk)", "@id", role, "@ref", name + "||Tech" + group, "@g", group, "@desk", desk);
+            Db.Exec("INSERT INTO kasadmin.SDRolePermission (id, ref, partitionId, adminGroupId, orgServDeskDefnFK) VALUES (@id, @ref, 1, @g, @desk)", "@id", role, "@ref", "Tech" + group, "@g", group, "@desk", desk);
             foreach (object[] right in new[] { new object[] { "Priority", 2 }, new object[] { "Status", 1 } })
                 Db.Exec("INSERT INTO kasadmin.SDFieldPermission (id, ref, partitionId, fieldType, accessType, codeRef, sdRolePermissionFK) VALUES (@id, @ref, 1, 2, @access, @field, @role)",
-                    "@id", Db.NewId(), "@ref", name + "||Tech" + group + "||" + right[0], "@access", right[1], "@field", right[0], "@role", role);
+                    "@id", Db.NewId(), "@ref", "Tech" + group + "||" + right[0], "@access", right[1], "@field", right[0], "@role", role);
 
-            Form("rIncidentNew", "EditIntro", null, "", "RoleId", group, "RoleName", "Tech" + group);
-            InteractionResponse form = Form("rIncidentNew", "Normal", "cboServiceDesk", Screens.Record("cboServiceDesk", name), "RoleId", group, "RoleName", "Tech" + group);
+            InteractionResponse form = Form("rIncidentNew", "EditIntro", null, "", "RoleId", group, "RoleName", "Tech" + group);
 
             Assert.True(form.MetaObjects.SelectMany(m => m.Items).Single(f => f.name == "cboPriority").hidden);
             ViewField[] fields = form.Controls.OfType<ViewContainerBase>().SelectMany(c => c.Items).OfType<ViewContainerBase>().SelectMany(c => c.Items).OfType<ViewField>().ToArray();
             Assert.False(fields.Single(f => f.fieldName == "cboStatus").editable);
             Assert.True(fields.Single(f => f.fieldName == "cboAssignee").editable);
             Assert.False(form.MetaObjects.SelectMany(m => m.Items).Single(f => f.name == "cboStatus").hidden);
+        }
+        [Fact]
+        public void ATicketExportFileImportedFromTheImportDialogReplacesTheTicketOfItsNumber()
+        {
+            decimal desk;
+            string name = Desk(out desk);
+            string number = TicketJobTests.Create(name, "Cable cut");
+            Screens.Interact(Screens.Request("controller=\"IncidentFilterBar\" commandType=\"EXECUTE\" eventName=\"Filter\"", Screens.Record("ServiceDeskName", name)), "AdminId", 79);
+            string file = System.IO.Path.GetFileName(Screens.Interact(Screens.Request("controller=\"rExportTickets\" commandType=\"KS_CMD_INIT_SCREEN\"", Marked(number)), "AdminId", 79).Response.downloadFilePath);
+            Db.Exec("UPDATE kasadmin.SDIncident SET sdSummary = 'Changed' WHERE ref = @ref", "@ref", number);
+            string posted = Screens.Record("uploaderLocation", file, "chkOverwrite", "True").Replace("</RootDataRecord>",
+                "<DataObject name=\"uploader\"><DataRecord><Field name=\"uploaderLocation\"><Value>" + file + "</Value></Field></DataRecord></DataObject></RootDataRecord>");
+
+            InteractionResponse opened = Screens.Interact(Screens.Request("controller=\"rImportTickets\" commandType=\"KS_CMD_INIT_SCREEN\""));
+            InteractionResponse checkedFile = Screens.Interact(Screens.Request("controller=\"rImportTickets\" commandType=\"EXECUTE\" eventName=\"CheckFile\"", posted));
+            Screens.Interact(Screens.Request("controller=\"rImportTickets\" commandType=\"SAVE\" eventName=\"Save\"", posted));
+
+            Assert.Contains("uploadPath=\"ManagedFiles/admin\"", opened.ToXml());
+            Assert.Equal(name, checkedFile.RootDataObject.DataRecord[0].GetStringField("txtServDesk"));
+            Assert.Equal("Cable cut", Ticket<string>(number, "sdSummary"));
         }
         [Fact]
         public void AMandatoryCustomFieldOfTheRoleIsRequiredAndEditableOnTheForm()

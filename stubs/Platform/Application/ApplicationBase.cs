@@ -480,6 +480,12 @@ namespace Pridavex.Application
                 SetComplete();
         }
 
+        /// <summary>The dialog's response (code, message, interactive interface), as a plug-in overriding GetResponse reads it.</summary>
+        protected override object GetResponse()
+        {
+            return InteractionDialogResponse;
+        }
+
         /// <summary>The response common to the plug-in's answers: its response with an interactive interface of its own.</summary>
         public Response GenerateResponseCommon(Request request)
         {
@@ -525,8 +531,11 @@ namespace Pridavex.Application
                     RootDataObject.name = root.name;
                 DataRecord posted = PostedRecord;
                 if (posted != null)
+                {
                     foreach (DataField field in posted.Items)
                         RootDataRecord.Add(field.name, field.Value);
+                    RootDataRecord.DataObjects.AddRange(posted.DataObjects);
+                }
             }
             return form;
         }

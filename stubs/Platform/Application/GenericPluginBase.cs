@@ -136,7 +136,10 @@ namespace Pridavex.Application
 
         protected internal override void OnProcessed()
         {
-            object response = GetResponse() ?? GetDialogResponse();
+            object response = GetResponse();
+            // A dialog's own response (ApplicationBase's) goes out as every dialog's does, with its record.
+            if (response == null || response == InteractionDialogResponse)
+                response = GetDialogResponse();
             if (response != null)
                 SetResponseData(response);
         }

@@ -242,6 +242,7 @@ namespace Pridavex.Model.Interaction
         [XmlElement("RichTextField", typeof(ViewRichTextField))]
         [XmlElement("ButtonField", typeof(ViewButtonField))]
         [XmlElement("SectionContainer", typeof(ViewSectionContainer))]
+        [XmlElement("AttachmentContainer", typeof(ViewAttachmentContainer))]
         [XmlElement("ChainedComboboxContainer", typeof(ChainedComboboxContainer))]
         [XmlElement("GridContainer", typeof(ViewGridContainer))]
         [XmlElement("FormContainer", typeof(ViewFormContainer))]
