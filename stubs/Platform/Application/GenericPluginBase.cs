@@ -117,6 +117,19 @@ namespace Pridavex.Application
                 return (T)SerializationExtensions.GetXmlSerializer(typeof(T)).Deserialize(reader);
         }
 
+        /// <summary>An object read from an XML file (its root element's name and namespace taken as given); a context
+        /// screen is read as a view definition's (its Selector's grids and its Selection).</summary>
+        public static T Deserialize<T>(string path)
+        {
+            var document = new XmlDocument();
+            document.Load(path);
+            if (typeof(T) == typeof(ViewContextScreen))
+                return (T)(object)FormManager.ReadContextScreen(document.DocumentElement);
+            var root = new XmlRootAttribute(document.DocumentElement.LocalName) { Namespace = document.DocumentElement.NamespaceURI };
+            using (var reader = new XmlNodeReader(document.DocumentElement))
+                return (T)new XmlSerializer(typeof(T), root).Deserialize(reader);
+        }
+
         /// <summary>Whether the request's root element has that name.</summary>
         protected bool IsRequestType(string rootName)
         {

@@ -130,6 +130,21 @@ namespace Pridavex.Application
             return Deserialize<DataRequest>();
         }
 
+        /// <summary>Fills the data object with count rows (0: all) of the view from startRow (0 the first), in the sort's
+        /// order, under the user's filter of the view; saveContext keeps the result's keys for paging.</summary>
+        protected void BuildNewDataObject(DataObject dataObject, ViewDocument view, int startRow, int count, SortSpecification sort, bool saveContext)
+        {
+            FilterInstance filter = ViewDocument.GetAdminFilter(host, view.ViewName);
+            if (saveContext)
+                view.CreateContextSnapshot(host, filter, sort);
+            int total;
+            DataObject rows;
+            using (System.Data.SqlClient.SqlDataReader reader = view.ExecuteQuery(host, filter, 0, sort))
+                rows = view.ReadRecords(reader, startRow, count, out total, new RecordBuilder(this));
+            dataObject.DataRecord.AddRange(rows.DataRecord);
+            dataObject.totalRecords = total;
+        }
+
         protected virtual DataObject OnGetResponse(DataObject response)
         {
             return response;

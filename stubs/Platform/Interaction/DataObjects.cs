@@ -56,14 +56,20 @@ namespace Pridavex.Model.Interaction
     [XmlType(Namespace = InteractionNamespace.Uri)]
     public partial class DataRecord
     {
+        private DataRecordItems items;
+
         public DataRecord()
         {
-            Items = new List<DataField>();
+            Items = new DataRecordItems();
             DataObjects = new List<DataObject>();
         }
 
         [XmlElement("Field")]
-        public List<DataField> Items { get; set; }
+        public DataRecordItems Items
+        {
+            get { return items; }
+            set { items = value; if (value != null) value.Owner = this; }
+        }
 
         /// <summary>Data objects nested in the row (a screen's record carrying a list of its own).</summary>
         [XmlElement("DataObject")]
@@ -80,9 +86,17 @@ namespace Pridavex.Model.Interaction
             return Items.FirstOrDefault(f => string.Equals(f.name, name, StringComparison.OrdinalIgnoreCase));
         }
 
-        public T Find<T>(string name) where T : DataField
+        /// <summary>The field or nested data object of that name, or null.</summary>
+        public T Find<T>(string name) where T : DataComponent
         {
-            return Find(name) as T;
+            return Find(name) as T ?? DataObjects.FirstOrDefault(o => string.Equals(o.name, name, StringComparison.OrdinalIgnoreCase)) as T;
+        }
+
+        /// <summary>Removes the fields and nested data objects of that name.</summary>
+        public void Remove(string name)
+        {
+            Items.RemoveAll(f => string.Equals(f.name, name, StringComparison.OrdinalIgnoreCase));
+            DataObjects.RemoveAll(o => string.Equals(o.name, name, StringComparison.OrdinalIgnoreCase));
         }
 
         /// <summary>The field's first value, or null; setting it sets or adds the field.</summary>
@@ -181,6 +195,17 @@ namespace Pridavex.Model.Interaction
             catch (InvalidCastException) { return false; }
             catch (OverflowException) { return false; }
             catch (ArgumentException) { return false; }
+        }
+    }
+
+    /// <summary>A record's items: its fields; a data object added among them is nested in the record (DataObjects).</summary>
+    public class DataRecordItems : List<DataField>
+    {
+        internal DataRecord Owner { get; set; }
+
+        public void Add(DataObject dataObject)
+        {
+            Owner.DataObjects.Add(dataObject);
         }
     }
 

@@ -13,9 +13,9 @@ namespace Pridavex.Model.Interaction
     [XmlType(Namespace = InteractionNamespace.Uri)]
     public class MultiValueConstrainedStringField : ConstrainedStringField { }
 
-    /// <summary>A tab of a tabstrip.</summary>
+    /// <summary>A tab of a tabstrip: its controls.</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public partial class ViewTabstripContainerTab : ViewControl
+    public partial class ViewTabstripContainerTab : ViewContainerBase
     {
         [XmlAttribute]
         public string title { get; set; }

@@ -174,6 +174,13 @@ namespace Pridavex.Model.Interaction
         [XmlAttribute]
         public int maxRows { get; set; }
 
+        /// <summary>Whether the list is read anew (not from the kept result).</summary>
+        [XmlAttribute]
+        public bool refresh { get; set; }
+
+        [XmlIgnore]
+        public bool refreshSpecified { get; set; }
+
         [XmlIgnore]
         public bool maxRowsSpecified { get; set; }
 

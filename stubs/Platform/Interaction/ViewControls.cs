@@ -49,7 +49,12 @@ namespace Pridavex.Model.Interaction
 
     /// <summary>The pane of a context screen that shows the marked row (its detail and notes).</summary>
     [XmlType(Namespace = InteractionNamespace.Uri)]
-    public class ViewSelection : ViewControl { }
+    public class ViewSelection : ViewControl
+    {
+        /// <summary>The pane's tabs (null: it has none).</summary>
+        [XmlElement("TabstripContainer")]
+        public ViewTabstripContainer Tabstrip { get; set; }
+    }
 
     /// <summary>A context screen's controls; Selection is its selection pane (null: the screen has none).</summary>
     public partial class ViewContextScreen : ViewControlCollection

@@ -6,6 +6,7 @@
 //                   viewHost="Ns.HostClass" dataHost="Ns.PluginClass">
 //     <Query>SELECT ... WHERE PartitionId = @PartitionID</Query>
 //     <KeyField name="IncidentRef" column="ref"/> <StringField name="Summary" column="summary" sortable="true"/> ...
+//     <ChildView>V2</ChildView> ...  views whose rows go with this one's (defaultSort="Field": the sort when a request gives none)
 //     <MetaScreen>  the context screen: <MetaObject> (fields, controllers) and <ContextScreen> (grid)  </MetaScreen>
 //   </ViewDefinition>
 using System;
@@ -187,12 +188,16 @@ namespace Pridavex.Model.ViewDefinition
     [XmlRoot("ViewDefinition", Namespace = InteractionNamespace.Uri)]
     public class ViewDefinitionFile
     {
+        public ViewDefinitionFile() { ChildViews = new List<string>(); }
+
         [XmlAttribute] public string name { get; set; }
         [XmlAttribute] public string contextName { get; set; }
         /// <summary>The class that shapes the screen (IViewHost).</summary>
         [XmlAttribute] public string viewHost { get; set; }
         /// <summary>The class that gives the query's parameters and builds its records (IViewDocumentParameterHost, IDataRecordHost).</summary>
         [XmlAttribute] public string dataHost { get; set; }
+        /// <summary>The field the view's rows are sorted on when a request gives no sort.</summary>
+        [XmlAttribute] public string defaultSort { get; set; }
 
         public string Query { get; set; }
 
@@ -205,6 +210,10 @@ namespace Pridavex.Model.ViewDefinition
         [XmlElement("ColorField", typeof(ColorField))]
         [XmlElement("ConstrainedStringField", typeof(ConstrainedStringField))]
         public List<Field> Fields { get; set; }
+
+        /// <summary>The views whose rows go with this view's (a screen of several lists).</summary>
+        [XmlElement("ChildView")]
+        public List<string> ChildViews { get; set; }
 
         [XmlAnyElement("MetaScreen", Namespace = InteractionNamespace.Uri)]
         public XmlElement MetaScreen { get; set; }

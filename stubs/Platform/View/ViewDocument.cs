@@ -219,6 +219,12 @@ namespace Pridavex.Application
         public VField[] Fields { get { return definition.Fields.ToArray(); } }
         public List<ViewDocument> ChildViews { get; private set; }
 
+        /// <summary>The definition's default sort (ascending), or null.</summary>
+        public SortSpecification DefaultSort
+        {
+            get { return string.IsNullOrEmpty(definition.defaultSort) ? null : new SortSpecification { sortField = definition.defaultSort, sortOrder = KS_GLOBAL_SORT_ORDER.ASCENDING }; }
+        }
+
         /// <summary>The field of that name (any case), or null.</summary>
         public VField this[string name]
         {
@@ -260,6 +266,8 @@ namespace Pridavex.Application
             else
                 doc.DataHost = doc.CreateHost(doc.definition.dataHost, callerPlugin != null && callerPlugin.Plugin != null ? callerPlugin.Plugin : caller, host);
             doc.ViewHost = doc.CreateHost(doc.definition.viewHost, callerPlugin != null && callerPlugin.Plugin != null ? callerPlugin.Plugin : caller, host) as IViewHost;
+            foreach (string child in doc.definition.ChildViews)
+                doc.ChildViews.Add(Create(child, host, roleName));
             return doc;
         }
 
