@@ -34,8 +34,14 @@ namespace Pridavex.Model.Interaction
     [XmlType(Namespace = InteractionNamespace.Uri)]
     public class ViewControlStructure
     {
-        [XmlElement("ContextScreen", typeof(ViewContextScreen))]
+        [XmlIgnore]
         public object Item { get; set; }
+
+        /// <summary>The context screen as written: its grids and its selection pane.</summary>
+        [XmlArray("ContextScreen")]
+        [XmlArrayItem("Grid", typeof(ViewGridContainer))]
+        [XmlArrayItem("Selection", typeof(ViewSelection))]
+        public ViewControlCollection ContextScreen { get { return Item as ViewControlCollection; } set { Item = value; } }
     }
 
     /// <summary>A view request names its view.</summary>
@@ -160,14 +166,23 @@ namespace Pridavex.Application
                 using (System.Data.SqlClient.SqlDataReader reader = engine.Document.ExecuteQuery(host, engine.Filter, 0, request.SortSpecification))
                     rows = engine.Document.ReadRecords(reader, skip, take, out total, new RecordBuilder(this));
                 rows.name = request.viewName;
-                response = OnGetResponse(rows);
+                // A view of several lists (a general view): each child view's rows nested in the first record.
+                if (rows.DataRecord.Count > 0)
+                    foreach (ViewDocument child in engine.Document.ChildViews)
+                    {
+                        var nested = new DataObject(child.ViewName);
+                        BuildNewDataObject(nested, child, 0, 0, null, false);
+                        rows.DataRecord[0].Items.Add(nested);
+                    }
+                response = rows;
             }
             return true;
         }
 
+        /// <summary>The answer: the rows Process read (null when a subclass's Process read none), as OnGetResponse gives them.</summary>
         protected override object GetResponse()
         {
-            return response;
+            return OnGetResponse(response);
         }
     }
 }
