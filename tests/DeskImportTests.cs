@@ -1,6 +1,7 @@
 // A desk exported (the Import Center's desk exporter, through 009's rExportServDesk) and its file imported into
 // another partition with 009's import dialog (rImportServDesk) through "Host interact"; then the rule: a file whose
-// root is not in the export's namespace is refused.
+// root is not in the export's namespace is refused. The other pair: a desk exported with rExportServiceDesk (its
+// transaction written to the install root's XML/Export/ServiceDesks) and run by rImportServiceDesk in another partition.
 using System;
 using System.IO;
 using System.Linq;
@@ -43,6 +44,24 @@ namespace ServiceDesk.Tests
 
             Assert.Equal(KS_RESPONSE_CODES.OK, imported.Response.code);
             Assert.Equal(1, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.orgServDeskDefn WHERE partitionId = @p AND ref = @ref", "@p", pid, "@ref", name));
+        }
+
+        [Fact]
+        public void ADeskExportedByItsTransactionIsImportedIntoAnotherPartition()
+        {
+            string name = "Xt" + Db.NewId() % 100000000;
+            DeskJobTests.CreateDesk(name, DeskJobTests.Definition(name, name));
+            InteractionResponse exported = Screens.Interact(Screens.Request("controller=\"rExportServiceDesk\" commandType=\"SAVE\" eventName=\"Save\"",
+                Screens.Marked("vbo_OrgServDeskDefns_List", name) + Screens.Record("txtFileName", name, "chkExportTemplate", "N")));
+            decimal pid = Screens.NewPartition();
+
+            InteractionResponse imported = Screens.Interact(Screens.Request("controller=\"rImportServiceDesk\" commandType=\"SAVE\" eventName=\"Save\"",
+                Screens.Marked("ServiceDesks", name)), "PartitionId", pid);
+
+            Assert.Equal(KS_RESPONSE_CODES.OK, exported.Response.code);
+            Assert.Equal(KS_RESPONSE_CODES.OK, imported.Response.code);
+            Assert.Equal(name + "||Open", Db.Scalar<string>("SELECT s.ref FROM kasadmin.orgServDeskDefn d JOIN kasadmin.SDStatus s ON s.id = d.sdStatusFK " +
+                "WHERE d.partitionId = @p AND d.ref = @ref AND s.partitionId = @p", "@p", pid, "@ref", name));
         }
 
         [Fact]
