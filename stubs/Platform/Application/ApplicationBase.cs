@@ -236,12 +236,7 @@ namespace Pridavex.Application
         private Dictionary<string, string> messages;
         private DataRecord original;
 
-        /// <summary>A dialog whose definition is named after its class (Xml/Form/ClassName.xml), when there is one.</summary>
-        public ApplicationBase()
-        {
-            if (File.Exists(Path.Combine(Path.Combine(Util.GetPathXML(), FormFolder), GetType().Name + ".xml")))
-                dialogFileName = GetType().Name + ".xml";
-        }
+        public ApplicationBase() { }
 
         public ApplicationBase(string dialogFileName)
         {
