@@ -153,13 +153,13 @@ namespace Hermes
         /// <summary>The partition's procedures an email reader may map a received mail with: (name, id).</summary>
         public static Pridavex.Model.Interaction.LIST ReadDataListReceiptMap(hermes message, string partitionId)
         {
-            return Read(message, "SELECT ref, id FROM kasadmin.KProc WHERE partitionId = @PartitionID ORDER BY ref", m => Partition(m, partitionId));
+            return ReadDataListRefID(message, partitionId, "kasadmin.KProc");
         }
 
         /// <summary>The partition's procedures an email reader may check a received mail for a duplicate with: (name, id).</summary>
         public static Pridavex.Model.Interaction.LIST ReadDataListReceiptDup(hermes message, string partitionId)
         {
-            return Read(message, "SELECT ref, id FROM kasadmin.KProc WHERE partitionId = @PartitionID ORDER BY ref", m => Partition(m, partitionId));
+            return ReadDataListRefID(message, partitionId, "kasadmin.KProc");
         }
 
 
