@@ -1,4 +1,4 @@
--- The platform's tables behind the view engine and the application plug-ins (issue 11):
+-- The platform's tables behind the view engine and the application plug-ins:
 --   dbo.viewContextRow   the keys of a view's result kept for a session, in order (paging of a search)
 --   dbo.pluginState      an interaction plug-in's state kept for a session (SaveState / LoadState)
 -- and the legacy ticketing module's tickets that tickets are migrated from:

@@ -1,4 +1,4 @@
--- The ticket lists (issue 11):
+-- The ticket lists:
 --   kasadmin.vbo_SDIncidents_List  one row per ticket with the names of its desk, lookups, people and
 --                                  machine (the ticket grid's view, the merge and copy dialogs read it)
 --   kasadmin.vbo_SDTasks_List      the tasks of tickets, with their ticket and state

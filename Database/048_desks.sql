@@ -1,4 +1,4 @@
--- What desk creation, desk configuration and the policy, template and ticket import/export jobs need (issue 9):
+-- What desk creation, desk configuration and the policy, template and ticket import/export jobs need:
 --   tables of 005's contexts: kasadmin.SDHours, SDHoursHoliday, SDRole, SDAccess, SDAccessDtl, SDParticipant,
 --   SDParticipantPool, SDAssignPartPool, OrgType; dbo.MESSAGES, MESSAGEATTACHMENTS; the task definitions of a
 --   desk (kasadmin.sdTaskDefinition: the tasks without a ticket); the platform's user inbox (dbo.inboxMessage)

@@ -1,4 +1,4 @@
--- What desk maintenance (009, issue 13 jobs 1-4) reads: the lists its dialogs open on, keyed by ref.
+-- What desk maintenance (009: desks, categories, statuses, stages, pools, role access) reads: the lists its dialogs open on, keyed by ref.
 --   kasadmin.vbo_OrgServDeskDefns_General        a desk, as its maintenance dialogs read it
 --   kasadmin.vbo_OrgServDeskDefns_StdStatus,     a desk's statuses, priorities, severities, resolutions and task
 --     _StdPriority, _StdSeverity,                statuses (the desk's ref as base_ref, the name as code)

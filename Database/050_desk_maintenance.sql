@@ -1,4 +1,4 @@
--- Issue 13 (second half): what the module setup and desk maintenance dialogs of 009 read.
+-- What the module setup and desk maintenance dialogs of 009 read.
 
 -- The menu screens (function list ids) a role other than master may open.
 CREATE TABLE dbo.roleFuncAccess (

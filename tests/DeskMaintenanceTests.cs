@@ -1,7 +1,7 @@
 // Desk maintenance of 009 through "Host interact", with the database checked: a desk added from a template (with a
 // category and its sub-category, then deleted), changed, renamed and deleted, a category added with a sub-category through its
-// dialog and changed (job 1), a desk's statuses (job 2), a stage with
-// its transitions (job 3), a pool of two users and a role's access to desks, from both sides, its dialog showing the field rights (job 4). Then the rules: the status Closed, the Begin stage and the last End stage are not
+// dialog and changed, a desk's statuses, a stage with
+// its transitions, a pool of two users and a role's access to desks, from both sides, its dialog showing the field rights. Then the rules: the status Closed, the Begin stage and the last End stage are not
 // deleted, a duplicate name is refused (a status, a desk's new name, a category's name without its blanks), an empty name answers with its message.
 using System.Linq;
 using Pridavex.Model.Interaction;

@@ -1,4 +1,4 @@
-// 009's email reader dialogs through "Host interact", in a partition of their own (issue 13 job 7:
+// 009's email reader dialogs through "Host interact", in a partition of their own:
 // a reader added, polled, its settings changed, the reader event enabled and disabled, the log shown); then the
 // rule: an add dialog given an empty required field answers with its validation message.
 using System.Linq;

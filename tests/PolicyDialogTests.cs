@@ -1,4 +1,4 @@
-// 009's policy and hours covered dialogs through "Host interact" (issue 13 job 5): covered hours with a holiday, a
+// 009's policy and hours covered dialogs through "Host interact": covered hours with a holiday, a
 // policy measured against them, a procedure variable the policy sets, the policy assigned to a desk for an
 // organization type; the hours cover weekdays 8:00 AM to 5:30 PM in a time zone, then all day.
 using Xunit;

@@ -1,4 +1,4 @@
-// 009's note (response), message and user template dialogs through "Host interact" (issue 13 job 6): a note template
+// 009's note (response), message and user template dialogs through "Host interact": a note template
 // added, changed, renamed and deleted, a message template added and changed, a user's editing template of a desk
 // added and removed, a role's incident preferences added and changed; then the rule: a second note template of the
 // same name is refused.

@@ -1,6 +1,6 @@
-// 009's ticket entry form through "Host interact", as the web UI reaches it: a new ticket (job 1), editing a ticket
-// with its lock, splitting, viewing and locating one (job 2), the lookups (job 3), the filters and category selection
-// (job 4), the ticket export and import (job 5); then the rules the form rests on: a missing summary (job 1's test), a
+// 009's ticket entry form through "Host interact", as the web UI reaches it: a new ticket, editing a ticket
+// with its lock, splitting, viewing and locating one, the lookups, the filters and category selection,
+// the ticket export and import; then the rules the form rests on: a missing summary, a
 // mandatory custom field, the lock another admin holds, a status and stage change moving the ticket to the desk's end
 // stage. Desks of partition 1 (TicketJobTests.Desk) with their editing templates (HandleTemplateFiles); each test in its
 // own session, the filters as an admin of their own (a user's filter of the ticket list is his).

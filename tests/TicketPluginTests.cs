@@ -1,6 +1,6 @@
 // The ticket actions of 009 on the application plug-in bases, through "Host interact": a screen's windowless
-// controller chaining to the 009 plug-in (job 2), the dialogs of job 3 (copy, reopen, migrate, print, task note,
-// related item, secured data), the ticket grid through the view engine and ViewHost (job 4); then the rules:
+// controller chaining to the 009 plug-in, the ticket dialogs (copy, reopen, migrate, print, task note,
+// related item, secured data), the ticket grid through the view engine and ViewHost; then the rules:
 // archive's synchronous branch under four tickets, an action with no ticket marked. Desks and tickets of
 // partition 1 (TicketJobTests.Desk / Create).
 using System;

@@ -2139,7 +2139,7 @@ namespace Pridavex.Context.SDIncidents {
                 base.Columns.Add(this.columnorgServDeskDefnFK = new DataColumn("orgServDeskDefnFK", typeof(decimal)));
                 base.Columns.Add(this.columnresourceTypeFK = new DataColumn("resourceTypeFK", typeof(decimal)));
                 base.Columns.Add(this.columnestHours = new DataColumn("estHours", typeof(decimal)));
-                // issue 11: the task note dialogs write the task's percent complete.
+                // The task note dialogs write the task's percent complete.
                 base.Columns.Add(new DataColumn("percentComplete", typeof(int)));
                 this.columnhasUserData.MaxLength = 1;
                 this.Constraints.Add(new UniqueConstraint("Constraint1", new DataColumn[] { this.columnid }, true));

@@ -1,5 +1,5 @@
-// Written for the build (issue 11): the first commit has rMigrateTickets and its transaction rows
-// (serv_desk_name, new_serv_desk_flag, new_serv_desk_prefix, partitionID, incident_ref) but not what runs them.
+// The migration engine of rMigrateTickets: it runs the rows of its transaction
+// (serv_desk_name, new_serv_desk_flag, new_serv_desk_prefix, partitionID, incident_ref).
 // Each MigrateTicket row is one ticket of the legacy ticketing module (dbo.ticSummary, its notes in dbo.ticNotes):
 // the desk is made first when the row says so (rCreateServiceDesk, with the name and prefix), the ticket is
 // created on the desk through the ticket API (rCreateIncident: summary, submitter, the notes headed by their authors, a note

@@ -261,7 +261,7 @@ namespace MaintServDesk {
         }
         
         /// <summary>
-        /// Save (bound with the CANCEL command type in the first commit, so a save request found no handler).
+        /// Save is bound with the SAVE command type.
         /// </summary>
         [InteractionControllerHandlerAttribute("Save", KS_REQUEST_ACTION_CMD_TYPES.SAVE)]
         public void HandleSave()
