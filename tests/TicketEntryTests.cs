@@ -208,8 +208,9 @@ namespace ServiceDesk.Tests
             foreach (string step in new[] { "InstallLicense", "ActivateLicense" })
                 Jobs.Send("ServiceDesk.Common.Licensing", step, other.ToString(), out output);
             Db.Exec("INSERT INTO kasadmin.SDPolicy (id, ref, partitionId, SDHoursFK) VALUES (@id, @ref, @p, 0)", "@id", Db.NewId(), "@ref", name + " Hours", "@p", other);
-            Db.Exec("INSERT INTO dbo.treePresNode (id, ref, partitionId) VALUES (@id, @ref, @p)", "@id", Db.NewId(), "@ref", name + " New", "@p", other);
-            Db.Exec("INSERT INTO kasadmin.KProc (id, ref, partitionId, procBody) VALUES (@id, @ref, @p, '<Block />')", "@id", Db.NewId(), "@ref", name + " New", "@p", other);
+            decimal procedure = Db.NewId();
+            Db.Exec("INSERT INTO dbo.treePresNode (id, ref, partitionId) VALUES (@id, @ref, @p)", "@id", procedure, "@ref", name + " New", "@p", other);
+            Db.Exec("INSERT INTO kasadmin.KProc (id, ref, partitionId, procBody) VALUES (@id, @ref, @p, '<Block />')", "@id", procedure, "@ref", name + " New", "@p", other);
             Screens.Interact(Screens.Request("controller=\"IncidentFilterBar\" commandType=\"EXECUTE\" eventName=\"Filter\"", Screens.Record("ServiceDeskName", name)), "AdminId", 78);
 
             InteractionResponse exported = Screens.Interact(Screens.Request("controller=\"rExportTickets\" commandType=\"KS_CMD_INIT_SCREEN\"",
