@@ -284,12 +284,17 @@ namespace ServiceDesk.Tests
             Assert.Equal(number, Db.Scalar<string>("SELECT ticId FROM dbo.ticRequestTicket WHERE ticRequestFK = @id", "@id", request));
             Assert.Equal(number, Db.Scalar<string>("SELECT sdIncidentRef FROM dbo.ticRequest WHERE id = @id", "@id", request));
 
-            Db.Exec("INSERT INTO dbo.ticRequestAutoClose (id, partitionId, ticRequestFK, adminId, closeNote) VALUES (@id, 1, @request, 1, 'Alarm cleared')",
-                "@id", Db.NewId(), "@request", request);
-            output = Send("HandleTicRequestReader", "");
+            // A second close of the closed ticket leaves it untouched.
+            foreach (string note in new[] { "Alarm cleared", "Cleared again" })
+            {
+                Db.Exec("INSERT INTO dbo.ticRequestAutoClose (id, partitionId, ticRequestFK, adminId, closeNote) VALUES (@id, 1, @request, 1, @note)",
+                    "@id", Db.NewId(), "@request", request, "@note", note);
+                output = Send("HandleTicRequestReader", "");
+            }
 
             Assert.True(Db.Scalar<string>("SELECT s.codeRef FROM kasadmin.SDIncident i JOIN kasadmin.SDStatus s ON s.id = i.sdStatusFK WHERE i.ref = @ref", "@ref", number) == "Closed", output);
             Assert.True(HasNote(number, "Alarm cleared"));
+            Assert.False(HasNote(number, "Cleared again"), output);
             Assert.Equal(0, Db.Scalar<int>("SELECT COUNT(*) FROM dbo.ticRequestAutoClose WHERE ticRequestFK = @id", "@id", request));
         }
 

@@ -88,7 +88,7 @@ namespace Pridavex.ServiceDesk
                     CommonFunctions.LogWarn(PartitionID, "The ticket {0} could not be located.  It may have been deleted.", ticketId);
                     return false;
                 }
-                string statusRef = string.Empty;
+                string statusRef = string.Empty, statusCode = null;
                 // The first status whose ref ends with "Closed" or whose value is exactly "Closed"
                 // is taken, so definition order decides which one is used when several match.
                 foreach (RefItem status in ticket.ServiceDeskDefinition.Status)
@@ -96,6 +96,7 @@ namespace Pridavex.ServiceDesk
                     if (status.@ref.EndsWith("Closed") || status.Value.Equals("Closed"))
                     {
                         statusRef = status.@ref;
+                        statusCode = status.Value;
                         break;
                     }
                 }
@@ -105,8 +106,9 @@ namespace Pridavex.ServiceDesk
                     throw new ApplicationException(string.Format("Unable to locate Closed Status for  {0} passed to CloseTicket", ticket.IncidentNumber));
 
                 // A ticket that is already closed is left untouched and no extra note is added,
-                // yet the call still returns true.
-                if (ticket.Status != statusRef)
+                // yet the call still returns true. The ticket's status is its code, as is the
+                // closed status's value.
+                if (ticket.Status != statusCode)
                 {
 
 
