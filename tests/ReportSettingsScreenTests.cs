@@ -142,6 +142,7 @@ namespace ServiceDesk.Tests
                 Screens.Interactive("SelectedItem", selected) + Screens.Record("IncidentId", "DT")), "PartitionId", pid);
             Assert.Equal(KS_RESPONSE_CODES.REQUEST_SUCCESS, found.Response.code);
             Assert.True(found.Response.updateData);
+            Assert.Equal("DT1-" + pid, Field(found, "IncidentId").Value);
         }
 
         [Fact]

@@ -51,11 +51,13 @@ namespace Pridavex.Reporting.ServiceDesk
         [Pridavex.AppFoundation.Presentation.InteractionControllerHandler("FindIncident", KS_REQUEST_ACTION_CMD_TYPES.REQUEST_COMPLETED)]
         protected void FindIncident_Complete()
         {
-            // The lookup result is fetched, but the returned record is not written back into this
-            // dialog.
+            // The ticket chosen in the lookup is fetched and its reference written into this
+            // dialog's IncidentId field.
             string selectedId = InteractiveObjects.FindValue<string>("SelectedItem");            
 
             DataRecord incident = GetIncidentId(selectedId);
+            if (incident != null)
+                RootDataRecord.Add("IncidentId", incident.GetStringField("REF"));
 
             SetInteractionResponse(KS_RESPONSE_CODES.REQUEST_SUCCESS, false, true);
         }
