@@ -142,7 +142,9 @@ namespace ServiceDesk.Tests
             var browser = new Browser();
             string url = OpenTicket(browser);
             string page = browser.Send(url);
-            Assert.Equal(3, Regex.Matches(page, "note=\"note\\d\"").Count);
+            // The hidden note2 is not listed for this user, as LoadNotes leaves it out.
+            Assert.Equal(2, Regex.Matches(page, "note=\"note\\d\"").Count);
+            Assert.DoesNotContain("Secret note", page);
 
             browser.Send(url + "&Command=HideOrShowNote&Value=note1");
             browser.Send(url + "&Command=DeleteNote&Value=note3");

@@ -1,12 +1,15 @@
 <%@ Control Language="C#" Inherits="Pridavex.ServiceDesk.Web.NotesGrid" %>
-<%-- The ticket's notes: a row a note (hidden ones in the hidden colour, pending changes shown), a toolbar to hide
-     or show and to delete the selected note. The commands go to the ticket page (Command, Value=note<id>), which
-     keeps them in the ticket state; LoadNotes redraws the grid. --%>
+<%-- The ticket's notes: a row a note (hidden ones only for who may view them, in the hidden colour, pending changes
+     shown), a toolbar to hide or show and to delete the selected note. The commands go to the ticket page (Command,
+     Value=note<id>), which keeps them in the ticket state; LoadNotes redraws the grid. --%>
 <script runat="server">
     protected override void OnLoad(EventArgs e)
     {
         base.OnLoad(e);
-        rptNotes.DataSource = ((Pridavex.ServiceDesk.Web.TicketPage)Page).TicketState.WorkingNotes;
+        // Hidden notes only for who may view them, as LoadNotes lists them.
+        Pridavex.ServiceDesk.Web.TicketState state = ((Pridavex.ServiceDesk.Web.TicketPage)Page).TicketState;
+        Pridavex.Model.ServiceDesk.AccessRights[] rights = state.CurrentIncident.ServiceDeskDefinition.AccessRights;
+        rptNotes.DataSource = state.WorkingNotes.FindAll(note => !note.Hidden || (rights != null && rights[0].ViewHiddenNotes));
         rptNotes.DataBind();
     }
 </script>
