@@ -1,6 +1,8 @@
 // 009's policy and hours covered dialogs through "Host interact" (issue 13 job 5): covered hours with a holiday, a
 // policy measured against them, a procedure variable the policy sets, the policy assigned to a desk for an
-// organization type; the hours cover weekdays 8:00 AM to 5:30 PM in a time zone, then all day.
+// organization type; the hours cover weekdays 8:00 AM to 5:30 PM in a time zone, then all day; an end hour before the
+// begin hour is refused.
+using Pridavex.Model.Interaction;
 using Xunit;
 
 namespace ServiceDesk.Tests
@@ -28,6 +30,9 @@ namespace ServiceDesk.Tests
             Save("rAddHoursCoveredHolidaysNew", "", "hours_ref", hours, "date", "2031-12-25", "desc", name);
             Save("rAddHoursCoveredDtlNew", Screens.Marked("vbo_SDHoursCovered_General", hours), "days_covered", "1", "hours_covered_radio", "input_coverage",
                 "sdBegHourFormatted", "8:00 AM", "sdEndHourFormatted", "5:30 PM", "time_zone", "America/New_York");
+            int exitCode;
+            InteractionResponse wrapped = Screens.Interact(Screens.Request("controller=\"rAddHoursCoveredDtlNew\" commandType=\"SAVE\" eventName=\"Save\"", Screens.Marked("vbo_SDHoursCovered_General", hours) +
+                Screens.Record("days_covered", "2", "hours_covered_radio", "input_coverage", "sdBegHourFormatted", "5:00 PM", "sdEndHourFormatted", "9:00 AM", "time_zone", "America/New_York")), out exitCode);
             Save("rAddPolicyNew", "", "ref", name, "hours", hours, "time_measured", "Y");
             Save("rAddVariableNew", "", "ref", name + "Var", "value", "8");
             Save("rAddPolicyVariableNew", Screens.Marked("vbo_SDPolicies_List", Id("SDPolicy", name).ToString()), "variable", Id("KProcVar", name + "Var").ToString(), "value", "4");
@@ -35,6 +40,8 @@ namespace ServiceDesk.Tests
 
             Assert.Equal("Monday - Friday 28800-63000 -18000", Db.Scalar<string>("SELECT rowDesc + ' ' + CONVERT(varchar, SDBegHour) + '-' + CONVERT(varchar, SDEndHour) + ' ' + CONVERT(varchar, sdTimeZoneOffset) FROM kasadmin.SDHoursDtl WHERE ref = @ref AND SDHoursFK = @hours AND SDDaysCovered = '1'",
                 "@ref", hours + "||1", "@hours", Id("SDHours", hours)));
+            Assert.Equal("The End Hour needs to be Later than the Begin Hour.", wrapped.Response.message);
+            Assert.Equal(0, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDHoursDtl WHERE SDHoursFK = @hours AND SDDaysCovered = '2'", "@hours", Id("SDHours", hours)));
             Save("rChgHoursCoveredDtlNew", Screens.Marked("vbo_SDHoursCovered_Detail", hours + "||1"), "hours_covered_radio", "total_coverage", "time_zone", "Asia/Tokyo");
             Assert.Equal("0-0 32400", Db.Scalar<string>("SELECT CONVERT(varchar, SDBegHour) + '-' + CONVERT(varchar, SDEndHour) + ' ' + CONVERT(varchar, sdTimeZoneOffset) FROM kasadmin.SDHoursDtl WHERE ref = @ref", "@ref", hours + "||1"));
             Assert.Equal(Id("SDHours", hours), Db.Scalar<decimal>("SELECT SDHoursFK FROM kasadmin.SDHoursHoliday WHERE ref = @ref", "@ref", "2031" + name));

@@ -1,6 +1,7 @@
 // The ticket actions of 009 on the application plug-in bases, through "Host interact": a screen's windowless
-// controller chaining to the 009 plug-in (job 2), the dialogs of job 3 (copy, reopen, migrate, print, task note,
-// related item, secured data), the ticket grid through the view engine and ViewHost (job 4); then the rules:
+// controller chaining to the 009 plug-in (job 2), the dialogs of job 3 (copy, reopen, migrate, print, task note
+// from the task and from the ticket - a billable note without hours and one without its time refused -, related
+// item, secured data), the ticket grid through the view engine and ViewHost (job 4); then the rules:
 // archive's synchronous branch under four tickets, an action with no ticket marked. Desks and tickets of
 // partition 1 (TicketJobTests.Desk / Create).
 using System;
@@ -144,7 +145,15 @@ namespace ServiceDesk.Tests
             Screens.Interact(Save("rAddTaskNote", "vbo_SDTasks_List", Marked("vbo_SDTasks_List", task.ToString()), "cboTaskNo", number + "-1", "cboStatus", done.ToString(),
                 "percentComplete", "100", "dtStarted", "2026-01-05T09:00:00", "actHours", "1.5", "txtNote", "Tray replaced", "chkNoteHidden", "N", "chkNoteSuppressed", "N", "chkBillable", "N"));
 
+            InteractionResponse noHours = Screens.Interact(Save("rAddTaskNote", "vbo_SDTasks_List", Marked("vbo_SDTasks_List", task.ToString()), "cboTaskNo", number + "-1",
+                "cboStatus", done.ToString(), "dtStarted", "2026-01-05T10:00:00", "actHours", "0", "txtNote", "Billed", "chkBillable", "Y"));
+            InteractionResponse noTime = Screens.Interact(Save("rAddTaskNoteContextScreen", "sbo_SDIncidents_List", Marked("sbo_SDIncidents_List", number), "cboTaskNo", task.ToString(),
+                "cboStatus", done.ToString(), "dtStarted", "", "actHours", "1", "txtNote", "Undated"));
+
             Assert.Equal(task, Db.Scalar<decimal>("SELECT a.sdTaskDetailFK FROM kasadmin.SDIncidentActivity a JOIN kasadmin.SDIncident i ON i.id = a.sdIncidentFK WHERE i.ref = @ref AND a.sdNote = 'Tray replaced'", "@ref", number));
+            Assert.Equal("A billable note needs the hours worked.", Assert.Single(noHours.ValidationErrors).message);
+            Assert.Equal("Enter the time of the note.", Assert.Single(noTime.ValidationErrors).message);
+            Assert.Equal(0, Notes(number, "Billed") + Notes(number, "Undated"));
             Assert.Equal(done, Db.Scalar<decimal>("SELECT sdTaskStatusFK FROM kasadmin.sdTaskDetail WHERE id = @id", "@id", task));
             Assert.Equal(100, Db.Scalar<int>("SELECT percentComplete FROM kasadmin.sdTaskDetail WHERE id = @id", "@id", task));
         }

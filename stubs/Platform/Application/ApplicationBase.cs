@@ -8,7 +8,8 @@
 //   opening: OnStart, LoadForm, ReadDataValues (ReadDataList per list field with a data source, TranslateFieldValue
 //   per field),
 //   OnDataLoaded, ModifyControls; a controller: a postback handler, else OnActionCommand, else Save/Cancel;
-//   saving: LoadForm, ReadDataValues (the plug-in is made anew for each request), Validate, SaveData (FillTemplateDataTable per data table of the template and
+//   saving: LoadForm, OnActionCommand (the save goes on unless it handled the request), ReadDataValues and
+//   ModifyControls (the plug-in is made anew for each request), Validate, SaveData (FillTemplateDataTable per data table of the template and
 //   TranslateFieldValue(field, true, posted value) per field -> GetMarkedObjectNameOfTransaction ->
 //   ExecuteTransaction), PostProcess (also at the end of any other request the dialog stays open after); then GenerateCompleteResponse. A failure is answered as a system error.
 using System;
@@ -358,7 +359,11 @@ namespace Pridavex.Application
                         Show();
                         break;
                     case KS_REQUEST_ACTION_CMD_TYPES.SAVE:
-                        Save();
+                        LoadForm();
+                        if (OnActionCommand(request.activeController))
+                            ModifyControls();
+                        else
+                            Save();
                         break;
                     case KS_REQUEST_ACTION_CMD_TYPES.CANCEL:
                         OnCancel();
@@ -444,12 +449,14 @@ namespace Pridavex.Application
             ModifyControls();
         }
 
-        /// <summary>A save: the form read again from the posted record (the plug-in is made anew for each request), checked, saved.</summary>
+        /// <summary>A save: the form read again from the posted record and its controls set as on opening (the plug-in is
+        /// made anew for each request), checked, saved.</summary>
         private void Save()
         {
             LoadForm();
             ReadDataValues();
             OnDataLoaded();
+            ModifyControls();
             if (fatal)
             {
                 InteractionDialogResponse.responseCode = KS_RESPONSE_CODES.ERROR;
