@@ -1,7 +1,8 @@
 // 009's note (response), message and user template dialogs through "Host interact" (issue 13 job 6): a note template
 // added, changed, renamed and deleted, a message template added and changed, a user's editing template of a desk
-// added and removed, a role's incident preferences added and changed; then the rule: a second note template of the
+// added and removed, a role's incident preferences added, changed and shown; then the rule: a second note template of the
 // same name is refused.
+using System.Linq;
 using Pridavex.Model.Interaction;
 using Xunit;
 
@@ -59,9 +60,12 @@ namespace ServiceDesk.Tests
             string marked = Screens.Marked("vbo_AdminGroups_List", role) + Screens.Marked("vbo_AdminGroups_General", role);
             Run("rChgIncidentPreferenceAdminGroup", "SAVE", marked, "column_selector_control", "Summary,Status", "refreshInterval", "20", "constrainedStringAssignee", "1", "constrainedStringCategory", "0");
             Run("rChgIncidentPreferenceAdminGroup", "SAVE", marked, "column_selector_control", "Summary", "refreshInterval", "30");
+            InteractionResponse opened = Screens.Interact(Screens.Request("controller=\"rChgIncidentPreferenceAdminGroup\" commandType=\"KS_CMD_INIT_SCREEN\"", marked));
 
             Assert.Equal("Summary 30 assignee", Db.Scalar<string>("SELECT a.columnSelect + ' ' + CONVERT(varchar, a.refreshInterval) + ' ' + a.columnConstrainedStringField FROM kasadmin.SDIncidentAdmin a JOIN dbo.adminGroup g ON g.adminGroupId = a.adminGroupId WHERE a.ref = @ref AND g.adminGroupName = @name",
                 "@ref", "AdminGroup||" + role, "@name", role));
+            Assert.Equal("Summary 30", opened.RootDataObject.DataRecord[0]["column_selector_control"] + " " + opened.RootDataObject.DataRecord[0]["refreshInterval"]);
+            Assert.Contains("Status", opened.MetaObjects.Single().Find<ConstrainedStringField>("column_selector_control").FieldValidValue.Select(v => v.value));
         }
 
         [Fact]

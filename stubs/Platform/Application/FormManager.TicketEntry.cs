@@ -97,7 +97,8 @@ namespace Pridavex.Application
         /// <summary>The data field of that name of the form's record, or null.</summary>
         public DataComponent FindDataField(string fieldName)
         {
-            return island.DataRecord.Count == 0 ? null : FindDataField(island.DataRecord[0], fieldName);
+            DataObject data = RootDataObject;
+            return data.DataRecord.Count == 0 ? null : FindDataField(data.DataRecord[0], fieldName);
         }
 
         public DataComponent FindDataField(DataRecord record, string fieldName)
