@@ -217,7 +217,7 @@ namespace ServiceDesk.Tests
             var plugin = new rMessageTemplateImportExport(new CallerHost());
             Assert.Empty(plugin.CreateMessageTemplates(false, XmlReader.Create(new StringReader(templates))));
             Assert.Equal("Your ticket is in.", Db.Scalar<string>("SELECT sdBody FROM kasadmin.SDTemplate WHERE ref = @r", "@r", text));
-            Assert.Contains("<b>done</b>", Db.Scalar<string>("SELECT sdBody FROM kasadmin.SDTemplate WHERE ref = @r", "@r", html));
+            Assert.Equal("<p>Your ticket is <b>done</b>.</p>", Db.Scalar<string>("SELECT sdBody FROM kasadmin.SDTemplate WHERE ref = @r", "@r", html));
             Assert.Equal(plugin.GetMessage("ExistIgnored"), plugin.CreateMessageTemplates(false, XmlReader.Create(new StringReader(templates)))[text]);
 
             var export = new StringWriter();

@@ -115,7 +115,7 @@ namespace ServiceDesk.Tests
                 "<MessageTemplate><ID>" + html + "</ID><Subject>Done</Subject><HtmlBody><p>It is <b>done</b>.</p></HtmlBody></MessageTemplate></SDMessageTemplates>";
             Assert.True(Import("SDMsgTemplateImporter", text + ".xml", templates, out output) == 0, output);
             Assert.Equal("Your ticket is in.", Db.Scalar<string>("SELECT sdBody FROM kasadmin.SDTemplate WHERE ref = @r", "@r", text));
-            Assert.Contains("<b>done</b>", Db.Scalar<string>("SELECT sdBody FROM kasadmin.SDTemplate WHERE ref = @r", "@r", html));
+            Assert.Equal("<p>It is <b>done</b>.</p>", Db.Scalar<string>("SELECT sdBody FROM kasadmin.SDTemplate WHERE ref = @r", "@r", html));
         }
 
         [Fact]

@@ -123,15 +123,15 @@ namespace Pridavex.Context
             return table;
         }
 
-        /// <summary>A value as a transaction column: XML as it is, dates, numbers and booleans in the invariant form; null for none
-        /// (a date left at DateTime's default is none: a form's unset date).</summary>
+        /// <summary>A value as a transaction column: XML as its file gives it, dates, numbers and booleans in the invariant form; null
+        /// for none (a date left at DateTime's default is none: a form's unset date).</summary>
         public static TransactionColumn ToColumn(string name, object value)
         {
             if (value == null || value is DBNull || (value is DateTime && (DateTime)value == DateTime.MinValue))
                 return null;
-            var node = value as XmlNode;
-            if (node != null)
-                return new TransactionColumn { name = name, Any = node as XmlElement ?? (node as XmlDocument)?.DocumentElement };
+            XmlElement element = value as XmlElement ?? (value as XmlDocument)?.DocumentElement;
+            if (element != null)
+                return new TransactionColumn { name = name, Any = (XmlElement)AsGiven(element, element.NamespaceURI) };
             string text;
             if (value is DateTime)
                 text = ((DateTime)value).ToString("yyyy-MM-ddTHH:mm:ss.fff", CultureInfo.InvariantCulture);
@@ -142,6 +142,21 @@ namespace Pridavex.Context
             else
                 text = value.ToString();
             return new TransactionColumn(name, text);
+        }
+
+        /// <summary>A copy of XML as its file gives it: an element that takes the default namespace from the elements around it
+        /// (not declaring it itself) in no namespace, so that its text has no declaration its file lacks.</summary>
+        private static XmlNode AsGiven(XmlNode node, string inherited)
+        {
+            var element = node as XmlElement;
+            if (element == null || element.Prefix.Length > 0 || element.NamespaceURI != inherited || element.HasAttribute("xmlns"))
+                return node.CloneNode(true);
+            XmlElement copy = element.OwnerDocument.CreateElement(element.LocalName);
+            foreach (XmlAttribute attribute in element.Attributes)
+                copy.Attributes.Append((XmlAttribute)attribute.CloneNode(true));
+            foreach (XmlNode child in element.ChildNodes)
+                copy.AppendChild(AsGiven(child, inherited));
+            return copy;
         }
 
         private static TemplateAction ToTemplateAction(TransactionModel action)
