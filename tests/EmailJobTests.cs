@@ -363,12 +363,13 @@ namespace ServiceDesk.Tests
             DateTime sendAt = Db.Scalar<DateTime>("SELECT created FROM dbo.Email WHERE toAddress = 'ann@example.com' AND subject = 'Received: Printer urgent'");
             Assert.InRange(sendAt, DateTime.Now.AddMinutes(14), DateTime.Now.AddMinutes(16));
 
-            Db.Exec("UPDATE kasadmin.SDIncident SET incidentClosedFlag = 'Y', sdStatusFK = (SELECT id FROM kasadmin.SDStatus WHERE ref = @status) WHERE ref = @ref",
+            Db.Exec("UPDATE kasadmin.SDIncident SET incidentClosedFlag = 'Y', closedDateTime = GETDATE(), sdStatusFK = (SELECT id FROM kasadmin.SDStatus WHERE ref = @status) WHERE ref = @ref",
                 "@status", desk + "||Closed", "@ref", number);
             mail.Deliver(login, "3.eml", Eml("Ann Lee <ann@example.com>", login, "Re: ~ticid=" + number, "It jams again.", desk + ".3@example.com"));
             output = Send("HandleEmlReader", reader.ToString());
 
             Assert.True(Db.Scalar<string>("SELECT incidentClosedFlag FROM kasadmin.SDIncident WHERE ref = @ref", "@ref", number) == "N", output);
+            Assert.Null(Db.Scalar<object>("SELECT closedDateTime FROM kasadmin.SDIncident WHERE ref = @ref", "@ref", number));
             Assert.True(HasNote(number, "It jams again."), output);
             Assert.Equal(1, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDEmailIncident e JOIN kasadmin.SDIncident i ON i.id = e.incidentIdFK " +
                 "JOIN dbo.Email m ON CAST(m.id AS nvarchar(40)) = e.messageId WHERE i.ref = @ref AND m.subject LIKE 'Received: Re:%'", "@ref", number));

@@ -166,7 +166,7 @@ namespace ServiceDesk.Tests
         {
             string name = "Ch" + Db.NewId() % 100000000;
             Desk(name);
-            string number = Create(name, "Screen flickers");
+            string number = Create(name, "Screen flickers", "<CustomFields><Field fieldName=\"Location\">Floor 2</Field></CustomFields>");
             string change = "<Incident xmlns=\"" + Ns + "\"><ServiceDeskName>" + name + "</ServiceDeskName><IncidentNumber>" + number + "</IncidentNumber>" +
                             "<Summary>Screen flickers</Summary><Status>{0}</Status><AssigneeType>User</AssigneeType><Assignee>admin</Assignee>" +
                             "<Notes><Note><Text>{1}</Text></Note></Notes></Incident>";
@@ -179,6 +179,8 @@ namespace ServiceDesk.Tests
             Assert.Equal(1, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDIncidentActivity WHERE sdIncidentFK = @id AND sdNote = 'Cable ordered'", "@id", id));
             Assert.Contains("'Open' to 'Waiting'", Db.Scalar<string>("SELECT sdNote FROM kasadmin.SDIncidentActivity WHERE id = @a", "@a", Ticket<decimal>(number, "sdIncidentActivityFK")));
             Assert.Equal("N", Ticket<string>(number, "incidentClosedFlag"));
+            // The change carried no custom fields: the ticket keeps its own.
+            Assert.Contains("Floor 2", Ticket<string>(number, "customFields"));
 
             // A closing status closes the ticket; then the ticket can no longer be changed.
             Api("rUpdateIncident", string.Format(change, "Closed", "Replaced the cable"));

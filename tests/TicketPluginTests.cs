@@ -84,9 +84,10 @@ namespace ServiceDesk.Tests
             string marked = Marked("sbo_SDIncidents_List", original);
 
             Screens.Interact(Save("rIncidentCopy", "sbo_SDIncidents_List", marked, "summary", "Printer jams", "target_service_desk", target.ToString(),
-                "target_status", other + "||Open", "note_handling", "2", "ticket_action_radio", "close", "link_ticket_checkbox", "Y"));
+                "target_status", other + "||Open", "note_handling", "2", "ticket_action_radio", "close_archive", "link_ticket_checkbox", "Y"));
             string copy = Db.Scalar<string>("SELECT ref FROM kasadmin.SDIncident WHERE orgServDeskDefnFK = @desk", "@desk", target);
             Assert.Equal("Y", Ticket<string>(original, "incidentClosedFlag"));
+            Assert.Equal("Y", Ticket<string>(original, "sdArchieveFlag"));
             Screens.Interact(Save("rIncidentReOpen", "sbo_SDIncidents_List", marked));
 
             Assert.Equal("Printer jams", Ticket<string>(copy, "sdSummary"));

@@ -243,7 +243,8 @@ namespace Pridavex.Application
     {
         /// <summary>
         /// The value of a property or field path ("A.B") of the object; null when a part is null, missing, or not given
-        /// (its XSpecified member is false).
+        /// (its XSpecified member is false); a date given as DateTime.MinValue (its XSpecified member true) is a cleared
+        /// date, !NULL!.
         /// </summary>
         public static object GetFieldValue(object data, string fieldName)
         {
@@ -261,6 +262,8 @@ namespace Pridavex.Application
                 if (member == null)
                     return null;
                 current = Value(member, current);
+                if (specified != null && current is DateTime && (DateTime)current == DateTime.MinValue)
+                    return Util.XmlNullValue;
             }
             return current;
         }

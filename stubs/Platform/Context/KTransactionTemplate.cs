@@ -124,12 +124,14 @@ namespace Pridavex.Context
         }
 
         /// <summary>A value as a transaction column: XML as it is, dates, numbers and booleans in the invariant form; null for none
-        /// (a date left at DateTime's default is none: a form's unset date).</summary>
+        /// (a date left at DateTime's default is none: a form's unset date; so is XML with nothing in it: an empty list).</summary>
         public static TransactionColumn ToColumn(string name, object value)
         {
             if (value == null || value is DBNull || (value is DateTime && (DateTime)value == DateTime.MinValue))
                 return null;
             var node = value as XmlNode;
+            if (node != null && !node.HasChildNodes && (node.Attributes == null || node.Attributes.Cast<XmlAttribute>().All(a => a.Name.StartsWith("xmlns"))))
+                return null;
             if (node != null)
                 return new TransactionColumn { name = name, Any = node as XmlElement ?? (node as XmlDocument)?.DocumentElement };
             string text;
