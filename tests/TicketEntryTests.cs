@@ -103,8 +103,9 @@ namespace ServiceDesk.Tests
                 .Where(f => f.fieldName == "txtSummary"), f => Assert.True(f.disabled || !f.editable));
             Assert.True(Db.Scalar<object>("SELECT lockPartnerUserFK FROM kasadmin.SDIncident WHERE ref = @ref", "@ref", number) == null);
 
-            decimal note = Db.Scalar<decimal>("SELECT a.id FROM kasadmin.SDIncidentActivity a JOIN kasadmin.SDIncident i ON i.id = a.sdIncidentFK WHERE i.ref = @ref AND a.sdNote = 'Waiting for parts'", "@ref", number);
-            Form("rIncidentEdit", "EditIntro", null, Marked(number));
+            // The edit form lists the ticket's notes; the split picks the listed one.
+            DataObject notes = Form("rIncidentEdit", "EditIntro", null, Marked(number)).RootDataObject.DataRecord[0].DataObjects.Single(d => d.name == "noteGrid");
+            decimal note = decimal.Parse(notes.DataRecord.Single(r => r.GetStringField("note") == "Waiting for parts").GetStringField("id"));
             Form("rIncidentEdit", "Normal", "split", Marked(number) + "<MarkedObject objectName=\"noteGrid\" selectionMode=\"selected\"><ID>" + note + "</ID></MarkedObject>");
             Assert.NotEqual(number, Db.Scalar<string>("SELECT i.ref FROM kasadmin.SDIncidentActivity a JOIN kasadmin.SDIncident i ON i.id = a.sdIncidentFK WHERE a.id = @note", "@note", note));
             Assert.Equal(2, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDIncident WHERE orgServDeskDefnFK = @d", "@d", desk));
@@ -282,15 +283,18 @@ namespace ServiceDesk.Tests
             string name = Desk(out desk);
             decimal role = Db.NewId();
             Db.Exec("INSERT INTO kasadmin.SDRolePermission (id, ref, partitionId, adminGroupId, orgServDeskDefnFK) VALUES (@id, @ref, 1, 2, @desk)", "@id", role, "@ref", name + "||Master", "@desk", desk);
-            Db.Exec("INSERT INTO kasadmin.SDFieldPermission (id, ref, partitionId, fieldType, accessType, codeRef, sdRolePermissionFK) VALUES (@id, @ref, 1, 3, 4, 'Location', @role)",
-                "@id", Db.NewId(), "@ref", name + "||Master||Location", "@role", role);
+            foreach (string field in new[] { "Location", "Description" })
+                Db.Exec("INSERT INTO kasadmin.SDFieldPermission (id, ref, partitionId, fieldType, accessType, codeRef, sdRolePermissionFK) VALUES (@id, @ref, 1, @type, 4, @field, @role)",
+                    "@id", Db.NewId(), "@ref", name + "||Master||" + field, "@type", field == "Location" ? 3 : 2, "@field", field, "@role", role);
 
             InteractionResponse form = OpenNew(name);
 
             Assert.True(form.MetaObjects.SelectMany(m => m.Items).Single(f => f.name == "cfLocation").required);
             Assert.True(form.Controls.OfType<ViewContainerBase>().SelectMany(c => c.Items).OfType<ViewContainerBase>().SelectMany(c => c.Items).OfType<ViewField>()
                 .Single(f => f.fieldName == "cfLocation").editable);
-            Assert.False(form.MetaObjects.SelectMany(m => m.Items).Single(f => f.name == "txtDescription").required);
+            Assert.False(form.MetaObjects.SelectMany(m => m.Items).Single(f => f.name == "txtSubmitterName").required);
+            InteractionResponse refused = Form("rIncidentNew", "Normal", "SaveAndClose", Screens.Record("txtSummary", "Printer jams", "cboStatus", name + "||Waiting", "txtDescription", ""));
+            Assert.Equal("Enter a value for Description.", refused.RootDataObject.DataRecord[0].Find("txtDescription").validationMessage);
         }
     }
 }

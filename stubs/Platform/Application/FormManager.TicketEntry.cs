@@ -1,8 +1,9 @@
 // Stand-in for the platform's form manager as 009's ticket entry engine uses it: a form read from a form file of the
 // XML folder (a MetaForm: its RootDataObject - one record of data fields -, its MetaObjects and the layout of its
-// Form: sections of fields and controller references), the record's fields and messages, the meta-objects, data
-// binding (each data field gets its value, each list field its choices, from an IDataSource) and the role's
-// function rights (dbo.roleFuncAccess). Pridavex.Model.Shared.FormManager is the platform's base view of a form.
+// Form: sections of fields, grids - Grid: its GridColumn renderers and ControllerReferences - and controller
+// references), the record's fields and messages, the meta-objects, data binding (each data field gets its value, each
+// list field its choices, from an IDataSource) and the role's function rights (dbo.roleFuncAccess).
+// Pridavex.Model.Shared.FormManager is the platform's base view of a form.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -71,6 +72,14 @@ namespace Pridavex.Application
                     section.name = element.HasAttribute("containerName") ? element.GetAttribute("containerName") : element.GetAttribute("name");
                     return section;
                 case "ControllerReference": control = new ControllerReference { funcListID = element.GetAttribute("funcListID") }; break;
+                case "Grid":
+                    var grid = new ViewGridContainer();
+                    foreach (XmlElement child in element.ChildNodes.OfType<XmlElement>())
+                        if (child.LocalName == "GridColumn")
+                            grid.GridColumnRenderer.Add(new ViewGridColumn { fieldName = child.GetAttribute("fieldName") });
+                        else
+                            grid.ControllerReference.Add(new ControllerReference { name = child.GetAttribute("name") });
+                    control = grid; break;
                 case "Combobox": control = new ViewComboboxField(); break;
                 case "MultilineString": control = new ViewMultiLineStringField(); break;
                 case "RichText": control = new ViewRichTextField(); break;
