@@ -4,6 +4,8 @@
 --   kasadmin.vbo_PartnerUser_Email  the email address of each partner user (its admin's)
 --   kasadmin.vbo_SDIncidents_General a ticket's general columns: number, desk, summary, description, custom fields
 --                                  (also read by ref by the ticket detail report's settings dialog)
+--   kasadmin.vSDIncidentsMerged    the merged tickets by number and partition, and for one the merge closed, the
+--                                  status and stage it is reopened in (its desk's defaults; !NULL!, none, clears it)
 CREATE VIEW kasadmin.vbo_SDPolicies_Vars
 AS
 SELECT p.partitionId AS PartitionId, p.id AS pol_id, p.ref AS pol_ref, a.ref AS REF, v.ref AS pVariable, ISNULL(a.varValue, v.defaultValue) AS pValue
@@ -25,4 +27,14 @@ SELECT i.id AS ID, i.ref AS REF, i.partitionId AS PartitionId, i.orgServDeskDefn
        i.sdDesc AS Description, i.customFields AS incident_custom_fields, i.incidentClosedFlag AS incident_closed_flag
 FROM kasadmin.SDIncident i
 LEFT JOIN kasadmin.orgServDeskDefn d ON d.id = i.orgServDeskDefnFK
+GO
+
+CREATE VIEW kasadmin.vSDIncidentsMerged
+AS
+SELECT i.ref AS IncidentNumber, i.partitionId AS PartitionID,
+       CASE WHEN i.incidentClosedFlag = 'Y' THEN ISNULL(CONVERT(nvarchar(30), d.sdStatusFK), '!NULL!') END AS OpenStatus,
+       CASE WHEN i.incidentClosedFlag = 'Y' THEN ISNULL(CONVERT(nvarchar(30), d.sdStageFK), '!NULL!') END AS OpenStage
+FROM kasadmin.SDIncident i
+JOIN kasadmin.orgServDeskDefn d ON d.id = i.orgServDeskDefnFK
+WHERE i.merged = 1
 GO

@@ -96,6 +96,27 @@ namespace ServiceDesk.Tests
         }
 
         [Fact]
+        public void UndoReopensTheTicketTheMergeClosedInTheDesksDefaultsAndLeavesAnUnmergedClosedTicket()
+        {
+            decimal desk;
+            string name = NewDesk("Un", out desk);
+            string kept = TicketJobTests.Create(name, "Printer jams"), other = TicketJobTests.Create(name, "Printer stuck"), closed = TicketJobTests.Create(name, "Old");
+            Db.Exec("UPDATE kasadmin.orgServDeskDefn SET sdStatusFK = (SELECT id FROM kasadmin.SDStatus WHERE ref = @s), sdStageFK = (SELECT id FROM kasadmin.SDStage WHERE ref = @g) WHERE id = @d",
+                "@s", name + "||Waiting", "@g", name + "||New", "@d", desk);
+            Db.Exec("UPDATE kasadmin.SDIncident SET incidentClosedFlag = 'Y' WHERE ref = @ref", "@ref", closed);
+            Screens.Interact(Save("rIncidentMerge", "sbo_SDIncidents_List", Marked("sbo_SDIncidents_List", kept, other), "ref_combobox", kept, "notes_check", "N", "hidden_check", "N"));
+            Assert.Equal("Y", Ticket<string>(other, "incidentClosedFlag"));
+
+            Screens.Interact(Save("rIncidentUndo", "sbo_SDIncidents_List", Marked("sbo_SDIncidents_List", kept, other, closed)));
+
+            Assert.Equal("N", Ticket<string>(other, "incidentClosedFlag"));
+            Assert.Equal(new[] { "Waiting", "New" }, new[] { Status(other), Db.Scalar<string>("SELECT g.codeRef FROM kasadmin.SDIncident i JOIN kasadmin.SDStage g ON g.id = i.sdStageFK WHERE i.ref = @ref", "@ref", other) });
+            Assert.Equal(new[] { 0, 0 }, new[] { Ticket<int>(kept, "merged"), Ticket<int>(other, "merged") });
+            Assert.Equal("Open", Status(kept));
+            Assert.Equal("Y", Ticket<string>(closed, "incidentClosedFlag"));
+        }
+
+        [Fact]
         public void LegacyTicketsAreMigratedToADeskOnce()
         {
             decimal desk;

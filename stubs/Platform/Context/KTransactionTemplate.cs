@@ -9,10 +9,13 @@
 //       </Add></Add></Transaction>
 // <Fill name="Table" column="REF" field="DataField"/> fills the context with that row before the engine runs.
 // A row's TemplateAction (Insert, Update, Delete) overrides the element's Add/Change/Delete; value="..." is
-// a fixed value. A top-level table with data="X" for which the data gives no table takes the data's fields.
+// a fixed value. A top-level table with data="X" for which the data gives no table takes the data's fields. A table
+// with data="X" view="schema.View" takes the view's rows that match a row of X on the columns both have (a row of X
+// that the view lacks is left out).
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Data.SqlClient;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -76,6 +79,8 @@ namespace Pridavex.Context
             if (element.HasAttribute("data"))
             {
                 DataTable rows = tableRows == null ? null : tableRows(data, element.GetAttribute("data"), ToTemplateAction(action));
+                if (rows != null && element.HasAttribute("view"))
+                    rows = ViewRows(element.GetAttribute("view"), rows);
                 if (rows != null)
                 {
                     foreach (DataRow each in rows.Rows)
@@ -94,6 +99,24 @@ namespace Pridavex.Context
             if (top || (table.Columns.Any() && (!element.HasAttribute("required") || table.FindItem(element.GetAttribute("required")) != null)))
                 tables.Add(table);
             return tables;
+        }
+
+        /// <summary>The rows of the view that match a row of the data on the columns both have.</summary>
+        private static DataTable ViewRows(string view, DataTable rows)
+        {
+            var found = new DataTable(rows.TableName);
+            using (var connection = new SqlConnection(PlatformSettings.ConnectionString))
+            using (var command = new SqlCommand("SELECT * FROM " + view, connection))
+            {
+                connection.Open();
+                using (SqlDataReader reader = command.ExecuteReader())
+                    found.Load(reader);
+            }
+            string[] keys = found.Columns.Cast<DataColumn>().Select(c => c.ColumnName).Where(rows.Columns.Contains).ToArray();
+            Func<object, string> text = value => Convert.ToString(value, CultureInfo.InvariantCulture);
+            foreach (DataRow row in found.Select().Where(r => !rows.Rows.Cast<DataRow>().Any(d => keys.All(k => text(d[k]) == text(r[k])))))
+                found.Rows.Remove(row);
+            return found;
         }
 
         private static TransactionTable FillTable(XmlElement element, TransactionModel action, object data, DataRow row,
