@@ -20,7 +20,7 @@ namespace ServiceDesk.Tests
     {
         private const string Ns = "http://www.pridavex.com/vsa/2007/12/ServiceDeskDefinition.xsd";
 
-        /// <summary>A desk definition: statuses Open and Closed, categories Hardware (with Printer) and Software, stages New (Begin) to Done (End), a custom field Urgent and the role "Help Desk".</summary>
+        /// <summary>A desk definition: statuses Open and Closed, categories Hardware (with Printer) and Software, stages New (Begin) to Done (End), custom fields Urgent and Seats (a number) and the role "Help Desk".</summary>
         internal static string Definition(string name, string prefix, string extra = "", string stageNew = "")
         {
             return "<ServiceDeskDefinition xmlns=\"" + Ns + "\"><Name>" + name + "</Name><Description>Test desk</Description><SDPrefix>" + prefix + "</SDPrefix>" +
@@ -30,7 +30,8 @@ namespace ServiceDesk.Tests
                    "<Category><Item ref=\"" + name + "||Software\" id=\"33\">Software</Item></Category></Categories>" +
                    "<Stages><Stage stageType=\"Begin\"><Item ref=\"" + name + "||New\" id=\"11\">New</Item>" + stageNew + "<NextStage ref=\"" + name + "||Done\">Done</NextStage></Stage>" +
                    "<Stage stageType=\"End\"><Item ref=\"" + name + "||Done\" id=\"12\">Done</Item></Stage></Stages>" +
-                   "<CustomFields><Field><Caption>Urgent</Caption><FieldName>Urgent</FieldName><FieldFormat>Boolean</FieldFormat></Field></CustomFields>" +
+                   "<CustomFields><Field><Caption>Urgent</Caption><FieldName>Urgent</FieldName><FieldFormat>Boolean</FieldFormat></Field>" +
+                   "<Field><Caption>Seats</Caption><FieldName>Seats</FieldName><FieldFormat>Number</FieldFormat></Field></CustomFields>" +
                    "<AccessRights><RoleName>Help Desk</RoleName><ViewHiddenNotes>true</ViewHiddenNotes><FieldRights><Field FieldName=\"customUrgent\" AccessType=\"Read\" /></FieldRights></AccessRights>" +
                    "</ServiceDeskDefinition>";
         }
@@ -81,7 +82,7 @@ namespace ServiceDesk.Tests
             Assert.Equal(2, Count("FROM kasadmin.SDStage WHERE orgServDeskDefnFK = @d", "@d", desk));
             Assert.Equal(4, Count("FROM dbo.treePresNode WHERE ref = @r AND partitionId = 1 AND treePresFK BETWEEN 12 AND 15", "@r", name));
             Assert.Equal(1, Count("FROM dbo.adminScopeAddons WHERE name = @r", "@r", name));
-            Assert.Equal("Bool1", Db.Scalar<string>("SELECT cfvRef FROM JALDETRO.CustomFields WHERE deskID = @d", "@d", desk));
+            Assert.Equal("Bool1 Int1", Db.Scalar<string>("SELECT MIN(cfvRef) + ' ' + MAX(cfvRef) FROM JALDETRO.CustomFields WHERE deskID = @d", "@d", desk));
             Assert.Equal(1, Db.Scalar<int>("SELECT accessType FROM kasadmin.SDFieldPermission WHERE ref = @r", "@r", "Help Desk||" + name + "||Urgent"));
             Assert.True(File.Exists(Path.Combine(Util.GetPathWebManagedFiles(), name + "Stages.gif")));
             Assert.True(Directory.GetFiles(Path.Combine(Util.GetPathXML(), "Form", "ServiceDesk", "Operations", "Tickets", "ContextScreens", "xml", "1"), "ContextScreen_" + name + "_*.xml").Length > 0);

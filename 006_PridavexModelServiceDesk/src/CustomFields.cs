@@ -123,7 +123,7 @@ namespace Pridavex.Model.ServiceDesk {
         DoubleField,
         
         // The other spellings the ticket code names: members of their own, so that a format's name
-        // (ToString, as a desk stores it) is always the one it was given.
+        // (ToString) is always the one it was given; a desk stores it under its StoredName.
         TrueFalseField,
         
         Checkbox,
@@ -163,6 +163,29 @@ namespace Pridavex.Model.ServiceDesk {
         fRate,
         
         fList,
+    }
+    
+    /// <summary>
+    /// The name under which a desk stores a format (JALDETRO.CustomFields.fieldFormat), the one 011 and 014 read:
+    /// String, MultiLineString, RichText, Amt, Integer, Quantity, Rate, Date, Datetime, List or Boolean.
+    /// </summary>
+    public static class FieldFormatNames {
+        
+        public static string StoredName(this FieldFormat format) {
+            switch (format) {
+                case FieldFormat.Text: return "MultiLineString";
+                case FieldFormat.Html: return "RichText";
+                case FieldFormat.Currency: case FieldFormat.CurrencyField: case FieldFormat.fMoney: return "Amt";
+                case FieldFormat.Number: case FieldFormat.IntegerField: case FieldFormat.fNumber: return "Integer";
+                case FieldFormat.Decimal: case FieldFormat.DoubleField: case FieldFormat.FloatingPointField: case FieldFormat.Duration: case FieldFormat.fQuantity: return "Quantity";
+                case FieldFormat.fRate: return "Rate";
+                case FieldFormat.Date: case FieldFormat.ShortDateField: case FieldFormat.DateOnly: case FieldFormat.fDateTime: return "Date";
+                case FieldFormat.DateTime: case FieldFormat.DateTimeField: case FieldFormat.DateAndTime: case FieldFormat.fDateTime_Time: return "Datetime";
+                case FieldFormat.List: case FieldFormat.ListField: case FieldFormat.fList: return "List";
+                case FieldFormat.Boolean: case FieldFormat.TrueFalseField: case FieldFormat.Checkbox: case FieldFormat.Bit: case FieldFormat.fBool: return "Boolean";
+                default: return "String"; // None, NVarChar, Encryted, fString
+            }
+        }
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]

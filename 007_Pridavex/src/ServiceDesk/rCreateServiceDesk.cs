@@ -391,7 +391,7 @@ namespace Pridavex.ServiceDesk
                                         // throw.
                                         customFieldsRefs.Add(curField.FieldName, fieldRef);
                                         fieldOrder.Add(curField.FieldName);
-                                        dt.Rows.Add(fieldRef, curField.Caption, curField.Title, curField.FieldName, curField.FieldFormat.ToString(),
+                                        dt.Rows.Add(fieldRef, curField.Caption, curField.Title, curField.FieldName, curField.FieldFormat.StoredName(),
                                             curField.DefaultValue, valueNum++);
                                         if (curField.Values != null)
                                         {
