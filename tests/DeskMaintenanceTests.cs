@@ -53,13 +53,13 @@ namespace ServiceDesk.Tests
         }
 
         /// <summary>A request of the category dialog open in the test's session (its partition's id): a command, the controller pressed.</summary>
-        private static InteractionResponse Dialog(string controller, string command, string pressed, string inner, decimal pid)
+        internal static InteractionResponse Dialog(string controller, string command, string pressed, string inner, decimal pid)
         {
             return Screens.Interact(Screens.Request("controller=\"" + controller + "\" commandType=\"" + command + "\" eventName=\"" + pressed + "\"", inner),
                 "PartitionId", pid, "AppSessionId", pid);
         }
 
-        private static string Prompt(string input)
+        internal static string Prompt(string input)
         {
             return "<PreController><Item xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:type=\"PreControllerPrompt\" input=\"" + input + "\" /></PreController>";
         }

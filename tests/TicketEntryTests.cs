@@ -202,7 +202,14 @@ namespace ServiceDesk.Tests
         {
             decimal desk;
             string name = Desk(out desk);
-            string[] tickets = { TicketJobTests.Create(name, "One"), TicketJobTests.Create(name, "Two"), TicketJobTests.Create(name, "Three") };
+            // Network > WiFi > Guest through 009's category dialog; the ticket One on Guest, with its Location
+            string marked = Screens.Marked("vbo_OrgServDeskDefns_List", name);
+            DeskMaintenanceTests.Dialog("rAddCategoryNew", "KS_CMD_INIT_SCREEN", "", marked, 1);
+            DeskMaintenanceTests.Dialog("rAddCategoryNew", "CMD_DIALOG_EVENT", "add_subcat_lvl1", marked + Screens.Record("name", "Network") + DeskMaintenanceTests.Prompt("WiFi"), 1);
+            DeskMaintenanceTests.Dialog("rAddCategoryNew", "CMD_DIALOG_EVENT", "add_subcat_lvl2", marked + Screens.Record("name", "Network", "sub_category_lvl1", "WiFi") + DeskMaintenanceTests.Prompt("Guest"), 1);
+            DeskMaintenanceTests.Dialog("rAddCategoryNew", "CMD_DIALOG_EVENT", "Save", marked + Screens.Record("name", "Network", "sub_category_lvl1", "WiFi", "sub_category_lvl2", "Guest"), 1);
+            string[] tickets = { TicketJobTests.Create(name, "One", "<Category>Guest</Category><CustomFields><Field fieldName=\"Location\">Floor 2</Field></CustomFields>"),
+                TicketJobTests.Create(name, "Two"), TicketJobTests.Create(name, "Three") };
             decimal other = Screens.NewPartition();
             string output;
             foreach (string step in new[] { "InstallLicense", "ActivateLicense" })
@@ -230,6 +237,10 @@ namespace ServiceDesk.Tests
             Assert.Equal(new[] { "One", "Three", "Two" }, new[] { "One", "Three", "Two" }.Where(summary => Db.Scalar<int>(
                 "SELECT COUNT(*) FROM kasadmin.SDIncident i JOIN kasadmin.orgServDeskDefn d ON d.id = i.orgServDeskDefnFK WHERE i.partitionId = @p AND d.ref = @desk AND i.sdSummary = @s",
                 "@p", other, "@desk", name, "@s", summary) == 1).ToArray());
+            const string one = "FROM kasadmin.SDIncident i JOIN kasadmin.orgServDeskDefn d ON d.id = i.orgServDeskDefnFK AND d.ref = @desk ";
+            Assert.Equal("Network > WiFi > Guest (Guest)", Db.Scalar<string>("SELECT c.categoryPath + ' (' + c.codeRef + ')' " + one + "JOIN kasadmin.vSDCategoryTree c ON c.id = i.sdCategoryFK WHERE i.partitionId = @p AND i.sdSummary = 'One'", "@p", other, "@desk", name));
+            string slot = Db.Scalar<string>("SELECT f.cfvRef FROM JALDETRO.CustomFields f JOIN kasadmin.orgServDeskDefn d ON d.id = f.deskID AND d.ref = @desk WHERE f.partitionId = @p", "@p", other, "@desk", name);
+            Assert.Equal("Floor 2", Db.Scalar<string>("SELECT v.[" + slot + "] " + one + "JOIN JALDETRO.CustomFieldsValues v ON v.entityId = i.id WHERE i.partitionId = @p AND i.sdSummary = 'One'", "@p", other, "@desk", name));
         }
         [Fact]
         public void ARolesFieldRightsHideOneFieldAndLockAnotherOnTheForm()

@@ -95,7 +95,7 @@ namespace Pridavex.ServiceDesk
                 {
                     ADODataManager.ClearParameterCache();
                     rGetServiceDeskDefinition getSdDef = new rGetServiceDeskDefinition(this);
-                    ServiceDeskDefinition sdDef = getSdDef.GetServiceDeskDefinition(ticket.ServiceDeskName);
+                    ServiceDeskDefinition sdDef = getSdDef.ExportServiceDeskDefinition(ticket.ServiceDeskName, false);
                     xsDKLDef.Serialize(writer, sdDef);
                     firstTicket = false;
                 }

@@ -204,8 +204,8 @@ namespace Pridavex.Context.SDMaintMisc
 
 
                     // Rebuilds the category tree from joined codes. At depth d it handles codes
-                    // with d+1 parts: "A||B" at depth 1 is linked to the row whose code is "A" and
-                    // renamed "B". Parents are renamed at lower depths first, so later lookups
+                    // with d+1 parts: "A|B" (the desk export's full path; "A||B" splits alike) at
+                    // depth 1 is linked to the row whose code is "A" and renamed "B". Parents are renamed at lower depths first, so later lookups
                     // find them by their short code.
                     var category = servDesk.GetSDCategoryRows().ToList();
 
@@ -215,7 +215,7 @@ namespace Pridavex.Context.SDMaintMisc
                     for (var depth = 1; depth <= maxDepth; depth++)
                     {
 
-                        string[] stringSeparators = new string[] { STAGE_REF_JOINER };
+                        string[] stringSeparators = new string[] { "|" };
 
                         if (category.Count > 0)
                         {
