@@ -60,9 +60,12 @@ namespace ServiceDesk.Tests
         public void ANewTicketIsSavedWithItsNumberAndAMissingSummaryIsRefused()
         {
             decimal desk;
+            Desk(out desk);
             string name = Desk(out desk);
-            InteractionResponse form = OpenNew(name);
-            Assert.Equal(name, Value(form, "cboServiceDesk") ?? name);
+            // the form opens on the desk last chosen on the tickets screen, not on the partition's first
+            Screens.Interact(Screens.Request("controller=\"TicketsContextScreen\" commandType=\"KS_CMD_INIT_SCREEN\"",
+                "<ViewRequest><FilterSpecification fieldName=\"ServiceDeskName\"><Value>" + name + "</Value></FilterSpecification></ViewRequest>"), "AdminId", 77);
+            InteractionResponse form = Form("rIncidentNew", "EditIntro", null, "", "AdminId", 77);
             Assert.Contains(form.MetaObjects.SelectMany(m => m.Items).OfType<ConstrainedStringField>().Single(f => f.name == "cboStatus").FieldValidValue, v => v.value == name + "||Waiting");
 
             InteractionResponse refused = Form("rIncidentNew", "Normal", "SaveAndClose", Screens.Record("txtSummary", "", "cboStatus", name + "||Waiting"));

@@ -20,9 +20,9 @@ namespace ServiceDesk.ContextFilters.enums
         search = SearchAll,
         KB = KnowledgaBase,
 
-        // The ticket entry form's pages (009): none, the form itself (its category selection), the employee
-        // incidents page.
-        None = 0,
+        // The ticket entry form's pages (009): none (the form reads the desk the tickets screen saved), the form
+        // itself (its category selection), the employee incidents page.
+        None = Tickets,
         EditIncident = 5,
         ServiceDeskIncidents = 6
     }
