@@ -121,6 +121,14 @@ namespace ServiceDesk.Tests
             GetIncidentList2Response list2 = ws.GetIncidentList2(new GetIncidentList2Request { SessionID = session, IncidentListRequest = new IncidentListFilter2 { Field = new[] { new IncidentListFilterField { fieldName = "ServiceDeskName", Value = new[] { name } } } } });
             Assert.Null(list2.ErrorMessage);
             Assert.Equal(new[] { number }, list2.IncidentList.Incident.Select(i => i.IncidentNumber));
+
+            string second = ws.AddIncident(new AddIncidentRequest { SessionID = session, AddSDIncident = new Incident { ServiceDeskName = name, Summary = "Fax down" } }).AddSDIncidentResponse.IncidentNumber;
+            string third = ws.AddIncident(new AddIncidentRequest { SessionID = session, AddSDIncident = new Incident { ServiceDeskName = name, Summary = "Fan loud" } }).AddSDIncidentResponse.IncidentNumber;
+            var page = ws.GetIncidentList(new GetIncidentListRequest { SessionID = session, IncidentListRequest = new IncidentListFilter { ServiceDeskName = name, IncidentCount = 2, IncidentCountSpecified = true } }).IncidentList;
+            Assert.Equal(new[] { number, second }, page.Incident.Select(i => i.IncidentNumber));
+            Assert.Equal(third + "|3", page.nextStartingIncident + "|" + page.totalIncidents);
+            var next = ws.GetIncidentList(new GetIncidentListRequest { SessionID = session, IncidentListRequest = new IncidentListFilter { ServiceDeskName = name, IncidentCount = 2, IncidentCountSpecified = true, StartingIncident = third } }).IncidentList;
+            Assert.Equal(new[] { third }, next.Incident.Select(i => i.IncidentNumber));
         }
 
         [Fact]

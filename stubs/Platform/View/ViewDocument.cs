@@ -397,12 +397,12 @@ namespace Pridavex.Application
 
         private static string Quote(string column) { return "[" + column.Replace("]", "]]") + "]"; }
 
-        /// <summary>The rows of the view that the filter passes, in the sort's order, at most maxRows (0: all).</summary>
+        /// <summary>The rows of the view that the filter passes, in the sort's order: maxRows and the one after them, which tells the caller there are more (0: all).</summary>
         public SqlDataReader ExecuteQuery(IFilterParameterHost host, FilterInstance filter, int maxRows, SortSpecification sort)
         {
             var parameters = new List<SqlParameter>();
             string where = Where(host, filter, parameters);
-            string sql = "SELECT " + (maxRows > 0 ? "TOP " + maxRows.ToString(CultureInfo.InvariantCulture) + " " : "") + "* FROM (" + definition.Query + ") v"
+            string sql = "SELECT " + (maxRows > 0 ? "TOP " + (maxRows + 1).ToString(CultureInfo.InvariantCulture) + " " : "") + "* FROM (" + definition.Query + ") v"
                          + (where.Length > 0 ? " WHERE " + where : "") + OrderBy(sort);
             return Execute(host, sql, parameters);
         }
