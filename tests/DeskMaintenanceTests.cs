@@ -110,8 +110,10 @@ namespace ServiceDesk.Tests
             Screens.Interact(Save("rRenameServDeskDefn", Screens.Marked("vbo_OrgServDeskDefns_List", "Support"), "ref", "Helpdesk"), "PartitionId", pid);
             Assert.Equal("Helpdesk", DeskColumn(desk, "ref"));
 
+            Stage(pid, desk, "New", "Begin");
             Screens.Interact(Save("rDelServDeskDefnNew", Screens.Marked("vbo_OrgServDeskDefns_List", "Helpdesk")), "PartitionId", pid);
             Assert.Null(DeskColumn(desk, "ref"));
+            Assert.Equal(0, Db.Scalar<int>("SELECT (SELECT COUNT(*) FROM kasadmin.SDStatus WHERE orgServDeskDefnFK = @d) + (SELECT COUNT(*) FROM kasadmin.SDStage WHERE orgServDeskDefnFK = @d)", "@d", desk));
         }
 
         [Fact]
@@ -204,6 +206,9 @@ namespace ServiceDesk.Tests
             Screens.Interact(change, "PartitionId", pid);
             Assert.Equal("Hands back", Db.Scalar<string>("SELECT rowDesc FROM kasadmin.SDStage WHERE partitionId = @p AND ref = 'Support||Working'", "@p", pid));
             MovesOnTo(pid, "Done", "New");
+
+            Screens.Interact(Save("rDelStageNew", stageMarked), "PartitionId", pid);
+            Assert.Equal(0, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDStageTran WHERE partitionId = @p", "@p", pid));
         }
 
         [Fact]
@@ -235,6 +240,9 @@ namespace ServiceDesk.Tests
             Assert.Equal(desk, Db.Scalar<decimal>("SELECT orgServDeskDefnFK FROM kasadmin.SDPool WHERE partitionId = @p AND ref = 'Support||Field' AND poolRef = 'Field'", "@p", pid));
             Assert.Equal(2, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDPoolUser u JOIN kasadmin.SDPool p ON p.id = u.sdPoolFK JOIN dbo.partnerUser m ON m.id = u.partnerUserFK " +
                 "WHERE p.partitionId = @p AND p.ref = 'Support||Field' AND m.ref IN ('ann', 'bob')", "@p", pid));
+
+            Screens.Interact(Save("rDelSDPool", Screens.Marked("vbo_OrgServDeskDefns_AssocPools", "Support||Field")), "PartitionId", pid);
+            Assert.Equal(0, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDPoolUser u JOIN dbo.partnerUser m ON m.id = u.partnerUserFK WHERE m.partitionId = @p", "@p", pid));
         }
 
         private static string Access(decimal pid, string permission, string column)
@@ -266,6 +274,10 @@ namespace ServiceDesk.Tests
                 "noteDeleteFlag", "Y", "Summary", "2"), "PartitionId", pid);
             Assert.Equal("Y", Db.Scalar<string>("SELECT noteDeleteFlag FROM kasadmin.SDRolePermission WHERE partitionId = @p AND ref = @ref", "@p", pid, "@ref", r + "||Field"));
             Assert.Equal("2", Access(pid, r + "||Field||Summary", "accessType"));
+
+            Screens.Interact(Save("rDelAdminGroupNew", Screens.Marked("vbo_OrgServDeskDefns_List", "Support") + Screens.Marked("vbo_OrgServDeskDefns_AssocAdminGroups", r + "||Support")), "PartitionId", pid);
+            Screens.Interact(Save("rRemoveAdminGroupNew", Screens.Marked("vbo_AdminGroups_List", "Technician") + Screens.Marked("vbo_AdminGroups_AssocOrgServDeskDefns", "Field")), "PartitionId", pid);
+            Assert.Equal(0, Db.Scalar<int>("SELECT (SELECT COUNT(*) FROM kasadmin.SDRolePermission WHERE partitionId = @p) + (SELECT COUNT(*) FROM kasadmin.SDFieldPermission WHERE partitionId = @p)", "@p", pid));
         }
 
         [Fact]

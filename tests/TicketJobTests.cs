@@ -235,6 +235,9 @@ namespace ServiceDesk.Tests
             string command = "<IncidentDeleteCmnd><Incidents><string>" + number + "</string></Incidents><sessionId>0</sessionId><userId>admin</userId><partitionId>1</partitionId></IncidentDeleteCmnd>";
             TimeTrackingRecorder.Received.Clear();
 
+            decimal id = Ticket<decimal>(number, "id");
+            Db.Exec("INSERT INTO kasadmin.SDIncidentAssoc (id, ref, partitionId, sdIncident1FK, sdIncident2FK) VALUES (@id, 'link', 1, @a, @a)", "@id", Db.NewId(), "@a", id);
+
             Api("DeleteTimeTrackingEntries", command);
             Api("rDeleteIncident", "<Incident xmlns=\"" + Ns + "\"><ServiceDeskName>" + name + "</ServiceDeskName><IncidentNumber>" + number + "</IncidentNumber><Summary>Old ticket</Summary></Incident>");
             string folder = Path.Combine(Util.GetPathWebManagedFiles(), "VSATicketFiles", name + "-", "000", "001");
@@ -245,6 +248,8 @@ namespace ServiceDesk.Tests
             Assert.Contains("<durationInMinutes>-90", TimeTrackingRecorder.Received[0]);
             Assert.Equal(0, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDIncident WHERE ref = @ref", "@ref", number));
             Assert.Equal(1, Db.Scalar<int>("SELECT COUNT(*) FROM dbo.adminLog WHERE description = @d", "@d", "Deleted ticket " + number));
+            Assert.Equal(0, Db.Scalar<int>("SELECT (SELECT COUNT(*) FROM kasadmin.SDIncidentActivity WHERE sdIncidentFK = @id) + (SELECT COUNT(*) FROM kasadmin.SDIncidentRead WHERE sdIncidentFK = @id) + " +
+                "(SELECT COUNT(*) FROM kasadmin.SDIncidentAssoc WHERE sdIncident1FK = @id)", "@id", id));
             Assert.False(Directory.Exists(folder));
         }
     }

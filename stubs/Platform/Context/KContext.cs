@@ -1,8 +1,8 @@
 // Stand-in for the platform's data contexts (Pridavex.Context): a context (KContextDetailSet) holds a
 // DataSet and loads and saves the tables of its save unit (GetDataTables) through table adapters on the
-// platform connection (KContext: connection type, Hermes DataManager, ConnAsHdm); KContextUtility keeps
-// the header and data manager of the running message; KContextPluginBase is the message target that runs
-// a transaction XML on its context.
+// platform connection (KContext: connection type, Hermes DataManager, ConnAsHdm); a row a transaction deletes
+// goes with the rows of the save unit that hang on it. KContextUtility keeps the header and data manager of
+// the running message; KContextPluginBase is the message target that runs a transaction XML on its context.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -107,6 +107,7 @@ namespace Pridavex.Context
     public partial class KContextDetailSet : KContext, IContextDetailSet
     {
         private readonly DataSet contents;
+        private readonly List<DataRow> deletedRows = new List<DataRow>();
         protected int _iRowsEffected;
 
         public KContextDetailSet(DataSet dsContext) : this(dsContext, 0, 0, 0)
@@ -166,7 +167,36 @@ namespace Pridavex.Context
             return _iRowsEffected;
         }
 
-        /// <summary>Writes the added, changed and deleted rows of the save unit: inserts and updates in table order, deletes in reverse.</summary>
+        /// <summary>Deletes a row of a transaction: saving takes its children with it (DeleteChildren).</summary>
+        public void DeleteRow(DataRow row)
+        {
+            row.Delete();
+            deletedRows.Add(row);
+        }
+
+        /// <summary>Deletes the rows of the save unit that a relation of the DataSet ties to the deleted row's key (read from the database first), and theirs in turn.</summary>
+        private void DeleteChildren(DataRow row, DataTable[] tables)
+        {
+            if (row.RowState != DataRowState.Deleted)
+                return;
+            DataColumn key = row.Table.PrimaryKey.FirstOrDefault() ?? row.Table.Columns["id"];
+            foreach (DataRelation relation in row.Table.ChildRelations)
+            {
+                var adapter = new KTableAdapter(relation.ChildTable.TableName) { Connection = ConnAsHdm };
+                if (relation.ParentColumns.Length != 1 || relation.ParentColumns[0] != key || !tables.Contains(relation.ChildTable) || !adapter.Exists)
+                    continue;
+                DataColumn column = relation.ChildColumns[0];
+                object id = row[key, DataRowVersion.Original];
+                adapter.Fill(relation.ChildTable, column.ColumnName, id, PartitionId);
+                foreach (DataRow child in relation.ChildTable.Rows.Cast<DataRow>().Where(r => r.RowState != DataRowState.Deleted && Equals(r[column], id)).ToList())
+                {
+                    child.Delete();
+                    DeleteChildren(child, tables);
+                }
+            }
+        }
+
+        /// <summary>Writes the added, changed and deleted rows of the save unit (and the children of the rows DeleteRow deleted): inserts and updates in table order, deletes in reverse.</summary>
         public virtual int ContextSave()
         {
             ContextState = ContextStates.Working;
@@ -174,6 +204,9 @@ namespace Pridavex.Context
             try
             {
                 DataTable[] tables = GetDataTables(contents);
+                foreach (DataRow row in deletedRows)
+                    DeleteChildren(row, tables);
+                deletedRows.Clear();
                 foreach (DataTable table in tables)
                     rows += new KTableAdapter(table.TableName) { Connection = ConnAsHdm }.Update(table, DataRowState.Added | DataRowState.Modified);
                 foreach (DataTable table in tables.Reverse())

@@ -37,6 +37,16 @@ namespace Pridavex.Context
 
         private string[] DbColumns { get { return Resolve().Value; } }
 
+        /// <summary>Whether the database has the table.</summary>
+        public bool Exists
+        {
+            get
+            {
+                try { Resolve(); return true; }
+                catch (InvalidOperationException) { return false; }
+            }
+        }
+
         private KeyValuePair<string, string[]> Resolve()
         {
             string key = Connection.ConnectionString + "|" + tableName;

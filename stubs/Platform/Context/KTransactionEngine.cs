@@ -4,7 +4,8 @@
 // runs on a new context, first filled with the rows its <Fill name="T" column="C">value</Fill> elements name,
 // through its engine: Execute parses each input table into the context's DataSet
 // (ParseInput); the runner then saves the context. A new row gets its id, partition and transaction ids; a changed or
-// deleted row is found by its REF (else its ID), in the DataSet or else in the database (LocateFirst); a
+// deleted row is found by its REF (else its ID), in the DataSet or else in the database (LocateFirst), and a deleted
+// row takes its children with it when the context is saved (KContextDetailSet.DeleteRow); a
 // text value of a numeric column that a relation of the DataSet ties to a lookup table is the REF of a row
 // of that table (Dereference); a nested table's rows get the id of the row around them. Each row written
 // is recorded on the response.
@@ -135,7 +136,7 @@ namespace Pridavex.Context
                 {
                     decimal id = RowId(row);
                     OnRowDeleting(row);
-                    row.Delete();
+                    Context.DeleteRow(row);
                     RecordCurrentRow(id, table.TableName, TransactionModel.Delete);
                     return 1;
                 }
