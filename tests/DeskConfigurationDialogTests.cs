@@ -234,6 +234,7 @@ namespace ServiceDesk.Tests
                 Screens.Marked("vbo_OrgServDeskDefns_List", deskRef)), "PartitionId", pid);
             Screens.Interact(Screens.Request("controller=\"ViewAllSubCategories\"",
                 "<DataExportRequest objectName=\"categoryInfo\" documentId=\"" + document + "\">" + Screens.Marked("vbo_OrgServDeskDefns_List", deskRef) +
+                "<MarkedObject objectName=\"categoryInfo\" selectionMode=\"selectAll\" />" +
                 "<Columns><Column columnName=\"ID\" /><Column columnName=\"CategoryPath\" /></Columns></DataExportRequest>"), "PartitionId", pid);
 
             Assert.StartsWith(deskRef + "||", hardware);

@@ -218,6 +218,8 @@ namespace ServiceDesk.Tests
 
             DataObject grid = Screens.Interact(Screens.Request("controller=\"ArchivedTicketsContextScreen\" dataRequestType=\"Data\" " + ArchivedScreen,
                 "<DataRequest objectName=\"vbo_SDIncidents_ListArch\" pageNumber=\"1\" maxRows=\"10\" />"), As(pid)).Data("vbo_SDIncidents_ListArch");
+            Screens.Interact(Screens.Request("controller=\"UnarchiveDialogScreen\" eventName=\"unarchive\"", ""), As(pid));
+            Assert.Equal("Y", Db.Scalar<string>("SELECT sdArchieveFlag FROM kasadmin.SDIncident WHERE id = @id", "@id", archived));
             Screens.Interact(Screens.Request("controller=\"UnarchiveDialogScreen\" eventName=\"unarchive\"", Screens.Marked("vbo_SDIncidents_ListArch", "A2-" + pid)), As(pid));
 
             Assert.Equal(new[] { "A2-" + pid }, Refs(grid));

@@ -122,11 +122,12 @@ namespace Pridavex.AppFoundation.Data
             return "[" + name.Replace("]", "]]") + "]";
         }
 
-        /// <summary>The marked IDs: only those for a selection, all but those (within the filters) for select-all.</summary>
+        /// <summary>The marked IDs: only those for a selection (none when no marked object is given), all but those (within the filters) for select-all.</summary>
         protected string MarkedObjectCondition(MarkedObject mo)
         {
-            if (mo == null || string.IsNullOrEmpty(MarkedObjectColumnName))
+            if (string.IsNullOrEmpty(MarkedObjectColumnName))
                 return null;
+            mo = mo ?? new MarkedObject();
             var parts = new List<string>();
             if (mo.selectionMode == KS_SELECTION_MODES.selectAll)
             {
