@@ -41,7 +41,7 @@ namespace Pridavex.AppFoundation.Common
 
         public static void Assert(Enum logType, bool condition, string message)
         {
-            if (!condition)
+            if (condition)
                 Write(Level.Error, logType, 0, "Assertion failed: " + message);
         }
 
