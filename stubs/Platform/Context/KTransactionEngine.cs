@@ -32,7 +32,7 @@ namespace Pridavex.Context
 
         public List<object> InputElementNodes { get; private set; }
 
-        /// <summary>A replayed (undo or redo) transaction rather than one the platform's caller made; none here.</summary>
+        /// <summary>A transaction run by the engine its XML names (a custom engine) rather than the platform's own.</summary>
         public bool IsTxCustom { get; set; }
 
         private TransactionModel FirstAction
@@ -494,7 +494,7 @@ namespace Pridavex.Context
             foreach (Tuple<string, string, string> fill in Fills)
                 if (engine.LocateFirst(context.ContextContent(fill.Item1), fill.Item2, fill.Item3, partition) == null)
                     throw new ArgumentException(string.Format("There is no {0} with {1} {2}", fill.Item1, fill.Item2, fill.Item3));
-            var input = new KTransactionBase();
+            var input = new KTransactionBase { IsTxCustom = !string.IsNullOrEmpty(EngineClass) };
             input.InputElementNodes.AddRange(Tables);
             engine.Execute(input, context);
             context.ContextSave();
