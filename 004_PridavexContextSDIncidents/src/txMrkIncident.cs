@@ -65,7 +65,7 @@ namespace Pridavex.Context.SDIncidents
                     dr.editingpartnerUserFK = Dereference(cxTarget.ContextContent("PartnerUser"), UserName, PartitionId);
                     // A null flag or any value other than "Y" (case-insensitive) yields true here.
                     bool bNewUnread = (dr["MARKUNREADFLAG"].Equals(System.DBNull.Value) || !dr.markUnreadFLAG.ToUpper().Equals("Y"));
-                    Pridavex.AppFoundation.Common.SysLog.Assert(ServiceDeskLogs.SdCm, !dr.IseditingpartnerUserFKNull(), "IncidentEditor must be known");
+                    Pridavex.AppFoundation.Common.SysLog.Assert(ServiceDeskLogs.SdCm, dr.IseditingpartnerUserFKNull(), "IncidentEditor must be known");
                     // The assert only logs. Without a known editor, the read flag is skipped for
                     // that row rather than raising an error.
                     if (!dr.IseditingpartnerUserFKNull())
