@@ -28,3 +28,12 @@ SELECT d.id, d.ref AS REF, d.partitionId, d.rowDesc, d.SDHoursFK, h.ref AS hours
 FROM kasadmin.SDHoursDtl d
 JOIN kasadmin.SDHours h ON h.id = d.SDHoursFK
 GO
+
+-- The holidays of covered hours, as the holiday dialogs (rChgHoursCoveredHolidaysNew, rDelHoursCoveredHolidaysNew)
+-- mark them (by REF), with the covered hours' ref.
+CREATE VIEW kasadmin.vbo_SDHoursCovered_Holiday
+AS
+SELECT o.id, o.ref AS REF, o.partitionId, o.rowDesc, o.holidayDate, o.SDHoursFK, h.ref AS hours_ref
+FROM kasadmin.SDHoursHoliday o
+JOIN kasadmin.SDHours h ON h.id = o.SDHoursFK
+GO

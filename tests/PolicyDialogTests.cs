@@ -1,6 +1,7 @@
 // 009's policy and hours covered dialogs through "Host interact" (issue 13 job 5): covered hours with a holiday, a
 // policy measured against them, a procedure variable the policy sets, the policy assigned to a desk for an
-// organization type; the hours cover weekdays 8:00 AM to 5:30 PM in a time zone, then all day.
+// organization type; the hours cover weekdays 8:00 AM to 5:30 PM in a time zone, then all day. Then each is changed
+// (the policy also renamed) and deleted, the assignment removed, through the change and delete dialogs.
 using Xunit;
 
 namespace ServiceDesk.Tests
@@ -43,6 +44,29 @@ namespace ServiceDesk.Tests
             Assert.Equal("4", Db.Scalar<string>("SELECT varValue FROM kasadmin.SDPolicyKVarAssoc WHERE ref = @ref", "@ref", name + "||" + name + "Var"));
             Assert.Equal(desk, Db.Scalar<decimal>("SELECT orgServDeskDefnFK FROM kasadmin.SDPolicyAssoc WHERE ref = @ref AND sdPolicyFK = @policy",
                 "@ref", name + "||" + name + "||" + orgType, "@policy", Id("SDPolicy", name)));
+
+            // Changed, renamed, then deleted: each dialog on its marked row.
+            string var = name + "||" + name + "Var", holiday = "2031" + name, policyId = Id("SDPolicy", name).ToString();
+            Save("rChgHoursCoveredNew", Screens.Marked("vbo_SDHoursCovered_General", hours), "desc", "Weekends");
+            Save("rChgHoursCoveredHolidaysNew", Screens.Marked("vbo_SDHoursCovered_Holiday", holiday), "date", "2031-12-26");
+            Save("rChgPolicyNew", Screens.Marked("vbo_SDPolicies_General", policyId), "desc", "Gold", "time_measured", "N");
+            Save("rChgVariableNew", Screens.Marked("KProcVar", Id("KProcVar", name + "Var").ToString()), "value", "9");
+            Save("rChgPolicyVariableNew", Screens.Marked("vbo_SDPolicies_Vars", var), "value", "6");
+            Save("rRenamePolicy", Screens.Marked("vbo_SDPolicies_List", policyId), "ref", name + "R");
+            Assert.Equal("Weekends 2031-12-26 Gold N 9 6", Db.Scalar<string>("SELECT h.rowDesc + ' ' + CONVERT(varchar(10), o.holidayDate, 120) + ' ' + p.rowDesc + ' ' + p.timeMeasuredFlag + ' ' + v.defaultValue + ' ' + a.varValue " +
+                "FROM kasadmin.SDHours h, kasadmin.SDHoursHoliday o, kasadmin.SDPolicy p, kasadmin.KProcVar v, kasadmin.SDPolicyKVarAssoc a WHERE h.ref = @hours AND o.ref = @holiday AND p.ref = @policy AND v.ref = @var AND a.ref = @assoc",
+                "@hours", hours, "@holiday", holiday, "@policy", name + "R", "@var", name + "Var", "@assoc", var));
+            Save("rRemovePolicyNew", Screens.Marked("SDPolicyAssoc", Db.Scalar<decimal>("SELECT id FROM kasadmin.SDPolicyAssoc WHERE orgServDeskDefnFK = @desk", "@desk", desk).ToString()));
+            Save("rDelPolicyVariableNew", Screens.Marked("vbo_SDPolicies_Vars", var));
+            Save("rDelVariableNew", Screens.Marked("KProcVar", Id("KProcVar", name + "Var").ToString()));
+            Save("rDelPolicyNew", Screens.Marked("vbo_SDPolicies_List", policyId));
+            Save("rDelHoursCoveredDtlNew", Screens.Marked("vbo_SDHoursCovered_General", hours) + Screens.Marked("vbo_SDHoursCovered_Detail", hours + "||1"));
+            Save("rDelHoursCoveredHolidaysNew", Screens.Marked("vbo_SDHoursCovered_Holiday", holiday));
+            Save("rDelHoursCoveredNew", Screens.Marked("vbo_SDHoursCovered_General", hours));
+            Assert.Equal(0, Db.Scalar<int>("SELECT (SELECT COUNT(*) FROM kasadmin.SDPolicyAssoc WHERE orgServDeskDefnFK = @desk) + (SELECT COUNT(*) FROM kasadmin.SDPolicyKVarAssoc WHERE ref = @assoc) " +
+                "+ (SELECT COUNT(*) FROM kasadmin.KProcVar WHERE ref = @var) + (SELECT COUNT(*) FROM kasadmin.SDPolicy WHERE ref = @policy) + (SELECT COUNT(*) FROM kasadmin.SDHoursDtl WHERE ref = @dtl) " +
+                "+ (SELECT COUNT(*) FROM kasadmin.SDHoursHoliday WHERE ref = @holiday) + (SELECT COUNT(*) FROM kasadmin.SDHours WHERE ref = @hours)",
+                "@desk", desk, "@assoc", var, "@var", name + "Var", "@policy", name + "R", "@dtl", hours + "||1", "@holiday", holiday, "@hours", hours));
         }
     }
 }
