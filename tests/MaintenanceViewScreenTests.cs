@@ -1,7 +1,9 @@
 // 009's view screens through "Host send" (the view request to the screen's GetView, the data requests to the
 // GetData it names): the desk import screen listing a desk export file by type, the export screen's desks with
 // their statuses nested, and the email status screen of a partition with a reader (its settings, the reader
-// nested, the log section collapsed outside partition 1, today's reader log).
+// nested, the log section collapsed outside partition 1, today's reader log); the desk screen (rGetServDeskView) at the
+// partition's desk limit.
+using System;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -14,7 +16,7 @@ namespace ServiceDesk.Tests
 {
     public class MaintenanceViewScreenTests
     {
-        private static readonly XNamespace Ns = InteractionNamespace.Uri;
+        internal static readonly XNamespace Ns = InteractionNamespace.Uri;
 
         private static string Send(string plugin, string className, string request, decimal pid)
         {
@@ -31,7 +33,7 @@ namespace ServiceDesk.Tests
                 return (DataObject)new XmlSerializer(typeof(DataObject)).Deserialize(reader);
         }
 
-        private static XElement View(string plugin, string className, string view, decimal pid)
+        internal static XElement View(string plugin, string className, string view, decimal pid)
         {
             return XElement.Parse(Send(plugin, className, "<ViewRequest xmlns=\"" + Ns + "\" viewName=\"" + view + "\" />", pid));
         }
@@ -77,6 +79,22 @@ namespace ServiceDesk.Tests
             Assert.Equal(9, status.DataRecord[0].GetIntField("pollInterval"));
             Assert.Equal(address, status.DataRecord[0].Find<DataObject>("vbo_SDMailConfigure_List").DataRecord.Single()["ref"]);
             Assert.Equal("Read " + address, log.DataRecord.Single()["message"]);
+        }
+
+        [Fact]
+        public void TheDeskScreenTurnsTheAddButtonOffOnceThePartitionHasAsManyDesksAsItMay()
+        {
+            decimal pid = Screens.NewPartition();
+            Func<decimal, string> add = p => (string)View("Pridavex.Application.ServiceDesk", "rGetServDeskView", "vbo_OrgServDeskDefns_List", p)
+                .Descendants(Ns + "InteractionController").Single(c => (string)c.Attribute("name") == "rAddServDeskDefn").Attribute("enabled");
+            Db.Exec("INSERT INTO kasadmin.orgServDeskDefn (id, ref, partitionId, templateType) VALUES (@id, 'One', @p, 1)", "@id", Db.NewId(), "@p", pid);
+            Db.Exec("INSERT INTO dbo.tempData (tempName, tempValue) VALUES ('zzvals29', '1')");
+            try
+            {
+                Assert.Equal("false", add(pid));
+                Assert.Equal("true", add(Screens.NewPartition()));
+            }
+            finally { Db.Exec("DELETE FROM dbo.tempData WHERE tempName = 'zzvals29'"); }
         }
     }
 }

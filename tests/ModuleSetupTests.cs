@@ -1,6 +1,8 @@
 // The module setup of 009 (Setup.cs) through "Host interact", in a partition of its own: the demo desk with its
-// tickets, a seed desk and an ITIL desk from the setup screen's buttons, then the activation dialog. The licence
-// install's CreateDeskEndpoint is in ScheduleJobTests.
+// tickets, a seed desk and an ITIL desk from the setup screen's buttons (the setup screen then shows it made; the
+// add-desk dialog takes its template too), then the activation dialog. The licence install's CreateDeskEndpoint is
+// in ScheduleJobTests.
+using System.Linq;
 using Pridavex.Model.Interaction;
 using Xunit;
 
@@ -34,6 +36,12 @@ namespace ServiceDesk.Tests
             Assert.Equal(3, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.orgServDeskDefn WHERE partitionId = @p AND ref IN ('Demo', 'Customer_SD_Basic', 'Incidents')", "@p", pid));
             Assert.Equal("IT", Db.Scalar<string>("SELECT sdPrefix FROM kasadmin.orgServDeskDefn WHERE partitionId = @p AND ref = 'Incidents'", "@p", pid));
             Assert.True(itil.Response.reloadCurrentScreen);
+            // The setup screen shows the ITIL desk made; adding a desk takes the same template.
+            Assert.Equal("false", (string)MaintenanceViewScreenTests.View("Pridavex.Application.ServiceDesk", "ShowSetupScreen", "ServDeskSetup", pid)
+                .Descendants(MaintenanceViewScreenTests.Ns + "InteractionController").Single(c => (string)c.Attribute("name") == "btnCreateTicketing").Attribute("enabled"));
+            Screens.Interact(Plugin("rAddServDeskDefnNew", "SAVE", "eventName=\"Save\"", Screens.Record("template_radio", "select", "template", "ITIL_Incident.xml", "ref", "Incidents2", "prefix", "IN",
+                "policy", "99999999999999999999999999", "email", "99999999999999999999999999")), "PartitionId", pid);
+            Assert.Equal(2, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.orgServDeskDefn WHERE partitionId = @p AND templateName = 'ITIL Incident'", "@p", pid));
             Assert.Equal("#FFCC99", Db.Scalar<string>("SELECT paramValue FROM kasadmin.sdGlobals WHERE partitionId = @p AND paramName = 'ColorHiddenTask'", "@p", pid));
             // The activation is the licence's own: with no licence installed there is no row to switch on.
             Assert.Equal(0, Db.Scalar<int>("SELECT COUNT(*) FROM dbo.partnerApp WHERE partitionId = @p", "@p", pid));
