@@ -1,6 +1,7 @@
 // The ticket actions of 009 on the application plug-in bases, through "Host interact": a screen's windowless
 // controller chaining to the 009 plug-in (job 2), the dialogs of job 3 (copy, reopen, migrate, print, task note,
-// related item, secured data), the ticket grid through the view engine and ViewHost (job 4); then the rules:
+// related item, secured data, also through OrgSecureData), the ticket grid through the view engine and ViewHost (job
+// 4), a ticket's notes through IncidentNoteHost and an organization's machines through GetMachineListASP; then the rules:
 // archive's synchronous branch under four tickets, an action with no ticket marked. Desks and tickets of
 // partition 1 (TicketJobTests.Desk / Create).
 using System;
@@ -167,6 +168,46 @@ namespace ServiceDesk.Tests
             string stored = Db.Scalar<string>("SELECT orgCred FROM kasadmin.org WHERE id = @id", "@id", org);
             Assert.False(string.IsNullOrEmpty(stored) || stored.Contains("s3cret"));
             Assert.Equal("admin / s3cret", read.RootDataObject.DataRecord[0].FindValue<string>("SecData"));
+            Assert.Equal("admin / s3cret", Screens.Interact(View("OrgSecuredData", "ref", "acme" + org)).Data("OrgSecuredData").DataRecord.Single().FindValue<string>("orgCred"));
+        }
+
+        /// <summary>A view screen's first page of a view of the view engine, filtered on a field, the rows marked given.</summary>
+        private static string View(string view, string field, string value, string marked = "")
+        {
+            return Screens.Request("controller=\"ViewScreen\" commandType=\"KS_CMD_INIT_SCREEN\"", "<DataRequest objectName=\"" + view + "\" viewName=\"" + view + "\">" + marked +
+                "<FilterSpecification fieldName=\"" + field + "\" comparison=\"EqualTo\"><Value>" + value + "</Value></FilterSpecification></DataRequest>");
+        }
+
+        [Fact]
+        public void ATicketsNotesThroughIncidentNoteHostHaveRelativeLinksAndTheHiddenOneOnlyForARoleThatMaySeeIt()
+        {
+            decimal desk;
+            string number = TicketJobTests.Create(NewDesk("Nt", out desk), "Notes", "<Notes><Note><Text>See &lt;a href=\"http://desk.local/downloader.ashx?id=7\"&gt;log&lt;/a&gt;</Text></Note>" +
+                "<Note><Text>Internal only</Text><Hidden>true</Hidden></Note></Notes>");
+            string request = View("IncidentNotes", "IncidentRef", number, Marked("sbo_SDIncidents_List", number));
+            int role = 900000 + (int)(Db.NewId() % 90000);
+
+            DataObject notes = Screens.Interact(request, "RoleId", role).Data("IncidentNotes");
+            Db.Exec("INSERT INTO dbo.roleTypeList (id, adminGroupID, partitionID, roleTypeFK) VALUES (@id, @role, 1, 100)", "@id", Db.NewId(), "@role", role);
+
+            Assert.Contains(notes.DataRecord, r => r.FindValue<string>("sdNote") == "See <a href=\"/downloader.ashx?id=7\">log</a>");
+            Assert.DoesNotContain(notes.DataRecord, r => r.FindValue<string>("sdNote") == "Internal only");
+            Assert.Contains(Screens.Interact(request, "RoleId", role).Data("IncidentNotes").DataRecord, r => r.FindValue<string>("sdNote") == "Internal only");
+        }
+
+        [Fact]
+        public void AnOrganizationsMachinesThroughGetMachineListAspTheSessionNamingTheOrganization()
+        {
+            decimal org = Db.NewId(), group = Db.NewId();
+            string name = "Org" + org % 100000000;
+            Db.Exec("INSERT INTO kasadmin.org (id, ref, partitionId, orgName) VALUES (@id, @ref, 1, @ref)", "@id", org, "@ref", name);
+            Db.Exec("INSERT INTO dbo.machGroup (machGroupGuid, groupName, orgFK, partitionId) VALUES (@id, 'root', @org, 1)", "@id", group, "@org", org);
+            Db.Exec("INSERT INTO dbo.machNameTab (agentGuid, machName, machGroupGuid, partitionId) VALUES (@id, 'pc1', @group, 1)", "@id", Db.NewId(), "@group", group);
+
+            DataObject machines = Screens.Interact(Screens.Request("controller=\"ViewScreen\" commandType=\"KS_CMD_INIT_SCREEN\"", "<DataRequest objectName=\"OrgMachines\" viewName=\"OrgMachines\" />"),
+                "PrivateSession", "$$SDB" + name + "$$SDE").Data("OrgMachines");
+
+            Assert.Equal(new[] { "pc1 root " + name }, machines.DataRecord.Select(r => r.FindValue<string>("machName") + " " + r.FindValue<string>("groupName") + " " + r.FindValue<string>("orgName")));
         }
 
         [Fact]

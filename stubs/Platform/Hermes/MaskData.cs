@@ -1,6 +1,7 @@
 // Stand-in for the platform's Hermes.shared.MaskData: masks a secret under a cover key before it is
 // stored and unmasks it again with the same key. Here: AES-256 with a key hashed (SHA-256) from the cover
-// key and a random IV, stored as base64 of IV + cipher text.
+// key and a random IV, stored as base64 of IV + cipher text; for a database column after "CoveredData" (by which 007's
+// OrgSecureData tells a masked value from one encrypted otherwise).
 using System;
 using System.IO;
 using System.Security.Cryptography;
@@ -36,16 +37,18 @@ namespace Hermes.shared
             }
         }
 
-        /// <summary>As HashAndMaskDataString, for a database column.</summary>
+        private const string DbPrefix = "CoveredData";
+
+        /// <summary>As HashAndMaskDataString, for a database column (after DbPrefix).</summary>
         public static string HashAndMaskDataStringForDb(string data, string coverKey)
         {
-            return HashAndMaskDataString(data, coverKey);
+            return DbPrefix + HashAndMaskDataString(data, coverKey);
         }
 
         /// <summary>The data HashAndMaskDataStringForDb masked under the same cover key.</summary>
         public static string HashAndUnmaskDataStringForDb(string masked, string coverKey)
         {
-            byte[] stored = Convert.FromBase64String(masked);
+            byte[] stored = Convert.FromBase64String(masked.StartsWith(DbPrefix, StringComparison.Ordinal) ? masked.Substring(DbPrefix.Length) : masked);
             using (var aes = Aes.Create())
             {
                 aes.Key = Key(coverKey);
