@@ -69,11 +69,13 @@ namespace ServiceDesk.Tests
             Save("rDelPolicyNew", Screens.Marked("vbo_SDPolicies_List", policyId));
             Save("rDelHoursCoveredDtlNew", Screens.Marked("vbo_SDHoursCovered_General", hours) + Screens.Marked("vbo_SDHoursCovered_Detail", hours + "||1"));
             Save("rDelHoursCoveredHolidaysNew", Screens.Marked("vbo_SDHoursCovered_Holiday", holiday));
+            decimal hoursId = Id("SDHours", hours);
+            Save("rAddHoursCoveredHolidaysNew", "", "hours_ref", hours, "date", "2032-01-01", "desc", name); // goes with the hours
             Save("rDelHoursCoveredNew", Screens.Marked("vbo_SDHoursCovered_General", hours));
             Assert.Equal(0, Db.Scalar<int>("SELECT (SELECT COUNT(*) FROM kasadmin.SDPolicyAssoc WHERE orgServDeskDefnFK = @desk) + (SELECT COUNT(*) FROM kasadmin.SDPolicyKVarAssoc WHERE ref = @assoc) " +
                 "+ (SELECT COUNT(*) FROM kasadmin.KProcVar WHERE ref = @var) + (SELECT COUNT(*) FROM kasadmin.SDPolicy WHERE ref = @policy) + (SELECT COUNT(*) FROM kasadmin.SDHoursDtl WHERE ref = @dtl) " +
-                "+ (SELECT COUNT(*) FROM kasadmin.SDHoursHoliday WHERE ref = @holiday) + (SELECT COUNT(*) FROM kasadmin.SDHours WHERE ref = @hours)",
-                "@desk", desk, "@assoc", var, "@var", name + "Var", "@policy", name + "R", "@dtl", hours + "||1", "@holiday", holiday, "@hours", hours));
+                "+ (SELECT COUNT(*) FROM kasadmin.SDHoursHoliday WHERE ref = @holiday OR SDHoursFK = @hoursId) + (SELECT COUNT(*) FROM kasadmin.SDHours WHERE ref = @hours)",
+                "@desk", desk, "@assoc", var, "@var", name + "Var", "@policy", name + "R", "@dtl", hours + "||1", "@holiday", holiday, "@hoursId", hoursId, "@hours", hours));
         }
     }
 }

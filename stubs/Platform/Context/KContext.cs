@@ -196,6 +196,15 @@ namespace Pridavex.Context
             }
         }
 
+        /// <summary>Deletes the children of the rows DeleteRow deleted (DeleteChildren); a context's own save then writes them.</summary>
+        public void DeleteChildrenOfDeletedRows()
+        {
+            DataTable[] tables = GetDataTables(contents);
+            foreach (DataRow row in deletedRows)
+                DeleteChildren(row, tables);
+            deletedRows.Clear();
+        }
+
         /// <summary>Writes the added, changed and deleted rows of the save unit (and the children of the rows DeleteRow deleted): inserts and updates in table order, deletes in reverse.</summary>
         public virtual int ContextSave()
         {
@@ -203,10 +212,8 @@ namespace Pridavex.Context
             int rows = 0;
             try
             {
+                DeleteChildrenOfDeletedRows();
                 DataTable[] tables = GetDataTables(contents);
-                foreach (DataRow row in deletedRows)
-                    DeleteChildren(row, tables);
-                deletedRows.Clear();
                 foreach (DataTable table in tables)
                     rows += new KTableAdapter(table.TableName) { Connection = ConnAsHdm }.Update(table, DataRowState.Added | DataRowState.Modified);
                 foreach (DataTable table in tables.Reverse())

@@ -497,6 +497,7 @@ namespace Pridavex.Context
             var input = new KTransactionBase { IsTxCustom = !string.IsNullOrEmpty(EngineClass) };
             input.InputElementNodes.AddRange(Tables);
             engine.Execute(input, context);
+            context.DeleteChildrenOfDeletedRows();
             context.ContextSave();
             return engine.Response;
         }
