@@ -15,7 +15,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SqlClient;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -104,14 +103,10 @@ namespace Pridavex.Context
         /// <summary>The rows of the view that match a row of the data on the columns both have.</summary>
         private static DataTable ViewRows(string view, DataTable rows)
         {
-            var found = new DataTable(rows.TableName);
-            using (var connection = new SqlConnection(PlatformSettings.ConnectionString))
-            using (var command = new SqlCommand("SELECT * FROM " + view, connection))
-            {
-                connection.Open();
-                using (SqlDataReader reader = command.ExecuteReader())
-                    found.Load(reader);
-            }
+            var dataManager = new DataManager();
+            DataTable found = dataManager.ExecuteDataSet("SELECT * FROM " + view, CommandType.Text).Tables[0];
+            dataManager.CloseConnection();
+            found.TableName = rows.TableName;
             string[] keys = found.Columns.Cast<DataColumn>().Select(c => c.ColumnName).Where(rows.Columns.Contains).ToArray();
             Func<object, string> text = value => Convert.ToString(value, CultureInfo.InvariantCulture);
             foreach (DataRow row in found.Select().Where(r => !rows.Rows.Cast<DataRow>().Any(d => keys.All(k => text(d[k]) == text(r[k])))))
