@@ -4,6 +4,7 @@
 --   JALDETRO.fn_GetMaxCategoryDepth       number of category levels a desk uses
 --   kasadmin.fn_GetCategoryChildren, fn_GetCategoryChildrenByRef
 --                                         a category and all categories below it
+--   kasadmin.fn_GetCategoryParentsByRef   a category and all categories above it
 --   kasadmin.fnGetCategoryFullPath, fnGetCategoryFullPathForDesk,
 --   fnGetCategoryFullPathForPartition, fnGetCategoryFullPathForDeskWithPipes
 --                                         categories with their full paths
@@ -70,6 +71,21 @@ RETURN (
     WHERE x.ref = @ref AND x.partitionId = @partitionID
       AND x.id IN (t.id, t.ancestor1Id, t.ancestor2Id, t.ancestor3Id, t.ancestor4Id,
                             t.ancestor5Id, t.ancestor6Id, t.ancestor7Id, t.ancestor8Id, t.ancestor9Id)
+)
+GO
+
+-- The category with ref @ref itself and every category above it; [LEVEL] counts the steps up
+-- from it (0: the category itself), so the top-level category has the highest.
+CREATE FUNCTION kasadmin.fn_GetCategoryParentsByRef (@ref nvarchar(512), @partitionID numeric(26,0))
+RETURNS TABLE
+AS
+RETURN (
+    SELECT t.id, t.ref, t.codeRef, x.categoryLevel - t.categoryLevel AS [LEVEL]
+    FROM kasadmin.vSDCategoryTree x
+    JOIN kasadmin.vSDCategoryTree t ON t.partitionId = x.partitionId
+    WHERE x.ref = @ref AND x.partitionId = @partitionID
+      AND t.id IN (x.id, x.ancestor1Id, x.ancestor2Id, x.ancestor3Id, x.ancestor4Id,
+                         x.ancestor5Id, x.ancestor6Id, x.ancestor7Id, x.ancestor8Id, x.ancestor9Id)
 )
 GO
 

@@ -226,7 +226,7 @@ BEGIN
            i.actualResolutionDate AS actual_resolution_date, ae.adminEmail AS assigneeEmail,
            CASE WHEN pool.id IS NOT NULL THEN pool.ref ELSE asg.ref END AS assignee,
            CASE WHEN pool.id IS NOT NULL THEN 'Pool' WHEN asg.id IS NOT NULL THEN 'User' ELSE NULL END AS assignee_type,
-           cat.codeRef AS category, i.closedDateTime AS closed_datetime, i.creationDateTime AS creation_datetime,
+           cat.ref AS category, i.closedDateTime AS closed_datetime, i.creationDateTime AS creation_datetime,
            i.currentStageGoalDateTime AS current_goal_datetime, cur.codeRef AS current_stage, i.currentStageEscDateTime AS current_esc_datetime,
            i.sdDesc AS description, i.editingTemplate, i.sdErrorMessage AS error_message, i.expectedDueDate AS expected_due_date,
            i.sdArchieveFlag AS archieve_flag, i.incidentClosedFlag AS incident_closed_flag, i.sdErrorFlag AS error_flag,
@@ -238,7 +238,7 @@ BEGIN
            o.usState AS org_state, o.zipCode AS org_zip, o.country AS org_country, os.ref AS staff_ref, os.staffFullName,
            se.ref AS staff_email, own.ref AS owner, pol.ref AS policy_name, prev.codeRef AS previous_stage, pri.codeRef AS priority,
            i.promiseDateTime AS promised_date, i.solutionNote AS resolutionNote, sev.codeRef AS severity, sol.codeRef AS solution_type,
-           i.sourceType, stg.codeRef AS stage, sts.codeRef AS status, sub.codeRef AS sub_category, i.submitterName AS submitter_name,
+           i.sourceType, stg.codeRef AS stage, sts.codeRef AS status, sub.ref AS sub_category, i.submitterName AS submitter_name,
            i.submitterEmailAddr AS submitter_email_addr, i.submitterPhone AS submitter_phone, i.submitterType AS submitter_type,
            i.sdSummary AS summary, i.workPerformedDateTime, i.workOrderDetailFK, i.inventoryAssetID AS InventoryAssetID,
            i.customFields AS incident_custom_fields

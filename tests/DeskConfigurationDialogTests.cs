@@ -200,7 +200,7 @@ namespace ServiceDesk.Tests
             finally { DropCustomFieldEvents(); }
         }
 
-        private static string TreeEvent(string eventName, string type, string newName, params string[] fields)
+        internal static string TreeEvent(string eventName, string type, string newName, params string[] fields)
         {
             return Screens.Request("controller=\"EditCategory\" commandType=\"" + type + "\" eventName=\"" + eventName + "\"",
                 Screens.Interactive(CategoryMode, "Add") + Screens.Interactive("newCategoryFromForm", newName) + Screens.Interactive("newCategoryDescFromForm", newName + " issues") +

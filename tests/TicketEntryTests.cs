@@ -90,13 +90,18 @@ namespace ServiceDesk.Tests
         {
             decimal desk;
             string name = Desk(out desk);
-            string number = TicketJobTests.Create(name, "Screen flickers");
+            // on the sub-category Hardware > Screens, which the form's category levels keep
+            decimal hardware = Db.NewId();
+            Db.Exec("INSERT INTO kasadmin.SDCategory (id, ref, partitionId, codeRef, orgServDeskDefnFK, sdCategoryFK) VALUES (@id, @ref, 1, 'Hardware', @desk, NULL)", "@id", hardware, "@ref", name + "||" + hardware, "@desk", desk);
+            Db.Exec("INSERT INTO kasadmin.SDCategory (id, ref, partitionId, codeRef, orgServDeskDefnFK, sdCategoryFK) VALUES (@id, @ref, 1, 'Screens', @desk, @parent)", "@id", Db.NewId(), "@ref", name + "||S" + hardware, "@desk", desk, "@parent", hardware);
+            string number = TicketJobTests.Create(name, "Screen flickers", "<Category>S" + hardware + "</Category>");
 
             InteractionResponse opened = Form("rIncidentEdit", "EditIntro", null, Marked(number));
             Assert.Equal("Screen flickers", Value(opened, "txtSummary"));
             Assert.Equal(1m, Ticket<decimal>(number, "lockPartnerUserFK"));
             Form("rIncidentEdit", "Normal", "SaveAndClose", Marked(number) + Screens.Record("cboStatus", name + "||Waiting", "txtNote", "Waiting for parts"));
             Assert.Equal("Waiting", Code("SDStatus", "sdStatusFK", number));
+            Assert.Equal("Screens", Code("SDCategory", "sdCategoryFK", number));
             Assert.Equal(1, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDIncidentActivity a JOIN kasadmin.SDIncident i ON i.id = a.sdIncidentFK WHERE i.ref = @ref AND a.sdNote = 'Waiting for parts'", "@ref", number));
             Assert.True(Db.Scalar<object>("SELECT lockPartnerUserFK FROM kasadmin.SDIncident WHERE ref = @ref", "@ref", number) == null);
 
@@ -206,14 +211,19 @@ namespace ServiceDesk.Tests
         {
             decimal desk;
             string name = Desk(out desk);
-            // Network > WiFi > Guest through 009's category dialog; the ticket One on Guest, with its Location
+            // Network > WiFi > Guest and Office > Guest through 009's category dialog; the ticket One on the first Guest, with its
+            // Location, Two on the second
             string marked = Screens.Marked("vbo_OrgServDeskDefns_List", name);
             DeskMaintenanceTests.Dialog("rAddCategoryNew", "KS_CMD_INIT_SCREEN", "", marked, 1);
             DeskMaintenanceTests.Dialog("rAddCategoryNew", "CMD_DIALOG_EVENT", "add_subcat_lvl1", marked + Screens.Record("name", "Network") + DeskMaintenanceTests.Prompt("WiFi"), 1);
             DeskMaintenanceTests.Dialog("rAddCategoryNew", "CMD_DIALOG_EVENT", "add_subcat_lvl2", marked + Screens.Record("name", "Network", "sub_category_lvl1", "WiFi") + DeskMaintenanceTests.Prompt("Guest"), 1);
             DeskMaintenanceTests.Dialog("rAddCategoryNew", "CMD_DIALOG_EVENT", "Save", marked + Screens.Record("name", "Network", "sub_category_lvl1", "WiFi", "sub_category_lvl2", "Guest"), 1);
-            string[] tickets = { TicketJobTests.Create(name, "One", "<Category>Guest</Category><CustomFields><Field fieldName=\"Location\">Floor 2</Field></CustomFields>"),
-                TicketJobTests.Create(name, "Two"), TicketJobTests.Create(name, "Three") };
+            DeskMaintenanceTests.Dialog("rAddCategoryNew", "KS_CMD_INIT_SCREEN", "", marked, 1);
+            DeskMaintenanceTests.Dialog("rAddCategoryNew", "CMD_DIALOG_EVENT", "add_subcat_lvl1", marked + Screens.Record("name", "Office") + DeskMaintenanceTests.Prompt("Guest"), 1);
+            DeskMaintenanceTests.Dialog("rAddCategoryNew", "CMD_DIALOG_EVENT", "Save", marked + Screens.Record("name", "Office", "sub_category_lvl1", "Guest"), 1);
+            const string guest = "SELECT c.ref FROM kasadmin.SDCategory c JOIN kasadmin.SDCategory p ON p.id = c.sdCategoryFK WHERE c.orgServDeskDefnFK = @desk AND c.codeRef = 'Guest' AND p.codeRef = @parent";
+            string[] tickets = { TicketJobTests.Create(name, "One", "<Category>" + Db.Scalar<string>(guest, "@desk", desk, "@parent", "WiFi") + "</Category><CustomFields><Field fieldName=\"Location\">Floor 2</Field></CustomFields>"),
+                TicketJobTests.Create(name, "Two", "<Category>" + Db.Scalar<string>(guest, "@desk", desk, "@parent", "Office") + "</Category>"), TicketJobTests.Create(name, "Three") };
             decimal other = Screens.NewPartition();
             string output;
             foreach (string step in new[] { "InstallLicense", "ActivateLicense" })
@@ -243,7 +253,8 @@ namespace ServiceDesk.Tests
                 "SELECT COUNT(*) FROM kasadmin.SDIncident i JOIN kasadmin.orgServDeskDefn d ON d.id = i.orgServDeskDefnFK WHERE i.partitionId = @p AND d.ref = @desk AND i.sdSummary = @s",
                 "@p", other, "@desk", name, "@s", summary) == 1).ToArray());
             const string one = "FROM kasadmin.SDIncident i JOIN kasadmin.orgServDeskDefn d ON d.id = i.orgServDeskDefnFK AND d.ref = @desk ";
-            Assert.Equal("Network > WiFi > Guest (Guest)", Db.Scalar<string>("SELECT c.categoryPath + ' (' + c.codeRef + ')' " + one + "JOIN kasadmin.vSDCategoryTree c ON c.id = i.sdCategoryFK WHERE i.partitionId = @p AND i.sdSummary = 'One'", "@p", other, "@desk", name));
+            Assert.Equal(new[] { "Network > WiFi > Guest (Guest)", "Office > Guest (Guest)" }, new[] { "One", "Two" }.Select(summary => Db.Scalar<string>("SELECT c.categoryPath + ' (' + c.codeRef + ')' " + one +
+                "JOIN kasadmin.vSDCategoryTree c ON c.id = i.sdCategoryFK WHERE i.partitionId = @p AND i.sdSummary = @s", "@p", other, "@desk", name, "@s", summary)).ToArray());
             string slot = Db.Scalar<string>("SELECT f.cfvRef FROM JALDETRO.CustomFields f JOIN kasadmin.orgServDeskDefn d ON d.id = f.deskID AND d.ref = @desk WHERE f.partitionId = @p", "@p", other, "@desk", name);
             Assert.Equal("Floor 2", Db.Scalar<string>("SELECT v.[" + slot + "] " + one + "JOIN JALDETRO.CustomFieldsValues v ON v.entityId = i.id WHERE i.partitionId = @p AND i.sdSummary = 'One'", "@p", other, "@desk", name));
         }
@@ -276,7 +287,12 @@ namespace ServiceDesk.Tests
         {
             decimal desk;
             string name = Desk(out desk);
-            string number = TicketJobTests.Create(name, "Cable cut");
+            // Hardware > Cables through 014's category dialog; the ticket on Cables
+            const string category = "SELECT ref FROM kasadmin.SDCategory WHERE orgServDeskDefnFK = @desk AND codeRef = @name";
+            Screens.Interact(DeskConfigurationDialogTests.TreeEvent("add_subcat_lvl0", "KS_ACMD_EventBack", "Hardware", "deskName", name, "deskID", desk.ToString()));
+            Screens.Interact(DeskConfigurationDialogTests.TreeEvent("add_subcat_lvl1", "KS_ACMD_EventBack", "Cables", "deskName", name, "deskID", desk.ToString(),
+                "sub_category_lvl0", Db.Scalar<string>(category, "@desk", desk, "@name", "Hardware")));
+            string number = TicketJobTests.Create(name, "Cable cut", "<Category>" + Db.Scalar<string>(category, "@desk", desk, "@name", "Cables") + "</Category>");
             Screens.Interact(Screens.Request("controller=\"IncidentFilterBar\" commandType=\"EXECUTE\" eventName=\"Filter\"", Screens.Record("ServiceDeskName", name)), "AdminId", 79);
             string file = System.IO.Path.GetFileName(Screens.Interact(Screens.Request("controller=\"rExportTickets\" commandType=\"KS_CMD_INIT_SCREEN\"", Marked(number)), "AdminId", 79).Response.downloadFilePath);
             Db.Exec("UPDATE kasadmin.SDIncident SET sdSummary = 'Changed' WHERE ref = @ref", "@ref", number);
@@ -290,6 +306,8 @@ namespace ServiceDesk.Tests
             Assert.Contains("uploadPath=\"ManagedFiles/admin\"", opened.ToXml());
             Assert.Equal(name, checkedFile.RootDataObject.DataRecord[0].GetStringField("txtServDesk"));
             Assert.Equal("Cable cut", Ticket<string>(number, "sdSummary"));
+            Assert.Equal("Hardware > Cables", Db.Scalar<string>("SELECT c.categoryPath FROM kasadmin.SDIncident i JOIN kasadmin.vSDCategoryTree c ON c.id = i.sdCategoryFK " +
+                "WHERE i.ref = @ref AND i.partitionId = 1", "@ref", number));
         }
         [Fact]
         public void AMandatoryCustomFieldOfTheRoleIsRequiredAndEditableOnTheForm()

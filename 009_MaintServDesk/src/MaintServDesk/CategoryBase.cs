@@ -157,7 +157,7 @@ namespace MaintServDesk
                 
                 this.m_CategorySqlQuery += @";INSERT INTO kasadmin.SDCategory (id, ref, partitionid, tranId, effId, status, hasUserData, codeRef, rowDesc, " +
                     @"orgServDeskDefnFK, sdCategoryFK) VALUES (" + Decimal.Parse(node.id) + @", '" + (ServDeskRef ?? String.Empty).Replace("'", "''") + @"||" + 
-                    Pridavex.Application.ApplicationBase.SanitizeRef(node.caption).Replace("'", "''") + @"', " + this.PartitionID + @", " + ktranveracion + @", " + keffid + @", " + (short)Pridavex.Model.Shared.RecordStatus.Active +
+                    node.id + @"', " + this.PartitionID + @", " + ktranveracion + @", " + keffid + @", " + (short)Pridavex.Model.Shared.RecordStatus.Active +
                     @", 'N', '" +
                     Pridavex.Application.ApplicationBase.SanitizeRef(node.caption) + @"', '" + Pridavex.Application.ApplicationBase.SanitizeRef(node.caption) + @"', " + ServiceDeskId + @", " +
                     Decimal.Parse(Category.id) + @")";
@@ -187,7 +187,7 @@ namespace MaintServDesk
                         object ktranveracion = ADODataManager.ExecuteScalar(@"SELECT dbo.fn_GenerateKTranid(null, null)", CommandType.Text);
                         
                         this.m_CategorySqlQuery += @";INSERT INTO kasadmin.SDCategory (id, ref, partitionid, tranId, effId, status, hasUserData, codeRef, rowDesc, " +
-                            @"orgServDeskDefnFK, sdCategoryFK) VALUES (" + Decimal.Parse(node.id) + @", '" + (ServDeskRef ?? String.Empty).Replace("'", "''") + @"||" + Pridavex.Application.ApplicationBase.SanitizeRef(node.caption).Replace("'", "''") + @"', " + this.PartitionID + @", " + ktranveracion + @", " + keffid + @", " + (short)Pridavex.Model.Shared.RecordStatus.Active +
+                            @"orgServDeskDefnFK, sdCategoryFK) VALUES (" + Decimal.Parse(node.id) + @", '" + (ServDeskRef ?? String.Empty).Replace("'", "''") + @"||" + node.id + @"', " + this.PartitionID + @", " + ktranveracion + @", " + keffid + @", " + (short)Pridavex.Model.Shared.RecordStatus.Active +
                         @", 'N', '" +
                         Pridavex.Application.ApplicationBase.SanitizeRef(node.caption) + @"', '" + Pridavex.Application.ApplicationBase.SanitizeRef(node.caption) + @"', " + ServiceDeskId + @", " +
                         Decimal.Parse(Category.id) + @")";
