@@ -51,6 +51,16 @@ namespace ServiceDesk.Tests
             return Db.Scalar<T>("SELECT " + column + " FROM kasadmin.SDIncident WHERE ref = @ref AND partitionId = 1", "@ref", number);
         }
 
+        /// <summary>The category Hardware (ref desk||id) of the desk and its sub-category (ref desk||&lt;first letter&gt;id); Hardware's id.</summary>
+        private static decimal Hardware(string name, decimal desk, string sub)
+        {
+            decimal hardware = Db.NewId();
+            Db.Exec("INSERT INTO kasadmin.SDCategory (id, ref, partitionId, codeRef, orgServDeskDefnFK, sdCategoryFK) VALUES (@id, @ref, 1, 'Hardware', @desk, NULL)", "@id", hardware, "@ref", name + "||" + hardware, "@desk", desk);
+            Db.Exec("INSERT INTO kasadmin.SDCategory (id, ref, partitionId, codeRef, orgServDeskDefnFK, sdCategoryFK) VALUES (@id, @ref, 1, @sub, @desk, @parent)",
+                "@id", Db.NewId(), "@ref", name + "||" + sub[0] + hardware, "@sub", sub, "@desk", desk, "@parent", hardware);
+            return hardware;
+        }
+
         private static string Code(string table, string fk, string number)
         {
             return Db.Scalar<string>("SELECT s.codeRef FROM kasadmin.SDIncident i JOIN kasadmin." + table + " s ON s.id = i." + fk + " WHERE i.ref = @ref", "@ref", number);
@@ -91,9 +101,7 @@ namespace ServiceDesk.Tests
             decimal desk;
             string name = Desk(out desk);
             // on the sub-category Hardware > Screens, which the form's category levels keep
-            decimal hardware = Db.NewId();
-            Db.Exec("INSERT INTO kasadmin.SDCategory (id, ref, partitionId, codeRef, orgServDeskDefnFK, sdCategoryFK) VALUES (@id, @ref, 1, 'Hardware', @desk, NULL)", "@id", hardware, "@ref", name + "||" + hardware, "@desk", desk);
-            Db.Exec("INSERT INTO kasadmin.SDCategory (id, ref, partitionId, codeRef, orgServDeskDefnFK, sdCategoryFK) VALUES (@id, @ref, 1, 'Screens', @desk, @parent)", "@id", Db.NewId(), "@ref", name + "||S" + hardware, "@desk", desk, "@parent", hardware);
+            decimal hardware = Hardware(name, desk, "Screens");
             string number = TicketJobTests.Create(name, "Screen flickers", "<Category>S" + hardware + "</Category>");
 
             InteractionResponse opened = Form("rIncidentEdit", "EditIntro", null, Marked(number));
@@ -155,9 +163,7 @@ namespace ServiceDesk.Tests
             string name = Desk(out desk);
             TicketJobTests.Create(name, "Printer jams");
             TicketJobTests.Create(name, "Mouse broken");
-            decimal hardware = Db.NewId();
-            Db.Exec("INSERT INTO kasadmin.SDCategory (id, ref, partitionId, codeRef, orgServDeskDefnFK, sdCategoryFK) VALUES (@id, @ref, 1, 'Hardware', @desk, NULL)", "@id", hardware, "@ref", name + "||" + hardware, "@desk", desk);
-            Db.Exec("INSERT INTO kasadmin.SDCategory (id, ref, partitionId, codeRef, orgServDeskDefnFK, sdCategoryFK) VALUES (@id, @ref, 1, 'Printers', @desk, @parent)", "@id", Db.NewId(), "@ref", name + "||P" + hardware, "@desk", desk, "@parent", hardware);
+            decimal hardware = Hardware(name, desk, "Printers");
             string grid = Screens.Request("controller=\"ViewScreen\" commandType=\"KS_CMD_INIT_SCREEN\"", "<DataRequest objectName=\"sbo_SDIncidents_List\" viewName=\"sbo_SDIncidents_List\" maxRows=\"10\" pageNumber=\"1\">" +
                 "<FilterSpecification fieldName=\"ServiceDeskName\" comparison=\"EqualTo\"><Value>" + name + "</Value></FilterSpecification></DataRequest>");
 
