@@ -87,7 +87,7 @@ namespace Pridavex.Reporting.ServiceDesk
 
         protected override bool ValidateReportParameters()
         {
-            Pridavex.Model.Interaction.DataField df = RootDataRecord.Find<Pridavex.Model.Interaction.DataField>("ticketfields");
+            Pridavex.Model.Interaction.DataField df = RootDataRecord.Find<Pridavex.Model.Interaction.DataField>("TicketFields");
             // Allows at most six selected ticket fields; seven or more fails before the base
             // validation runs.
             if (df.FieldValue.Count > 6)
