@@ -36,7 +36,7 @@ namespace Pridavex.Reporting.ServiceDesk
         {
             get
             {
-                if (baseCommand.Parameters.Contains("@ServiceDeskId"))
+                if (baseCommand.Parameters.Contains("@ServiceDeskId") && baseCommand.Parameters["@ServiceDeskId"].Value != DBNull.Value)
                 {
                     return Convert.ToDecimal(baseCommand.Parameters["@ServiceDeskId"].Value);
                 }

@@ -64,7 +64,7 @@ namespace Pridavex.Reporting.ServiceDesk
         {
             get
             {
-                if (baseCommand.Parameters.Contains("@OrgServDeskDefnId"))
+                if (baseCommand.Parameters.Contains("@OrgServDeskDefnId") && baseCommand.Parameters["@OrgServDeskDefnId"].Value != DBNull.Value)
                 {
                     return Convert.ToDecimal(baseCommand.Parameters["@OrgServDeskDefnId"].Value);
                 }
