@@ -394,11 +394,12 @@ namespace Pridavex.Context.SDIncidents
                 if (hoursCoverd.IsCovered)
                 {
                     // is this the last day and then check for the time as well...
-                    if (now.Date == dueDateSD.Date && dueDateSD.TimeOfDay < hoursCoverd.TimeEnd)
+                    TimeSpan coverEnd = hoursCoverd.TimeEnd;
+                    if (now.Date == dueDateSD.Date && dueDateSD.TimeOfDay < coverEnd)
                     {
                         // On the due date's own day, counting stops at the due time instead of the
                         // end of coverage.
-                        hoursCoverd.TimeEnd = dueDateSD.TimeOfDay;
+                        coverEnd = dueDateSD.TimeOfDay;
                     }
 
                     if (now.TimeOfDay < hoursCoverd.TimeStart)
@@ -408,9 +409,9 @@ namespace Pridavex.Context.SDIncidents
                         now = now.Add(hoursCoverd.TimeStart - now.TimeOfDay);
                     }
 
-                    if (now.TimeOfDay < hoursCoverd.TimeEnd)
+                    if (now.TimeOfDay < coverEnd)
                     {
-                        TimeSpan end = hoursCoverd.TimeEnd;
+                        TimeSpan end = coverEnd;
                         deltaTimeHr = end.Subtract(now.TimeOfDay);
                     }
 
@@ -439,6 +440,8 @@ namespace Pridavex.Context.SDIncidents
             TimeSpan deltaTime = TimeSpan.Zero;
             // #2357 converts incoming to Sdk time zone preference
             DateTime nextTime = TimeZoneInfo.ConvertTime(when, TimeZoneInfo.Local, tziCoverageOffset);
+            // Stops the loop when a whole year passes without any covered day.
+            DateTime limit = nextTime.AddYears(1);
 
             // With no weekday or weekend coverage there is nothing to step through, so the
             // interval is added to the unconverted input and the time zone is not applied.
@@ -461,6 +464,7 @@ namespace Pridavex.Context.SDIncidents
                 HoursCovered hoursCoverd = this.GetHoursCovered(nextTime, iHaveHolidays);
                 if (hoursCoverd.IsCovered)
                 {
+                    limit = nextTime.AddYears(1);
                     interval = interval.Subtract(deltaTime);
                     if (interval == TimeSpan.Zero)
                     {
@@ -468,6 +472,10 @@ namespace Pridavex.Context.SDIncidents
                         // covered day, not the time of day of the input.
                         nextTime = nextTime.Date.Add(hoursCoverd.TimeEnd);
                     }
+                }
+                if (nextTime > limit)
+                {
+                    throw new ApplicationException(string.Format("Reached 1 year limit calculating business day, starting time {0}, time span {1}", when, interval));
                 }
             } while (interval != TimeSpan.Zero);
 
