@@ -186,8 +186,8 @@ namespace Pridavex.Context.SDIncidents
                 // Send the message out
                 foreach (String toName in users)
                 {
-                    // inc is used here without a null check, unlike above.
-                    CommonFunctions.LogDebug(partitionId, "Sending message template {0} to user {1} for ticket {2}", this.MessageTemplate, toName, inc.TicketId);
+                    // inc or its ticket row may be null here, as above.
+                    CommonFunctions.LogDebug(partitionId, "Sending message template {0} to user {1} for ticket {2}", this.MessageTemplate, toName, inc != null && inc.currentIncident != null ? (object)inc.TicketId : null);
                     data.AddParameter("@PartitionID", SqlDbType.Decimal, ParameterDirection.Input, 26, Context.HermesHeader.PartitionId);
                     data.AddParameter("@SessionID", SqlDbType.Decimal, ParameterDirection.Input, 26, Context.HermesHeader.AppSessionId);
                     data.AddParameter("@TranID", SqlDbType.Decimal, ParameterDirection.Input, 26, Context.HermesHeader.TranID);
