@@ -101,6 +101,20 @@ namespace ServiceDesk.Tests
         }
 
         [Fact]
+        public void TheHoursWorkedCompareAsANumberAndANewTicketsSummaryCountsAsChanged()
+        {
+            string name = "Hw" + Db.NewId() % 100000000;
+            TicketJobTests.Desk(name);
+            EntryProcedure(name, If("TestIncidentProperty", "TotalHoursWorked", "GreaterThan", "9", Step("AddNote", "NoteText", "Long job")) +
+                If("TestIncidentProperty", "Summary", "ValueChanged", "", Step("AddNote", "NoteText", "Summary given")));
+
+            string number = TicketJobTests.Create(name, "Server rebuilt", "<Notes><Note><Text>Rebuilt</Text><Hidden>false</Hidden><HoursWorked>10</HoursWorked></Note></Notes>");
+
+            Assert.Equal(1, Notes(number, "Long job"));
+            Assert.Equal(1, Notes(number, "Summary given"));
+        }
+
+        [Fact]
         public void AStepNamingAnInvalidPropertyIsRefusedWithItsMessageAndTheProcedureStops()
         {
             string name = "Ip" + Db.NewId() % 100000000;

@@ -99,11 +99,11 @@ namespace Pridavex.Context.SDIncidents
             if ((column = row.Table.Columns[columnName]) == null)
                 throw new ApplicationException(Util.GetMessage("NoDataColumn", columnName, row.Table.TableName));
 
-            // Reading a version the row lacks throws; a newly added row has no Original version.
-            object originalValue = row[columnName, DataRowVersion.Original];
+            // A newly added row has no Original version, so its original value counts as null.
+            object originalValue = row.HasVersion(DataRowVersion.Original) ? row[columnName, DataRowVersion.Original] : null;
             object currentValue = row[columnName, DataRowVersion.Current];
             // The proposed value is read but not used in the comparison.
-            object proposedValue = row[columnName, DataRowVersion.Proposed];
+            object proposedValue = row.HasVersion(DataRowVersion.Proposed) ? row[columnName, DataRowVersion.Proposed] : null;
 
             Type columnType = column.DataType;
 
@@ -218,12 +218,16 @@ namespace Pridavex.Context.SDIncidents
                 }
                 returnValue = Compare(actualValue, this.Condition, dateValue, this.PropertyName);
             }
-            else if (value is int)
+            else if (value is int || value is decimal || value is double)
             {
-                // Special case if the check is for set or not set then return true
+                // Special case if the check is for set or not set: a numeric value is always set
                 if (this.Condition == ConditionType.ValueNotSet || this.Condition == ConditionType.ValueSet)
                 {
-                    returnValue = true;
+                    returnValue = (this.Condition == ConditionType.ValueSet);
+                }
+                else if (this.Condition == ConditionType.ValueChanged)
+                {
+                    returnValue = this.GetMemberChanged(this.PropertyName);
                 }
                 else if (Decimal.TryParse(this.Value, out decimalValue))
                 {
