@@ -183,12 +183,12 @@ namespace Pridavex.Context.SDIncidents
              // Save changes
              contextSave(cxTarget, PartitionId, ticketNumber);
                 
-             // A stage change can flag the ticket as deleted; it is still saved first, then row 0
-             // is deleted, saved again and reported as removed.
+             // A stage change can flag the ticket as deleted; it is still saved first, then the last
+             // row is deleted, saved again and reported as removed.
              if (bDeleted)
              {
                  // Notify only
-                 dsSDIncidents.SDIncidentRow dr = (dsSDIncidents.SDIncidentRow)dt.Rows[0];
+                 dsSDIncidents.SDIncidentRow dr = (dsSDIncidents.SDIncidentRow)dt.Rows[dt.Rows.Count - 1];
                  dr.Delete();
                     
                  cxTarget.ContextSave();
