@@ -183,6 +183,8 @@ namespace Pridavex.Context.SDMaintMisc
 
                     // The sequence procedure is called with a start number of 0 and returns the
                     // generated name in the output parameter @SEQUENCESTR.
+                    oDM.ClearParameterCache();
+
                     oDM.AddParameter("@STARTNO", SqlDbType.Int, ParameterDirection.Input, 0, counter);
 
                     oDM.AddParameter("@PartitionId", SqlDbType.Decimal, ParameterDirection.Input, 0, this.PartitionId);
@@ -252,7 +254,7 @@ namespace Pridavex.Context.SDMaintMisc
                                             {
                                                 parentRow = category.Find(cx1 =>
                                                     cx1.CODEREF.Equals(results[x], StringComparison.InvariantCultureIgnoreCase) &&
-                                                        ! cx1.IsSDCATEGORYFKNull() && cx1.SDCATEGORYFK == parentRow.ID);
+                                                        ! cx1.IsSDCATEGORYFKNull() && parentRow != null && cx1.SDCATEGORYFK == parentRow.ID);
                                             }
                                         }
 
