@@ -171,6 +171,7 @@ namespace Pridavex.Context.SDMaintMisc
                     }
 
                     dm.ClearParameterCache();
+                    dm.GetParameterCollection.Clear();
                     dm.AddParameter("@ServiceDeskID", SqlDbType.Decimal, ParameterDirection.Input, 26, drServiceDesk.ID);
                     dm.AddParameter("@foreignValue", SqlDbType.Decimal, ParameterDirection.Input, 26, foreignKey);
                     // The column name is put into the SQL text, so it must be one of the fixed
