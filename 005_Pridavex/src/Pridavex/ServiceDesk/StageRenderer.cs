@@ -126,6 +126,7 @@ namespace Pridavex.ServiceDesk {
 		protected void AssignLevel(List<RenderNode> nodes, int level) {
 			if (maxLevelNodes < nodes.Count) maxLevelNodes = nodes.Count;
 			levelNodes.Add(nodes);
+			foreach (RenderNode n in nodes) n.Level = level;
 
 			List<RenderNode> nextLevelNodes = new List<RenderNode>();
 
