@@ -48,8 +48,15 @@ namespace Pridavex.ServiceDesk
                     {
                         // Each ID's time entries are reversed one at a time; a failure in one note
                         // is caught inside HandleDataObject and the rest still run.
-                        notesDo = IncidentsDataProvider.getTimeEntries(incidentId, inDeleteCmd.partitionId);
-                        HandleDataObject(notesDo);
+                        try
+                        {
+                            notesDo = IncidentsDataProvider.getTimeEntries(incidentId, inDeleteCmd.partitionId);
+                            HandleDataObject(notesDo);
+                        }
+                        catch (Exception ex)
+                        {
+                            Pridavex.Application.Log.Exception("Failed Getting Time Entries for Incident.", ex);
+                        }
                     }
 
                     // The delete command is forwarded only after time entries are reversed, and
