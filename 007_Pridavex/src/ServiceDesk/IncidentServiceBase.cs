@@ -302,7 +302,7 @@ namespace Pridavex.ServiceDesk
                         string fieldFormat = safeReader.GetString("FieldFormat");
                         // An unknown or null format is logged and treated as NVarChar, so an
                         // unexpected database value doesn't stop the definition from loading.
-                        if (!Enum.IsDefined(typeof(FieldFormat), fieldFormat)) {
+                        if (fieldFormat == null || !Enum.IsDefined(typeof(FieldFormat), fieldFormat)) {
                             global::ServiceDesk.Common.CommonFunctions.LogDebug(PartitionID, "Unrecognized field format " + fieldFormat);
                             customField.FieldFormat = FieldFormat.NVarChar;
                         }
