@@ -229,6 +229,18 @@ namespace ServiceDesk.Tests
         }
 
         [Fact]
+        public void AMessageTemplateExportsThePartitionsOwnTemplateOfThatName()
+        {
+            string name = NewName("Mp");
+            Db.Exec("INSERT INTO kasadmin.SDTemplate (id, ref, partitionId, sdBody) VALUES (@id, @r, 2, 'Not ours')", "@id", Db.NewId(), "@r", name);
+            Db.Exec("INSERT INTO kasadmin.SDTemplate (id, ref, partitionId, sdBody) VALUES (@id, @r, 1, 'Ours')", "@id", Db.NewId(), "@r", name);
+            var export = new StringWriter();
+            using (XmlWriter writer = XmlWriter.Create(export))
+                Assert.Empty(new rMessageTemplateImportExport(new CallerHost()).ExportMessageTemplate(new[] { name }, false, null, writer));
+            Assert.Contains("<Body>Ours</Body>", export.ToString());
+        }
+
+        [Fact]
         public void TicketsExportToTheFileWithAnInboxMessageAndImportMakesTheDeskTheTicketsAndTheirLinks()
         {
             string name = NewName("Te"), target = NewName("Ti");

@@ -428,7 +428,7 @@ namespace Pridavex.ServiceDesk
             ADODataManager.AddParameter("@PartitionID", System.Data.SqlDbType.Decimal, System.Data.ParameterDirection.Input, 26, base.PartitionID);
             ADODataManager.AddParameter("@Ref", System.Data.SqlDbType.NVarChar, System.Data.ParameterDirection.Input, 100, (object)template.ID);
 
-            // The lookup is scoped to the partition; the export query below is not.
+            // The lookup is scoped to the partition, as is the export query below.
             object id = ADODataManager.ExecuteScalar("SELECT ID FROM kasadmin.vbo_SDTemplates_List WHERE partitionID=@PartitionID AND REF=@Ref", System.Data.CommandType.Text);
             if (id == null || id == System.DBNull.Value)
             {
@@ -537,8 +537,9 @@ namespace Pridavex.ServiceDesk
             string strSQL = string.Empty;
 
             ADODataManager.ClearParameterCache();
+            ADODataManager.AddParameter("@PartitionID", System.Data.SqlDbType.Decimal, System.Data.ParameterDirection.Input, 26, base.PartitionID);
             ADODataManager.AddParameter("@Ref", System.Data.SqlDbType.NVarChar, System.Data.ParameterDirection.Input, 100, (object)templateID);
-            strSQL = "SELECT * FROM kasadmin.vbo_SDTemplates_General WHERE Ref = @Ref;";
+            strSQL = "SELECT * FROM kasadmin.vbo_SDTemplates_General WHERE partitionID = @PartitionID AND Ref = @Ref;";
 
             using (Pridavex.Application.SafeDataReader dr = this.ExecuteSelectQuery(strSQL))
             {
