@@ -523,6 +523,10 @@ namespace Pridavex.ServiceDesk
                             FormManager formManager = new FormManager(viewDoc.ContextScreenRootElement);
 
                             ViewComponent outputViewComponent = formManager.RootControl;
+                            if (!showNotesPane && outputViewComponent is ViewContextScreen rebuiltScreen)
+                            {
+                                rebuiltScreen._Selection = null;
+                            }
                             return outputViewComponent;
                         }
                     }
