@@ -226,6 +226,18 @@ namespace ServiceDesk.Tests
         }
 
         [Fact]
+        public void GetTicketWithAttachmentsKeepsTheTextBeforeALinkItCannotFetchAndAMissingTicketGivesNone()
+        {
+            string name = "Ga" + Db.NewId() % 100000000;
+            Desk(name);
+            string number = Create(name, "Read this", "<Description>See &lt;a href=\"help.htm\"&gt;help&lt;/a&gt; or &lt;a href=\"mailto:help@desk.local\"&gt;mail&lt;/a&gt;.</Description>");
+            string request = "<IncidentRequest xmlns=\"" + Ns + "\"><IncidentNumber>{0}</IncidentNumber><IncludeAttachments>true</IncludeAttachments></IncidentRequest>";
+
+            Assert.Contains("See &lt;a href=\"help.htm\"&gt;help", Api("rGetIncident", string.Format(request, number)));
+            Assert.DoesNotContain("<Summary>", Api("rGetIncident", string.Format(request, name + "-999")));
+        }
+
+        [Fact]
         public void DeleteTicketAfterReversingItsTimeEntriesAndThenItsFolder()
         {
             string name = "De" + Db.NewId() % 100000000;

@@ -168,6 +168,11 @@ namespace Pridavex.ServiceDesk
                                             ms.Write(buffer, 0, lenRead);
                                     }
                                     catch { }
+                                    finally
+                                    {
+                                        strm.Close();
+                                        response.Close();
+                                    }
 
                                     attachment.Content = ms.ToArray();
                                 }
@@ -183,11 +188,13 @@ namespace Pridavex.ServiceDesk
                                     sb.Append(text, lastCopied, startIndex - lastCopied);
                                     sb.Append(attachment.Name);
                                 }
+                                else
+                                    sb.Append(text, lastCopied, lastIndex - lastCopied);
                             }
                             else
                                 sb.Append(text, lastCopied, lastIndex - lastCopied);
                         }
-                        catch (Exception) { }
+                        catch (Exception) { sb.Append(text, lastCopied, lastIndex - lastCopied); }
 
                         lastCopied = lastIndex;
                         if (lastCopied < 0)
@@ -248,6 +255,8 @@ namespace Pridavex.ServiceDesk
         public Pridavex.Model.ServiceDesk.Incident ExportIncident(string incidentID)
         {
             Pridavex.Model.ServiceDesk.Incident incident = GetIncident((decimal?)null, incidentID, false);
+            if (incident == null)
+                return null;
             incident.ServiceDeskDefinition = null;
 
             GetAttachments(incident);
@@ -282,7 +291,7 @@ namespace Pridavex.ServiceDesk
 
             Pridavex.Model.ServiceDesk.Incident incident = GetIncident(incidentId, request.IncidentNumber, LoadIncidentDef);
 
-            if (request.IncludeAttachmentsSpecified && request.IncludeAttachments)
+            if (incident != null && request.IncludeAttachmentsSpecified && request.IncludeAttachments)
                 GetAttachments(incident);
 
             SetResponseData(incident);

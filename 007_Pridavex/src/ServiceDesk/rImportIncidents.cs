@@ -90,6 +90,8 @@ namespace Pridavex.ServiceDesk
             {
                 ADODataManager.ClearParameterCache();
                 Incident ticket = getTicket.ExportIncident(ticketRef);
+                if (ticket == null)
+                    continue;
 
                 if (firstTicket == true)
                 {
