@@ -188,6 +188,7 @@ namespace Pridavex.ServiceDesk.Web.Controls
 
           // gridTable and totalColumnWidth are set while the base call runs, through
           // CreateChildTable and CreateColumns.
+          totalColumnWidth = 0;
           int returnValue = base.CreateChildControls(dataSource, dataBinding);
           // A zero total means no column declared a width, so the table keeps its default width.
           if (totalColumnWidth != 0)
