@@ -85,6 +85,17 @@ namespace ServiceDesk.Tests
         }
 
         [Fact]
+        public void AMessageTemplateIsAddedWithNoTemplateMarked()
+        {
+            string name = "Mn" + Db.NewId() % 100000000;
+            InteractionResponse added = Screens.Interact(Screens.Request("controller=\"AddEditMessageTemplate\" commandType=\"CMD_DIALOG_EVENT\" eventName=\"Save\"",
+                Screens.Interactive("MaintServDesk.AddEditMessageTemplate_Mode", "Add") + Screens.Record("ref", name, "desc", "Received", "subject", "We have it",
+                "to_string", "a@desk.local", "from_string", "help@desk.local", "body", "Thanks")));
+
+            Assert.Equal(KS_RESPONSE_CODES.CLOSE_DIALOG, added.Response.code);
+        }
+
+        [Fact]
         public void ASecondNoteTemplateOfTheSameNameIsRefused()
         {
             string name = "Nd" + Db.NewId() % 100000000;

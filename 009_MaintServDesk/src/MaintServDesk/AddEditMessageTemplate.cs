@@ -194,10 +194,13 @@ namespace MaintServDesk
                     // For Updated Marked Items
                     MarkedObject markedObject = this.MarkedObjects.Find("MessageTemplates");
                     // Repoints the marked object at the new ref so the list reselects the template
-                    // just added; this assumes a "MessageTemplates" marked object exists.
-                    markedObject.ID.Clear();
-                    markedObject.ID.Add(sValue);
-                    this.MarkedObjects.Add(markedObject);
+                    // just added, when a "MessageTemplates" marked object exists.
+                    if (markedObject != null)
+                    {
+                        markedObject.ID.Clear();
+                        markedObject.ID.Add(sValue);
+                        this.MarkedObjects.Add(markedObject);
+                    }
 
                 }
                 else
