@@ -632,9 +632,9 @@ namespace MaintServDesk
                 else if ((sCurrentActionCommand.Equals("WorkOrderControl")
                     || sCurrentActionCommand.Equals("ResourceTypeControl"))
                     && CurrentPermissionsDict != null && CurrentPermissionsDict.Count > 0
-                    && CurrentPermissionsDict.ContainsKey(item.Name))
+                    && CurrentPermissionsDict.ContainsKey(datafield.name))
                 {
-                    fieldValue.value = CurrentPermissionsDict[item.Name];
+                    fieldValue.value = CurrentPermissionsDict[datafield.name];
                 }
                 else
                 {
