@@ -126,7 +126,7 @@ namespace MaintServDesk
             if (subCategoryDataTable.Rows.Count > 0)
             {
                 Level++;
-                MainCategory.TreeNodeDepthLevel = Level;
+                MainCategory.TreeNodeDepthLevel = Math.Max(MainCategory.TreeNodeDepthLevel, Level);
 
                 foreach (DataRow row in subCategoryDataTable.Rows)
                 {
@@ -683,6 +683,8 @@ namespace MaintServDesk
                 else
                 {
                     lvlCount = countOfTreeNodes(node, subCatToGetCountOf);
+                    if (lvlCount > 0)
+                        break;
                 }//else
             }//foreach
             return lvlCount;
