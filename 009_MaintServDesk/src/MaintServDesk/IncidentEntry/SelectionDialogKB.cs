@@ -29,11 +29,15 @@ namespace MaintServDesk.IncidentEntry
                     // "a||SD=1||SD=7" it is "7".
                     DeskId = hermes.HermesHeader.PrivateSession.Substring(hermes.HermesHeader.PrivateSession.LastIndexOf("||SD=") + 5);
                 }
+                else
+                {
+                    DeskId = ServiceDesk.Common.DataAccess.Desks.DesksDataProvider.GetKBDeskRef(this.PartitionId);
+                }
             }
             else
             {
-                // Only when there is no private session is the knowledge-base desk looked up; a
-                // session without the marker leaves DeskId empty.
+                // When there is no private session the knowledge-base desk is looked up; a
+                // session without the marker does the same.
                 DeskId = ServiceDesk.Common.DataAccess.Desks.DesksDataProvider.GetKBDeskRef(this.PartitionId);
             }
 
