@@ -28,8 +28,7 @@ namespace MaintServDesk
                 string holidayDate = GetValueFromUpdatedFieldCollection("date");
                 string holidayDesc = GetValueFromUpdatedFieldCollection("desc");
 
-                // Throws on an unparsable date; Validate checks for an empty date but not the
-                // format.
+                // Throws on an unparsable date; Validate rejects an empty or unparsable date.
                 DateTime myDate = DateTime.Parse(holidayDate);
 
                 // Example: 25 Dec 2024 with "Christmas Day" gives "2024" followed by the sanitized
@@ -59,7 +58,12 @@ namespace MaintServDesk
                     return false;
                 }
                 string holidayDesc = GetValueFromUpdatedFieldCollection("desc");
-                DateTime myDate = DateTime.Parse(holidayDate);
+                DateTime myDate;
+                if (!DateTime.TryParse(holidayDate, out myDate))
+                {
+                    this.AddValidationError("date", GetMessage("emptyDate"));
+                    return false;
+                }
                 // Dates compare as culture-formatted strings, so list values must use the same
                 // format.
                 string dateString = myDate.ToString();

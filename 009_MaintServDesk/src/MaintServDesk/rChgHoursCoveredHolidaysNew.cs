@@ -45,7 +45,12 @@ namespace MaintServDesk
                 this.AddValidationError("date", GetMessage("emptyDate"));
                 return false;
             }
-            DateTime myDate = DateTime.Parse(holidayDate);
+            DateTime myDate;
+            if (!DateTime.TryParse(holidayDate, out myDate))
+            {
+                this.AddValidationError("date", GetMessage("emptyDate"));
+                return false;
+            }
             string dateString = myDate.ToString();
 
 
