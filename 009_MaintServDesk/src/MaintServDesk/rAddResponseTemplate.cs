@@ -87,7 +87,7 @@ namespace MaintServDesk
 					return string.Empty;
 
 				// cleanse malicious content from RTF
-				return CommonFunctions.CleanseAttachment(this, PartitionID, AttachmentDir, body);
+				return CommonFunctions.CleanseAttachment(this, PartitionID, "managedfiles/servicedesk/" + PartitionID + "/notetemplates", body);
 			}
 			return base.TranslateFieldValue(fieldName, fromControl, value);
 		}
