@@ -41,7 +41,7 @@ namespace MaintServDesk
             decimal parentID = (decimal)row["ID"];
             // The trimmed value is discarded; this line only throws when parent_ref is null.
             GetValueFromUpdatedFieldCollection(@"parent_ref").Trim();
-            string name = GetValueFromUpdatedFieldCollection(@"name").Trim();
+            string name = ApplicationBase.SanitizeRef(GetValueFromUpdatedFieldCollection(@"name"));
             if (StringValueExists(hermes, "codeRef", @"SDSolutionType", name, parentID))
             {
                 AddValidationError(@"name", GetMessage(@"UniqueCodeRef"));

@@ -42,9 +42,9 @@ namespace MaintServDesk
             // parent_ref is null.
             GetValueFromUpdatedFieldCollection(@"parent_ref").Trim();
             string name = GetValueFromUpdatedFieldCollection(@"name").Trim();
-            // The duplicate check uses the trimmed name, while the stored codeRef is the
-            // sanitized, untrimmed name.
-            if (StringValueExists(hermes, "codeRef", @"SDSeverity", name, parentID))
+            // The duplicate check uses the sanitized, untrimmed name, the same value that is
+            // stored as codeRef.
+            if (StringValueExists(hermes, "codeRef", @"SDSeverity", ApplicationBase.SanitizeRef(GetValueFromUpdatedFieldCollection("name")), parentID))
                 {
                 AddValidationError(@"name", GetMessage(@"UniqueCodeRef"));
                 return false;
