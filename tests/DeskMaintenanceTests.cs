@@ -169,6 +169,10 @@ namespace ServiceDesk.Tests
             InteractionResponse empty = Screens.Interact(Save("rAddStatusNew", deskMarked, "name", ""), "PartitionId", pid);
             Assert.Equal("Status is required.", Assert.Single(empty.ValidationErrors).message);
             Assert.Equal(2, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDStatus WHERE partitionId = @p", "@p", pid));
+            // The code of a status is its name without blanks, so "On Hold" has the code of "OnHold".
+            Screens.Interact(Save("rAddStatusNew", deskMarked, "name", "OnHold"), "PartitionId", pid);
+            InteractionResponse blanks = Screens.Interact(Save("rAddStatusNew", deskMarked, "name", "On Hold"), "PartitionId", pid);
+            Assert.Equal("The service desk has a status of that name already.", Assert.Single(blanks.ValidationErrors).message);
         }
 
         private static void Stage(decimal pid, decimal desk, string name, string kind)

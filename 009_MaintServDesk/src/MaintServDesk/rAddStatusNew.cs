@@ -34,8 +34,8 @@ namespace MaintServDesk
             }
             else if (fieldName.Equals("coderef"))
             {
-                // The coderef is the sanitized name, while Validate checks uniqueness on the
-                // trimmed raw name.
+                // The coderef is the sanitized name, which Validate also checks for
+                // uniqueness.
                 string statusCodeRef = ApplicationBase.SanitizeRef(GetValueFromUpdatedFieldCollection("name"));
                 return statusCodeRef;
             }
@@ -51,7 +51,7 @@ namespace MaintServDesk
             DataRow dataRow = GetDataRow(hermes, "OrgServDeskDefn", "kasadmin.vbo_OrgServDeskDefns_General", "vbo_OrgServDeskDefns_General");
             decimal codeValue = (decimal)dataRow["ID"];
             string serviceDeskRef = GetValueFromUpdatedFieldCollection("parent_ref").Trim();
-            string statusName = GetValueFromUpdatedFieldCollection("name").Trim();
+            string statusName = ApplicationBase.SanitizeRef(GetValueFromUpdatedFieldCollection("name"));
             // Rejects a name whose codeRef already exists in SDStatus under this desk id.
             if (StringValueExists(hermes, "codeRef", "SDStatus", statusName, codeValue))
             {
