@@ -293,7 +293,9 @@ namespace MaintServDesk
                 // is still set to true below, so that default is sent.
                 if (!String.IsNullOrEmpty(GetValueFromUpdatedFieldCollection("actHours")))
                 {
-                    note.HoursWorked = decimal.Parse(GetValueFromUpdatedFieldCollection("actHours"));
+                    decimal hoursWorked;
+                    if (decimal.TryParse(GetValueFromUpdatedFieldCollection("actHours"), out hoursWorked))
+                        note.HoursWorked = hoursWorked;
                 }
                 note.Timestamp = dtNote;
             }

@@ -938,7 +938,8 @@ namespace MaintServDesk
                     // HoursWorkedSpecified is still set below.
                     if (!string.IsNullOrEmpty(GetValueFromUpdatedFieldCollection("actHours")))
                     {
-                        n.HoursWorked = decimal.Parse(GetValueFromUpdatedFieldCollection("actHours"));
+                        if (decimal.TryParse(GetValueFromUpdatedFieldCollection("actHours"), out tempDecimal))
+                            n.HoursWorked = tempDecimal;
                     }
                     n.Timestamp = clockStart;
                 }
@@ -990,8 +991,9 @@ namespace MaintServDesk
             {
                 // This overwrites the value loaded from sdTaskDetail with the posted one so the
                 // base save stores what the user entered. If the field is empty, the loaded value
-                // is kept. Int32.Parse throws on text that is not a whole number.
-                percentComplete = Int32.Parse(GetValueFromUpdatedFieldCollection("percentComplete"));
+                // is kept, as it is for text that is not a whole number.
+                if (Int32.TryParse(GetValueFromUpdatedFieldCollection("percentComplete"), out int parsedPercent))
+                    percentComplete = parsedPercent;
             }
             // do udpate only if task is around
             if (taskRef != null)
