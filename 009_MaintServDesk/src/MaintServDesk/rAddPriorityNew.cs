@@ -73,8 +73,7 @@ namespace MaintServDesk
             string parentRef = GetValueFromUpdatedFieldCollection("parent_ref")
                 .Trim();
 
-            string newName = GetValueFromUpdatedFieldCollection("name")
-                .Trim();
+            string newName = ApplicationBase.SanitizeRef(GetValueFromUpdatedFieldCollection("name"));
 
             // Every new name is checked against the priorities already in the current desk.
             if (StringValueExists(hermes, "codeRef", "SDPriority", newName, orgServDeskID))

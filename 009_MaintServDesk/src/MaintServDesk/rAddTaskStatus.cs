@@ -46,8 +46,8 @@ namespace MaintServDesk
 
                     return reference;
                 case "coderef":
-                    // The code ref is the sanitized name, so two names that sanitize to the same
-                    // text would produce the same code ref.
+                    // The code ref is the sanitized name, and Validate checks it against existing
+                    // code refs.
                     string coderef = ApplicationBase.SanitizeRef(GetValueFromUpdatedFieldCollection("name"));
 
                     return coderef;
@@ -71,8 +71,7 @@ namespace MaintServDesk
             string parentRef = GetValueFromUpdatedFieldCollection("parent_ref")
                 .Trim();
 
-            string newName = GetValueFromUpdatedFieldCollection("name")
-                .Trim();
+            string newName = ApplicationBase.SanitizeRef(GetValueFromUpdatedFieldCollection("name"));
 
             // A new row has no old name, so every name is checked against the desk's existing task
             // statuses.
