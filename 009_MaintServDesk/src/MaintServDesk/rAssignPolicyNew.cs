@@ -312,9 +312,15 @@ namespace MaintServDesk
                 orgManager.AddParameter("@PartitionID", System.Data.SqlDbType.Decimal, System.Data.ParameterDirection.Input, 26, this.PartitionID);
                 DataSet orgDataSet = orgManager.ExecuteDataSet("SELECT * FROM kasadmin.organization WHERE ref=@OrgName AND PartitionID=@PartitionID", CommandType.Text);
                 System.Data.DataTable machGroup = orgDataSet.Tables[0];
-                // Unlike the machine group branch, there is no empty-result guard here. An
-                // organization ref with no row makes Rows[0] throw rather than add a validation
-                // error.
+                // As in the machine group branch, an organization ref with no row adds a
+                // validation error rather than failing on Rows[0].
+                if (machGroup.Rows == null || machGroup.Rows.Count == 0)
+                {
+                    base.AddValidationError("org_name", base.GetMessage("orgName"));
+
+                    return false;
+                }
+
                 DataRow machGrpRow = machGroup.Rows[0];
                 string machGroupOdbcKey = machGrpRow["id"].ToString();
 
@@ -355,8 +361,14 @@ namespace MaintServDesk
                 orgTypeManager.AddParameter("@PartitionID", System.Data.SqlDbType.Decimal, System.Data.ParameterDirection.Input, 26, this.PartitionID);
                 DataSet orgTypeDataSet = orgTypeManager.ExecuteDataSet("SELECT * FROM kasadmin.orgType WHERE ref=@OrgType AND PartitionID=@PartitionID", CommandType.Text);
                 System.Data.DataTable orgType = orgTypeDataSet.Tables[0];
-                // As in the Org branch, a missing org type throws here instead of adding a
-                // validation error.
+                // As in the Org branch, a missing org type adds a validation error.
+                if (orgType.Rows == null || orgType.Rows.Count == 0)
+                {
+                    base.AddValidationError("org_type", base.GetMessage("orgType"));
+
+                    return false;
+                }
+
                 DataRow machGrpRow = orgType.Rows[0];
                 string machGroupOdbcKey = machGrpRow["id"].ToString();
 
