@@ -66,6 +66,8 @@ namespace ServiceDesk.Tests
                 "@ref", "AdminGroup||" + role, "@name", role));
             Assert.Equal("Summary 30", opened.RootDataObject.DataRecord[0]["column_selector_control"] + " " + opened.RootDataObject.DataRecord[0]["refreshInterval"]);
             Assert.Contains("Status", opened.MetaObjects.Single().Find<ConstrainedStringField>("column_selector_control").FieldValidValue.Select(v => v.value));
+            // A role's first preferences take the screen's defaults: ages counted from the last change.
+            Assert.Equal("DateLastModified", Db.Scalar<string>("SELECT incCalcMethod FROM kasadmin.SDIncidentAdmin WHERE ref = @ref", "@ref", "AdminGroup||" + role));
         }
 
         [Fact]

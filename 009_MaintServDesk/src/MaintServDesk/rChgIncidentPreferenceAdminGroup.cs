@@ -358,7 +358,7 @@ namespace MaintServDesk
             }
             else
 
-                return value;
+                return base.TranslateFieldValue(fieldName, fromControl, value);
         }
 
         protected override int SaveData()
