@@ -398,7 +398,7 @@ namespace MaintServDesk
 
             string code = GetValueFromUpdatedFieldCollection("ref").Trim();
 
-            dr = GetDataRow(this.hermes, "SDPriority", "kasadmin.vbo_OrgServDeskDefns_AssocPools", "vbo_OrgServDeskDefns_AssocPools");
+            dr = GetDataRow(this.hermes, "OrgServDeskDefn", "kasadmin.vbo_OrgServDeskDefns_AssocPools", "vbo_OrgServDeskDefns_AssocPools");
 
             string oldCode = dr["PoolRef"].ToString().Trim();
 
