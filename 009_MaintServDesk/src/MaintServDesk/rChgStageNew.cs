@@ -473,7 +473,7 @@ namespace MaintServDesk
                 }
 
                 // Incoming transitions are created again pointing at the renamed stage. Here
-                // from_stage holds the source stage id, not its ref.
+                // from_stage holds the source stage ref.
                 count = stageTrListTo.Rows.Count;
                 if (!count.Equals(0))
                 {
@@ -493,7 +493,7 @@ namespace MaintServDesk
 
                         string stage_tran_ref = CompoundStageRef(GetValueFromUpdatedFieldCollection("parent_ref"), fromStageRef.Replace(GetValueFromUpdatedFieldCollection("parent_ref") + "||", ""), GetValueFromUpdatedFieldCollection("name"));
                         string stage_tran_code_ref = CompoundStageRef(fromStageRef.Replace(GetValueFromUpdatedFieldCollection("parent_ref") + "||", ""), GetValueFromUpdatedFieldCollection("name"));
-                        string from_stage = fromStageFK;
+                        string from_stage = fromStageRef;
                         string to_stage = CompoundRef(GetValueFromUpdatedFieldCollection("parent_ref"), GetValueFromUpdatedFieldCollection("name"));
                         templateDataRow[0] = stage_tran_ref;
                         templateDataRow[1] = stage_tran_code_ref;
