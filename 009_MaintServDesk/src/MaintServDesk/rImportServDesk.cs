@@ -229,11 +229,11 @@ namespace MaintServDesk
 
                     #region "validate the prefix if it was changed"
                     // The prefix is validated only when the user changed it from the one in the
-                    // file. A valid prefix reassigns check and overrides an earlier failure such
-                    // as the missing template name.
+                    // file. A valid prefix keeps an earlier failure such as the missing template
+                    // name.
                     if (!this.plugin.Prefix.Equals(this.SDPrefix, StringComparison.InvariantCultureIgnoreCase))
                     {
-                        check = this.ValidateServDeskPrefix(this.SDPrefix, "txtSDPrefix");
+                        check = this.ValidateServDeskPrefix(this.SDPrefix, "txtSDPrefix") && check;
                     }
                     #endregion
                 }
