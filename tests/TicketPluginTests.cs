@@ -3,7 +3,8 @@
 // from the task and from the ticket - a billable note without hours and one without its time refused -, related
 // item, secured data, also through OrgSecureData), the ticket grid through the view engine and ViewHost, a ticket's
 // notes through IncidentNoteHost and an organization's machines through GetMachineListASP; then the rules:
-// archive's synchronous branch under four tickets, an action with no ticket marked. Desks and tickets of
+// archive's synchronous branch under four tickets, an action with no ticket marked, a merge
+// leaving the ticket of the same number in another partition alone. Desks and tickets of
 // partition 1 (TicketJobTests.Desk / Create).
 using System;
 using System.IO;
@@ -116,6 +117,21 @@ namespace ServiceDesk.Tests
             Assert.Equal(new[] { 0, 0 }, new[] { Ticket<int>(kept, "merged"), Ticket<int>(other, "merged") });
             Assert.Equal("Open", Status(kept));
             Assert.Equal("Y", Ticket<string>(closed, "incidentClosedFlag"));
+        }
+
+        [Fact]
+        public void AMergeFlagsNoTicketOfTheSameNumberInAnotherPartition()
+        {
+            decimal desk;
+            string name = NewDesk("Mg", out desk);
+            string kept = TicketJobTests.Create(name, "Printer jams"), other = TicketJobTests.Create(name, "Printer stuck");
+            decimal pid = Jobs.NewPartition();
+            decimal elsewhere = DataLayerTests.AddTicket(pid, DataLayerTests.AddDesk(pid, name), other, "Printer stuck");
+
+            Screens.Interact(Save("rIncidentMerge", "sbo_SDIncidents_List", Marked("sbo_SDIncidents_List", kept, other), "ref_combobox", kept, "notes_check", "N", "hidden_check", "N"));
+
+            Assert.Equal(1, Ticket<int>(other, "merged"));
+            Assert.Equal(0, Db.Scalar<int>("SELECT merged FROM kasadmin.SDIncident WHERE id = @id", "@id", elsewhere));
         }
 
         [Fact]

@@ -627,9 +627,9 @@ namespace MaintServDesk
                 string refB = dtIncidents.Rows[1]["REF"].ToString();
                 string chosenRef = GetValueFromUpdatedFieldCollection("ref_combobox");
 
-                // These updates filter by REF only, with no partition condition.
-                string mergedResultUpdateQueryChosen = "update kasadmin.SDIncident set merged = 1, mergedResult = 1 where REF = @IncidentRef";
-                string mergedResultUpdateQueryUnchosen = "update kasadmin.SDIncident set merged = 1, mergedResult = 0 where REF = @IncidentRef";
+                // These updates filter by REF within the current partition.
+                string mergedResultUpdateQueryChosen = "update kasadmin.SDIncident set merged = 1, mergedResult = 1 where REF = @IncidentRef AND partitionID = @PartitionID";
+                string mergedResultUpdateQueryUnchosen = "update kasadmin.SDIncident set merged = 1, mergedResult = 0 where REF = @IncidentRef AND partitionID = @PartitionID";
                 string chosenIncidentRef;
                 string unchosenIncidentRef;
                 // Any chosenRef other than refA, including empty, treats refB as the chosen one.
@@ -646,10 +646,12 @@ namespace MaintServDesk
 
                 Hermes.DataManager mergedResultUpdateManager = new Hermes.DataManager(hermes.HermesHeader.ConnString);
                 mergedResultUpdateManager.AddParameter("@IncidentRef", SqlDbType.VarChar, ParameterDirection.Input, 100, chosenIncidentRef);
+                mergedResultUpdateManager.AddParameter("@PartitionID", SqlDbType.Decimal, ParameterDirection.Input, 26, PartitionID);
                 mergedResultUpdateManager.ExecuteNonQuery(mergedResultUpdateQueryChosen, CommandType.Text);
 
                 Hermes.DataManager mergedResultUpdateManager2 = new Hermes.DataManager(hermes.HermesHeader.ConnString);
                 mergedResultUpdateManager2.AddParameter("@IncidentRef", SqlDbType.VarChar, ParameterDirection.Input, 100, unchosenIncidentRef);
+                mergedResultUpdateManager2.AddParameter("@PartitionID", SqlDbType.Decimal, ParameterDirection.Input, 26, PartitionID);
                 mergedResultUpdateManager2.ExecuteNonQuery(mergedResultUpdateQueryUnchosen, CommandType.Text);
             }
 
