@@ -223,8 +223,9 @@ namespace MaintServDesk
         {
             string collectionString = "";
             // The caller passes the raw column value, so a DBNull arrives here as an empty string
-            // and skips the parse, leaving commonValues as it was from the previous row.
+            // and skips the parse, leaving commonValues null for this row.
             collectionString = value.ToString();
+            commonValues = null;
 
             /*Deserializing the custom fields*/
             try
@@ -1116,18 +1117,16 @@ namespace MaintServDesk
             }
             else if (fieldName.StartsWith("customField"))
             {
-                // Strips "customField" and two more characters, since the offset 13 is two more
-                // than that prefix's length. Any value that does not reach the List branch comes
-                // back as an empty string.
-                string fieldSubName = fieldName.Substring(13);
+                // Strips the "customField" prefix. Any value that does not reach the List branch
+                // comes back as an empty string.
+                string fieldSubName = fieldName.Substring("customField".Length);
                 string returnValue = string.Empty;
                 foreach (CustomFieldType customField in serviceDeskDef.CustomFields)
                 {
                     if (customField.FieldName.Equals(fieldSubName, StringComparison.CurrentCultureIgnoreCase))
                     {
-                        // FieldFormat is compared to the string "List" with Equals, which is only
-                        // true if the two are equal as objects.
-                        if (customField.FieldFormat.Equals("List") && value is string && !string.IsNullOrEmpty((string)value))
+                        // Only a List field with a non-empty string value is passed through.
+                        if (customField.FieldFormat == FieldFormat.fList && value is string && !string.IsNullOrEmpty((string)value))
                         {
                             returnValue = value as string;
                             return returnValue;
