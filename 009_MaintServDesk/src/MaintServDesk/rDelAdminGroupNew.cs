@@ -31,16 +31,16 @@ namespace MaintServDesk
         {
             if (fieldName.Equals("serv_desk_ref"))
             {
-                // Only the first marked desk is used; an empty selection throws here.
+                // Only the first marked desk is used; an empty selection yields an empty name.
                 string[] servDeskName = GetMarkedItems("vbo_OrgServDeskDefns_List");
-                string sServDeskName = servDeskName[0];
+                string sServDeskName = servDeskName.Length > 0 ? servDeskName[0] : string.Empty;
                 return sServDeskName;
             }
             else if (fieldName.Equals("permission_ref"))
             {
                 // The marked admin group name is passed directly as the permission ref.
                 string[] AdminGroupName = GetMarkedItems("vbo_OrgServDeskDefns_AssocAdminGroups");
-                string sAdminGroupName = AdminGroupName[0];
+                string sAdminGroupName = AdminGroupName.Length > 0 ? AdminGroupName[0] : string.Empty;
                 return sAdminGroupName;
             }
             else

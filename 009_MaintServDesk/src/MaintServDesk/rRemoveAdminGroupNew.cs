@@ -37,14 +37,18 @@ namespace MaintServDesk
             if (fieldName.Equals("serv_desk_ref"))
             {
                 string sServDeskName = string.Empty;
-                // Only the first marked desk is used; an empty selection throws here.
+                // Only the first marked desk is used; an empty selection yields an empty name.
                 string[] servDeskName = GetMarkedItems("vbo_AdminGroups_AssocOrgServDeskDefns");
-                sServDeskName = servDeskName[0];
+                if (servDeskName.Length > 0)
+                    sServDeskName = servDeskName[0];
                 return sServDeskName;
             }
             else if (fieldName.Equals("permission_ref"))
             {
                 string[] adminGroupName = GetMarkedItems("vbo_AdminGroups_List");
+                string[] getServDeskName = GetMarkedItems("vbo_AdminGroups_AssocOrgServDeskDefns");
+                if (adminGroupName.Length == 0 || getServDeskName.Length == 0)
+                    return string.Empty;
                 string myAdminGroupName = adminGroupName[0];
                 // The group name is turned into its ID within the current partition.
                 ADODataManager.AddParameter("@AdminGroupName", SqlDbType.NVarChar, ParameterDirection.Input, 100, myAdminGroupName);
@@ -53,7 +57,6 @@ namespace MaintServDesk
                 // throws.
                 string sAdminGroupID = ADODataManager.ExecuteScalar("SELECT adminGroupId FROM dbo.adminGroup WHERE adminGroupName=@AdminGroupName AND PartitionID=@PartitionID", CommandType.Text).ToString();
 
-                string[] getServDeskName = GetMarkedItems("vbo_AdminGroups_AssocOrgServDeskDefns");
                 string myServServiceDeskName = getServDeskName[0];
                 ADODataManager.AddParameter("@ServDeskName", SqlDbType.NVarChar, ParameterDirection.Input, 100, myServServiceDeskName);
                 ADODataManager.AddParameter("@PartitionID", SqlDbType.Decimal, ParameterDirection.Input, 26, PartitionID);
