@@ -1118,6 +1118,7 @@ namespace Pridavex.ServiceDesk
                 }
                 actpg.Close();
             }
+            ADODataManager.CloseConnection();
             return @return;
         }
 
