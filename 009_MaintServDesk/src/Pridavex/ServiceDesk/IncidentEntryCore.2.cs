@@ -103,6 +103,11 @@ namespace Pridavex.ServiceDesk
                urlController = (UrlController)form.FindActionByName("legacyMachineStatus");
                if (urlController != null)
                {
+                  int legacyIndex;
+                  if ((legacyIndex = urlController.pageName.IndexOf('?')) > -1)
+                  {
+                     urlController.pageName = urlController.pageName.Substring(0, legacyIndex);
+                  }
                   urlController.pageName += "?acctGuid=" + sessionData.dMachineID.ToString();
                }
 
