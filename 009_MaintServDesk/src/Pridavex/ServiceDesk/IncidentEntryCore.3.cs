@@ -260,7 +260,7 @@ namespace Pridavex.ServiceDesk
             if (sessionData.CurrentIncident != null && sessionData.CurrentIncident.Task != null &&
                 sessionData.CurrentIncident.Task.Length > 0)
             {
-                tempTask = new TaskDetail[sessionData.CurrentIncident.Task.Length + sessionData.Tasks.Count];
+                tempTask = new TaskDetail[sessionData.CurrentIncident.Task.Length + (sessionData.Tasks != null ? sessionData.Tasks.Count : 0)];
 
                 int count = 0;
                 for (int cnt = 0; cnt < sessionData.CurrentIncident.Task.Length; cnt++)
@@ -268,7 +268,7 @@ namespace Pridavex.ServiceDesk
                     tempTask[count] = sessionData.CurrentIncident.Task[cnt];
                     count++;
                 }
-                for (int indx = 0; indx < sessionData.Tasks.Count; indx++)
+                for (int indx = 0; sessionData.Tasks != null && indx < sessionData.Tasks.Count; indx++)
                 {
                     if (string.IsNullOrEmpty(sessionData.Tasks[indx].TaskType))
                     {
