@@ -147,7 +147,7 @@ namespace Pridavex.ServiceDesk
             
             // An .aspx path is replaced by the Fixed_Width_Tabbed.xml file in the same directory.
             // For example, "a\\b\\x.aspx" becomes "a\\b\\Fixed_Width_Tabbed.xml".
-            if (fileName.LastIndexOf(".aspx") > 0)
+            if (!string.IsNullOrEmpty(fileName) && fileName.LastIndexOf(".aspx") > 0)
             {
                 fileName = fileName.Remove(fileName.LastIndexOf("\\")); 
                 fileName += "\\Fixed_Width_Tabbed.xml";
@@ -606,9 +606,9 @@ namespace Pridavex.ServiceDesk
                     tempsd.sOrganizationAddressCountry = inc.OrgAddress.Country;
                 }
 
-                // ServiceDeskDefinition is dereferenced without a null check here and again for
-                // its custom fields below.
-                tempsd.sOrgServDeskDefn = inc.ServiceDeskDefinition.Name;
+                // A missing ServiceDeskDefinition leaves the desk name and the custom fields
+                // below empty.
+                tempsd.sOrgServDeskDefn = inc.ServiceDeskDefinition != null ? inc.ServiceDeskDefinition.Name : null;
                 tempsd.sOwner = inc.Owner;
                 tempsd.sParticipant = inc.Participant;
                 tempsd.sPartnerUser = inc.Owner;
@@ -694,7 +694,7 @@ namespace Pridavex.ServiceDesk
 
                 tempsd.dtStart = System.DateTime.Now;
 
-                CustomFieldType[] definitionFields = inc.ServiceDeskDefinition.CustomFields;
+                CustomFieldType[] definitionFields = inc.ServiceDeskDefinition != null ? inc.ServiceDeskDefinition.CustomFields : null;
                 if (definitionFields != null)
                 {
                     // use the column name
