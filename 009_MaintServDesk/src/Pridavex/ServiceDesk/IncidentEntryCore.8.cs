@@ -317,8 +317,12 @@ namespace Pridavex.ServiceDesk
 								}
 							}
 
-							// Unlike AddIncident, this neither creates IncidentsToLink nor checks
-							// for duplicates or a missing grid.
+							// Unlike AddIncident, this does not check for duplicates or a
+							// missing grid.
+							if (sessionData.IncidentsToLink == null)
+							{
+								sessionData.IncidentsToLink = new List<RelatedIncident>();
+							}
 							sessionData.IncidentsToLink.Add(rinc);
 							DataObject envField = FindDataObject(FieldRelatedIncidents);
 							AddRelatedIncident(envField, rinc);
