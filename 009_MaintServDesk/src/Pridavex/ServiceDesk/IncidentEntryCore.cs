@@ -439,7 +439,7 @@ namespace Pridavex.ServiceDesk
 			
 			// The work order is fetched again only when the selected number differs from the one
 			// cached on the session, so picking the same order keeps its loaded lines. Clearing
-			// the number does not clear the cached order, and its lines are still returned.
+			// the number clears the cached order, so no lines are returned.
 			if (string.IsNullOrEmpty(context.SessionData.WorkOrderNumber) == false)
 			{
 				if (context.SessionData.WorkOrder == null
@@ -448,6 +448,10 @@ namespace Pridavex.ServiceDesk
 					// Load the work order lines.
 					context.SessionData.WorkOrder = context.Host.GetWorkOrder(context.SessionData.WorkOrderNumber);
 				}
+			}
+			else
+			{
+				context.SessionData.WorkOrder = null;
 			}
 
 			// Check to see if a work order has been set. If it has, load the list of
