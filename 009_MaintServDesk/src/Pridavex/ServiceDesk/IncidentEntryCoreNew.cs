@@ -70,6 +70,7 @@ namespace Pridavex.ServiceDesk
 			{
 				// The base command saves the ticket first; createdTicket is set by
 				// WriteTransaction only when the create call returns a response.
+				this.createdTicket = false;
 				response = base.OnFormCommand(commandName);
 				if (this.createdTicket)
 				{
