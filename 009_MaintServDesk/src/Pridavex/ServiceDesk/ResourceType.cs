@@ -65,8 +65,9 @@ namespace Pridavex.ServiceDesk
 				dm.ClearParameterCache();
 				dm.AddParameter("@partitionID", System.Data.SqlDbType.Decimal, System.Data.ParameterDirection.Input, 26, partitionID);
 				using (SqlDataReader reader = dm.ExecuteDataReader(@"SELECT rt.id, rt.ref, rt.rowDesc, rt.unitCost, rt.billRate, rt.isdefault, rto.BillingRateOverride FROM kasadmin.ResourceType rt " +
+					/* Without an organization no override applies, so no override row is joined */
 					"LEFT JOIN ksb.ResourceTypesOverride rto " +
-					"ON rto.resourceTypeID=rt.ID " +
+					"ON rto.resourceTypeID=rt.ID AND 1=0 " +
 					"WHERE rt.rowType=1 AND rt.partitionID=@partitionID" +
 					" ORDER BY ref", System.Data.CommandType.Text))
 				{
