@@ -82,9 +82,11 @@ namespace Pridavex.ServiceDesk
             #endregion
             #region Check total ticket count
 
-            // MarkedObjects[0] is read even when the check above was skipped, so an empty marked
-            // list throws at this point.
-            string[] keiTicketRefs = base.GetMarkedItems(this.InteractionDialogRequest.MarkedObjects[0].objectName);
+            // MarkedObjects[0] is read only when there is a marked object; an empty marked list
+            // is treated the same as no marked tickets.
+            string[] keiTicketRefs = this.InteractionDialogRequest.MarkedObjects.Count != 0
+                ? base.GetMarkedItems(this.InteractionDialogRequest.MarkedObjects[0].objectName)
+                : null;
             if (keiTicketRefs != null && keiTicketRefs.Length > 0)
             {
                 //check for existence of $MANAGED_FILES/UserName
