@@ -92,7 +92,18 @@ namespace ServiceDesk.Common
                 while ( pos < row.LineText.Length && row.LineText[pos] != ',' )
                     pos++;
                 if ( pos < row.LineText.Length )
+                {
                     pos++;
+                    // A comma at the end of the line is followed by an empty last field
+                    if ( pos == row.LineText.Length )
+                    {
+                        if ( rows < row.Count )
+                            row[rows] = string.Empty;
+                        else
+                            row.Add( string.Empty );
+                        rows++;
+                    }
+                }
             }
             // Delete any unused items
             while ( row.Count > rows )
