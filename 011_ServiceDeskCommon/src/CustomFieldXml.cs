@@ -493,8 +493,8 @@ namespace ServiceDesk.Common
           else if (hasBig)
           {
             // With only a big section, normal fields had nowhere to go. A field counts only if it
-            // is a normal field or the unnamed Form already shows it.
-            var el = normalFields.Elements().Select(element => new { element, pAttribute = element.Attribute("fieldName") })
+            // is a big field or the unnamed Form already shows it.
+            var el = bigFields.Elements().Select(element => new { element, pAttribute = element.Attribute("fieldName") })
              .Where(a => (a.pAttribute != null && a.pAttribute.Value == CustomFieldName))
              .Select(a => a.element)
              .SingleOrDefault();
@@ -606,7 +606,7 @@ namespace ServiceDesk.Common
           }
           else if (hasBig)
           {
-            var el = normalFields.Elements().Select(element => new { element, pAttribute = element.Attribute("fieldName") })
+            var el = bigFields.Elements().Select(element => new { element, pAttribute = element.Attribute("fieldName") })
              .Where(a => (a.pAttribute != null && a.pAttribute.Value == CustomFieldName))
              .Select(a => a.element)
              .SingleOrDefault();
