@@ -73,6 +73,19 @@ namespace ServiceDesk.Tests
         }
 
         [Fact]
+        public void CategoryClashIsFoundWhenAnotherPartitionHasTheSameParentRef()
+        {
+            decimal pid1 = NewPartition(), pid2 = NewPartition();
+            string top = "Same" + pid1 + "||Software";
+            CategoriesDataProvider.AddCategory(Db.NewId(), top, pid1, 0, 0, "Software", "Software", AddDesk(pid1, "Same" + pid1), "");
+            decimal desk = AddDesk(pid2, "Same" + pid1);
+            CategoriesDataProvider.AddCategory(Db.NewId(), top, pid2, 0, 0, "Software", "Software", desk, "");
+            CategoriesDataProvider.AddCategory(Db.NewId(), top + "||Email", pid2, 0, 0, "Email", "Email", desk, top);
+
+            Assert.True(CategoriesDataProvider.DoesCategoryAlreadyExist("Email", pid2, top));
+        }
+
+        [Fact]
         public void DefaultIsInsertedThenUpdatedByOneBatch()
         {
             decimal pid = NewPartition();

@@ -13,9 +13,9 @@ namespace ServiceDesk.Common.DataAccess.Categories.Commands
             baseCommand.Parameters.AddWithValue("@codeRef", codeRef);
             baseCommand.Parameters.AddWithValue("@partitionID", partitionID);            
             BaseSqlStatement = @"select * from kasadmin.SDCategory";
-            // The parent lookup is not limited to the partition; if the ref exists in several
-            // partitions the subquery returns several ids and the statement fails.
-            BaseWhereSqlStatement = @"sdCategoryFK = (select id from kasadmin.SDCategory where ref = @parentCategoryRef) and codeRef = @codeRef and partitionid = @partitionID";
+            // The parent lookup is limited to the partition, so a ref that exists in several
+            // partitions still yields a single id here.
+            BaseWhereSqlStatement = @"sdCategoryFK = (select id from kasadmin.SDCategory where ref = @parentCategoryRef and partitionid = @partitionID) and codeRef = @codeRef and partitionid = @partitionID";
         }
     }
 }
