@@ -298,12 +298,12 @@ namespace ServiceDesk.Common.DataAccess.Common
                     if (!bFoundDesk)
                     {
                         //Create a field for the Desk that does not exist
-                        XmlElement fTag = xDoc.CreateElement("Field");
+                        XmlElement fTag = xDoc.CreateElement("Field", xDoc.DocumentElement.NamespaceURI);
                         XmlAttribute fAttrib = xDoc.CreateAttribute("name");
                         fAttrib.Value = "ServiceDeskName";
                         fTag.Attributes.Append(fAttrib);
 
-                        XmlElement fValue = xDoc.CreateElement("Value");
+                        XmlElement fValue = xDoc.CreateElement("Value", xDoc.DocumentElement.NamespaceURI);
                         fValue.InnerText = newDesk;
 
                         fTag.AppendChild(fValue);
@@ -327,7 +327,7 @@ namespace ServiceDesk.Common.DataAccess.Common
 
                     if (!foundView)
                     {
-                        XmlElement viewBarItem = xDoc.CreateElement("CurrentFilterName");
+                        XmlElement viewBarItem = xDoc.CreateElement("CurrentFilterName", xDoc.DocumentElement.NamespaceURI);
                         viewBarItem.InnerText = viewID;
                         xDoc.DocumentElement.AppendChild(viewBarItem);
                     }
@@ -347,7 +347,7 @@ namespace ServiceDesk.Common.DataAccess.Common
 
                     if (!foundSearch)
                     {
-                        XmlElement searchBarItem = xDoc.CreateElement("Search");
+                        XmlElement searchBarItem = xDoc.CreateElement("Search", xDoc.DocumentElement.NamespaceURI);
                         searchBarItem.InnerText = searchText;
                         xDoc.DocumentElement.AppendChild(searchBarItem);
                     }
