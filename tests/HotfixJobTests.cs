@@ -98,5 +98,31 @@ namespace ServiceDesk.Tests
                 Directory.Delete(work, true);
             }
         }
+
+        [Fact]
+        public void HotfixEndpointKeepsTheValueRowsOfTwoDesksForOneEntity()
+        {
+            int lastEvent = Db.Scalar<int>("SELECT ISNULL(MAX(EventID), 0) FROM hermes.Event");
+            try
+            {
+                using (new TempXmlRoot())
+                {
+                    decimal pid = Jobs.NewPartition(), entity = Db.NewId();
+                    foreach (string table in new[] { "JALDETRO.CustomFieldsValues", "JALDETRO.CustomFieldsValuesBlob" })
+                        Db.Exec("INSERT INTO " + table + " (id, partitionId, deskId, entityId) VALUES (@a, @p, @d1, @e), (@b, @p, @d2, @e)",
+                            "@a", Db.NewId(), "@b", Db.NewId(), "@p", pid, "@d1", Db.NewId(), "@d2", Db.NewId(), "@e", entity);
+
+                    Jobs.Send("HotfixEndpoint", pid.ToString());
+
+                    Assert.Equal(2, Db.Scalar<int>("SELECT COUNT(*) FROM JALDETRO.CustomFieldsValues WHERE entityId = @e", "@e", entity));
+                    Assert.Equal(2, Db.Scalar<int>("SELECT COUNT(*) FROM JALDETRO.CustomFieldsValuesBlob WHERE entityId = @e", "@e", entity));
+                }
+            }
+            finally
+            {
+                foreach (int eventId in Enumerable.Range(lastEvent + 1, Math.Max(0, Db.Scalar<int>("SELECT ISNULL(MAX(EventID), 0) FROM hermes.Event") - lastEvent)))
+                    Jobs.DropEvent(eventId);
+            }
+        }
     }
 }

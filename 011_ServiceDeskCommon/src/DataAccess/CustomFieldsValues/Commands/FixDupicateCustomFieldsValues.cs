@@ -20,7 +20,7 @@ namespace ServiceDesk.Common.DataAccess.CustomFieldsValues.Commands
 		    select
 		    MIN(cfv.Id) cfvId
 		    FROM JALDETRO.CustomFieldsValues cfv WITH (NOLOCK)
-		    group by cfv.EntityId
+		    group by cfv.DeskId, cfv.EntityId
 		    having count(1)>1
 	    )
 	    SET @numDeletedCFVs = @@ROWCOUNT
@@ -44,7 +44,7 @@ namespace ServiceDesk.Common.DataAccess.CustomFieldsValues.Commands
 		    select
 		    MIN(cfv.Id) cfvId
 		    FROM JALDETRO.CustomFieldsValuesBlob cfv WITH (NOLOCK)
-		    group by cfv.EntityId
+		    group by cfv.DeskId, cfv.EntityId
 		    having count(1)>1
 	    )
 	    SET @numDeletedCFVs = @@ROWCOUNT
