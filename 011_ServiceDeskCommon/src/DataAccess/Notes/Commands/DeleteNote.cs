@@ -75,20 +75,21 @@ namespace ServiceDesk.Common.DataAccess.Notes.Commands
             }
             noteIdBuilder.Append(")");
             // Each ticket that points at a deleted note has its reference moved to its newest note
-            // outside the list. The TOP 1 means only one ticket is handled, so when notes from
-            // several tickets are passed, each ticket does not get its own replacement. A ticket
+            // outside the list. When notes from several tickets are passed, each ticket gets its
+            // own replacement. A ticket
             // left with no other note gets a null reference.
             var sqlFormat = @"
                 BEGIN TRAN
                     -- If this note is the one referenced in SDIncident.sdIncidentActivityFK, then change the 
                     -- reference to the next most recent note.
                     if exists (SELECT 1 FROM kasadmin.SDIncident WHERE sdIncidentActivityFK IN {0})
-                        UPDATE kasadmin.SDIncident 
-                            set sdIncidentActivityFK = (SELECT TOP 1 id FROM kasadmin.SDIncidentActivity 
-                                                            WHERE sdIncidentFK IN (SELECT TOP 1 id FROM kasadmin.sdIncident WHERE sdIncidentActivityFK IN {0}) 
-                                                            AND id NOT IN {0}
-                                                            ORDER BY incidentEditDateTime DESC)
-                            WHERE sdIncidentActivityFK IN {0}
+                        UPDATE i 
+                            set sdIncidentActivityFK = (SELECT TOP 1 a.id FROM kasadmin.SDIncidentActivity a 
+                                                            WHERE a.sdIncidentFK = i.id 
+                                                            AND a.id NOT IN {0}
+                                                            ORDER BY a.incidentEditDateTime DESC)
+                            FROM kasadmin.SDIncident i
+                            WHERE i.sdIncidentActivityFK IN {0}
 
                     -- delete objects related to this note
                     DELETE FROM kasadmin.SDIncidentActivityHours WHERE sdIncidentActivityFK IN {0}
@@ -98,7 +99,7 @@ namespace ServiceDesk.Common.DataAccess.Notes.Commands
 
                     -- set the lastPublicUpdate field on the Incident.
                     UPDATE kasadmin.SDIncident
-                        SET lastPublicUpdate = @dtNow WHERE id = (SELECT TOP 1 sdIncidentFK FROM kasadmin.SDIncidentActivity WHERE id IN {0})
+                        SET lastPublicUpdate = @dtNow WHERE id IN (SELECT sdIncidentFK FROM kasadmin.SDIncidentActivity WHERE id IN {0})
 
                     -- finally, delete the note.
                     DELETE FROM kasadmin.SDIncidentActivity WHERE id IN {0} 
