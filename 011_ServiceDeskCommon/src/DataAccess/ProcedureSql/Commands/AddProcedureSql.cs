@@ -22,9 +22,9 @@ namespace ServiceDesk.Common.DataAccess.ProcedureSql.Commands
             baseCommand.Parameters.AddWithValue("@sqlText", sqlText);
             baseCommand.Parameters.AddWithValue("@queryFlag", queryFlag);
 
-            // Duplicate check is by text and flag across all partitions, so identical SQL already
-            // stored in another partition is not inserted again and the id given is dropped.
-            BaseSqlStatement = @"IF NOT EXISTS(select top 1 id from JALDETRO.ProcedureSql where sqlText = @sqlText and queryFlag = @queryFlag)
+            // Duplicate check is by partition, text and flag, so identical SQL already
+            // stored in the same partition is not inserted again.
+            BaseSqlStatement = @"IF NOT EXISTS(select top 1 id from JALDETRO.ProcedureSql where partitionID = @partitionID and sqlText = @sqlText and queryFlag = @queryFlag)
                                 BEGIN
                                     Insert into JALDETRO.ProcedureSql (id, partitionID, sqlText, queryFlag) 
                                         Values(@id, @partitionID, @sqlText, @queryFlag)
