@@ -260,7 +260,9 @@ namespace ServiceDesk.Common.DataAccess.ProcedureSql
                     if (foundNodes != null && foundNodes.Count > 0)
                     {
                         dropdownDisplay = foundNodes[0].Attribute("label").Value;
-                        dropdownValue = HttpUtility.UrlEncode(fileName + "Label=" + dropdownDisplay + "LabelNumber=0");
+                        int labelNumber = storeReader.Descendants("shellCommandDef")
+                            .Where(e => e.Attribute("label") != null && e.Attribute("label").Value == foundNodes[0].Attribute("label").Value).ToList().IndexOf(foundNodes[0]);
+                        dropdownValue = HttpUtility.UrlEncode(fileName + "Label=" + dropdownDisplay + "LabelNumber=" + labelNumber);
                         return true;
                     }
                 }
@@ -436,7 +438,9 @@ namespace ServiceDesk.Common.DataAccess.ProcedureSql
                         ret = true;
                         XmlNode foundNode = matchingNodes[0];
                         dropdownDisplay = foundNode.Attributes["label"].Value;
-                        dropdownValue = HttpUtility.UrlEncode(fileName + "Label=" + dropdownDisplay + "LabelNumber=0");
+                        int labelNumber = foundNodes.Cast<XmlNode>()
+                            .Where(node => node.Attributes["label"] != null && node.Attributes["label"].Value == foundNode.Attributes["label"].Value).ToList().IndexOf(foundNode);
+                        dropdownValue = HttpUtility.UrlEncode(fileName + "Label=" + dropdownDisplay + "LabelNumber=" + labelNumber);
                         return ret;
                     }
                 }
