@@ -17,11 +17,11 @@ namespace ServiceDesk.Common.DataAccess.ProcessEmail.Commands
         {
             baseCommand.Parameters.AddWithValue("@MaxTicRequests", MaxTicRequests);
             baseCommand.Parameters.AddWithValue("@PartitionId", PartitionId);
-            // The inner TOP 1 restricts the result to one row, whatever MaxTicRequests is.
+            // The outer TOP restricts the result to MaxTicRequests rows.
             BaseSqlStatement = @"
                     SELECT TOP(@MaxTicRequests) * 
                     FROM 
-                        (select top 1 * from SDEmailIncident with (nolock) where status < 2) a
+                        (select * from SDEmailIncident with (nolock) where status < 2) a
                     CROSS APPLY                             
                         (        
                         SELECT TOP 1                        
