@@ -19,9 +19,9 @@ namespace ServiceDesk.Common.DataAccess.ProcessEmail.Commands
             baseCommand.Parameters.AddWithValue("@emailAddr", emailAddr);
             baseCommand.Parameters.AddWithValue("@PartitionId", PartitionId);
 
-            // The first JOIN has no ON clause until the string is extended below.
+            // The first JOIN is a cross join; the later ON and WHERE text narrow the rows.
             BaseSqlStatement = @"SELECT id, OrgAdminUserFK, REF as receiveUser, ref assignUser, ref receiveUserName, ref assignUserName 
-                 FROM kasadmin.sdEmailDef SDEmailDef  WITH(NOLOCK) JOIN kasadmin.aspnetusers AspNetUsers  WITH(NOLOCK) 
+                 FROM kasadmin.sdEmailDef SDEmailDef  WITH(NOLOCK) CROSS JOIN kasadmin.aspnetusers AspNetUsers  WITH(NOLOCK) 
                  JOIN kasadmin.users KAUser WITH(NOLOCK) ON AspNetUsers.AdminId=KAUser.ID  AND SDEmailDef.partitionID=KAUser.partitionID";
             
             BaseWhereSqlStatement = @"((KAUser.id=submitterUserAccountIdFK and AspNetUsers.Email=@emailAddr)  OR Email1=@emailAddr) 
