@@ -25,7 +25,7 @@ namespace ServiceDesk.Common.DataAccess.ProcessEmail.Commands
             }
             else
             {
-            BaseSqlStatement = @"UPDATE kasadmin.sdEmailConfigure SET lastPolled = cast('85/01/01 20:20:59.326' as datetime) WHERE id=@Id";
+            BaseSqlStatement = @"UPDATE kasadmin.sdEmailConfigure SET lastPolled = cast('1985-01-01T20:20:59.326' as datetime) WHERE id=@Id";
             }
 
         }
