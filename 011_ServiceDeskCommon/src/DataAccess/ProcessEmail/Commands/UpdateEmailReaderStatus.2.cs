@@ -13,13 +13,13 @@ namespace ServiceDesk.Common.DataAccess.ProcessEmail.Commands
     public class UpdateEmailReaderStatus : NonQueryCommand
     {
         /// <summary>
-        /// Sets the reader's last poll time; a null value is passed through as the parameter.
+        /// Sets the reader's last poll time; a null value is stored as database null.
         /// </summary>
         public UpdateEmailReaderStatus(decimal Id, DateTime? dtVal)
         {
 
             baseCommand.Parameters.AddWithValue("@Id", Id);
-            baseCommand.Parameters.AddWithValue("@dtVal", dtVal);
+            baseCommand.Parameters.AddWithValue("@dtVal", (object)dtVal ?? DBNull.Value);
 
             BaseSqlStatement = @"UPDATE kasadmin.sdEmailConfigure SET lastPolled=@dtVal WHERE id=@Id";
 
