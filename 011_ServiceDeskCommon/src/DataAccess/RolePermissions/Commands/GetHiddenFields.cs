@@ -21,8 +21,8 @@ namespace ServiceDesk.Common.DataAccess.RolePermissions.Commands
         }
 
         /// <summary>
-        /// Resolves the desk by ref; the inner desk lookup has no partition filter, so a ref shared
-        /// across partitions makes the subquery fail.
+        /// Resolves the desk by ref; the inner desk lookup is filtered by partition, so a ref shared
+        /// across partitions resolves to the desk in the given partition.
         /// </summary>
         public GetHiddenFields(decimal roleID, string deskRef, decimal partitionID)
         {
@@ -32,7 +32,7 @@ namespace ServiceDesk.Common.DataAccess.RolePermissions.Commands
 
             BaseSqlStatement = "select * from kasadmin.SDFieldPermission WITH(NOLOCK)";
             BaseWhereSqlStatement = @"sdRolePermissionFK = 
-                (select id from kasadmin.SDRolePermission where adminGroupId = @roleID and orgServDeskDefnFK = (select id from kasadmin.orgservdeskdefn where ref = @deskRef) and partitionid = @partitionID) 
+                (select id from kasadmin.SDRolePermission where adminGroupId = @roleID and orgServDeskDefnFK = (select id from kasadmin.orgservdeskdefn where ref = @deskRef and partitionid = @partitionID) and partitionid = @partitionID) 
                 and accessType = 2 and partitionid = @partitionID";
         }
     }
