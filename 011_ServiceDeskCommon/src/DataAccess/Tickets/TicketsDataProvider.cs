@@ -438,7 +438,7 @@ namespace ServiceDesk.Common.DataAccess.Tickets
                     }
 
                     //Find any two word phrases
-                    if (splitText.Length > (i + 1) && !ops.Contains(splitText[i]) && !ops.Contains(splitText[i + 1]))
+                    if (splitText.Length > (i + 1) && !ops.Contains(splitText[i]) && !ops.Contains(splitText[i + 1].Replace("\"", "").ToLower()))
                     {
                         var twoWordPhrase = string.Format(@"""{0} {1}""", splitText[i].Replace("\"", ""), splitText[i + 1].Replace("\"", ""));
                         splitText[i] = "";
@@ -551,13 +551,14 @@ namespace ServiceDesk.Common.DataAccess.Tickets
             }
             catch (Exception ex)
             {
-                // Only full-text errors are rethrown as invalid search text. Any other error ends
-                // with doTickets still holding the empty object from buildTicketCommand.
+                // Only full-text errors are rethrown as invalid search text. Any other error is
+                // rethrown as it is.
                 if (ex.Message.Contains("full-text search condition"))
                 {
                     var msg = string.Format("Your Search Text is invalid.  {0}", ex.Message);
                     throw new Exception(msg);
                 }                
+                throw;
             }
 
             return doTickets;
