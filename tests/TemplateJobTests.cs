@@ -94,6 +94,28 @@ namespace ServiceDesk.Tests
         }
 
         [Fact]
+        public void CustomTemplatesFixForAllGoesOnPastADeskWithoutATemplateFolder()
+        {
+            using (var xml = new TempXmlRoot())
+            {
+                decimal pid = Jobs.NewPartition();
+                string deskRef = "FixAll" + pid;
+                Jobs.AddDesk(pid, deskRef);
+                // Desks are walked by partition, highest first: this one has no template folder yet.
+                Jobs.AddDesk(pid + 1, "New" + pid);
+                string path = DeskTemplate(xml, pid, deskRef, "Old Layout.xml");
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                new XDocument(new XElement(Ps + "MetaForm",
+                    new XElement(Ps + "MetaObject", new XAttribute("name", "noteGrid"),
+                        new XElement(Ps + "InteractionController", new XAttribute("name", "deleteNote"))))).Save(path);
+
+                Jobs.Send("HandleCustomTemplatesFix", "All");
+
+                Assert.Equal("false", (string)XDocument.Load(path).Descendants(Ps + "InteractionController").Single().Attribute("validate"));
+            }
+        }
+
+        [Fact]
         public void MoveCustomTemplatesConvertsOldEntryTemplatesAndRedoesThemWhenRegenerationIsAsked()
         {
             using (var xml = new TempXmlRoot())

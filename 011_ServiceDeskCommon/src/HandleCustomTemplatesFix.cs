@@ -248,8 +248,8 @@ namespace ServiceDesk.Common
         //ServiceDesk Directories
         restpath = string.Format(CommonStrings.EditingTemplates_Dir, pId, serviceDeskName);
         DirectoryInfo sdDi = new DirectoryInfo(Path.Combine(Util.GetPathXML(), restpath));
-        // A missing desk directory also throws here, before any file has been repaired.
-        FileInfo[] sdFiles = sdDi.GetFiles("*.xml", SearchOption.AllDirectories);
+        // A desk directory that does not exist yet has no desk files to repair.
+        FileInfo[] sdFiles = sdDi.Exists ? sdDi.GetFiles("*.xml", SearchOption.AllDirectories) : null;
 
         if (rgFiles != null)
         {
