@@ -72,5 +72,26 @@ namespace ServiceDesk.Tests
                 Assert.Equal(0, Db.Scalar<int>("SELECT COUNT(*) FROM JALDETRO.CustomFieldsValues WHERE entityId = @id", "@id", bare));
             }
         }
+
+        [Fact]
+        public void TicketCustomFieldMigrationGoesOnPastATicketWhoseXmlDoesNotRead()
+        {
+            using (new TempXmlRoot())
+            {
+                decimal pid = Jobs.NewPartition();
+                string deskRef = "Unread" + pid;
+                decimal desk = Jobs.AddDesk(pid, deskRef);
+                Jobs.AddCustomField(pid, desk, deskRef, "Site", "String", 1);
+                decimal unread = Jobs.AddTicket(pid, desk, null), ticket = Jobs.AddTicket(pid, desk, null);
+                Db.Exec("UPDATE kasadmin.SDIncident SET customFields = @xml WHERE id = @id", "@id", unread, "@xml",
+                    "<CustomFields><Field fieldName=\"Site\">Paris</Field></CustomFields>");
+                Db.Exec("UPDATE kasadmin.SDIncident SET customFields = @xml WHERE id = @id", "@id", ticket, "@xml",
+                    "<CustomFields xmlns=\"http://www.pridavex.com/vsa/2007/12/ServiceDeskDefinition.xsd\"><Field fieldName=\"Site\">Berlin</Field></CustomFields>");
+
+                Jobs.Send("HandleTicketCustomFieldMigration", pid.ToString());
+
+                Assert.Equal("Berlin", Db.Scalar<string>("SELECT String1 FROM JALDETRO.CustomFieldsValues WHERE entityId = @id", "@id", ticket));
+            }
+        }
     }
 }

@@ -126,13 +126,22 @@ namespace ServiceDesk.Common
                             decimal ticketDataMapId = serviceDeskTicket.FindValue<decimal>("id", 0);
 
                             // The stored blob is deserialized as a CustomFieldValueCollection.
-                            // Malformed XML throws out of this method, which is caught by the
-                            // handler in Process.
+                            // Malformed XML is logged and the ticket is skipped, so the
+                            // remaining tickets are still migrated.
                             var serializer = Pridavex.AppFoundation.Common.SerializationExtensions.GetXmlSerializer(typeof(CustomFieldValueCollection));
 
                             using (StringReader reader = new StringReader(customFieldValue))
                             {
-                                var rc = (CustomFieldValueCollection)serializer.Deserialize(reader);
+                                CustomFieldValueCollection rc;
+                                try
+                                {
+                                    rc = (CustomFieldValueCollection)serializer.Deserialize(reader);
+                                }
+                                catch (Exception ex)
+                                {
+                                    CommonFunctions.LogException(PartitionId, ex, "Error in custom fields for ticketid {0} DeskId {1}", ticketDataMapId, id);
+                                    continue;
+                                }
                                 if (rc.Field != null)
                                 {
                                     List<KeyValuePair<string, string>> customFieldsBlobs = new List<KeyValuePair<string, string>>();
