@@ -79,6 +79,8 @@ namespace ServiceDesk.ContextFilters.DataAccess.ContextFilters
                     {
                         assigneeWhereClause += String.Format("'{0}',", (a ?? "").Replace("'", "''"));
                     }
+                    if (assigneeWhereClause.Length == 0)
+                        continue;
                     assigneeWhereClause = assigneeWhereClause.Remove(assigneeWhereClause.LastIndexOf(","));
 
                     string sql = String.Format(@"SELECT sdPool.poolRef ref
