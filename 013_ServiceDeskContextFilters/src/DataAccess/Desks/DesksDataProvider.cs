@@ -56,7 +56,10 @@ namespace ServiceDesk.ContextFilters.DataAccess.Desks
                         if(node.Attributes["name"].Value.ToLower() == "servicedeskname")
                         {
                             XmlNode childNode = node.FirstChild;
-                            deskRef = childNode.InnerText;
+                            if (childNode != null)
+                            {
+                                deskRef = childNode.InnerText;
+                            }
                             break;
                         }
                     }
