@@ -120,6 +120,27 @@ namespace ServiceDesk.Tests
         }
 
         [Fact]
+        public void ListValuesDeletedInTwoClicksAreBothDeletedOnSave()
+        {
+            decimal pid = Screens.NewPartition();
+            Jobs.AddDesk(pid, "Cf" + pid);
+            try
+            {
+                InteractionResponse red = Screens.Interact(Next(OpenAdd(pid, "Cf" + pid), Event("add_item"), "field_format", "List", "sd_add_field_value", "Red"), "PartitionId", pid);
+                Screens.Interact(Next(Screens.Interact(Next(red, Event("add_item"), "sd_add_field_value", "Blue"), "PartitionId", pid), Event("Save"), "ref", "Color", "caption", "Colour"), "PartitionId", pid);
+
+                InteractionResponse edit = Screens.Interact(Screens.Request("controller=\"EditCustomField\" commandType=\"CMD_CONTROLLER_ACTION\" activeController=\"rchgcustomfield\"",
+                    Screens.Marked("vbo_OrgServDeskDefns_DefnCustomFields", "Cf" + pid + "||Color")), "PartitionId", pid);
+                string[] ids = edit.MetaObjects.Single().Items.OfType<ConstrainedStringField>().Single(f => f.name == "added_field_values").FieldValidValue.Select(v => v.value).ToArray();
+                InteractionResponse first = Screens.Interact(Next(edit, Event("delete_item"), "added_field_values", ids[0]), "PartitionId", pid);
+                Screens.Interact(Next(Screens.Interact(Next(first, Event("delete_item"), "added_field_values", ids[1]), "PartitionId", pid), Event("Save")), "PartitionId", pid);
+
+                Assert.Equal(0, Db.Scalar<int>("SELECT COUNT(*) FROM JALDETRO.CustomFieldListValues WHERE partitionId = @p", "@p", pid));
+            }
+            finally { DropCustomFieldEvents(); }
+        }
+
+        [Fact]
         public void ANewFieldTakesTheFirstFreeSlotOfItsFormatAndTheLastPlace()
         {
             decimal pid = Screens.NewPartition();

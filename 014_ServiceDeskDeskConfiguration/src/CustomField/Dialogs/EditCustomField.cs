@@ -914,8 +914,16 @@ namespace ServiceDesk.DeskConfiguration.CustomField.Dialogs
 			// Track in case of cancel
 			if (removedItems.Count > 0)
 			{
-				// The collection replaces any one stored earlier under "DeletedListItems" during
-				// this dialog.
+				// Items stored earlier under "DeletedListItems" during this dialog are kept in the
+				// collection.
+				var previousItems = this.InteractiveObjects.FindValue<FieldValidValueCollection>("DeletedListItems");
+				if (previousItems != null)
+				{
+					foreach (FieldValidValue item in previousItems)
+					{
+						removedItems.Add(item);
+					}
+				}
 				this.InteractiveObjects.Add("DeletedListItems", removedItems);
 			}
 
