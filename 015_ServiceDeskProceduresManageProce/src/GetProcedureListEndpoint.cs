@@ -203,7 +203,7 @@ namespace ServiceDesk.Procedures.ManageProcedures
                         curFolder.Procedures = procedures;
                         foldersOut.Add(curFolder);
                     }
-                    else if(curFolder != null)
+                    else if(curFolder != null && !String.IsNullOrEmpty(curParentFolder))
                     {
                         // A last folder with no procedures is still added, with Procedures left
                         // null.
