@@ -186,6 +186,12 @@ namespace ServiceDesk.Tests
 
             Assert.Equal(1, Tickets(desk));
             Assert.True(HasNote(number, "It works again."), output);
+
+            // A reply above the quoted desk mail keeps its own text.
+            Db.Exec("UPDATE kasadmin.orgServDeskDefn SET emailDisplayName = 'Help Desk' WHERE ref = @desk", "@desk", desk);
+            mail.Deliver(login, "3.eml", Eml("Ann Lee <ann@example.com>", login, "Re: Printer jams ~ticid='" + number + "'", "Jams again.\n> Help Desk wrote:\n> Floor 2.", desk + ".3@example.com"));
+            output = Send("HandleEmlReader", reader.ToString());
+            Assert.True(HasNote(number, "Jams again."), output);
         }
 
         [Fact]

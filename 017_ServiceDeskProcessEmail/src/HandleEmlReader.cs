@@ -1014,6 +1014,7 @@ namespace ServiceDesk.ProcessEmail
 
         if ( string.IsNullOrEmpty( body ) )
           body = "";
+        body = body.Replace( "&", "&amp;" ).Replace( "<", "&lt;" ).Replace( ">", "&gt;" );
         body = cleanBody( body );
         }
 
@@ -1555,7 +1556,7 @@ namespace ServiceDesk.ProcessEmail
             int x;
             for ( x = 0; x < lines.Length; x++ )
               {
-              if ( lines[x].Length == 0 || lines[x][0] != '>' )
+              if ( lines[x].Length > 0 && lines[x][0] == '>' )
                 break;
               }
             if ( x + 1 < lines.Length )
