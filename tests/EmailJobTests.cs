@@ -314,12 +314,17 @@ namespace ServiceDesk.Tests
                     "VALUES (@id, 1, @desk, 'Queued', 'ann@example.com', 'Ann Lee', @xml)", "@id", request, "@desk", desk,
                 "@xml", "<Incident xmlns=\"http://www.pridavex.com/vsa/2007/12/ServiceDeskDefinition.xsd\"><ServiceDeskName>" + desk +
                         "</ServiceDeskName><Summary>Queued printer ticket</Summary><Submitter>Ann Lee</Submitter><Status>Open</Status></Incident>");
+            // The partition's ticket request map procedure runs on it.
+            AlarmDesk(desk);
+            Db.Exec("UPDATE kasadmin.SDEmailStatus SET ticRequestMapProcFK = @map WHERE partitionId = 1", "@map", Procedure(desk + " map", Step("Statement", "AddNote", "NoteText", "Mapped queued")));
 
             string output = Send("HandleQueuedTicketRequestReader", "");
+            Db.Exec("UPDATE kasadmin.SDEmailStatus SET ticRequestMapProcFK = NULL WHERE partitionId = 1");
             string number = Number(desk, "Queued printer ticket");
 
             Assert.True(number != null, output);
             Assert.Equal(number, Db.Scalar<string>("SELECT sdIncidentRef FROM JALDETRO.QueuedTicketRequest WHERE id = @id", "@id", request));
+            Assert.True(HasNote(number, "Mapped queued"), output);
         }
 
         private const string Scripting = "http://www.pridavex.com/vsa/2008/12/Scripting";

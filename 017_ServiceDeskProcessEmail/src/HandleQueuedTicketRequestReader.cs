@@ -129,6 +129,11 @@ namespace ServiceDesk.ProcessEmail
                     defaults.AlarmDupProc = ticRMsg.AlarmDupProc;
                 }
 
+                if (ticRMsg.AlarmMapProc > 0)
+                {
+                    defaults.AlarmMapProc = ticRMsg.AlarmMapProc;
+                }
+
                 defaults.AlarmServiceDesk = ticRMsg.AlarmServiceDesk;
                 defaults.DefaultServiceDesk = ticRMsg.DefaultServiceDesk;
 
