@@ -171,12 +171,12 @@ namespace ServiceDesk.ProcessEmail
 						}
 						else
 						{
-							int bodyIdx = 0;
+							int bodyIdx = -1;
 							if (_SDEmailNode.Name.Equals("body") || _SDEmailNode.Name.Equals("html"))
 							{
 								// Finds the first child whose text holds the display name and
 								// removes it and everything after it. If none matches, bodyIdx
-								// stays 0 and all children are removed.
+								// stays -1 and no children are removed.
 								for (int i = 0; i < _SDEmailNode.ChildNodes.Count; i++)
 								{
 									if (_SDEmailNode.ChildNodes[i].InnerText.Contains(emailDisplayName))
