@@ -79,7 +79,7 @@ namespace ServiceDesk.ProcessEmail
         {
           if ( ( Condition == ConditionType.IsEmpty ) || ( Condition == ConditionType.IsNotEmpty ) )
           {
-            result = true;
+            result = ( Condition == ConditionType.IsNotEmpty );
           }
           else
           {
