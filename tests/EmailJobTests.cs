@@ -159,6 +159,18 @@ namespace ServiceDesk.Tests
         }
 
         [Fact]
+        public void MailWhoseBodyEndsInAnEqualsSignAfterATildeBecomesATicket()
+        {
+            string desk, login = DeskAndReader(out desk);
+            decimal reader = Db.Scalar<decimal>("SELECT id FROM kasadmin.SDEmailConfigure WHERE hostLoginName = @l", "@l", login);
+            mail.Deliver(login, "1.eml", Eml("Ann Lee <ann@example.com>", login, "Backup size", "Size ~ 2 GB, limit =", desk + ".1@example.com"));
+
+            string output = Send("HandleEmlReader", reader.ToString());
+
+            Assert.True(Number(desk, "Backup size") != null, output);
+        }
+
+        [Fact]
         public void IncomingFolderMailBecomesATicketOfTheAddressedReader()
         {
             string desk, login = DeskAndReader(out desk);

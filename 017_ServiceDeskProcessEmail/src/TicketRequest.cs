@@ -374,15 +374,15 @@ namespace ServiceDesk.ProcessEmail
                         if (attachmentType.StartsWith("image"))
                         {
                             bodyAttachments.Append("<br/>Attached Image:<br/><img src=\"");
-                            bodyAttachments.Append(attachment.Name);
+                            bodyAttachments.Append(HttpUtility.HtmlEncode(attachment.Name));
                             bodyAttachments.Append("\"/>");
                         }
                         else
                         {
                             bodyAttachments.Append("<br/>Attachment: <a target='blank' href=\"");
-                            bodyAttachments.Append(attachment.Name);
+                            bodyAttachments.Append(HttpUtility.HtmlEncode(attachment.Name));
                             bodyAttachments.Append("\">");
-                            bodyAttachments.Append(attachmentName);
+                            bodyAttachments.Append(HttpUtility.HtmlEncode(attachmentName));
                             bodyAttachments.Append("</a>");
                         }
                     }
@@ -440,7 +440,7 @@ namespace ServiceDesk.ProcessEmail
                 incident.Summary = ReplaceFields(receiptContext.Subject, incident.ServiceDeskDefinition,
                     receiptContext,_PartitionId);
 
-                if (String.IsNullOrEmpty(receiptContext.Organization))
+                if (!String.IsNullOrEmpty(receiptContext.Organization))
                 {
                     incident.Organization = receiptContext.Organization;
                 }
@@ -1115,7 +1115,7 @@ namespace ServiceDesk.ProcessEmail
                 value = null;
                 pos = pos2 + 1;
                 pos2 = text.IndexOf("=", pos2);
-                if (pos2 > 0)
+                if (pos2 > 0 && pos2 + 1 < text.Length)
                 {
                     // let's get the name of the ~ variable
                     name_str = text.Substring(pos,pos2-pos).ToLower();
