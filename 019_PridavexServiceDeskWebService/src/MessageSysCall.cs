@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
+using System.Text.RegularExpressions;
 using PridavexWS;
 
 namespace Pridavex.ServiceDesk.WebService
@@ -200,9 +201,9 @@ namespace Pridavex.ServiceDesk.WebService
 			global::ServiceDesk.Common.CommonFunctions.LogDebug(1, logResult);
 
 			// The request is logged before this rewrite, so the debug log holds the text as
-			// received and the bus gets the rewritten form. The match is case-sensitive and looks
-			// only at the encoded "&lt;script" form.
-			dataJson = dataJson.Replace("&lt;script", "&lt;p").Replace("&lt;/script", "&lt;/p");
+			// received and the bus gets the rewritten form. The match ignores case and covers both
+			// the encoded "&lt;script" form and the raw "<script" form.
+			dataJson = Regex.Replace(dataJson, "(&lt;|<)(/?)script", "${1}${2}p", RegexOptions.IgnoreCase);
 
 			var header = Util.SerializeObject(req._Hheader);
 			var msg = Util.SendMessage(dataJson, "ServiceDeskApi",
@@ -233,8 +234,8 @@ namespace Pridavex.ServiceDesk.WebService
 			global::ServiceDesk.Common.CommonFunctions.LogDebug(1, logResult);
 
             // Same rewrite as AddIncident: the logged text is the raw request, the sent text has
-            // encoded script tags turned into paragraph tags.
-            dataJson = dataJson.Replace("&lt;script", "&lt;p").Replace("&lt;/script", "&lt;/p");
+            // script tags, encoded or raw and in any case, turned into paragraph tags.
+            dataJson = Regex.Replace(dataJson, "(&lt;|<)(/?)script", "${1}${2}p", RegexOptions.IgnoreCase);
 
 			var header = Util.SerializeObject(req._Hheader);
 			// The bus reply is discarded; the response returned is always the newly built, empty

@@ -238,7 +238,7 @@ namespace Pridavex.ServiceDesk.WebService
                 String requestStr = PridavexWS.Util.SerializeObject(req.AddSDIncident);
                 String logString = String.Format("QueueAddIncident {0}: {1}", req.GetType().ToString(), (string.IsNullOrEmpty(requestStr)) ? "Request is null" : requestStr);
                 global::ServiceDesk.Common.CommonFunctions.LogDebug(1, logString);
-                requestStr = requestStr.Replace("&lt;script", "&lt;p").Replace("&lt;/script", "&lt;/p");
+                requestStr = System.Text.RegularExpressions.Regex.Replace(requestStr, "(&lt;|<)(/?)script", "${1}${2}p", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                 requestModel.xmlCommand = requestStr;
                 requestModel.subject = req.AddSDIncident.Summary;
                 requestModel.submitterName = req.AddSDIncident.Submitter;
