@@ -59,7 +59,7 @@ namespace Pridavex.Context.SDIncidents
                 // We appear not to have an e-mail address.
                 // Perhaps we have a sloppy separator such as a space.
 
-                // #1959. No address available.
+                // No address available.
                 return new EmailAddress("", line.Trim());
             }
 
@@ -106,7 +106,7 @@ namespace Pridavex.Context.SDIncidents
         //Used to generate mass notes. for conditional fields and email rules.
         public static void UpdateNoteText(decimal partitionId, decimal deskId, StringBuilder sb, string fieldName, string sValueOld, string sValueNow)
         {
-            //#2075 add in offset here. turn them to local dates for notes.
+            // add in offset here. turn them to local dates for notes.
             sValueNow = TimeZoneTools.ApplySDOffset(partitionId, sValueNow, deskId, fieldName);
             // Both values get the same desk offset before they are compared, so dates are compared
             // and reported in local form.
@@ -119,7 +119,7 @@ namespace Pridavex.Context.SDIncidents
             }
             else if (string.IsNullOrEmpty(sValueOld) && !string.IsNullOrEmpty(sValueNow))
             {
-                //#2456 - keep a wall.
+                // keep a wall.
                 if (sValueNow.Length >= 50)
                 {
                     sb.Append(Util.GetMessage("FieldAddedLarge", fieldName));
@@ -136,7 +136,6 @@ namespace Pridavex.Context.SDIncidents
             else if (!sValueOld.Equals(sValueNow))
             {
                 /**
-                 * #2109.
                  * Number > db will have the value 10.0000000000
                  * The def of Number on Kx will have Precision=20, Scale=10.
                  * Now the conditional action has set "10" (not the "10.000000") to the number on Kx.
@@ -161,7 +160,7 @@ namespace Pridavex.Context.SDIncidents
                     return;
                 }
 
-                //#2456 keep a wall.
+                // keep a wall.
                 if (sValueNow.Length >= 50 || sValueOld.Length >= 50)
                 {
                     sb.Append(Util.GetMessage("FieldChangedLarge", fieldName));
@@ -193,15 +192,14 @@ namespace Pridavex.Context.SDIncidents
             coverage = new Dictionary<DayOfWeek, HoursCovered>();
             this.policyRuleFK = policyRuleFK;
             this.partitionId = _partitionId;
-            //#2357
             timeZoneOffsetName = CoverageDataProvider.GetTimeZoneOffsetNamePerPolicy(policyRuleFK);
             tziCoverageOffset = TimeZoneTools.GetTimeZoneInfo(partitionId, timeZoneOffsetName);
         }
 
-        //#2518 don't overlap.
+        // don't overlap.
         public void AddHoursCovered(HoursCovered hc)
         {
-            //#2357 DateTime for service desk time zone offset.
+            // DateTime for service desk time zone offset.
             // NOTE: tzSD applied in constructor. We can then use that for all later values
 
             var dateTimePolicyNow = TimeZoneInfo.ConvertTime(DateTime.Now, TimeZoneInfo.Local, tziCoverageOffset);
@@ -250,7 +248,6 @@ namespace Pridavex.Context.SDIncidents
                     coverage[DayOfWeek.Saturday] = hc;
                     break;
 
-                //#2602
                 case DaysCovered.Holidays:
                     // rule defined in 2.4.2.16- # 11
                     if (hc.HolidayEnd.Date >= dateTimePolicyNow.Date)
@@ -271,7 +268,7 @@ namespace Pridavex.Context.SDIncidents
                         {
                             holidays = new List<HoursCovered>();
                         }
-                        //#2604 only one holiday with this Ref. 
+                        // only one holiday with this Ref. 
                         // Existing code in dataprovider blocks the creation of new ones. no need to delete old ones from the table.
                         bool foundit = false;
                         HoursCovered hcOrig = hc;
@@ -283,7 +280,7 @@ namespace Pridavex.Context.SDIncidents
                             if (!string.IsNullOrEmpty(hcInList.Ref) && hcInList.Ref.Equals(hcOrig.Ref))
                             {
                                 foundit = true;
-                                //#2604 Replace contents with the update.
+                                // Replace contents with the update.
                                 hcInList.HolidayEnd = hcOrig.HolidayEnd;
                                 hcInList.HolidayStart = hcOrig.HolidayStart;
                                 hcInList.TimeEnd = hcOrig.TimeEnd;
@@ -380,7 +377,7 @@ namespace Pridavex.Context.SDIncidents
         /// <returns></returns>
         public TimeSpan GetTimeRemainingInCoverage(DateTime dueDate, bool iHaveHolidays)
         {
-            // #2357 incoming DateTime (local) to seconds
+            // incoming DateTime (local) to seconds
             DateTime dueDateSD = TimeZoneInfo.ConvertTime(dueDate, TimeZoneInfo.Local, tziCoverageOffset);
             TimeSpan timeRemainingInCoverage = TimeSpan.Zero;
 
@@ -434,11 +431,10 @@ namespace Pridavex.Context.SDIncidents
         /// <param name="when">Current time without time offset(Sdk time zone preference).</param>
         /// <param name="interval">A Timespan added to the end of the coverage time</param>
         /// <returns></returns>
-        //-sd-493 and-502  
         public DateTime GetNextBusinessDay(DateTime when, TimeSpan interval, bool iHaveHolidays)
         {
             TimeSpan deltaTime = TimeSpan.Zero;
-            // #2357 converts incoming to Sdk time zone preference
+            // converts incoming to Sdk time zone preference
             DateTime nextTime = TimeZoneInfo.ConvertTime(when, TimeZoneInfo.Local, tziCoverageOffset);
             // Stops the loop when a whole year passes without any covered day.
             DateTime limit = nextTime.AddYears(1);
@@ -492,9 +488,9 @@ namespace Pridavex.Context.SDIncidents
         public DateTime GetNextTime(DateTime timeOfIncident, TimeSpan interval, decimal deskId, bool iHaveHolidays)
         {
             CommonFunctions.LogDebug(partitionId, "Start GetNextTime: TimeOfIncident, {0}, interval {1}", timeOfIncident, interval);
-            //#2235 we need the pTZI depending on dOffsetName, which is dependant on desk Id
+            // we need the pTZI depending on dOffsetName, which is dependant on desk Id
             TimeZoneInfo tzi = TimeZoneTools.GetTimeZoneInfo(partitionId, timeZoneOffsetName);
-            // #2357 -adding overall time zone preference - local(sd) to coverage(user)
+            // adding overall time zone preference - local(sd) to coverage(user)
             DateTime nextTime = TimeZoneInfo.ConvertTime(timeOfIncident, TimeZoneInfo.Local, tzi);
             // The one-year limit stops the loop when no day ever yields covered hours, for example
             // when every day is marked as not covered, so the interval could never shrink to zero.
@@ -509,7 +505,7 @@ namespace Pridavex.Context.SDIncidents
             do
             {
                 TimeSpan deltaTime = TimeSpan.Zero;
-                //#2357 uses nextTime (no local to SD)
+                // uses nextTime (no local to SD)
                 HoursCovered hoursCoverd = this.GetHoursCovered(nextTime, iHaveHolidays);
                 CommonFunctions.LogDebug(partitionId, "GetNextTime {0}, TimeStart {1} {0}" +
                     "TimeEnd {2} {0}" +
@@ -618,7 +614,7 @@ namespace Pridavex.Context.SDIncidents
                 }
             } while (interval > TimeSpan.Zero);
 
-            //#2357 -time back to local(executing server).
+            // time back to local(executing server).
             CommonFunctions.LogDebug(partitionId, "GetNextTime: End nextTime (in Coverage TZ) {0}", nextTime);
             // The result is worked out in the policy's time zone and converted back to server
             // local time before returning, so callers get the same zone they passed in.

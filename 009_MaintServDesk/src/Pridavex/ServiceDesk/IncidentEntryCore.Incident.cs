@@ -23,7 +23,6 @@ namespace Pridavex.ServiceDesk
 
 			if(Pridavex.AppFoundation.Common.SysLog.IsDebugEnabled(ServiceDeskLogs.ServiceDesk, host.PartitionID))
 			{
-				// Bug # 20365
 				// Create a stopwatch and start it.
 				oClock					= new Stopwatch();
 				oClock.Start();
@@ -327,7 +326,7 @@ namespace Pridavex.ServiceDesk
 		/// </summary>
 		protected void UpdateCustomFields(Incident incident)
 		{
-            // Bug #16687 make sure all fields are filled for new incidents
+            // make sure all fields are filled for new incidents
             if (sessionData.CustomFieldValues != null)
             {
                 string missingRequired = string.Empty;
@@ -401,7 +400,6 @@ namespace Pridavex.ServiceDesk
 
 			if(Pridavex.AppFoundation.Common.SysLog.IsDebugEnabled(ServiceDeskLogs.ServiceDesk, host.PartitionID))
 			{
-				// Bug # 20365
 				// Create a stopwatch and start it.
 				oClock					= new Stopwatch();
 				oClock.Start();

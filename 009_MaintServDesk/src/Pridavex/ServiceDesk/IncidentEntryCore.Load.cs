@@ -750,7 +750,7 @@ namespace Pridavex.ServiceDesk
                         {
                             value = value.ToLower();
                         }
-                        // Fix for #101027-Default value is not set for Date picker field
+                        // Default value is not set for Date picker field
                         else if ((cft.FieldFormat == FieldFormat.Date) && string.IsNullOrEmpty(value))
                         {
                             value = "!NULL!";
