@@ -72,7 +72,7 @@ namespace ServiceDesk.Procedures.ManageProcedures
 
 				var _session = PresentationSessionManager.Instance.GetPresentationSession(_webWindowId);
 				int CultureId = _session.CurrentCultureInfo.LCID;
-				int langId = CommonFunctions.GetLangID((int)CultureId);
+				int langId = CommonFunctions.GetLangID(CultureId);
 
 				// Keys are matched without regard to case, and every key yields a list in the
 				// response, including unknown ones.

@@ -70,7 +70,6 @@ namespace ServiceDesk.Operations.Tickets.Dialogs
                     input.userId = hermes.HermesHeader.UserName;
                     input.partitionId = this.PartitionId;
                     input.XmlCommand = ""; // for ID's only (no list)
-                    IncidentDeleteCmnd incidentsDeleteCommand = input;
                     StringBuilder xmlBuilder = new StringBuilder();
 
 
@@ -78,7 +77,7 @@ namespace ServiceDesk.Operations.Tickets.Dialogs
                     XmlWriterSettings settings = new XmlWriterSettings();
                     settings.OmitXmlDeclaration = true;
                     XmlWriter xmlWriter = XmlWriter.Create(xmlBuilder, settings);
-                    sessionSerializer.Serialize(xmlWriter, incidentsDeleteCommand);
+                    sessionSerializer.Serialize(xmlWriter, input);
                     xmlWriter.Close();
 
                     this.SendMessage(xmlBuilder.ToString(), "MaintServDesk", "Pridavex.ServiceDesk.Core", "DeleteTimeTrackingEntries");

@@ -92,14 +92,14 @@ namespace Pridavex.ServiceDesk
         /// </summary>
         public WorkOrderActivity(SqlDataReader reader)
         {
-            id = (decimal)reader.GetDecimal(0);
-            summary = (string)reader.GetString(1);
-            resourceTypeName = (string)reader.GetString(2);
-            resourceTypeID = (decimal)reader.GetDecimal(3);
+            id = reader.GetDecimal(0);
+            summary = reader.GetString(1);
+            resourceTypeName = reader.GetString(2);
+            resourceTypeID = reader.GetDecimal(3);
 
             if (!reader.IsDBNull(4))
             {
-                activityTypeName = (string)reader.GetString(4);
+                activityTypeName = reader.GetString(4);
             }
 
             if (!reader.IsDBNull(5))
@@ -107,13 +107,13 @@ namespace Pridavex.ServiceDesk
                 decimal temp = reader.GetDecimal(5);
                 // A zero activity type ID is treated the same as NULL and leaves ActivityTypeID
                 // null.
-                if (temp != (decimal)0)
+                if (temp != 0)
                 {
-                    activityTypeID = (decimal)temp;
+                    activityTypeID = temp;
                 }
             }
 
-            defaultRate = (decimal)reader.GetDecimal(6);
+            defaultRate = reader.GetDecimal(6);
         }
 
         public decimal ID
