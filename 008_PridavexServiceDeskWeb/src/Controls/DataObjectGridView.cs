@@ -101,7 +101,7 @@ namespace Pridavex.ServiceDesk.Web.Controls
         /// <summary>
         /// Handler list for GridColumnsCreated, raised once the custom column set has been built.
         /// </summary>
-        private ColumnsCreatedEventHandler h;
+        private ColumnsCreatedEventHandler gridColumnsCreated;
         private bool noHyperlinkOnKeyfield;
         public event ColumnsCreatedEventHandler GridColumnsCreated
         {
@@ -109,26 +109,26 @@ namespace Pridavex.ServiceDesk.Web.Controls
           // in between.
           add
           {
-            ColumnsCreatedEventHandler handler = h;
+            ColumnsCreatedEventHandler handler = gridColumnsCreated;
             ColumnsCreatedEventHandler comparand;
             do
             {
               comparand = handler;
-              ColumnsCreatedEventHandler combinedInstance = (ColumnsCreatedEventHandler) Delegate.Combine((Delegate) comparand, (Delegate) value);
-              handler = System.Threading.Interlocked.CompareExchange<ColumnsCreatedEventHandler>(ref h, combinedInstance, comparand);
+              ColumnsCreatedEventHandler combinedInstance = (ColumnsCreatedEventHandler) Delegate.Combine(comparand, value);
+              handler = System.Threading.Interlocked.CompareExchange<ColumnsCreatedEventHandler>(ref gridColumnsCreated, combinedInstance, comparand);
             }
             while (handler != comparand);
           }
           // Lock-free remove, retried the same way as add.
           remove
           {
-            ColumnsCreatedEventHandler handler = h;
+            ColumnsCreatedEventHandler handler = gridColumnsCreated;
             ColumnsCreatedEventHandler comparand;
             do
             {
               comparand = handler;
-              ColumnsCreatedEventHandler combinedInstance = (ColumnsCreatedEventHandler) Delegate.Remove((Delegate) comparand, (Delegate) value);
-              handler = System.Threading.Interlocked.CompareExchange<ColumnsCreatedEventHandler>(ref h, combinedInstance, comparand);
+              ColumnsCreatedEventHandler combinedInstance = (ColumnsCreatedEventHandler) Delegate.Remove(comparand, value);
+              handler = System.Threading.Interlocked.CompareExchange<ColumnsCreatedEventHandler>(ref gridColumnsCreated, combinedInstance, comparand);
             }
             while (handler != comparand);
           }
@@ -427,9 +427,9 @@ namespace Pridavex.ServiceDesk.Web.Controls
             returnValue.CopyTo(dataControlFields);
 
             // Subscribers get a copy of the columns as an array.
-            if (h != null)
+            if (gridColumnsCreated != null)
             {
-                h(this, new ColumnsCreatedEventArgs(dataControlFields));
+                gridColumnsCreated(this, new ColumnsCreatedEventArgs(dataControlFields));
             }
             return returnValue;
         }
