@@ -152,7 +152,7 @@ namespace Pridavex.Context.SDIncidents
 						dtActivityTarget.Rows.Add( actRowNew );
 					nRowsAffected++;
 					// Update incident activity for notes after LastActivity
-					int nKounter = 0;
+					int nActivitiesMoved = 0;
 
 					foreach( DataRow drActivity in dtActivityTarget.Rows )
 					{
@@ -163,11 +163,11 @@ namespace Pridavex.Context.SDIncidents
  						{
 							actRowNew.BeginEdit();
 							actRowNew.sdIncidentFK = drIncidentNew.id;
-							++nKounter;
+							++nActivitiesMoved;
 							actRowNew.EndEdit();
 						}
 					}
-					nRowsAffected += nKounter;
+					nRowsAffected += nActivitiesMoved;
 
 					// Copy cxSDIncidents.AddNote()
 					actRowNew = NewActivityRow( dtActivityTarget, drIncidentOld, dt, String.Concat( Util.GetMessage("AutoNote"), CRLF, Util.GetMessage( "SplitInto", drIncidentNew._ref  ) ), false, false );

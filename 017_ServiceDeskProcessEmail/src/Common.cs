@@ -200,12 +200,12 @@ namespace ServiceDesk.ProcessEmail
         {
             List<EmailReader> readers = new List<EmailReader>();
 
-            Pridavex.Model.Interaction.DataObject cmps = ProcessEmailDataProvider.GetEmailReaders(true, PartitionId);
-            if (cmps != null)
+            Pridavex.Model.Interaction.DataObject readerRecords = ProcessEmailDataProvider.GetEmailReaders(true, PartitionId);
+            if (readerRecords != null)
             {
-                foreach (var xmlReader in cmps.DataRecord)
+                foreach (var readerRecord in readerRecords.DataRecord)
                 {
-                    readers.Add(new EmailReader(xmlReader));
+                    readers.Add(new EmailReader(readerRecord));
                 }
             }
             return readers;

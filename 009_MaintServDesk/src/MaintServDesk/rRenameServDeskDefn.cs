@@ -57,9 +57,9 @@ namespace MaintServDesk {
 			} else if (fieldName.Equals("serv_desk_id")) {
 				// Only the first marked row of the desk list is used; with none marked the name is
 				// empty.
-				var namesOfRowsFlaggedForDelete = GetMarkedItems("vbo_OrgServDeskDefns_List");
+				var markedDeskNames = GetMarkedItems("vbo_OrgServDeskDefns_List");
 				var sName = String.Empty;
-				foreach (var eachName in namesOfRowsFlaggedForDelete) {
+				foreach (var eachName in markedDeskNames) {
 					sName = eachName;
 					break;
 				}
@@ -67,12 +67,12 @@ namespace MaintServDesk {
 				ADODataManager.AddParameter( "@PartitionID", SqlDbType.Decimal, ParameterDirection.Input, 26, PartitionID );
 				// The cast to decimal throws when no desk with that name exists in the partition,
 				// since ExecuteScalar then returns null.
-				decimal countHits = (decimal) ADODataManager.ExecuteScalar( "SELECT id FROM kasadmin.orgServDeskDefn WHERE ref=@ServDeskName AND PartitionID=@PartitionID", CommandType.Text );
-				return countHits;
+				decimal deskId = (decimal) ADODataManager.ExecuteScalar( "SELECT id FROM kasadmin.orgServDeskDefn WHERE ref=@ServDeskName AND PartitionID=@PartitionID", CommandType.Text );
+				return deskId;
 			} else if (fieldName.Equals("old_serv_desk_name")) {
-				var namesOfRowsFlaggedForDelete = GetMarkedItems("vbo_OrgServDeskDefns_List");
+				var markedDeskNames = GetMarkedItems("vbo_OrgServDeskDefns_List");
 				var sItem = String.Empty;
-				foreach (var eachName in namesOfRowsFlaggedForDelete) {
+				foreach (var eachName in markedDeskNames) {
 					sItem = eachName;
 					break;
 				}

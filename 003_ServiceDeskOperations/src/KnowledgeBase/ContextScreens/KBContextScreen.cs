@@ -108,8 +108,8 @@ namespace ServiceDesk.Operations.KnowledgeBase.ContextScreens
                 {
                     var fv = new Pridavex.Model.Interaction.FilterView { name = this.TranslateValue("-- No View --"), value = "0" };
                     mo.FilterView.Add(fv);
-                    DataObject svs = SDViewsDataProvider.GetSDViews(AdminId, PartitionId, Convert.ToDecimal(hermes.HermesHeader.RoleID), "KnowledgeBase_List");
-                    foreach (DataRecord dr in svs.DataRecord)
+                    DataObject sdViews = SDViewsDataProvider.GetSDViews(AdminId, PartitionId, Convert.ToDecimal(hermes.HermesHeader.RoleID), "KnowledgeBase_List");
+                    foreach (DataRecord dr in sdViews.DataRecord)
                     {
                         fv = new Pridavex.Model.Interaction.FilterView { name = dr.FindValue<string>("ref"), value = dr.FindValue<string>("ID") };
                         mo.FilterView.Add(fv);
@@ -144,11 +144,11 @@ namespace ServiceDesk.Operations.KnowledgeBase.ContextScreens
                     decimal.TryParse(vchosen, out viewID);
                     var curFilterSpecField= new Dictionary<string, string>();
                     filterSpec = ContextFiltersDataProvider.GetViewFilter(viewID, out curFilterSpecField);
-                    foreach (var fff in curFilterSpecField)
+                    foreach (var filterSpecField in curFilterSpecField)
                     {                        
-                        if (fff.Value.ToLower() == "disabled")
+                        if (filterSpecField.Value.ToLower() == "disabled")
                         {
-                            switch (fff.Key.ToLower())
+                            switch (filterSpecField.Key.ToLower())
                             {
                                 case "status":
                                 case "priority":
@@ -157,10 +157,10 @@ namespace ServiceDesk.Operations.KnowledgeBase.ContextScreens
                                 case "stage":
                                 case "policyref":
                                 case "assignee":
-                                    if (mo.Find<ConstrainedStringField>(fff.Key) != null)
+                                    if (mo.Find<ConstrainedStringField>(filterSpecField.Key) != null)
                                     {
 #pragma warning disable 612,618
-                                        mo.Find<ConstrainedStringField>(fff.Key).filterable = FilterChoice.disabled;
+                                        mo.Find<ConstrainedStringField>(filterSpecField.Key).filterable = FilterChoice.disabled;
 #pragma warning restore 612,618
                                     }
                                     break;
@@ -168,10 +168,10 @@ namespace ServiceDesk.Operations.KnowledgeBase.ContextScreens
                                 case "staffid":
                                 case "submittername":
                                 case "owner":
-                                    if (mo.Find<StringField>(fff.Key) != null)
+                                    if (mo.Find<StringField>(filterSpecField.Key) != null)
                                     {
 #pragma warning disable 612,618
-                                        mo.Find<StringField>(fff.Key).filterable = FilterChoice.disabled;
+                                        mo.Find<StringField>(filterSpecField.Key).filterable = FilterChoice.disabled;
 #pragma warning restore 612,618
                                     }
                                     break;

@@ -300,9 +300,9 @@ namespace ServiceDesk.Operations.SearchAll.ContextScreens
         [Pridavex.AppFoundation.Presentation.ConstrainedStringDataHandler("SearchIncidents", "servicedeskname", ConstrainedStringDataEventType.Update)]
         private Pridavex.Model.Interaction.FieldValidValueCollection ServiceDeskNameFVV()
         {
-            Pridavex.Model.Interaction.FieldValidValueCollection fvvds = DesksDataProvider.GetDesksFVV(PartitionId, SessionId, hermes.HermesHeader.ScopeID, 'Y');
+            Pridavex.Model.Interaction.FieldValidValueCollection fvvCol = DesksDataProvider.GetDesksFVV(PartitionId, SessionId, hermes.HermesHeader.ScopeID, 'Y');
 
-            return fvvds;
+            return fvvCol;
         } 
         #endregion
 

@@ -542,7 +542,7 @@ namespace Pridavex.ServiceDesk
                         this.sessionData.sNote = this.sessionData.sNote + noteTemplate;
                         this.sessionData.IsDirty = true;
 
-                        DataField dtField = (DataField)this.FindDataField("txtNote");
+                        DataField dtField = (DataField)this.FindDataField(FieldNoteText);
 
                         if (dtField != null)
                         {

@@ -1025,7 +1025,7 @@ namespace Pridavex.ServiceDesk
                     {
                         // Deleted notes are also sent as a separate XML delete command (written
                         // without an XML declaration) alongside the update.
-                        global::ServiceDesk.Common.Models.IncidentDeleteCmnd incidentDieCmd = new global::ServiceDesk.Common.Models.IncidentDeleteCmnd() {
+                        global::ServiceDesk.Common.Models.IncidentDeleteCmnd incidentDeleteCmd = new global::ServiceDesk.Common.Models.IncidentDeleteCmnd() {
                                                      Incidents = null,
                                                      Notes = deletedIds.ToArray(),
                                                      sessionId = host.SessionID,
@@ -1038,7 +1038,7 @@ namespace Pridavex.ServiceDesk
                         System.Xml.XmlWriterSettings xmlSettings = new System.Xml.XmlWriterSettings();
                         xmlSettings.OmitXmlDeclaration = true;
                         System.Xml.XmlWriter xmlWriter = System.Xml.XmlWriter.Create(sb, xmlSettings);
-                        xmlSerializer.Serialize(xmlWriter, incidentDieCmd);
+                        xmlSerializer.Serialize(xmlWriter, incidentDeleteCmd);
                         xmlWriter.Close();
                         sDeletedNotePacket = sb.ToString();
                     }

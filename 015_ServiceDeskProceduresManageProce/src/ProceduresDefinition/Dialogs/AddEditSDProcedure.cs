@@ -86,7 +86,7 @@ namespace ServiceDesk.Procedures.ManageProcedures.ProceduresDefinition.Dialogs
 
             //Get the marked folder Id from the marked object
             MarkedObject mo = null;
-            ProcedureType procttpe = ProcedureType.SHARED_CS;
+            ProcedureType procedureType = ProcedureType.SHARED_CS;
             // The first marked tree list that is found decides the procedure kind, so the order of
             // these lookups matters; if none is found the kind ends as SHARED_SCHEDULED and mo
             // stays null.
@@ -94,27 +94,27 @@ namespace ServiceDesk.Procedures.ManageProcedures.ProceduresDefinition.Dialogs
             if (mo == null)
             {
                 mo = MarkedObjects.Find("sbo_treePresNoteProcedures_List");
-                procttpe = ProcedureType.SHARED_DS;
+                procedureType = ProcedureType.SHARED_DS;
                 if (mo == null)
                 {
                     mo = MarkedObjects.Find("sbo_treePresRecDupProcedures_List");
-                    procttpe = ProcedureType.AUDIT_PROCEDURE;
+                    procedureType = ProcedureType.AUDIT_PROCEDURE;
                     if (mo == null)
                     {
                         mo = MarkedObjects.Find("sbo_treePresRecMapProcedures_List");
-                        procttpe = ProcedureType.RECONSIDERATION_PROCEDURE;
+                        procedureType = ProcedureType.RECONSIDERATION_PROCEDURE;
                         if (mo == null)
                         {
                             mo = MarkedObjects.Find("sbo_treePresGoalProcedures_List");
-                            procttpe = ProcedureType.GOAL_PROCEDURE;
+                            procedureType = ProcedureType.GOAL_PROCEDURE;
                             if (mo == null)
                             {
                                 mo = MarkedObjects.Find("sbo_treePresEscProcedures_List");
-                                procttpe = ProcedureType.ESCALATION_PROCEDURE;
+                                procedureType = ProcedureType.ESCALATION_PROCEDURE;
                                 if (mo == null)
                                 {
                                     mo = MarkedObjects.Find("sbo_treePresSharedSDProcedures_List");
-                                    procttpe = ProcedureType.SHARED_SCHEDULED;
+                                    procedureType = ProcedureType.SHARED_SCHEDULED;
                                 }
                             }
                         }
@@ -143,7 +143,7 @@ namespace ServiceDesk.Procedures.ManageProcedures.ProceduresDefinition.Dialogs
             {
                 // The values are joined into the string unescaped, so an id or kind containing a
                 // quote would break the object the editor receives.
-                ctr.flashVars = "{serverUrl:'/vsapres/Web20/providers/ServiceDeskProcedureProvider.ashx', userPrefsStateUrl:'/vsapres/web20/providers/stateprovider.ashx', logLevel :'debug', initSDType:'"+procttpe.ToString()+"', parentFolderId:'" + parentId + "', nodeId : '" + folderId + "', partitionId:'" + PartitionId + "' }";
+                ctr.flashVars = "{serverUrl:'/vsapres/Web20/providers/ServiceDeskProcedureProvider.ashx', userPrefsStateUrl:'/vsapres/web20/providers/stateprovider.ashx', logLevel :'debug', initSDType:'"+procedureType.ToString()+"', parentFolderId:'" + parentId + "', nodeId : '" + folderId + "', partitionId:'" + PartitionId + "' }";
             }
         }
 
