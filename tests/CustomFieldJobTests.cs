@@ -56,7 +56,10 @@ namespace ServiceDesk.Tests
                 Jobs.AddCustomField(pid, desk, deskRef, "Cost", "Amt", 1);
                 Jobs.AddCustomField(pid, desk, deskRef, "Site", "String", 2);
                 Jobs.AddCustomField(pid, desk, deskRef, "Notes", "RichText", 3);
-                decimal ticket = Jobs.AddTicket(pid, desk, null), bare = Jobs.AddTicket(pid, desk, null);
+                // A ticket whose XML does not read (no namespace) is skipped; the ones after it are still migrated.
+                decimal unread = Jobs.AddTicket(pid, desk, null), ticket = Jobs.AddTicket(pid, desk, null), bare = Jobs.AddTicket(pid, desk, null);
+                Db.Exec("UPDATE kasadmin.SDIncident SET customFields = @xml WHERE id = @id", "@id", unread, "@xml",
+                    "<CustomFields><Field fieldName=\"Site\">Paris</Field></CustomFields>");
                 Db.Exec("UPDATE kasadmin.SDIncident SET customFields = @xml WHERE id = @id", "@id", ticket, "@xml",
                     "<CustomFields xmlns=\"http://www.pridavex.com/vsa/2007/12/ServiceDeskDefinition.xsd\">" +
                     "<Field fieldName=\"Cost\">12.5</Field><Field fieldName=\"Site\">" + new string('x', 250) + "</Field>" +
@@ -70,27 +73,6 @@ namespace ServiceDesk.Tests
                 Assert.Equal("long text", Db.Scalar<string>("SELECT Blob1 FROM JALDETRO.CustomFieldsValuesBlob WHERE entityId = @id", "@id", ticket));
                 Assert.Equal(desk, Db.Scalar<decimal>("SELECT deskId FROM JALDETRO.CustomFieldsValues WHERE entityId = @id", "@id", ticket));
                 Assert.Equal(0, Db.Scalar<int>("SELECT COUNT(*) FROM JALDETRO.CustomFieldsValues WHERE entityId = @id", "@id", bare));
-            }
-        }
-
-        [Fact]
-        public void TicketCustomFieldMigrationGoesOnPastATicketWhoseXmlDoesNotRead()
-        {
-            using (new TempXmlRoot())
-            {
-                decimal pid = Jobs.NewPartition();
-                string deskRef = "Unread" + pid;
-                decimal desk = Jobs.AddDesk(pid, deskRef);
-                Jobs.AddCustomField(pid, desk, deskRef, "Site", "String", 1);
-                decimal unread = Jobs.AddTicket(pid, desk, null), ticket = Jobs.AddTicket(pid, desk, null);
-                Db.Exec("UPDATE kasadmin.SDIncident SET customFields = @xml WHERE id = @id", "@id", unread, "@xml",
-                    "<CustomFields><Field fieldName=\"Site\">Paris</Field></CustomFields>");
-                Db.Exec("UPDATE kasadmin.SDIncident SET customFields = @xml WHERE id = @id", "@id", ticket, "@xml",
-                    "<CustomFields xmlns=\"http://www.pridavex.com/vsa/2007/12/ServiceDeskDefinition.xsd\"><Field fieldName=\"Site\">Berlin</Field></CustomFields>");
-
-                Jobs.Send("HandleTicketCustomFieldMigration", pid.ToString());
-
-                Assert.Equal("Berlin", Db.Scalar<string>("SELECT String1 FROM JALDETRO.CustomFieldsValues WHERE entityId = @id", "@id", ticket));
             }
         }
     }
