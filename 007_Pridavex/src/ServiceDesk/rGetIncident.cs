@@ -135,7 +135,8 @@ namespace Pridavex.ServiceDesk
                                     }
                                 }
 
-                                if (uriString.StartsWith(vsaUrlRoot, StringComparison.InvariantCultureIgnoreCase))
+                                bool onVsaUrlRoot = uriString.StartsWith(vsaUrlRoot, StringComparison.InvariantCultureIgnoreCase);
+                                if (onVsaUrlRoot)
                                 {
                                     int index = uriString.IndexOf("/ManagedFiles", StringComparison.InvariantCultureIgnoreCase);
                                     int nextDelim;
@@ -154,8 +155,10 @@ namespace Pridavex.ServiceDesk
                                 {
                                     attachment.Content = Util.ReadFile(uriString, 0);
                                 }
-                                else
+                                else if (onVsaUrlRoot)
                                 {
+                                    // Only the platform's own pages are fetched; a link to any
+                                    // other host stays a link in the text.
                                     WebRequest request = WebRequest.Create(uri);
                                     WebResponse response = request.GetResponse();
                                     MemoryStream ms = new MemoryStream();
