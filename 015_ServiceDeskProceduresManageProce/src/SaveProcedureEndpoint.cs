@@ -197,7 +197,7 @@ namespace ServiceDesk.Procedures.ManageProcedures
                     SDProceduresDataProvider.RenameOldTreeNode(nodeInfo);
                     SDProceduresDataProvider.UpdateProcedure(procId, _req.ProcedureToSave.Name, procedureType, treeNodeFK, description,
                         xmlData);
-                    JALDETROProceduresDataProvider.EditProcedure(procId, _req.ProcedureToSave.JsonSerialize(), DateTime.Now);
+                    JALDETROProceduresDataProvider.EditProcedure(procId, session.HermesHeader.PartitionId.ToDecimal(), _req.ProcedureToSave.JsonSerialize(), DateTime.Now);
                     // delete old xref rows
                     NonQueryCommand deleteXrefCommmand = SDProceduresDataProvider.DeleteTreePresNodeXref(treeNodeFK, session.HermesHeader.PartitionId.ToDecimal());
                     cmds.Enqueue(deleteXrefCommmand);

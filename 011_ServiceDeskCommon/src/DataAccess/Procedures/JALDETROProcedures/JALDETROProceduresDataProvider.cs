@@ -28,13 +28,14 @@ namespace ServiceDesk.Common.DataAccess.Procedures.JALDETROProcedures
         /// Edit proc body
         /// </summary>
         /// <param name="id"></param>
+        /// <param name="partitionID"></param>
         /// <param name="procedureText"></param>
         /// <param name="lastUpdatedDateTime"></param>
-        public static void EditProcedure(decimal id, string procedureText, DateTime lastUpdatedDateTime)
+        public static void EditProcedure(decimal id, decimal partitionID, string procedureText, DateTime lastUpdatedDateTime)
         {
-            // Takes no partition, so the command can match the procedure by id alone. The caller
-            // passes the last-updated time explicitly.
-            var command = new Commands.EditProcedure(id, procedureText, lastUpdatedDateTime);
+            // Both id and partition are passed, so the edit applies only within the given
+            // partition. The caller passes the last-updated time explicitly.
+            var command = new Commands.EditProcedure(id, partitionID, procedureText, lastUpdatedDateTime);
 
             DataHelper.ExecuteNonQuery(command, "JALDETRO");
         }

@@ -6,15 +6,16 @@ namespace ServiceDesk.Common.DataAccess.Procedures.JALDETROProcedures.Commands
 
     public class EditProcedure : NonQueryCommand
     {
-        public EditProcedure(decimal id, string procedureText, DateTime lastUpdatedDateTime)
+        public EditProcedure(decimal id, decimal partitionID, string procedureText, DateTime lastUpdatedDateTime)
         {
             baseCommand.Parameters.AddWithValue("@id", id);
+            baseCommand.Parameters.AddWithValue("@partitionID", partitionID);
             baseCommand.Parameters.AddWithValue("@lastUpdatedDateTime", lastUpdatedDateTime);
             baseCommand.Parameters.AddWithValue("@procedureText", procedureText);
             BaseSqlStatement = @"Update JALDETRO.Procedures 
                                     set procedureText = @procedureText,
                                         lastUpdatedDateTime = @lastUpdatedDateTime
-                                    where id = @id";
+                                    where id = @id and partitionID = @partitionID";
         }
     }
 }
