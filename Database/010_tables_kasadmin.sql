@@ -741,6 +741,7 @@ GO
 CREATE TABLE kasadmin.orgStaff (
     id                  numeric(26,0)  NOT NULL,
     ref                 nvarchar(100)  NOT NULL,
+    codeRef             nvarchar(100)  NULL,
     partitionId         numeric(26,0)  NOT NULL,
     tranId              numeric(26,0)  NOT NULL DEFAULT 0,
     effId               numeric(26,0)  NOT NULL DEFAULT 0,

@@ -162,6 +162,33 @@ namespace ServiceDesk.Tests
         }
 
         [Fact]
+        public void AMachineGroupGivenByGuidMustBelongToTheTicketsOrganizationAndAContactToItsPartition()
+        {
+            string name = "Mg" + Db.NewId() % 100000000;
+            Desk(name);
+            decimal org = Db.NewId(), own = Db.NewId(), foreign = Db.NewId();
+            Db.Exec("INSERT INTO kasadmin.organization (id, ref, partitionId, orgFK) VALUES (@id, @ref, 1, @org)", "@id", Db.NewId(), "@ref", name + "Org", "@org", org);
+            Db.Exec("INSERT INTO dbo.machGroup (machGroupGuid, groupName, orgFK, partitionId) VALUES (@own, 'desks', @org, 1), (@foreign, 'desks', @other, 1)",
+                "@own", own, "@org", org, "@foreign", foreign, "@other", Db.NewId());
+            string request = "<Incident xmlns=\"" + Ns + "\"><ServiceDeskName>" + name + "</ServiceDeskName><Summary>Group</Summary><Status>Open</Status>" +
+                             "<Organization>" + name + "Org</Organization><MachineGroup>desks</MachineGroup><MachineGroupGuid>{0}</MachineGroupGuid></Incident>";
+            string output;
+
+            Assert.Equal(0, Api("rCreateIncident", string.Format(request, own), out output));
+            Assert.NotEqual(0, Api("rCreateIncident", string.Format(request, foreign), out output));
+            Assert.Contains("The machine does not belong to the organization.", output);
+
+            // A contact given without an organization is one of the partition's own staff.
+            decimal ours = Db.NewId(), theirs = Db.NewId();
+            Db.Exec("INSERT INTO kasadmin.orgStaff (id, ref, partitionId) VALUES (@ours, @oursRef, 1), (@theirs, @theirsRef, @p)",
+                "@ours", ours, "@oursRef", "c" + ours, "@theirs", theirs, "@theirsRef", "c" + theirs, "@p", Jobs.NewPartition());
+            request = "<Incident xmlns=\"" + Ns + "\"><ServiceDeskName>" + name + "</ServiceDeskName><Summary>Contact</Summary><Status>Open</Status><OrganizationStaff>c{0}</OrganizationStaff></Incident>";
+            Assert.Equal(0, Api("rCreateIncident", string.Format(request, ours), out output));
+            Assert.NotEqual(0, Api("rCreateIncident", string.Format(request, theirs), out output));
+            Assert.Contains("The contact is not valid for the organization.", output);
+        }
+
+        [Fact]
         public void ChangeTicketSetsStatusAssigneeAndNoteAndAClosedTicketIsRefused()
         {
             string name = "Ch" + Db.NewId() % 100000000;

@@ -1278,7 +1278,7 @@ namespace Pridavex.ServiceDesk
                     else
                     {
                         o = dm.ExecuteScalar(
-                            "SELECT REF FROM kasadmin.orgStaff WITH(NOLOCK) WHERE (ref=@staffRef OR codeRef=@staffRef or staffFullName=@staffRef)",
+                            "SELECT REF FROM kasadmin.orgStaff WITH(NOLOCK) WHERE (ref=@staffRef OR codeRef=@staffRef or staffFullName=@staffRef) AND partitionId=@partitionId",
                             CommandType.Text);
                     }
 
@@ -1306,7 +1306,7 @@ namespace Pridavex.ServiceDesk
                     }
                     else
                     {
-                        o = dm.ExecuteScalar("SELECT REF FROM kasadmin.orgStaff WITH(NOLOCK) WHERE codeRef=@staffRef",
+                        o = dm.ExecuteScalar("SELECT REF FROM kasadmin.orgStaff WITH(NOLOCK) WHERE codeRef=@staffRef AND partitionId=@partitionId",
                             CommandType.Text);
                     }
 
@@ -1342,7 +1342,7 @@ namespace Pridavex.ServiceDesk
                         dm.AddParameter("@machineGroupGuid", SqlDbType.Decimal, ParameterDirection.Input,
                             26, request.MachineGroupGuid);
                         o = dm.ExecuteScalar(
-                            "SELECT machGroupGuid FROM machGroup WITH(NOLOCK) WHERE machGroupGuid=@machineGroupGuid",
+                            "SELECT machGroupGuid FROM machGroup WITH(NOLOCK) WHERE machGroupGuid=@machineGroupGuid AND orgFK=@orgFK",
                             CommandType.Text);
                     }
                     else
@@ -1372,7 +1372,9 @@ namespace Pridavex.ServiceDesk
                 dm.ClearParameterCache();
                 dm.AddParameter("@staffRef", SqlDbType.NVarChar, ParameterDirection.Input, 100,
                     request.OrganizationStaff);
-                o = dm.ExecuteScalar("SELECT ID FROM kasadmin.orgStaff WITH(NOLOCK) WHERE (ref=@staffRef OR codeRef=@staffRef)",
+                dm.AddParameter("@partitionId", SqlDbType.Decimal, ParameterDirection.Input, 0,
+                    this.hermes.HermesHeader.PartitionId);
+                o = dm.ExecuteScalar("SELECT ID FROM kasadmin.orgStaff WITH(NOLOCK) WHERE (ref=@staffRef OR codeRef=@staffRef) AND partitionId=@partitionId",
                     CommandType.Text);
                 if (o == null || o == DBNull.Value)
                 {
@@ -1400,7 +1402,9 @@ namespace Pridavex.ServiceDesk
                 object o;
                 dm.AddParameter("@staffRef", SqlDbType.NVarChar, ParameterDirection.Input, 100,
                     request.OrganizationStaffName);
-                o = dm.ExecuteScalar("SELECT REF FROM kasadmin.orgStaff WITH(NOLOCK) WHERE codeRef=@staffRef",
+                dm.AddParameter("@partitionId", SqlDbType.Decimal, ParameterDirection.Input, 0,
+                    this.hermes.HermesHeader.PartitionId);
+                o = dm.ExecuteScalar("SELECT REF FROM kasadmin.orgStaff WITH(NOLOCK) WHERE codeRef=@staffRef AND partitionId=@partitionId",
                     CommandType.Text);
                 if (o == null || o == DBNull.Value)
                 {
