@@ -4,6 +4,7 @@
 // mandatory custom field, the lock another admin holds, a status and stage change moving the ticket to the desk's end
 // stage. Desks of partition 1 (TicketJobTests.Desk) with their editing templates (HandleTemplateFiles); each test in its
 // own session, the filters as an admin of their own (a user's filter of the ticket list is his).
+using System;
 using System.Linq;
 using Pridavex.Model.Interaction;
 using Xunit;
@@ -228,9 +229,21 @@ namespace ServiceDesk.Tests
             DeskMaintenanceTests.Dialog("rAddCategoryNew", "CMD_DIALOG_EVENT", "add_subcat_lvl1", marked + Screens.Record("name", "Office") + DeskMaintenanceTests.Prompt("Guest"), 1);
             DeskMaintenanceTests.Dialog("rAddCategoryNew", "CMD_DIALOG_EVENT", "Save", marked + Screens.Record("name", "Office", "sub_category_lvl1", "Guest"), 1);
             const string guest = "SELECT c.ref FROM kasadmin.SDCategory c JOIN kasadmin.SDCategory p ON p.id = c.sdCategoryFK WHERE c.orgServDeskDefnFK = @desk AND c.codeRef = 'Guest' AND p.codeRef = @parent";
-            string[] tickets = { TicketJobTests.Create(name, "One", "<Category>" + Db.Scalar<string>(guest, "@desk", desk, "@parent", "WiFi") + "</Category><CustomFields><Field fieldName=\"Location\">Floor 2</Field></CustomFields>"),
-                TicketJobTests.Create(name, "Two", "<Category>" + Db.Scalar<string>(guest, "@desk", desk, "@parent", "Office") + "</Category>"), TicketJobTests.Create(name, "Three") };
+            // Three's contact Jane: the other partition has an organization of the same name with a Jane of its own
             decimal other = Screens.NewPartition();
+            Func<decimal, string> jane = pid =>
+            {
+                decimal org = Db.NewId(), staff = Db.NewId(), email = Db.NewId();
+                Db.Exec("INSERT INTO kasadmin.organization (id, ref, partitionId, orgFK) VALUES (@id, @ref, @p, @org)", "@id", Db.NewId(), "@ref", name + "Org", "@p", pid, "@org", org);
+                Db.Exec("INSERT INTO kasadmin.eAddress (id, partitionId, eaddressNo, eaddressType, orgStaffFK) VALUES (@id, @p, 'jane@example.com', 'emailAddr', @staff)", "@id", email, "@p", pid, "@staff", staff);
+                Db.Exec("INSERT INTO kasadmin.orgStaff (id, ref, partitionId, orgFK, staffFullName, primaryEmailFK) VALUES (@id, @ref, @p, @org, 'Jane Import', @email)",
+                    "@id", staff, "@ref", "jane" + staff, "@p", pid, "@org", org, "@email", email);
+                return "jane" + staff;
+            };
+            string janeHere = jane(1), janeThere = jane(other);
+            string[] tickets = { TicketJobTests.Create(name, "One", "<Category>" + Db.Scalar<string>(guest, "@desk", desk, "@parent", "WiFi") + "</Category><CustomFields><Field fieldName=\"Location\">Floor 2</Field></CustomFields>"),
+                TicketJobTests.Create(name, "Two", "<Category>" + Db.Scalar<string>(guest, "@desk", desk, "@parent", "Office") + "</Category>"),
+                TicketJobTests.Create(name, "Three", "<Organization>" + name + "Org</Organization><OrganizationStaff>" + janeHere + "</OrganizationStaff>") };
             string output;
             foreach (string step in new[] { "InstallLicense", "ActivateLicense" })
                 Jobs.Send("ServiceDesk.Common.Licensing", step, other.ToString(), out output);
@@ -263,6 +276,8 @@ namespace ServiceDesk.Tests
                 "JOIN kasadmin.vSDCategoryTree c ON c.id = i.sdCategoryFK WHERE i.partitionId = @p AND i.sdSummary = @s", "@p", other, "@desk", name, "@s", summary)).ToArray());
             string slot = Db.Scalar<string>("SELECT f.cfvRef FROM JALDETRO.CustomFields f JOIN kasadmin.orgServDeskDefn d ON d.id = f.deskID AND d.ref = @desk WHERE f.partitionId = @p", "@p", other, "@desk", name);
             Assert.Equal("Floor 2", Db.Scalar<string>("SELECT v.[" + slot + "] " + one + "JOIN JALDETRO.CustomFieldsValues v ON v.entityId = i.id WHERE i.partitionId = @p AND i.sdSummary = 'One'", "@p", other, "@desk", name));
+            // Jane is found again among the staff of the partition the ticket is imported into
+            Assert.Equal(janeThere, Db.Scalar<string>("SELECT s.ref " + one + "JOIN kasadmin.orgStaff s ON s.id = i.orgStaffFK WHERE i.partitionId = @p AND i.sdSummary = 'Three'", "@p", other, "@desk", name));
         }
         [Fact]
         public void ARolesFieldRightsHideOneFieldAndLockAnotherOnTheForm()

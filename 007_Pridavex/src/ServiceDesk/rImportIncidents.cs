@@ -302,7 +302,8 @@ namespace Pridavex.ServiceDesk
                         if (!String.IsNullOrEmpty(xmlIncident.OrganizationStaff))
                         {
                             ADODataManager.AddParameter("@staffID", SqlDbType.NVarChar, ParameterDirection.Input, 26, xmlIncident.OrganizationStaff);
-                            obj = ADODataManager.ExecuteScalar("SELECT ID FROM kasadmin.orgStaff WHERE ref=@staffID", CommandType.Text);
+                            ADODataManager.AddParameter("@PartitionID", SqlDbType.Decimal, ParameterDirection.Input, 26, this.PartitionID);
+                            obj = ADODataManager.ExecuteScalar("SELECT ID FROM kasadmin.orgStaff WHERE ref=@staffID AND partitionId=@PartitionID", CommandType.Text);
                             if (obj == null || obj == DBNull.Value)
                             {
                                 if (! (String.IsNullOrEmpty(xmlIncident.OrganizationStaffName) && String.IsNullOrEmpty(xmlIncident.OrganizationStaffEmail)))
@@ -312,9 +313,10 @@ namespace Pridavex.ServiceDesk
                                     ADODataManager.AddParameter("@eType", SqlDbType.VarChar, ParameterDirection.Input, 256, "emailAddr");
                                     ADODataManager.AddParameter("@eaddress", SqlDbType.VarChar, ParameterDirection.Input, 256, xmlIncident.OrganizationStaffEmail);
                                     ADODataManager.AddParameter("@staffName", SqlDbType.VarChar, ParameterDirection.Input, 35, xmlIncident.OrganizationStaffName);
+                                    ADODataManager.AddParameter("@PartitionID", SqlDbType.Decimal, ParameterDirection.Input, 26, this.PartitionID);
                                     string firstEmailMatch = (string)ADODataManager.ExecuteScalar("SELECT TOP 1 o.ref FROM kasadmin.EAddress e "
-                                        + "INNER JOIN kasadmin.orgStaff o on o.primaryEmailFK = e.id where e.eaddressType=@eType and e.eaddressNo=@eaddress or "
-                                        + " o.staffFullName = @staffName", CommandType.Text);
+                                        + "INNER JOIN kasadmin.orgStaff o on o.primaryEmailFK = e.id where o.partitionId=@PartitionID and (e.eaddressType=@eType and e.eaddressNo=@eaddress or "
+                                        + " o.staffFullName = @staffName)", CommandType.Text);
 
                                     if (!String.IsNullOrEmpty(firstEmailMatch))
                                     {
