@@ -89,10 +89,16 @@ namespace Pridavex.Context.SDIncidents
                                            te.LocateFirst(ctx.ContextContents.OrgServDeskDefn, "ID",
                                                           sdrow.orgServDeskDefnFK, PartitionID);
 
-                // The retry flag is set by CompleteExecute but is not used here.
-                bool retryAllowed = false;
-                ((IDelayedUpdate)te).CompleteExecute(ctx, ctx.ContextContents, sdrow, ref retryAllowed);
+                // CompleteExecute reports through the flag whether the incident should be deleted;
+                // the delete is saved after the engine's changes.
+                bool bDelete = false;
+                ((IDelayedUpdate)te).CompleteExecute(ctx, ctx.ContextContents, sdrow, ref bDelete);
                 ctx.ContextSave();
+                if (bDelete)
+                {
+                    sdrow.Delete();
+                    ctx.ContextSave();
+                }
                 return true;
             }
             catch (Exception ex)
