@@ -51,13 +51,13 @@ namespace MaintServDesk
                     m_sAdminGroupNameAddAdminGroup = ApplicationDataHelper.SafeParse(rowRole["adminGroupName"], string.Empty);
                     m_iInternalCodeAddAdminGroup = ApplicationDataHelper.SafeParse(rowRole["internalCode"], 1);
                 }
-                // The desk id and name are reloaded on each postback because this dialog instance
-                // keeps no state between requests. They are also used later to build refs and
-                // permissions.
-                DataRow rowRef = this.GetDataRow(hermes, "OrgServDeskDefn", "kasadmin.vbo_OrgServDeskDefns_General", "vbo_OrgServDeskDefns_General");
-                m_sServiceDeskId = (decimal)rowRef["ID"];
-                m_sServiceDeskName = (string)rowRef["REF"];
             }
+            // The desk id and name are reloaded on each request, the initial fetch included,
+            // because this dialog instance keeps no state between requests. They are also used
+            // later to build refs and permissions.
+            DataRow rowRef = this.GetDataRow(hermes, "OrgServDeskDefn", "kasadmin.vbo_OrgServDeskDefns_General", "vbo_OrgServDeskDefns_General");
+            m_sServiceDeskId = (decimal)rowRef["ID"];
+            m_sServiceDeskName = (string)rowRef["REF"];
 
             return true;
         }
@@ -138,8 +138,7 @@ namespace MaintServDesk
         }
 
         /// <summary>
-        /// The clock access code comes from the desk chosen in Initialize. m_sServiceDeskId is zero
-        /// until a postback has set it.
+        /// The clock access code comes from the desk chosen in Initialize.
         /// </summary>
         protected override string GetServiceDeskClockAccessCode()
         {
