@@ -87,10 +87,11 @@ namespace MaintServDesk
                 }
                 else
                 {
-                    ChangeSubCategory(currentSubCategory, subCategory, level, 1, MainCategory);
-                    // When the count is at or below the level, the changed node has nothing
-                    // beneath it, so an empty row for the next level is offered.
+                    // The count is taken before the change because the node is found by its
+                    // current name. When the count is at or below the level, the changed node has
+                    // nothing beneath it, so an empty row for the next level is offered.
                     int count = countOfTreeNodes(MainCategory, currentSubCategory);
+                    ChangeSubCategory(currentSubCategory, subCategory, level, 1, MainCategory);
                     if (count <= level)
                     {
                         addBlankDiv = true;
