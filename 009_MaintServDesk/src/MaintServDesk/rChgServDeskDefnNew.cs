@@ -37,7 +37,7 @@ namespace MaintServDesk {
                 // value.
                 object goalProc = GetValueFromUpdatedFieldCollection("goalProc");   
 
-                Field goalTimeField = FindMetaField("goalProc");
+                Field goalTimeField = FindMetaField("goalTime");
                 // Both null and Hermes.Util.XmlNullValue count as "nothing selected", so the field
                 // stays optional in either case.
                 goalTimeField.required = (goalProc != null && !goalProc.Equals(Hermes.Util.XmlNullValue));
