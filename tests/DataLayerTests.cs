@@ -70,6 +70,9 @@ namespace ServiceDesk.Tests
             Assert.True(CategoriesDataProvider.DoesCategoryAlreadyExist("Email", pid, top));
             Assert.False(CategoriesDataProvider.DoesCategoryAlreadyExist("Email", pid, top, "", email));
             Assert.False(CategoriesDataProvider.DoesCategoryAlreadyExist("Browser", pid, top));
+            // At the desk's top level the clash is an equal code, not one the new code is part of.
+            Assert.True(CategoriesDataProvider.DoesCategoryAlreadyExist("software", pid, "", "Desk" + pid));
+            Assert.False(CategoriesDataProvider.DoesCategoryAlreadyExist("Soft", pid, "", "Desk" + pid));
         }
 
         [Fact]

@@ -62,9 +62,9 @@ namespace ServiceDesk.Common.DataAccess.Categories
             else
             {
                 // Without a parent, the three-argument constructor treats codeRef as a search
-                // filter, so this is a substring match on top-level categories of the desk, not an
-                // exact one.
-                rec = DataHelper.ExecuteDataRecord(new GetCategories(partitionID, deskRef, codeRef), CommonStrings.ApplicationName);
+                // filter, a substring match on top-level categories of the desk, so the clash is
+                // the one among them whose codeRef is this one.
+                rec = GetCategories(partitionID, deskRef, codeRef).DataRecord.Find(r => string.Equals(r.FindValue<string>("codeRef"), codeRef, System.StringComparison.OrdinalIgnoreCase));
                 if (rec != null && rec.FindValue<decimal>("id") == idBeingChanged)
                     rec = null;
 
