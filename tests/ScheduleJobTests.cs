@@ -40,7 +40,7 @@ namespace ServiceDesk.Tests
                 Assert.Equal(DailyEndpoint, Db.Scalar<string>("SELECT eventEndpoint FROM hermes.Event WHERE EventID = @id", "@id", eventId));
                 Assert.Equal(ArchiverItemId(), Db.Scalar<decimal>("SELECT data FROM hermes.Event WHERE EventID = @id", "@id", eventId));
                 Assert.Equal(22, Db.Scalar<int>("SELECT eventIntervalTypeId FROM hermes.Event WHERE EventID = @id", "@id", eventId));
-                Assert.Equal(new DateTime(2030, 1, 1), Db.Scalar<DateTime>("SELECT expirationDate FROM hermes.Event WHERE EventID = @id", "@id", eventId));
+                Assert.Equal(new DateTime(2199, 12, 31), Db.Scalar<DateTime>("SELECT expirationDate FROM hermes.Event WHERE EventID = @id", "@id", eventId));
                 Assert.Equal("1000000", Db.Scalar<string>("SELECT value FROM JALDETRO.defaults WHERE partitionId = 1 AND relatedObjectId = 12"));
 
                 // A second install adds no second schedule or event.

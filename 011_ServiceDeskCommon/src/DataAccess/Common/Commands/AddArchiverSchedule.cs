@@ -76,7 +76,7 @@ namespace ServiceDesk.Common.DataAccess.Common.Commands
                     @DataFileSpec = '',
                     @EventIntervalTypeId = 22,--DAY
                     @EffectiveDate = @today,
-                    @ExpirationDate = '2030-01-01',--open end date
+                    @ExpirationDate = '2199-12-31',--open end date
                     @IntervalIncrement = 1,
                     @CreateOwnerCalendarEntries = 0,
                     @NotifyOwnerOnStartAndCompletion = 0,
