@@ -169,7 +169,7 @@ namespace ServiceDesk.Common.DataAccess.CustomFieldsValues
         /// <returns></returns>
         public static DataRecord GetCustomFieldsValues(decimal ticketId, string command)
         {
-            return DataHelper.ExecuteDataRecord(new GetCustomFieldsValues(ticketId, command), "CustFieldList");
+            return DataHelper.ExecuteDataRecord(new GetCustomFieldsValues(ticketId, command), CommonStrings.ApplicationName);
         }
 
         /// <summary>
