@@ -195,6 +195,19 @@ namespace ServiceDesk.Tests
         }
 
         [Fact]
+        public void KnowledgeBaseScreenWithNoSavedDeskOpensOnThePartitionsDefaultKnowledgeBaseDesk()
+        {
+            decimal pid = Screens.NewPartition();
+            Desk(pid, "Kb1-" + pid, 3);
+            decimal chosen = Desk(pid, "Kb2-" + pid, 3);
+            Db.Exec("UPDATE kasadmin.orgServDeskDefn SET defaultServDeskDefnFlag = 'Y' WHERE id = @id", "@id", chosen);
+
+            InteractionResponse opened = Screens.Interact(Screens.Request("controller=\"KBContextScreen\" commandType=\"KS_CMD_INIT_SCREEN\" " + KbScreen, "<ViewRequest />"), As(pid));
+
+            Assert.Equal("Kb2-" + pid, opened.MetaObjects.Single(m => m.name == "KnowledgeBase_List").FilterSpecification.Single(f => f.fieldName == "ServiceDeskName").Value.Single());
+        }
+
+        [Fact]
         public void SearchAllListsTheTicketsOfEveryDeskArchivedOnesIncluded()
         {
             decimal pid = Screens.NewPartition();

@@ -29,12 +29,14 @@ namespace ServiceDesk.Common.DataAccess.Desks.Commands
             baseCommand.Parameters.AddWithValue("@scopeId", scopeId);
             if (defaultOrTop1)
             {
-                // When any desk with template type 3 is flagged as default, every matching desk is
-                // returned; otherwise only the first matching row. The where clause is applied
-                // only to the SELECT statements, so the count in the IF is not limited to this
-                // partition or scope.
-                BaseSqlStatement = @"if (select count(1) FROM kasadmin.vbo_OrgServDeskDefns_List d where org_serv_desk_default = 'Y' and templateType = 3) > 0
-	                                    select d.* FROM kasadmin.vbo_OrgServDeskDefns_List d
+                // When a desk with template type 3 that the scope may access is flagged as default
+                // in the partition, the default desks are returned; otherwise only the first
+                // matching row. The appended where clause reaches only the last SELECT, so the
+                // count and the first SELECT carry it themselves.
+                BaseSqlStatement = @"if (select count(1) FROM kasadmin.vbo_OrgServDeskDefns_List d where org_serv_desk_default = 'Y' and templateType = 3 AND PartitionId=@PartitionId AND
+                                    dbo.fn_ScopeCanAccessSD(@SessionId, @scopeId, d.REF, @PartitionId)=1) > 0
+	                                    select d.* FROM kasadmin.vbo_OrgServDeskDefns_List d where org_serv_desk_default = 'Y' and templateType=3 AND PartitionId=@PartitionId AND
+                                    dbo.fn_ScopeCanAccessSD(@SessionId, @scopeId, d.REF, @PartitionId)=1
                                     else
 	                                    select TOP 1 d.* FROM kasadmin.vbo_OrgServDeskDefns_List d";
             }
