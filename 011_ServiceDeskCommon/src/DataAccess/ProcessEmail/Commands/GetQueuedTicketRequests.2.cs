@@ -9,7 +9,7 @@ using ServiceDesk.Common;
 namespace ServiceDesk.Common.DataAccess.ProcessEmail.Commands
 {
     /// <summary>
-    /// The PartitionId parameter is added, but the statement does not filter on it.
+    /// Up to MaxTicRequests pending requests of one partition.
     /// </summary>
     public class GetQueuedTicketRequests : SelectCommand
     {
@@ -17,7 +17,7 @@ namespace ServiceDesk.Common.DataAccess.ProcessEmail.Commands
         {
             baseCommand.Parameters.AddWithValue("@MaxTicRequests", MaxTicRequests);
             baseCommand.Parameters.AddWithValue("@PartitionId", PartitionId);
-            BaseSqlStatement = "SELECT TOP(@MaxTicRequests) * FROM kasadmin.sdEmailIncident with (nolock) WHERE sdIncidentFK < 0 and status < 2";
+            BaseSqlStatement = "SELECT TOP(@MaxTicRequests) * FROM kasadmin.sdEmailIncident with (nolock) WHERE sdIncidentFK < 0 and status < 2 and partitionID = @PartitionId";
         }
     }
 }
