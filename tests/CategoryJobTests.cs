@@ -54,6 +54,9 @@ namespace ServiceDesk.Tests
             AddCategory(pid, desk, deskRef, "Hardware||Printer", "Hardware");
             string body = "<Procedure xmlns=\"" + Scripting + "\"><Statement name=\"AssignTicketProperty\">" +
                           "<Parameter name=\"PropertyName\" value=\"Category\" /><Parameter name=\"Value\" value=\"Printer\" /></Statement></Procedure>";
+            // A procedure whose category parameter has no Value beside it is skipped; the others are still rewritten.
+            ProcedureJobTests.AddProcedure(pid, "<Procedure xmlns=\"" + Scripting + "\"><Statement name=\"AssignTicketProperty\">" +
+                                                "<Parameter name=\"PropertyName\" value=\"Category\" /></Statement></Procedure>");
             decimal procId = ProcedureJobTests.AddProcedure(pid, body);
             // Only the procedure pass: the full-text pass of this partition is done.
             DefaultsDataProvider.AddEditDefault(pid, "0", defaults.ReprocessCategoryFullText, "test");

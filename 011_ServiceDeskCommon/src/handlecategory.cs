@@ -166,16 +166,15 @@ namespace ServiceDesk.Common
                                             foreach (XElement el in flowChartResult)
                                             {
                                                 var parent = el.Parent.Parent;
-                                                // Single throws when there is no sibling Value
-                                                // parameter or more than one, and a missing name
-                                                // attribute throws too. That happens outside the
-                                                // inner try, so it aborts every remaining procedure
-                                                // and partition.
-                                                var StringOrBoolType = parent.Elements(nsPS + "FLOWCHART_PARAMETER_").Elements(nsPS + "FLOWCHART_STRING_PARAMETER_").Where(item => (item.Attribute("name").Value.Equals("Value"))).Single();
-
-                                                string ValueStr = StringOrBoolType.Attribute("value").Value;
                                                 try
                                                 {
+                                                    // Single throws when there is no sibling Value
+                                                    // parameter or more than one, and a missing name
+                                                    // attribute throws too. The catch below then
+                                                    // skips only this parameter.
+                                                    var StringOrBoolType = parent.Elements(nsPS + "FLOWCHART_PARAMETER_").Elements(nsPS + "FLOWCHART_STRING_PARAMETER_").Where(item => (item.Attribute("name").Value.Equals("Value"))).Single();
+
+                                                    string ValueStr = StringOrBoolType.Attribute("value").Value;
                                                     List<CategoryFullPath> foundList = categoryList.FindAll(cE => cE.CodeRef.Equals(ValueStr, StringComparison.CurrentCultureIgnoreCase));
 
                                                     if (foundList.Count > 0)
@@ -228,14 +227,14 @@ namespace ServiceDesk.Common
                                                 var parent = el.Parent;
                                                 if (parent != null)
                                                 {
-                                                    // Single requires exactly one sibling named Value.
-                                                    // Zero or several throw, just as in the flowchart
-                                                    // pass.
-                                                    var sibling = parent.Elements(ns + "Parameter").Where(item => item.Attribute("name").Value.Equals("Value")).Single();
-
-                                                    string ValueStr = sibling.Attribute("value").Value;
                                                     try
                                                     {
+                                                        // Single requires exactly one sibling named Value.
+                                                        // Zero or several throw, just as in the flowchart
+                                                        // pass.
+                                                        var sibling = parent.Elements(ns + "Parameter").Where(item => item.Attribute("name").Value.Equals("Value")).Single();
+
+                                                        string ValueStr = sibling.Attribute("value").Value;
                                                         List<CategoryFullPath> foundList = categoryList.FindAll(cE => cE.CodeRef.Equals(ValueStr, StringComparison.CurrentCultureIgnoreCase));
 
                                                         if (foundList.Count > 0)
