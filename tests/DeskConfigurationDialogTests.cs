@@ -198,17 +198,19 @@ namespace ServiceDesk.Tests
             Jobs.AddCustomField(pid, desk, deskRef, "A", "String", 1);
             Jobs.AddCustomField(pid, desk, deskRef, "B", "String", 2);
             Jobs.AddCustomField(pid, desk, deskRef, "C", "String", 3);
+            Jobs.AddCustomField(pid, desk, deskRef, "D", "String", 5);
             Func<string, string, string> act = (controllerEvent, field) => Screens.Request(
                 "controller=\"" + (controllerEvent == "rDelCustomField" ? "DeleteCustomField" : "ChangeCustomFieldOrder") + "\" commandType=\"REQUEST\" eventName=\"" + controllerEvent + "\"",
                 Screens.Marked("vbo_OrgServDeskDefns_DefnCustomFields", deskRef + "||" + field));
-            Func<string> order = () => string.Join(",", new[] { "A", "B", "C" }.Select(f => f + Field(pid, deskRef + "||" + f, "fieldOrder")));
+            Func<string> order = () => string.Join(",", new[] { "A", "B", "C", "D" }.Select(f => f + Field(pid, deskRef + "||" + f, "fieldOrder")));
             using (var xml = new TempXmlRoot())
             try
             {
+                // Moving C up also closes the gap after it: D, the field following C, is renumbered.
                 Screens.Interact(act("rChgCustomFieldMoveUp", "C"), "PartitionId", pid);
-                Assert.Equal("A1,B3,C2", order());
+                Assert.Equal("A1,B3,C2,D4", order());
                 Screens.Interact(act("rChgCustomFieldMoveDown", "A"), "PartitionId", pid);
-                Assert.Equal("A2,B3,C1", order());
+                Assert.Equal("A2,B3,C1,D4", order());
                 // Either move rebuilds the desk's ticket form in the new order.
                 string form = File.ReadAllText(xml.PathOf(@"Form\ServiceDesk\EditingTemplates\" + pid + @"\" + deskRef + @"\Default Ticket Entry.xml"));
                 Assert.True(form.IndexOf("\"cfC\"") < form.IndexOf("\"cfA\"") && form.IndexOf("\"cfA\"") < form.IndexOf("\"cfB\""), form);

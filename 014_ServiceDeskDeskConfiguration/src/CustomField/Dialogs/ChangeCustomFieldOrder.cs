@@ -76,10 +76,12 @@ namespace ServiceDesk.DeskConfiguration.CustomField.Dialogs
                             // Swap selected field with field above it
                             commands.Enqueue(CustomFieldsDataProvider.UpdateFieldOrder(val.Key, HermesHeader.PartitionId, fieldNumber - 1));
                             commands.Enqueue(CustomFieldsDataProvider.UpdateFieldOrder(orderedFields[i - 1].Key, HermesHeader.PartitionId, fieldNumber));
-                            // Skips the entry just after the moved field, so that field gets no
-                            // renumbering command in this pass.
+                            // The entry just after the moved field is renumbered here, as the
+                            // loop skips it.
                             i++;
                             fieldNumber++;
+                            if (i < orderedFields.Count && orderedFields[i].Value != fieldNumber)
+                                commands.Enqueue(CustomFieldsDataProvider.UpdateFieldOrder(orderedFields[i].Key, HermesHeader.PartitionId, fieldNumber));
                         }
                     }
                     else
