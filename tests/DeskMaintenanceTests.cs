@@ -85,6 +85,24 @@ namespace ServiceDesk.Tests
         }
 
         [Fact]
+        public void RenamingASubCategoryWithSubCategoriesKeepsTheRowOfTheLevelBelowThem()
+        {
+            decimal pid = Screens.NewPartition();
+            DataLayerTests.AddDesk(pid, "Catalogue");
+            string desk = Screens.Marked("vbo_OrgServDeskDefns_List", "Catalogue");
+            Dialog("rAddCategoryNew", "KS_CMD_INIT_SCREEN", "", desk, pid);
+            Dialog("rAddCategoryNew", "CMD_DIALOG_EVENT", "add_subcat_lvl1", desk + Screens.Record("name", "Hardware") + Prompt("Printer"), pid);
+            Dialog("rAddCategoryNew", "CMD_DIALOG_EVENT", "add_subcat_lvl2", desk + Screens.Record("name", "Hardware", "sub_category_lvl1", "Printer") + Prompt("Laser"), pid);
+            Dialog("rAddCategoryNew", "CMD_DIALOG_EVENT", "add_subcat_lvl2", desk + Screens.Record("name", "Hardware", "sub_category_lvl1", "Printer", "sub_category_lvl2", "Laser") + Prompt("Inkjet"), pid);
+
+            InteractionResponse renamed = Dialog("rAddCategoryNew", "CMD_DIALOG_EVENT", "chg_subcat_lvl1",
+                desk + Screens.Record("name", "Hardware", "sub_category_lvl1", "Printer", "sub_category_lvl2", "Laser") + Prompt("Printers"), pid);
+
+            // Printers has two sub-categories, so no blank row is opened at its level and the tree keeps its depth.
+            Assert.Contains("name=\"subcat_division3hidden\"", renamed.ToXml());
+        }
+
+        [Fact]
         public void ACategoryOfATakenNameIsNotAdded()
         {
             decimal pid = Screens.NewPartition();
@@ -268,6 +286,12 @@ namespace ServiceDesk.Tests
             Screens.Interact(Save("rAddAdminGroup", Screens.Marked("vbo_OrgServDeskDefns_General", "Support"), "admin_group_name", r, "Summary", "3"), "PartitionId", pid);
             Assert.Equal(desk, Db.Scalar<decimal>("SELECT orgServDeskDefnFK FROM kasadmin.SDRolePermission WHERE partitionId = @p AND ref = @ref AND adminGroupId = @g", "@p", pid, "@ref", r + "||Support", "@g", role));
             Assert.Equal("3", Access(pid, r + r + "||Support||Summary", "accessType"));
+            // Opened again on Support, the dialog offers the roles not yet on the desk only.
+            Db.Exec("INSERT INTO dbo.adminGroup (adminGroupId, adminGroupName, partitionId) VALUES (@id, 'Auditor', @p)", "@id", role + 1, "@p", pid);
+            string reopened = Screens.Interact(Screens.Request("controller=\"rAddAdminGroup\" commandType=\"KS_CMD_INIT_SCREEN\"",
+                Screens.Marked("vbo_OrgServDeskDefns_General", "Support")), "PartitionId", pid).ToXml();
+            Assert.Contains("Auditor", reopened);
+            Assert.DoesNotContain("Technician", reopened);
             Screens.Interact(Save("rChgAdminGroup", Screens.Marked("vbo_OrgServDeskDefns_List", "Support") + Screens.Marked("vbo_OrgServDeskDefns_AssocAdminGroups", r + "||Support"),
                 "Summary", "1"), "PartitionId", pid);
             Assert.Equal("1", Access(pid, r + r + "||Support||Summary", "accessType"));
