@@ -168,10 +168,10 @@ namespace ServiceDesk.Tests
             Desk(name);
             decimal org = Db.NewId(), own = Db.NewId(), foreign = Db.NewId();
             Db.Exec("INSERT INTO kasadmin.organization (id, ref, partitionId, orgFK) VALUES (@id, @ref, 1, @org)", "@id", Db.NewId(), "@ref", name + "Org", "@org", org);
-            Db.Exec("INSERT INTO dbo.machGroup (machGroupGuid, groupName, orgFK, partitionId) VALUES (@own, 'desks', @org, 1), (@foreign, 'desks', @other, 1)",
-                "@own", own, "@org", org, "@foreign", foreign, "@other", Db.NewId());
+            Db.Exec("INSERT INTO dbo.machGroup (machGroupGuid, groupName, orgFK, partitionId) VALUES (@own, @ownName, @org, 1), (@foreign, @foreignName, @other, 1)",
+                "@own", own, "@ownName", name + "desks", "@org", org, "@foreign", foreign, "@foreignName", name + "lab", "@other", Db.NewId());
             string request = "<Incident xmlns=\"" + Ns + "\"><ServiceDeskName>" + name + "</ServiceDeskName><Summary>Group</Summary><Status>Open</Status>" +
-                             "<Organization>" + name + "Org</Organization><MachineGroup>desks</MachineGroup><MachineGroupGuid>{0}</MachineGroupGuid></Incident>";
+                             "<Organization>" + name + "Org</Organization><MachineGroup>" + name + "desks</MachineGroup><MachineGroupGuid>{0}</MachineGroupGuid></Incident>";
             string output;
 
             Assert.Equal(0, Api("rCreateIncident", string.Format(request, own), out output));
