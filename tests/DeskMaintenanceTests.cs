@@ -64,14 +64,21 @@ namespace ServiceDesk.Tests
             return "<PreController><Item xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:type=\"PreControllerPrompt\" input=\"" + input + "\" /></PreController>";
         }
 
-        [Fact]
-        public void ACategoryIsAddedWithASubCategoryAndChangedThroughItsDialog()
+        /// <summary>The dialog adding a category to a new partition's desk Catalogue, opened, its category Hardware given the sub-category Printer; returns the marked desk.</summary>
+        private static string OpenCategoryDialogWithPrinter(decimal pid)
         {
-            decimal pid = Screens.NewPartition();
             DataLayerTests.AddDesk(pid, "Catalogue");
             string desk = Screens.Marked("vbo_OrgServDeskDefns_List", "Catalogue");
             Dialog("rAddCategoryNew", "KS_CMD_INIT_SCREEN", "", desk, pid);
             Dialog("rAddCategoryNew", "CMD_DIALOG_EVENT", "add_subcat_lvl1", desk + Screens.Record("name", "Hardware") + Prompt("Printer"), pid);
+            return desk;
+        }
+
+        [Fact]
+        public void ACategoryIsAddedWithASubCategoryAndChangedThroughItsDialog()
+        {
+            decimal pid = Screens.NewPartition();
+            string desk = OpenCategoryDialogWithPrinter(pid);
             Dialog("rAddCategoryNew", "CMD_DIALOG_EVENT", "Save", desk + Screens.Record("name", "Hardware", "sub_category_lvl1", "Printer"), pid);
             const string tree = "SELECT c.codeRef + '/' + s.codeRef FROM kasadmin.SDCategory c JOIN kasadmin.SDCategory s ON s.sdCategoryFK = c.id " +
                 "WHERE c.partitionId = @p AND c.ref = 'Catalogue||Hardware'";
@@ -88,10 +95,7 @@ namespace ServiceDesk.Tests
         public void RenamingASubCategoryWithSubCategoriesKeepsTheRowOfTheLevelBelowThem()
         {
             decimal pid = Screens.NewPartition();
-            DataLayerTests.AddDesk(pid, "Catalogue");
-            string desk = Screens.Marked("vbo_OrgServDeskDefns_List", "Catalogue");
-            Dialog("rAddCategoryNew", "KS_CMD_INIT_SCREEN", "", desk, pid);
-            Dialog("rAddCategoryNew", "CMD_DIALOG_EVENT", "add_subcat_lvl1", desk + Screens.Record("name", "Hardware") + Prompt("Printer"), pid);
+            string desk = OpenCategoryDialogWithPrinter(pid);
             Dialog("rAddCategoryNew", "CMD_DIALOG_EVENT", "add_subcat_lvl2", desk + Screens.Record("name", "Hardware", "sub_category_lvl1", "Printer") + Prompt("Laser"), pid);
             Dialog("rAddCategoryNew", "CMD_DIALOG_EVENT", "add_subcat_lvl2", desk + Screens.Record("name", "Hardware", "sub_category_lvl1", "Printer", "sub_category_lvl2", "Laser") + Prompt("Inkjet"), pid);
 
