@@ -166,6 +166,7 @@ namespace ServiceDesk.Tests
                 Procedure listed = Procedures(Call<GetProcedureListResponse>("GetProcedureListEndpoint", new GetProcedureListRequest { WebWindowId = Window }).ProceduresRootFolder, "14").Single();
                 Assert.Equal("Stage note", listed.Name);
                 Assert.Equal(14m, Db.Scalar<decimal>("SELECT treePresFK FROM kasadmin.KProc WHERE id = @id", "@id", decimal.Parse(saved.Id)));
+                Assert.Contains("Entered while open", Db.Scalar<string>("SELECT procedureText FROM JALDETRO.Procedures WHERE id = @id AND partitionID = @p", "@id", decimal.Parse(saved.Id), "@p", signed.Partition));
 
                 // By the tree node the list gives (the editor's nodeId) and by the procedure's id.
                 var byNode = Call<GetProcedureResponse>("GetProcedureEndpoint", new GetProcedureRequest { WebWindowId = Window, Id = listed.Id, IdType = ProcedureIdType.Guid });
@@ -183,6 +184,7 @@ namespace ServiceDesk.Tests
                 var again = Call<GetProcedureResponse>("GetProcedureEndpoint", new GetProcedureRequest { WebWindowId = Window, Id = saved.Id, IdType = ProcedureIdType.Id });
                 Assert.Equal("Stage entry note", again.Proc.Name);
                 Assert.Equal("Entered, open", again.Proc.Lines[1].ParameterValues[1].Value);
+                Assert.Contains("Entered, open", Db.Scalar<string>("SELECT procedureText FROM JALDETRO.Procedures WHERE id = @id", "@id", decimal.Parse(saved.Id)));
                 Assert.Equal(1, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.KProc WHERE partitionId = @p", "@p", signed.Partition));
             }
         }

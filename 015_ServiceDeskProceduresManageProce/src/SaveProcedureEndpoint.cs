@@ -176,6 +176,7 @@ namespace ServiceDesk.Procedures.ManageProcedures
 
                         SDProceduresDataProvider.AddProcedure(procId, _req.ProcedureToSave.Name, procedureType, treeNodeFK, description,
                             xmlData, session.HermesHeader.PartitionId.ToDecimal(), session.HermesHeader.TranID, session.HermesHeader.EffectiveID, 1, "N");
+                        JALDETROProceduresDataProvider.AddProcedure(procId, session.HermesHeader.PartitionId.ToDecimal(), _req.ProcedureToSave.JsonSerialize());
                         CommonFunctions.saveToAppLog(enums.eAppLogEventId.AddSuccess, session.HermesHeader.PartitionId.ToDecimal(), hermes.HermesHeader.langId,
                             hermes.HermesHeader.UserName, enums.SD_ApplicationLogSystemNameEnum.Procedure.ToString(),
                             _req.ProcedureToSave.Name, enums.LoggingActions.Add);
@@ -184,10 +185,6 @@ namespace ServiceDesk.Procedures.ManageProcedures
                     {
                         // some error occurred so delete the old tree node
                         SDProceduresDataProvider.DeleteFromOldTree(treeNodeFK);
-                        // On failure the old tree node is removed, the procedure is still written
-                        // through the JALDETRO provider, and the error is rethrown to the outer catch,
-                        // which reports a failed save.
-                        JALDETROProceduresDataProvider.AddProcedure(procId, session.HermesHeader.PartitionId.ToDecimal(), _req.ProcedureToSave.JsonSerialize());
                         // rethrow the exception
                         throw ex;
                     }
