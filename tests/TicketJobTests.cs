@@ -178,12 +178,13 @@ namespace ServiceDesk.Tests
             Assert.NotEqual(0, Api("rCreateIncident", string.Format(request, foreign), out output));
             Assert.Contains("The machine does not belong to the organization.", output);
 
-            // A contact given without an organization is one of the partition's own staff.
+            // A contact given without an organization is one of the partition's own staff, and gives the ticket his organization.
             decimal ours = Db.NewId(), theirs = Db.NewId();
-            Db.Exec("INSERT INTO kasadmin.orgStaff (id, ref, partitionId) VALUES (@ours, @oursRef, 1), (@theirs, @theirsRef, @p)",
-                "@ours", ours, "@oursRef", "c" + ours, "@theirs", theirs, "@theirsRef", "c" + theirs, "@p", Jobs.NewPartition());
+            Db.Exec("INSERT INTO kasadmin.orgStaff (id, ref, partitionId, orgFK) VALUES (@ours, @oursRef, 1, @org), (@theirs, @theirsRef, @p, NULL)",
+                "@ours", ours, "@oursRef", "c" + ours, "@org", org, "@theirs", theirs, "@theirsRef", "c" + theirs, "@p", Jobs.NewPartition());
             request = "<Incident xmlns=\"" + Ns + "\"><ServiceDeskName>" + name + "</ServiceDeskName><Summary>Contact</Summary><Status>Open</Status><OrganizationStaff>c{0}</OrganizationStaff></Incident>";
             Assert.Equal(0, Api("rCreateIncident", string.Format(request, ours), out output));
+            Assert.Equal(name + "Org", Db.Scalar<string>("SELECT o.ref FROM kasadmin.SDIncident i JOIN kasadmin.organization o ON o.id = i.organizationFK WHERE i.orgStaffFK = @ours", "@ours", ours));
             Assert.NotEqual(0, Api("rCreateIncident", string.Format(request, theirs), out output));
             Assert.Contains("The contact is not valid for the organization.", output);
         }

@@ -1374,15 +1374,14 @@ namespace Pridavex.ServiceDesk
                     request.OrganizationStaff);
                 dm.AddParameter("@partitionId", SqlDbType.Decimal, ParameterDirection.Input, 0,
                     this.hermes.HermesHeader.PartitionId);
-                o = dm.ExecuteScalar("SELECT ID FROM kasadmin.orgStaff WITH(NOLOCK) WHERE (ref=@staffRef OR codeRef=@staffRef) AND partitionId=@partitionId",
+                o = dm.ExecuteScalar("SELECT REF FROM kasadmin.orgStaff WITH(NOLOCK) WHERE (ref=@staffRef OR codeRef=@staffRef) AND partitionId=@partitionId",
                     CommandType.Text);
                 if (o == null || o == DBNull.Value)
                 {
                     throw new ApplicationException(this.GetMessage("InvalidContact"));
                 }
 
-                // Here the staff ID, not its REF, is stored, and the ID is then used as @staffRef
-                // to derive the organization.
+                // The contact is stored as its REF, which then derives the organization.
                 request.OrganizationStaff = o.ToString();
                 if (!useRootOrgForStaff)
                 {
