@@ -134,6 +134,29 @@ namespace ServiceDesk.Tests
             Assert.Equal("Screen flickers", Value(located, "txtSummary"));
         }
         [Fact]
+        public void TheEditFormDropsADeletedPendingNoteSavesAnEditedAndToggledNoteAndTakesATaskFromItsDialog()
+        {
+            decimal desk;
+            string name = Desk(out desk);
+            string number = TicketJobTests.Create(name, "Keyboard dead", "<Notes><Note><Text>Tried another port</Text><Hidden>false</Hidden></Note></Notes>");
+            DataObject notes = Form("rIncidentEdit", "EditIntro", null, Marked(number)).RootDataObject.DataRecord[0].DataObjects.Single(d => d.name == "noteGrid");
+            string note = notes.DataRecord.Single(r => r.GetStringField("note") == "Tried another port").GetStringField("id");
+            string noteGrid = "<MarkedObject objectName=\"noteGrid\" selectionMode=\"selected\"><ID>{0}</ID></MarkedObject>";
+
+            Form("rIncidentEdit", "Normal", "AddNote", Marked(number) + Screens.Record("txtNote", "Wrong ticket"));
+            Form("rIncidentEdit", "Normal", "deleteNote", Marked(number) + string.Format(noteGrid, 0));
+            Form("rIncidentEdit", "Normal", "toggleHidden", Marked(number) + string.Format(noteGrid, note) +
+                "<RootDataRecord><DataObject name=\"noteGrid\"><DataRecord><Field name=\"id\"><Value>" + note + "</Value></Field><Field name=\"note\"><Value>Tried every port</Value></Field></DataRecord></DataObject></RootDataRecord>");
+            Form("rIncidentEdit", "OnComplete", null, Marked(number) + Screens.Interactive("InteractiveInterfaceCompletedAction", "AddTask") +
+                "<InteractiveObject name=\"Task\"><TaskDetail xmlns=\"\"><Summary xmlns=\"http://www.pridavex.com/vsa/2007/12/ServiceDeskDefinition.xsd\">Replace keyboard</Summary></TaskDetail></InteractiveObject>");
+            Assert.Equal(1, Db.Scalar<int>("SELECT COUNT(*) FROM dbo.pluginState WHERE sessionId = @s AND stateXml LIKE '%Replace keyboard%'", "@s", session));
+            Form("rIncidentEdit", "Normal", "SaveAndClose", Marked(number));
+
+            Assert.Equal(0, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDIncidentActivity a JOIN kasadmin.SDIncident i ON i.id = a.sdIncidentFK WHERE i.ref = @ref AND a.sdNote = 'Wrong ticket'", "@ref", number));
+            Assert.Equal("Tried every port|Y", Db.Scalar<string>("SELECT sdNote + '|' + hiddenFlag FROM kasadmin.SDIncidentActivity WHERE id = @id", "@id", decimal.Parse(note)));
+        }
+
+        [Fact]
         public void TheLookupsFindATicketAndAContactByName()
         {
             decimal desk;

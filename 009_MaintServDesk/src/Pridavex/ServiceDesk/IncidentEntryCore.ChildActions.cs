@@ -380,6 +380,8 @@ namespace Pridavex.ServiceDesk
 						td.id = td.taskNumber;
 						td.idSpecified = true;
 						//Add this task to the task list
+						if (sessionData.Tasks == null)
+							sessionData.Tasks = new List<TaskDetail>();
 						sessionData.Tasks.Add(td);
 
 						LoadTasksGrid();
@@ -461,6 +463,8 @@ namespace Pridavex.ServiceDesk
 						//Retrieve the task note from the command arguments
 						Note n = new Note();
 						n = (Note)GetActionArgument("TaskNote", typeof(Note));
+						if (sessionData.NotesToAdd == null)
+							sessionData.NotesToAdd = new List<Note>();
 						// The note id is one more than the current pending note count, so ids are
 						// 1, 2, 3 in the order notes are added during this session.
 						n.id = sessionData.NotesToAdd.Count + 1;

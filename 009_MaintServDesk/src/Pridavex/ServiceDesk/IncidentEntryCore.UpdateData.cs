@@ -245,6 +245,11 @@ namespace Pridavex.ServiceDesk
                     }
                 }
             }
+
+            // The record keeps its nested data objects (the form's grids) beside its fields; each
+            // goes to the virtual overload as well.
+            foreach (DataObject infoObject in data.DataObjects)
+                this.UpdateData(infoObject);
         }
 
         public virtual void UpdateData(DataObject data)

@@ -420,7 +420,13 @@ namespace Pridavex.ServiceDesk
                     {
                         decimal noteId = Decimal.Parse(masterId);
                         Note note = FindNote(noteId);
-                        // Throws when a marked id no longer matches a loaded note.
+                        // A note not saved yet is dropped from the pending notes.
+                        if (note == null)
+                        {
+                            if (sessionData.NotesToAdd != null)
+                                sessionData.NotesToAdd.Remove(sessionData.NotesToAdd.Find(n => n.id == noteId));
+                            continue;
+                        }
                         note.delete = true;
                         note.deleteSpecified = true;
                         if (sessionData.ToggledNotes == null)
@@ -454,13 +460,9 @@ namespace Pridavex.ServiceDesk
                         decimal noteId = Decimal.Parse(masterId);
                         Note note = FindNote(noteId);
                         
-                        // Toggling the same note twice removes it from the pending set again, so
-                        // an even number of toggles sends nothing on save.
-                        if (sessionData.ToggledNotes.ContainsKey(masterId))
-                        {
-                            sessionData.ToggledNotes.Remove(masterId);
-                        }
-                        else
+                        // The note stays in the pending set, which may already hold it for an
+                        // edit of its text.
+                        if (!sessionData.ToggledNotes.ContainsKey(masterId))
                         {
                             sessionData.ToggledNotes.Add(masterId, null);
                         }
