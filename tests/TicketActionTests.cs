@@ -151,6 +151,16 @@ namespace ServiceDesk.Tests
 
             Assert.Empty(response.SystemErrors);
             Assert.Contains(TimeTrackingRecorder.Received, e => e.Contains("<incidentId>" + id + "</incidentId>") && e.Contains("<durationInMinutes>45"));
+
+            // By the ticket's number: a ticket of that number in another partition is not resent with it.
+            decimal other = Db.NewId(), note = Db.NewId();
+            Db.Exec("INSERT INTO kasadmin.SDIncident (id, ref, partitionId, orgServDeskDefnFK) SELECT @other, ref, 2, orgServDeskDefnFK FROM kasadmin.SDIncident WHERE id = @id", "@other", other, "@id", id);
+            Db.Exec("INSERT INTO kasadmin.SDIncidentActivity (id, partitionId, sdIncidentFK, sdNote, billable, incidentEditDateTime) VALUES (@note, 2, @other, 'Other partition', 'Y', GETDATE())", "@note", note, "@other", other);
+            Db.Exec("INSERT INTO kasadmin.SDIncidentActivityHours (id, partitionId, sdIncidentActivityFK, sdHoursWorked) VALUES (@id, 2, @note, 1)", "@id", Db.NewId(), "@note", note);
+            TimeTrackingRecorder.Received.Clear();
+            Host.Program.Send("MaintServDesk", "Pridavex.ServiceDesk.Core", "RecreateTimeEntries", "IncidentRef:" + number);
+            Assert.Contains(TimeTrackingRecorder.Received, e => e.Contains("<incidentId>" + id + "</incidentId>"));
+            Assert.DoesNotContain(TimeTrackingRecorder.Received, e => e.Contains("<incidentId>" + other + "</incidentId>"));
         }
 
         [Fact]

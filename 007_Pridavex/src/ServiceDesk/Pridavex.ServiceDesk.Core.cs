@@ -64,7 +64,7 @@ namespace Pridavex.ServiceDesk
             {
                 if (!string.IsNullOrEmpty(_incidentRef))
                 {
-                    dataObj = global::ServiceDesk.Common.DataAccess.Incidents.IncidentsDataProvider.getMissingTimeEntries(_incidentRef);
+                    dataObj = global::ServiceDesk.Common.DataAccess.Incidents.IncidentsDataProvider.getMissingTimeEntries(_incidentRef, decimal.Parse(this.hermes.HermesHeader.PartitionId));
                 }
                 else if (_noteId > 0)
                 {

@@ -39,9 +39,9 @@ namespace ServiceDesk.Common.DataAccess.Incidents
             return DataHelper.ExecuteDataObject(new SelectMissingTimeEntries(sinceWhen), "missingEntries", CommonStrings.ApplicationName);
         }
 
-        public static DataObject getMissingTimeEntries(string incidentRef)
+        public static DataObject getMissingTimeEntries(string incidentRef, decimal partitionId)
         {
-            return DataHelper.ExecuteDataObject(new SelectMissingTimeEntries(incidentRef), "missingEntries", CommonStrings.ApplicationName);
+            return DataHelper.ExecuteDataObject(new SelectMissingTimeEntries(incidentRef, partitionId), "missingEntries", CommonStrings.ApplicationName);
         }
 
         public static DataObject getMissingTimeEntries(decimal noteId)

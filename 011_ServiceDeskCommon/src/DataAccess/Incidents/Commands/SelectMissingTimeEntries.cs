@@ -39,12 +39,13 @@ namespace ServiceDesk.Common.DataAccess.Incidents.Commands
             BaseSqlStatement = String.Format(SelectStatementStringFormatTemplate, "a.id = @noteId ");
         }
         /// <summary>
-        /// Checks every note on one incident, by ticket ref.
+        /// Checks every note on one incident, by ticket ref within the partition.
         /// </summary>
-        public SelectMissingTimeEntries(string incidentRef)
+        public SelectMissingTimeEntries(string incidentRef, decimal partitionId)
         {
             baseCommand.Parameters.AddWithValue("@incidentRef", incidentRef);
-            BaseSqlStatement = String.Format(SelectStatementStringFormatTemplate, "i.ref = @incidentRef ");
+            baseCommand.Parameters.AddWithValue("@partitionId", partitionId);
+            BaseSqlStatement = String.Format(SelectStatementStringFormatTemplate, "i.ref = @incidentRef AND i.partitionId = @partitionId ");
         }
         /// <summary>
         /// Checks notes edited strictly after the given time; no partition filter is applied.
