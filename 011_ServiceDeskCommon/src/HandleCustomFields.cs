@@ -182,14 +182,6 @@ namespace ServiceDesk.Common
                 anyChanges = true;
             }
 
-            if (anyChanges) // save the desk template again
-            {
-                // Call handle template files if any changes found.
-                string savePath = this.PartitionId + @"|" + this.DeskId;
-                // The rebuild is sent one way before the queued SQL below runs, so it can start
-                // before the new slots and columns are saved.
-                this.SendMessageOneWay(savePath, "ServiceDesk", "ServiceDesk.Common", "HandleTemplateFiles");
-            }
             // Each entry begins with ", ", so removing the first two characters leaves a clean
             // list; when there are no fields the list stays empty and is not saved.
             if (customFieldsList.Length > 2)
@@ -245,6 +237,14 @@ namespace ServiceDesk.Common
                 }
             }
             #endregion
+
+            if (anyChanges) // save the desk template again
+            {
+                // Call handle template files if any changes found, once the new slots and
+                // columns are saved.
+                string savePath = this.PartitionId + @"|" + this.DeskId;
+                this.SendMessageOneWay(savePath, "ServiceDesk", "ServiceDesk.Common", "HandleTemplateFiles");
+            }
             return true;
         }
 
