@@ -33,8 +33,7 @@ namespace Pridavex.Context.SDMaintMisc
                 throw new ArgumentException("Missing Hermes DataManager and/or Connection!");
             }
 
-            // Any exception is logged and swallowed, so callers receive the sum of the phases that
-            // completed before the failure.
+            // Any exception is logged and rethrown, so the caller sees the change fail.
             int rc = 0;
 
             try
@@ -58,6 +57,7 @@ namespace Pridavex.Context.SDMaintMisc
             catch(Exception ex)
             {
                 CommonFunctions.LogException(PartitionId, ex, "txChgServDeskDefns failed to process");
+                throw;
             }
 
             return rc;
