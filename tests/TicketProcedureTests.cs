@@ -101,6 +101,28 @@ namespace ServiceDesk.Tests
         }
 
         [Fact]
+        public void AProcedureReadsAMissingContactsPhoneAnUnsetDeskTimeZoneAndARetiredCustomFieldAndMarksTheTicketRead()
+        {
+            string name = "Rf" + Db.NewId() % 100000000;
+            decimal desk = TicketJobTests.Desk(name);
+            Db.Exec("UPDATE kasadmin.orgServDeskDefn SET sdProcedureTZName = NULL WHERE id = @desk", "@desk", desk);
+            EntryProcedure(name, Step("AddNote", "NoteText", "Phone [$StaffPhoneNumber$] zone [$SDTimeZoneOffset$]") + Step("AssignIncidentProperty", "PropertyName", "ReadFlag", "Value", "true"));
+
+            string number = TicketJobTests.Create(name, "No contact");
+
+            Assert.Equal(1, Db.Scalar<int>("SELECT COUNT(*) FROM kasadmin.SDIncidentActivity a JOIN kasadmin.SDIncident i ON i.id = a.sdIncidentFK WHERE i.ref = @ref AND a.sdNote LIKE 'Phone  zone _%'", "@ref", number));
+            Assert.Equal("N", Ticket<string>(number, "markUnreadFLAG"));
+
+            // The Closed stage's procedure reads a custom field of a ticket whose stored fields hold one the desk no longer has.
+            Db.Exec("UPDATE kasadmin.SDStage SET stageKProcFK = @proc WHERE ref = @ref", "@ref", name + "||Closed",
+                "@proc", Procedure(name + " Closed", If("TestCustomField", "Location", "Contains", "Floor", Step("AddNote", "NoteText", "On a floor"), Step("AddNote", "NoteText", "No floor"))));
+            Db.Exec("UPDATE kasadmin.SDIncident SET customFields = '<CustomFields xmlns=\"" + Ns + "\"><Field fieldName=\"retired\">x</Field></CustomFields>' WHERE ref = @ref", "@ref", number);
+            TicketJobTests.Api("rUpdateIncident", "<Incident xmlns=\"" + Ns + "\"><ServiceDeskName>" + name + "</ServiceDeskName><IncidentNumber>" + number + "</IncidentNumber>" +
+                "<Summary>No contact</Summary><Stage>Closed</Stage></Incident>");
+            Assert.Equal(1, Notes(number, "No floor"));
+        }
+
+        [Fact]
         public void TheHoursWorkedCompareAsANumberAndANewTicketsSummaryCountsAsChanged()
         {
             string name = "Hw" + Db.NewId() % 100000000;

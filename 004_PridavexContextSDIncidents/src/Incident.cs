@@ -422,8 +422,10 @@ namespace Pridavex.Context.SDIncidents
                 {
                     foreach (CustomField customField in values.Field)
                     {
-                        if (!string.IsNullOrEmpty(customField.fieldName))
-                            newCFValues[customField.fieldName.ToLower()].value = customField.Value;
+                        // A field no longer in the desk's definition is skipped.
+                        SD_CustomFields field;
+                        if (!string.IsNullOrEmpty(customField.fieldName) && newCFValues.TryGetValue(customField.fieldName.ToLower(), out field))
+                            field.value = customField.Value;
                     }
                 }
             }
@@ -1017,7 +1019,7 @@ namespace Pridavex.Context.SDIncidents
             {
                 // Only a positive staff key is looked up, and an empty string is returned
                 // otherwise.
-                if (currentIncident.orgStaffFK > 0)
+                if (!currentIncident.IsorgStaffFKNull() && currentIncident.orgStaffFK > 0)
                 {
                     Hermes.DataManager dataManager = this.xactEngine.DataManager;
                     dataManager.ClearParameterCache();
@@ -1056,9 +1058,9 @@ namespace Pridavex.Context.SDIncidents
                 
                 object objResult = dataManager.ExecuteScalar("SELECT TOP 1 sdProcedureTZName FROM kasadmin.orgServDeskDefn " + 
                                                                 "WITH (NOLOCK) WHERE id=@orgServDeskDefnFK", CommandType.Text);
-                // ExecuteScalar returns null when there is no row, and an empty string is returned
-                // then.
-                if (objResult != null)
+                // ExecuteScalar returns null when there is no row, and DBNull for a null name; an
+                // empty string is returned then.
+                if (objResult != null && objResult != DBNull.Value)
                 {
                     return (string)objResult;
                 }
@@ -2223,8 +2225,8 @@ namespace Pridavex.Context.SDIncidents
             }
             set
             {
-                // The setter stores the value as given, without the inversion the getter applies.
-                currentIncident.markUnreadFLAG = FlagFromBool(value);
+                // The column stores the unread state, so the value is stored inverted.
+                currentIncident.markUnreadFLAG = FlagFromBool(!value);
             }
         }
 
