@@ -246,21 +246,32 @@ namespace ServiceDesk.Tests
             string name = NewName("Te"), target = NewName("Ti");
             CreateDesk(name, Definition(name, name));
             string first = TicketJobTests.Create(name, "Mail down"), second = TicketJobTests.Create(name, "No mail on phones");
+            string third = TicketJobTests.Create(name, "Mail queue full"), fourth = TicketJobTests.Create(name, "Phones offline");
             string file = Path.Combine(Util.GetPathWebManagedFiles(), name + ".xml");
             TicketJobTests.Api("rImportIncidents", "<ExportDetail xmlns=\"http://www.pridavex.com/vsa/2009/04/ServiceDesk/Export\"><FileName>" + file + "</FileName>" +
-                "<TicketID>" + first + "</TicketID><TicketID>" + second + "</TicketID></ExportDetail>");
+                "<TicketID>" + first + "</TicketID><TicketID>" + second + "</TicketID><TicketID>" + third + "</TicketID><TicketID>" + fourth + "</TicketID></ExportDetail>");
             Assert.Contains("<Summary>No mail on phones</Summary>", File.ReadAllText(file));
             Assert.Contains(file, Db.Scalar<string>("SELECT body FROM dbo.inboxMessage WHERE subject = 'Ticket export done' ORDER BY createdDate DESC"));
 
-            // The same tickets, renamed into a desk of another name that does not exist yet, each naming the other.
-            string moved = File.ReadAllText(file).Replace(name, target)
-                .Replace("<Summary>Mail down</Summary>", "<Summary>Mail down</Summary><RelatedIncidents><Incident><IncidentNumber>" + second.Replace(name, target) + "</IncidentNumber></Incident></RelatedIncidents>");
+            // The same tickets, renamed into a desk of another name that does not exist yet: the first names the third, the second
+            // the fourth, and the third the fourth.
+            Func<string, string, string> related = (summary, other) => "<Summary>" + summary + "</Summary><RelatedIncidents><Incident><IncidentNumber>" + other.Replace(name, target) + "</IncidentNumber></Incident></RelatedIncidents>";
+            string moved = File.ReadAllText(file).Replace(name, target).Replace("<Summary>Mail down</Summary>", related("Mail down", third))
+                .Replace("<Summary>No mail on phones</Summary>", related("No mail on phones", fourth)).Replace("<Summary>Mail queue full</Summary>", related("Mail queue full", fourth));
             File.WriteAllText(file, moved);
             TicketJobTests.Api("rImportIncidents", "<ImportDetail xmlns=\"http://www.pridavex.com/vsa/2009/04/ServiceDesk/Export\"><FileName>" + file + "</FileName><Overwrite>false</Overwrite></ImportDetail>");
             decimal desk = DeskId(target);
-            Assert.Equal(2, Count("FROM kasadmin.SDIncident WHERE orgServDeskDefnFK = @d", "@d", desk));
-            Assert.Equal(1, Count("FROM kasadmin.SDIncidentAssoc a JOIN kasadmin.SDIncident i ON i.id = a.sdIncident1FK JOIN kasadmin.SDIncident j ON j.id = a.sdIncident2FK WHERE i.ref = @a AND j.ref = @b",
-                "@a", first.Replace(name, target), "@b", second.Replace(name, target)));
+            Assert.Equal(4, Count("FROM kasadmin.SDIncident WHERE orgServDeskDefnFK = @d", "@d", desk));
+            foreach (string[] pair in new[] { new[] { first, third }, new[] { second, fourth }, new[] { third, fourth } })
+                Assert.Equal(1, Count("FROM kasadmin.SDIncidentAssoc a JOIN kasadmin.SDIncident i ON i.id = a.sdIncident1FK JOIN kasadmin.SDIncident j ON j.id = a.sdIncident2FK WHERE i.ref IN (@a, @b) AND j.ref IN (@a, @b)",
+                    "@a", pair[0].Replace(name, target), "@b", pair[1].Replace(name, target)));
+
+            // A file without a desk definition fails the import, which is not reported done.
+            File.WriteAllText(file, "<TicketExport><Incident /></TicketExport>");
+            int done = Count("FROM dbo.inboxMessage WHERE subject = 'Ticket import done'");
+            string output;
+            Assert.NotEqual(0, TicketJobTests.Api("rImportIncidents", "<ImportDetail xmlns=\"http://www.pridavex.com/vsa/2009/04/ServiceDesk/Export\"><FileName>" + file + "</FileName><Overwrite>false</Overwrite></ImportDetail>", out output));
+            Assert.Equal(done, Count("FROM dbo.inboxMessage WHERE subject = 'Ticket import done'"));
         }
 
         [Fact]

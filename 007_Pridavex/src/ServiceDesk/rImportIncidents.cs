@@ -387,6 +387,8 @@ namespace Pridavex.ServiceDesk
                 AddSystemError("Failed to import tickets in the background : " + e, this.GetType().FullName);
                 InboxMessage message = new InboxMessage(UserName, GetMessage("TicketExportFailed"), GetMessage("TicketExportFailure", e.Message));
                 SendMessageToUser(message);
+                // The caller reports the failure too, rather than an import without skipped tickets.
+                throw;
             }
             return skippedTickets;
         }
@@ -427,9 +429,8 @@ namespace Pridavex.ServiceDesk
                             continue;
                         }
 
-                        //Case 2 : both tickets are already listed as related tickets, so don't add it.
-                        if (allAssoc.Any(p => p.Value.Contains(currentTicket)) &&
-                            allAssoc.Any(p => p.Value.Contains(relatedTicket)))
+                        //Case 2 : both tickets are already listed as related tickets of one ticket, so don't add it.
+                        if (allAssoc.Any(p => p.Value.Contains(currentTicket) && p.Value.Contains(relatedTicket)))
                         {
                             continue;
                         }
