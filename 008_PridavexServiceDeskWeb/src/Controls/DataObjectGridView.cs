@@ -511,10 +511,9 @@ namespace Pridavex.ServiceDesk.Web.Controls
 
         public override void InitializeCell(DataControlFieldCell cell, DataControlCellType cellType, DataControlRowState rowState, int rowIndex)
         {
-            // All radios share one group name, so only one row across the page can be selected.
-            RadioButton radio = new RadioButton();
-            radio.GroupName = "gridRadio";
-            cell.Controls.Add(radio);
+            // All radios share one group name, so only one row across the page can be selected. A
+            // plain input keeps that name: a RadioButton's would take its row's naming container.
+            cell.Controls.Add(new LiteralControl("<input type=\"radio\" name=\"gridRadio\" />"));
         }
     }
 }
