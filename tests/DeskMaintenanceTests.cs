@@ -136,6 +136,12 @@ namespace ServiceDesk.Tests
             Screens.Interact(Save("rDelServDeskDefnNew", Screens.Marked("vbo_OrgServDeskDefns_List", "Helpdesk")), "PartitionId", pid);
             Assert.Null(DeskColumn(desk, "ref"));
             Assert.Equal(0, Db.Scalar<int>("SELECT (SELECT COUNT(*) FROM kasadmin.SDStatus WHERE orgServDeskDefnFK = @d) + (SELECT COUNT(*) FROM kasadmin.SDStage WHERE orgServDeskDefnFK = @d)", "@d", desk));
+
+            // A change marked on the deleted desk (a list not refreshed) fails rather than being reported done.
+            int exitCode;
+            InteractionResponse stale = Screens.Interact(Save("rDelAdminGroupNew", Screens.Marked("vbo_OrgServDeskDefns_List", "Helpdesk") +
+                Screens.Marked("vbo_OrgServDeskDefns_AssocAdminGroups", "7101||Helpdesk")), out exitCode, "PartitionId", pid);
+            Assert.Equal(KS_RESPONSE_CODES.ERROR, stale.Response.responseCode);
         }
 
         [Fact]
