@@ -141,11 +141,10 @@ namespace ServiceDesk.Tests
             string number = TicketJobTests.Create(name, "Keyboard dead", "<Notes><Note><Text>Tried another port</Text><Hidden>false</Hidden></Note></Notes>");
             DataObject notes = Form("rIncidentEdit", "EditIntro", null, Marked(number)).RootDataObject.DataRecord[0].DataObjects.Single(d => d.name == "noteGrid");
             string note = notes.DataRecord.Single(r => r.GetStringField("note") == "Tried another port").GetStringField("id");
-            string noteGrid = "<MarkedObject objectName=\"noteGrid\" selectionMode=\"selected\"><ID>{0}</ID></MarkedObject>";
 
             Form("rIncidentEdit", "Normal", "AddNote", Marked(number) + Screens.Record("txtNote", "Wrong ticket"));
-            Form("rIncidentEdit", "Normal", "deleteNote", Marked(number) + string.Format(noteGrid, 0));
-            Form("rIncidentEdit", "Normal", "toggleHidden", Marked(number) + string.Format(noteGrid, note) +
+            Form("rIncidentEdit", "Normal", "deleteNote", Marked(number) + Screens.Marked("noteGrid", "0"));
+            Form("rIncidentEdit", "Normal", "toggleHidden", Marked(number) + Screens.Marked("noteGrid", note) +
                 "<RootDataRecord><DataObject name=\"noteGrid\"><DataRecord><Field name=\"id\"><Value>" + note + "</Value></Field><Field name=\"note\"><Value>Tried every port</Value></Field></DataRecord></DataObject></RootDataRecord>");
             Form("rIncidentEdit", "OnComplete", null, Marked(number) + Screens.Interactive("InteractiveInterfaceCompletedAction", "AddTask") +
                 "<InteractiveObject name=\"Task\"><TaskDetail xmlns=\"\"><Summary xmlns=\"http://www.pridavex.com/vsa/2007/12/ServiceDeskDefinition.xsd\">Replace keyboard</Summary></TaskDetail></InteractiveObject>");
